@@ -1,0 +1,21 @@
+using java.io;
+using sceneMain;
+
+namespace data
+{
+	public class BaseData
+	{	
+		public int id_;
+		
+	    public int flag_;
+		
+		public BaseData ()
+		{
+		}
+		
+
+		public bool Check(int bit){
+			return (flag_ & bit) != 0;
+		}
+	}
+}
