@@ -1,12 +1,11 @@
-using App;
 using java.lang;
 using java.util;
-using bririlin.studio;
-using bririlin.unity.form;
-using bririlin.unity.kmap;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.unity.view;
+using kairo.studio;
+using kairo.unity.form;
+using kairo.unity.kmap;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.unity.view;
 
 namespace form
 {
@@ -24,7 +23,7 @@ namespace form
 			int formIndex = FormManager.GetInstance().GetFormIndex(this);
 			for (int i = FormManager.GetInstance().GetFormsNum() - 1; i > formIndex; i--)
 			{
-				bririlin.unity.form.FormBase formBase = FormManager.GetInstance().GetForm(i);
+				kairo.unity.form.FormBase formBase = FormManager.GetInstance().GetForm(i);
 				if (formBase.GetId() != 4)
 				{
 					break;
@@ -82,7 +81,7 @@ namespace form
 			}
 			catch (System.Exception ex)
 			{
-				bririlin.unity.util.Log.Info(ex);
+				kairo.unity.util.Log.Info(ex);
 				throw ex;
 			}
 			finally

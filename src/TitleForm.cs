@@ -296,7 +296,7 @@ namespace form {
 
 								apdat_.resSound_.sound[54].Stop ();
 
-								KairoService notifyService = KairoService.GetInstance();
+								BririlinService notifyService = BririlinService.GetInstance();
 								notifyService.Reboot ();
 
 								apdat_.PlayBgm(-1);
@@ -516,7 +516,7 @@ namespace form {
 						
 						// ---- 受信 ----
 						} else {
-							InputPanel panel = new InputPanel(KairoText.LT("请输入存档密码"), string.Empty, 12, 1, KairoText.LT("存档转移"));
+							InputPanel panel = new InputPanel(BririlinText.LT("请输入存档密码"), string.Empty, 12, 1, BririlinText.LT("存档转移"));
 							panel.Show(canvas_, new kfw.panel.MainPanel.OnFinishMethod((ret) => {
 								try {
 									if (ret != null) {
@@ -856,7 +856,7 @@ namespace form {
 		// run
 		public void Run() {
 			try {
-				KairoService notifyService = KairoService.GetInstance();
+				BririlinService notifyService = BririlinService.GetInstance();
 				
 				if (thMode_ == THMODE_GAME) {
 					bool startError = apdat_.RefreshServerInfo();

@@ -1,9 +1,9 @@
 using System;
 using java.lang;
 using java.util;
-using bririlin.common.cfg;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.ui;
+using kairo.unity.util;
 using game;
 using main;
 

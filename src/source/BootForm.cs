@@ -1,14 +1,14 @@
 using System;
 using System.Threading;
 using form;
-using bririlin.common.cfg;
-using bririlin.unity.ad;
-using bririlin.unity.app;
-using bririlin.unity.form;
-using bririlin.unity.io;
-using bririlin.unity.native;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.ad;
+using kairo.unity.app;
+using kairo.unity.form;
+using kairo.unity.io;
+using kairo.unity.native;
+using kairo.unity.ui;
+using kairo.unity.util;
 using surface;
 using system;
 using data;
@@ -237,7 +237,7 @@ namespace form
 						}
 						else if (i == 1)
 						{
-							data = BririlinPlugin.GetPreference("sys");
+							data = KairoPlugin.GetPreference("sys");
 						}
 						else if (i == 2)
 						{
@@ -660,7 +660,7 @@ namespace form
 					{
 						if (Config.PRINT) Log.Info(e);
 						e_ = e;
-						error_ = bririlin.unity.io.Http.GetErrorText();
+						error_ = kairo.unity.io.Http.GetErrorText();
 						ChangeState(STATE_ERROR);
 						return;
 					}

@@ -1,5 +1,4 @@
 using java.io;
-using sceneMain;
 
 namespace data
 {

@@ -322,7 +322,7 @@ namespace form
         // セーブを実行
         try
         {
-          system.KairoService.GetInstance().SaveAll();
+          system.BririlinService.GetInstance().SaveAll();
         }
         catch (Exception e)
         {
@@ -1521,7 +1521,7 @@ namespace form
        // セーブを実行
        try
        {
-         system.KairoService.GetInstance().SaveAll();
+         system.BririlinService.GetInstance().SaveAll();
        }
        catch (Exception e)
        {

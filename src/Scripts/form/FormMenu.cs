@@ -1,9 +1,9 @@
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.ui;
+using kairo.unity.util;
 
 namespace form
 {
-    public class SubForm : MyFormBase
+    public partial class SubForm : MyFormBase
     {
         private void _draw(Graphics g)
         {
@@ -185,9 +185,9 @@ namespace form
                     {
                         g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
                         g.DrawString(val, valueX - 12, labelY, 4);
-                        surface.GameView.AddTouch(g, TYPE_CONFIRM_CONTINUE, x5, labelY - 10, valueX + 20 - x5, labelH, 131072 | i, bririlin.unity.surface.TouchOption.Create().ExtendValues(65552));
-                        surface.GameView.AddTouch(g, 20, arwRX - 20, labelY - 10, 240, labelH, 131072 | i, bririlin.unity.surface.TouchOption.Create().ExtendValues(65554));
-                        surface.GameView.AddTouch(g, TYPE_RESIDENT_CELL_LIST, valueX + (arwRX - valueX - 50) / 2, labelY - 10, 50, labelH, CONFIG_VALUES[i], bririlin.unity.surface.TouchOption.Drag(g.GetOriginX() + valueX + TYPE_STAMINA_KAIHUKU, g.GetOriginY(), arwRX - valueX - 50, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
+                        surface.GameView.AddTouch(g, TYPE_CONFIRM_CONTINUE, x5, labelY - 10, valueX + 20 - x5, labelH, 131072 | i, kairo.unity.surface.TouchOption.Create().ExtendValues(65552));
+                        surface.GameView.AddTouch(g, 20, arwRX - 20, labelY - 10, 240, labelH, 131072 | i, kairo.unity.surface.TouchOption.Create().ExtendValues(65554));
+                        surface.GameView.AddTouch(g, TYPE_RESIDENT_CELL_LIST, valueX + (arwRX - valueX - 50) / 2, labelY - 10, 50, labelH, CONFIG_VALUES[i], kairo.unity.surface.TouchOption.Drag(g.GetOriginX() + valueX + TYPE_STAMINA_KAIHUKU, g.GetOriginY(), arwRX - valueX - 50, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
                     }
                     else
                     {
@@ -225,7 +225,7 @@ namespace form
                             {
                                 g.SetColor(128, 128, 128);
                             }
-                            if (i == CONFIG_ORIENTATION && j == 0 && bririlin.common.cfg.Config.ADMOB_ENABLE && bririlin.common.cfg.Config.TRIAL_VERSION)
+                            if (i == CONFIG_ORIENTATION && j == 0 && kairo.common.cfg.Config.ADMOB_ENABLE && kairo.common.cfg.Config.TRIAL_VERSION)
                             {
                                 g.SetColor(128, 128, 128);
                             }
@@ -253,15 +253,15 @@ namespace form
                             }
                             if (j == 0)
                             {
-                                surface.GameView.AddTouch(g, 6, x5, labelY - 6, area[1] + 2 - x5, labelH, Tv(CONFIG_VALUES[i], v1), bririlin.unity.surface.TouchOption.Create().ExtendValues(131072 | i));
+                                surface.GameView.AddTouch(g, 6, x5, labelY - 6, area[1] + 2 - x5, labelH, Tv(CONFIG_VALUES[i], v1), kairo.unity.surface.TouchOption.Create().ExtendValues(131072 | i));
                             }
                             else if (j == CONFIG_VALUE_NAMES[i].Length - 1)
                             {
-                                surface.GameView.AddTouch(g, 6, area[0] - 2, labelY - 6, 240, labelH, Tv(CONFIG_VALUES[i], v1), bririlin.unity.surface.TouchOption.Create().ExtendValues(131072 | i));
+                                surface.GameView.AddTouch(g, 6, area[0] - 2, labelY - 6, 240, labelH, Tv(CONFIG_VALUES[i], v1), kairo.unity.surface.TouchOption.Create().ExtendValues(131072 | i));
                             }
                             else
                             {
-                                surface.GameView.AddTouch(g, 6, area[0] - 2, labelY - 6, area[1] - area[0] + 4, labelH, Tv(CONFIG_VALUES[i], v1), bririlin.unity.surface.TouchOption.Create().ExtendValues(131072 | i));
+                                surface.GameView.AddTouch(g, 6, area[0] - 2, labelY - 6, area[1] - area[0] + 4, labelH, Tv(CONFIG_VALUES[i], v1), kairo.unity.surface.TouchOption.Create().ExtendValues(131072 | i));
                             }
                         }
                         apdat_.resInterface_.DrawSeb(g, valueX - 7 - loopCounter_ % 20 / 5, labelY - 1, TYPE_TICKET_TARINAI, 3);
@@ -292,7 +292,7 @@ namespace form
                 }
                 if (select_ == CONFIG_ORIENTATION)
                 {
-                    if (bririlin.common.cfg.Config.ADMOB_ENABLE && bririlin.common.cfg.Config.TRIAL_VERSION)
+                    if (kairo.common.cfg.Config.ADMOB_ENABLE && kairo.common.cfg.Config.TRIAL_VERSION)
                     {
                         g.DrawString(LT("横向画面模式"), windowRetAry[WNDRET_BOX_LEFT] + 15, labelY, 17);
                         g.DrawString(LT("需要购买正式版才能使用！！"), windowRetAry[WNDRET_BOX_LEFT] + 15, labelY + 18, 17);
@@ -314,8 +314,8 @@ namespace form
 
                     int lx = draws[WNDRET_LEFT] + TYPE_NEW_RESIDENT - draw_ % 20 / 5;
                     int rx = draws[WNDRET_RIGHT] - TYPE_NEW_RESIDENT + draw_ % 20 / 5;
-                    surface.GameView.AddTouch(g, 1, lx, draws[WNDRET_TOP] + 12, apdat_.resCom_.seb[42], 3, 16, bririlin.unity.surface.TouchOption.Create().Margin(20, 20, TYPE_NOURYOKU_SYUUTOKU, TYPE_NOURYOKU_SYUUTOKU));
-                    surface.GameView.AddTouch(g, 1, rx, draws[WNDRET_TOP] + 12, apdat_.resCom_.seb[42], 1, 18, bririlin.unity.surface.TouchOption.Create().Margin(20, 20, TYPE_NOURYOKU_SYUUTOKU, TYPE_NOURYOKU_SYUUTOKU));
+                    surface.GameView.AddTouch(g, 1, lx, draws[WNDRET_TOP] + 12, apdat_.resCom_.seb[42], 3, 16, kairo.unity.surface.TouchOption.Create().Margin(20, 20, TYPE_NOURYOKU_SYUUTOKU, TYPE_NOURYOKU_SYUUTOKU));
+                    surface.GameView.AddTouch(g, 1, rx, draws[WNDRET_TOP] + 12, apdat_.resCom_.seb[42], 1, 18, kairo.unity.surface.TouchOption.Create().Margin(20, 20, TYPE_NOURYOKU_SYUUTOKU, TYPE_NOURYOKU_SYUUTOKU));
 
                     int[] barRetAry = apdat_.DrawBox(g, draws[WNDRET_LEFT] + 13, draws[WNDRET_TOP] + 34, 216, 152, Graphics.GetColorOfRGB(255, 255, 255));
 
@@ -350,7 +350,7 @@ namespace form
                         g.ClearFigureClip();
                         g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
                         g.SetColor(main.AppData.COLOR_BLACK);
-                        g.DrawString(LT("放学后斗士俱乐部") + " " + (bririlin.common.cfg.Config.TRIAL_VERSION ? LT("Lite版") : string.Empty), (barRetAry[0] + barRetAry[2] / 2), (barRetAry[1] + barRetAry[3] - 6 - 16), 66);
+                        g.DrawString(LT("放学后斗士俱乐部") + " " + (kairo.common.cfg.Config.TRIAL_VERSION ? LT("Lite版") : string.Empty), (barRetAry[0] + barRetAry[2] / 2), (barRetAry[1] + barRetAry[3] - 6 - 16), 66);
                         g.DrawString(LT("(C)开罗游戏"), (barRetAry[0] + barRetAry[2] / 2), (barRetAry[1] + barRetAry[3] - 6), 66);
                     }
                     else
@@ -358,7 +358,7 @@ namespace form
                         textLay_.Draw(g, barRetAry[0] + 6, barRetAry[1] + 16);
                     }
 
-                    surface.GameView.AddTouch(2, bririlin.unity.surface.TouchOption.Create(2));
+                    surface.GameView.AddTouch(2, kairo.unity.surface.TouchOption.Create(2));
                     return;
                 }
                 if (type_ == 6 || type_ == 7)
@@ -396,16 +396,16 @@ namespace form
                             y = GetBoxFooterY(draws3[WNDRET_BOX_BOTTOM]);
                             g.SetColor(TYPE_FRIEND_INFO, 100, 200);
                             g.DrawString(LT("触摸开始游戏"), 120, y, 2);
-                            surface.GameView.AddTouch(2, bririlin.unity.surface.TouchOption.Create(2));
-                            surface.GameView.AddTouch(g, 1, lessRetAry[0] - 15, lessRetAry[1] + lessRetAry[3] / 2 - 8, apdat_.resCom_.seb[42], 3, 16, bririlin.unity.surface.TouchOption.Create(4).Margin(50, 0, 50, 50));
-                            surface.GameView.AddTouch(g, 1, lessRetAry[0] + lessRetAry[2] + 5, lessRetAry[1] + lessRetAry[3] / 2 - 8, apdat_.resCom_.seb[42], 1, 18, bririlin.unity.surface.TouchOption.Create(4).Margin(0, 50, 50, 50));
+                            surface.GameView.AddTouch(2, kairo.unity.surface.TouchOption.Create(2));
+                            surface.GameView.AddTouch(g, 1, lessRetAry[0] - 15, lessRetAry[1] + lessRetAry[3] / 2 - 8, apdat_.resCom_.seb[42], 3, 16, kairo.unity.surface.TouchOption.Create(4).Margin(50, 0, 50, 50));
+                            surface.GameView.AddTouch(g, 1, lessRetAry[0] + lessRetAry[2] + 5, lessRetAry[1] + lessRetAry[3] / 2 - 8, apdat_.resCom_.seb[42], 1, 18, kairo.unity.surface.TouchOption.Create(4).Margin(0, 50, 50, 50));
                             return;
                         }
                     }
                     else if (type_ == TYPE_KIYAKU)
                     {
-                        int div3 = (VIEW_H - 144) / 2 + bririlin.unity.graph.Graph.Easing(10, 0, 10, frame_, 0);
-                        int alpha31 = bririlin.unity.graph.Graph.Easing(10, 255, 10, frame_, TYPE_RESIDENT_RECYCLE_LIST);
+                        int div3 = (VIEW_H - 144) / 2 + kairo.unity.graph.Graph.Easing(10, 0, 10, frame_, 0);
+                        int alpha31 = kairo.unity.graph.Graph.Easing(10, 255, 10, frame_, TYPE_RESIDENT_RECYCLE_LIST);
                         g.SetRenderMode(1, alpha31, 255 - alpha31);
                         int[] clientRetAry3 = main.AppData.FillRect4(g, (VIEW_W - 228) / 2, div3, 228, 144, Graphics.GetColorOfRGB(210, 133, 209), Graphics.GetColorOfRGB(210, 133, 209), Graphics.GetColorOfRGB(253, 152, 252), Graphics.GetColorOfRGB(253, 152, 252));
                         g.SetColor(main.AppData.COLOR_WHITE);
@@ -414,13 +414,13 @@ namespace form
                         int[] resultRetAry3 = main.AppData.FillRect(g, clientRetAry3[0] + (clientRetAry3[2] - 146) / 2, clientRetAry3[1] + TYPE_FRIEND_OWAKARE_LIST, 146, 22, Graphics.GetColorOfRGB(197, 54, 212));
                         main.AppData.DrawGradation(g, resultRetAry3[0] + 1, resultRetAry3[1] + 1, resultRetAry3[2] - 2, resultRetAry3[3] - 2, Graphics.GetColorOfRGB(245, 199, 248), Graphics.GetColorOfRGB(234, 143, 241));
                         TextLayout.Draw(g, LT("确认"), resultRetAry3[0], resultRetAry3[1], resultRetAry3[2], resultRetAry3[3], main.AppData.COLOR_WHITE, 0, 34);
-                        surface.GameView.AddTouch(g, 32, resultRetAry3[0], resultRetAry3[1], resultRetAry3[2], resultRetAry3[3], 131172, bririlin.unity.surface.TouchOption.Create().Margin());
+                        surface.GameView.AddTouch(g, 32, resultRetAry3[0], resultRetAry3[1], resultRetAry3[2], resultRetAry3[3], 131172, kairo.unity.surface.TouchOption.Create().Margin());
                         int rw2 = 105;
                         int rh = 42;
                         resultRetAry3 = main.AppData.FillRect(g, clientRetAry3[0] + (clientRetAry3[2] - rw2) / 2, clientRetAry3[1] + TYPE_FRIEND_OWAKARE_LIST + 31, rw2, rh, Graphics.GetColorOfRGB(115, 115, 115));
                         main.AppData.DrawGradation(g, resultRetAry3[0] + 1, resultRetAry3[1] + 1, resultRetAry3[2] - 2, resultRetAry3[3] - 2, Graphics.GetColorOfRGB(178, 206, 255), Graphics.GetColorOfRGB(93, 152, 255));
                         main.AppData.DrawStringBold(g, LT("同意开始游戏"), resultRetAry3[0] + resultRetAry3[2] / 2, resultRetAry3[1] + resultRetAry3[3] / 2, Graphics.GetColorOfRGB(1, TYPE_TAKARABAKO_LIST, 113), main.AppData.COLOR_WHITE, 34);
-                        surface.GameView.AddTouch(g, 32, resultRetAry3[0], resultRetAry3[1], resultRetAry3[2], resultRetAry3[3], 131173, bririlin.unity.surface.TouchOption.Create().Margin());
+                        surface.GameView.AddTouch(g, 32, resultRetAry3[0], resultRetAry3[1], resultRetAry3[2], resultRetAry3[3], 131173, kairo.unity.surface.TouchOption.Create().Margin());
                         g.SetRenderMode();
                         return;
                     }
@@ -461,11 +461,11 @@ namespace form
                         g.ClipRect(0, listTop3, 240, maxViewH3);
                         if (view_.CheckFirstTouch(17))
                         {
-                            surface.GameView.AddTouch(g, 17, -1000, -1000, 2000, 2000, 0, bririlin.unity.surface.TouchOption.Drag(1, 1).Flag(32));
+                            surface.GameView.AddTouch(g, 17, -1000, -1000, 2000, 2000, 0, kairo.unity.surface.TouchOption.Drag(1, 1).Flag(32));
                         }
                         else
                         {
-                            surface.GameView.AddTouch(g, 17, listX6, listTop3, TICKET_SHOP_LIST_W * numMaxViewW_, maxViewH3, 0, bririlin.unity.surface.TouchOption.Drag(1, 1).Flag(1));
+                            surface.GameView.AddTouch(g, 17, listX6, listTop3, TICKET_SHOP_LIST_W * numMaxViewW_, maxViewH3, 0, kairo.unity.surface.TouchOption.Drag(1, 1).Flag(1));
                         }
                         ScrollListH(TICKET_SHOP_LIST_W, touchY, false, false);
                         system.billing.ui.BillingManager billing = system.billing.ui.BillingManager.GetInstance();

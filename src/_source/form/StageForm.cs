@@ -326,7 +326,7 @@ public partial class StageForm : MyFormBase {
 		SetTouchValue(0x60000, GetTouchValue(0x60000, 0));
 
 		try{
-			system.KairoService.GetInstance().SaveAll();
+			system.BririlinService.GetInstance().SaveAll();
 		}catch(System.Exception e){
 			if(kairo.common.cfg.Config.PRINT)
 				kairo.unity.util.Log.Info(e);
@@ -915,7 +915,7 @@ public partial class StageForm : MyFormBase {
 					if(dialog_.result_==0){
 						ChangeState(STATE_CONTINUE);
 						try{
-							system.KairoService.GetInstance().SaveAll();
+							system.BririlinService.GetInstance().SaveAll();
 						}catch(System.Exception e){
 							if(kairo.common.cfg.Config.PRINT)
 								kairo.unity.util.Log.Info(e);
@@ -2669,7 +2669,7 @@ public partial class StageForm : MyFormBase {
 		}
 		
 		try{
-            system.KairoService.GetInstance().SaveAll();
+            system.BririlinService.GetInstance().SaveAll();
         }catch(System.Exception e){
 			if(kairo.common.cfg.Config.PRINT)
 				kairo.unity.util.Log.Info(e);

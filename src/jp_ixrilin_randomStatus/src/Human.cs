@@ -10,8 +10,8 @@ namespace game
     using java.lang;
     using java.util;
     using kairo.unity.sound;
-    using game.data;
-    using game.main;
+    using data;
+    using main;
 
     /// <summary>
     /// キャラクタークラス

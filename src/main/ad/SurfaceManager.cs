@@ -1,16 +1,16 @@
-using bririlin.unity.ui;
-using bririlin.unity.ad;
-using bririlin.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.ad;
+using kairo.unity.surface;
 using System;
 using java.lang;
-using bririlin.unity.util;
-using bririlin.unity.form;
-using bririlin.unity.io;
+using kairo.unity.util;
+using kairo.unity.form;
+using kairo.unity.io;
 using main;
-using bririlin.common.cfg;
+using kairo.common.cfg;
 using system;
 using system.surface;
-using bririlin.unity;
+using kairo.unity;
 
 namespace surface
 {

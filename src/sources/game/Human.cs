@@ -1,12 +1,12 @@
 using UnityEngine;
-using bririlin;
-using bririlin.unity;
-using bririlin.unity.ui;
+using kairo;
+using kairo.unity;
+using kairo.unity.ui;
 using java.lang;
 using main;
 using data;
 using java.util;
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace game {
 	/**

@@ -457,7 +457,7 @@ namespace main
             }
 
             var result = false;
-            var service = system.KairoService.GetInstance();
+            var service = system.BririlinService.GetInstance();
             var billing = system.billing.MyBilling.GetInstance();
             if (service.IsInit())
             {

@@ -144,8 +144,8 @@ namespace main
 				if (Config.PRINT) Log.Info(e);
 	
 				var errorInit = false;
-				var errorSend = system.KairoService.GetInstance().IsStart()
-								&& !system.KairoService.GetInstance().IsIllegalPackage()
+				var errorSend = system.BririlinService.GetInstance().IsStart()
+								&& !system.BririlinService.GetInstance().IsIllegalPackage()
 								&& java.util.JLocale.GetDefault().GetCountry() != "CN";
 				// まともにセーブファイルを読み込む前に落ちた場合や未許諾ドメインの場合はその旨伝えるだけ
 				if (appData.save_ == null || !errorSend)

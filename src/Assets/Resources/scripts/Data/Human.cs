@@ -1,8 +1,8 @@
 using System;
-using graph=bririlin.unity.graph;
-using ui=bririlin.unity.ui;
-using sound=bririlin.unity.sound;
-using util=bririlin.unity.util;
+using graph=kairo.unity.graph;
+using ui=kairo.unity.ui;
+using sound=kairo.unity.sound;
+using util=kairo.unity.util;
 using main;
 using data;
 
@@ -469,7 +469,7 @@ public partial class Human {
 				pi[4]	= 0;
 			}
 			
-			if (bririlin.unity.util.BitUtil.Check(flag_ ,FLAG_JUMP)) { 
+			if (kairo.unity.util.BitUtil.Check(flag_ ,FLAG_JUMP)) { 
 				if (state_ == 4/*ANIM_ATTACK*/ && attackWait_ <= 0) {
 					if (jumpFrame_ >= 5) {
 						int	seb	= GetAttackSeb(attackId_);

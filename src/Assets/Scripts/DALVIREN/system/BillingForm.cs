@@ -1,12 +1,12 @@
 using System;
 using java.lang;
 using java.util;
-using bririlin.unity.io;
-using bririlin.unity.ui;
-using bririlin.unity.form;
-using bririlin.unity.surface;
-using bririlin.unity.util;
-using bririlin.common.cfg;
+using kairo.unity.io;
+using kairo.unity.ui;
+using kairo.unity.form;
+using kairo.unity.surface;
+using kairo.unity.util;
+using kairo.common.cfg;
 using main;
 using surface;
 using form;
@@ -14,7 +14,6 @@ using system.panel;
 using data;
 using system.billing;
 using system.billing.ui;
-using dalviren.panel;
 
 namespace system.form {
 	public class BillingForm : MyFormBase, JRunnable {
@@ -117,10 +116,10 @@ namespace system.form {
 		internal int scrollBarFrame_;
 		internal float touchScrollSpeed_ = 0;
 		internal float touchScrollDecimal_ = 0;
-		internal bririlin.unity.m3d4.util3d.Vector3D touchCameraSpeed_ = new bririlin.unity.m3d4.util3d.Vector3D();
+		internal kairo.unity.m3d4.util3d.Vector3D touchCameraSpeed_ = new kairo.unity.m3d4.util3d.Vector3D();
 		internal float touchDragDistance_ = 0;
 		
-		internal bririlin.unity.m3d4.util3d.Vector3D touchCameraDecimal_ = new bririlin.unity.m3d4.util3d.Vector3D();
+		internal kairo.unity.m3d4.util3d.Vector3D touchCameraDecimal_ = new kairo.unity.m3d4.util3d.Vector3D();
 		internal FastVector touchCameraPoint_ = new FastVector();
 		internal bool listTouchComponentEnable_ = false;
 		public int touchScroll_ = 0;
@@ -241,7 +240,7 @@ namespace system.form {
 					message = BririlinText.LT("请允许通信，确认信号后重新启动。\n通信关闭的时候部分功能将无法使用。");
 				}
 
-				textLay_ = new bririlin.unity.ui.TextLayout();
+				textLay_ = new kairo.unity.ui.TextLayout();
 				textLay_.SetSize(166, 124);
 				textLay_.SetLineSpace(6);
 				textLay_.SetColor(Graphics.GetColorOfRGB(30, 30, 30));

@@ -1,14 +1,14 @@
 using game;
 using java.lang;
 using java.util;
-using bririlin.common.cfg;
-using bririlin.unity.form;
-using bririlin.unity.graphics;
-using bririlin.unity.math;
-using bririlin.unity.m3d4.util3d;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.form;
+using kairo.unity.graphics;
+using kairo.unity.math;
+using kairo.unity.m3d4.util3d;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
 using UnityEngine;
 
 namespace form
@@ -49,7 +49,7 @@ namespace form
 		public const int SCALE_MAX_DEFFALT					= 200;
 
 		private main.AppData apdat_;
-		private bririlin.unity.ui.Canvas canvas_;
+		private kairo.unity.ui.Canvas canvas_;
 		private FormManager formMan_;
 
 		public int state_;
@@ -62,9 +62,9 @@ namespace form
 		public int camY_;
 		public int qCamX_;
 		public int qCamY_;
-		internal bririlin.unity.m3d4.util3d.Vector3D touchCameraSpeed_ = new bririlin.unity.m3d4.util3d.Vector3D();
-		internal bririlin.unity.m3d4.util3d.Vector3D touchCameraDecimal_ = new bririlin.unity.m3d4.util3d.Vector3D();
-		internal bririlin.unity.util.FastVector touchCameraPoint_ = new bririlin.unity.util.FastVector();
+		internal kairo.unity.m3d4.util3d.Vector3D touchCameraSpeed_ = new kairo.unity.m3d4.util3d.Vector3D();
+		internal kairo.unity.m3d4.util3d.Vector3D touchCameraDecimal_ = new kairo.unity.m3d4.util3d.Vector3D();
+		internal kairo.unity.util.FastVector touchCameraPoint_ = new kairo.unity.util.FastVector();
 
 		private Offscreen offGameScreen_;
 		private bool resetOffscreen_;
@@ -143,7 +143,7 @@ namespace form
 		: base(8)
 		{
 			apdat_ = main.AppData.GetInstance();
-			canvas_ = bririlin.unity.ui.Canvas.GetInstance();
+			canvas_ = kairo.unity.ui.Canvas.GetInstance();
 			formMan_ = FormManager.GetInstance();
 		}
 		
@@ -184,21 +184,21 @@ namespace form
 		}
 		
 		public void GameScreenLayout(out int width, out int height,
-			out bririlin.unity.ui.Image.Format format, out bririlin.unity.ui.Image.Filter filterMode)
+			out kairo.unity.ui.Image.Format format, out kairo.unity.ui.Image.Filter filterMode)
 		{
 			width = view_.GetGameWidth() * 100 / 60 + 1;
 			height = view_.GetGameHeight() * 100 / 60 + 1;
-			format = bririlin.unity.ui.Image.Format.RGB;
-			filterMode = bririlin.unity.ui.Image.Filter.Nearest;
+			format = kairo.unity.ui.Image.Format.RGB;
+			filterMode = kairo.unity.ui.Image.Filter.Nearest;
 		}
 
-		public bool StaticRender(bririlin.unity.ui.Graphics g, Offscreen offscreen)
+		public bool StaticRender(kairo.unity.ui.Graphics g, Offscreen offscreen)
 		{
 			resetOffscreen_ = false;
 			return true;
 		}
 
-		public bool RenderGameScreen(bririlin.unity.ui.Graphics g, Offscreen offscreen)
+		public bool RenderGameScreen(kairo.unity.ui.Graphics g, Offscreen offscreen)
 		{
 			if (!apdat_.IsTopForm(this)) {
 				if (!offscreen.IsEmpty && !resetOffscreen_ && !formMan_.IsCapturing()) {
@@ -213,7 +213,7 @@ namespace form
 			int offsetX = VIEW_X - camX_;
 			int offsetY = VIEW_Y - camY_;
 			
-			bririlin.unity.graphics.MeshManager mm = g.GetMeshManager();
+			kairo.unity.graphics.MeshManager mm = g.GetMeshManager();
 
 			try {
 			
@@ -308,7 +308,7 @@ namespace form
 			}
 			
 			g.PopImageClip();
-			} catch (System.Exception e) { bririlin.unity.util.Log.Info(e); } finally {
+			} catch (System.Exception e) { kairo.unity.util.Log.Info(e); } finally {
 			VIEW_W = viewW;
 			VIEW_H = viewH;
 			}
@@ -318,7 +318,7 @@ namespace form
 			return true;
 		}
 		
-		public void DrawVerticalScroll00(bririlin.unity.ui.Graphics g, int x, int y, int w, int h, int value, int maximum, int largeChange)
+		public void DrawVerticalScroll00(kairo.unity.ui.Graphics g, int x, int y, int w, int h, int value, int maximum, int largeChange)
 		{
 			if (maximum < largeChange-1) {
 				maximum = largeChange-1;
@@ -327,7 +327,7 @@ namespace form
 			g.SetColor(30,30,30);
 			apdat_.FillArcRectH(g, x+1, y+1, w, h, w/2);
 
-			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(75,57,44));
+			g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(75,57,44));
 			apdat_.FillArcRectH(g, x, y, w, h, w/2);
 			g.SetColor(30,30,30);
 			apdat_.FillArcRectH(g, x+1, y+1, w-2, h-2, w/2-1);
@@ -337,11 +337,11 @@ namespace form
 			int len = ( largeChange ) * h / (maximum + 1);
 			if (len <= 0) return;
 			
-			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(217,190,67));
+			g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(217,190,67));
 			apdat_.FillArcRectH(g, x+1, bar+1, w-2, len-2, w/2-1);
-			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255,237,96));
+			g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(255,237,96));
 			apdat_.FillArcRectH(g, x+2, bar+2, w-4, len-4, w/2-2);
-			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255,244,161));
+			g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(255,244,161));
 			g.PushImageClip(x+w/2, y, w/2, h);
 			apdat_.FillArcRectH(g, x+2, bar+2, w-4, len-4, w/2-2);
 			g.PopImageClip();
@@ -482,9 +482,9 @@ namespace form
 			if (dialog_ != null && dialog_.dialogId_ == DLGID_TESTLIMIT) {
 				formMan_.RemoveAllForms();
 
-				string key = bririlin.unity.ui.IApplication.GetCurrentApp().GetPackageName();
+				string key = kairo.unity.ui.IApplication.GetCurrentApp().GetPackageName();
 				key = key.Substring(0, key.Length-1);
-				bririlin.unity.ui.Canvas.OpenBrowser("market://details?id=" + key + "&referrer=utm_source%3Dappli%26utm_medium%3Dhouse_ad%26utm_content%3D"+key+"_lite%26utm_campaign%3Dbanner");
+				kairo.unity.ui.Canvas.OpenBrowser("market://details?id=" + key + "&referrer=utm_source%3Dappli%26utm_medium%3Dhouse_ad%26utm_content%3D"+key+"_lite%26utm_campaign%3Dbanner");
 
 				return true;
 			}
@@ -685,7 +685,7 @@ namespace form
 			apdat_.ClearZSortObjects(1);
 		}
 
-		public override void Draw(bririlin.unity.ui.Graphics g)
+		public override void Draw(kairo.unity.ui.Graphics g)
 		{
 			base.Draw(g);
 			
@@ -716,14 +716,14 @@ namespace form
 			try {
 				_draw(g);
 			} catch (System.Exception e) {
-				if (Config.DEBUG) bririlin.unity.util.Log.Info("errLine="+errLine_, (System.Exception)null);
+				if (Config.DEBUG) kairo.unity.util.Log.Info("errLine="+errLine_, (System.Exception)null);
 				throw e;
 			}
 			
 			apdat_.DrawSoftMenu(g, canvas_.GetSoftLabelL(), canvas_.GetSoftLabelR());
 		}
 		
-		public void _draw(bririlin.unity.ui.Graphics g)
+		public void _draw(kairo.unity.ui.Graphics g)
 		{
 			errFunc_ = 2;
 			errLine_ = 0;
@@ -755,7 +755,7 @@ namespace form
 			apdat_.resInterface_.seb[46].DrawFrame(g, 0, -1, apdat_.resInterface_.img, 3, -1);
 			g.PushFont(10);
 			g.SetColor(main.AppData.COLOR_WHITE);
-			g.DrawStringBold("扩张学校", 120, 10, bririlin.unity.ui.Graphics.GetColorOfRGB(44, 46, 78), 2);
+			g.DrawStringBold("扩张学校", 120, 10, kairo.unity.ui.Graphics.GetColorOfRGB(44, 46, 78), 2);
 			g.PopFont();
 
 			apdat_.DrawNumResearchPointImage(g, 21, string.Empty, apdat_.GetResearchPoint(), string.Empty, VIEW_W-2, 17, 0, 4);
@@ -804,7 +804,7 @@ namespace form
 				g.PopClip();
 
 				int bx = VIEW_H - 46-58;
-				int[] info = main.AppData.FillRect3(g, 0, bx, VIEW_W, 58, bririlin.unity.ui.Graphics.GetColorOfRGB(90,160,193), main.AppData.COLOR_WHITE, bririlin.unity.ui.Graphics.GetColorOfRGB(34, 31, 100));
+				int[] info = main.AppData.FillRect3(g, 0, bx, VIEW_W, 58, kairo.unity.ui.Graphics.GetColorOfRGB(90,160,193), main.AppData.COLOR_WHITE, kairo.unity.ui.Graphics.GetColorOfRGB(34, 31, 100));
 				
 				// 学園情報
 				g.PushFont(10);
@@ -839,7 +839,7 @@ namespace form
 				// 部屋情報
 				int x = 45;
 				int y = VIEW_H - 46 + 1;
-				int[] box = apdat_.DrawBox(g, x, y, VIEW_W-90, 44, bririlin.unity.ui.Graphics.GetColorOfRGB(234, 249, 255));
+				int[] box = apdat_.DrawBox(g, x, y, VIEW_W-90, 44, kairo.unity.ui.Graphics.GetColorOfRGB(234, 249, 255));
 				if (select_ > 0 && select_ < apdat_.gakkou_.floor_[page_].heya_.Length) {
 					GakkouFloor.Heya heya = apdat_.gakkou_.floor_[page_].heya_[select_];
 					
@@ -869,7 +869,7 @@ namespace form
 						AddCommandButton(g, rx, ry, null, 0, 0xC0000 | 100, TouchOption.Create().Margin(0, 0, 0, 0), true);
 						g.PushFont(10);
 						g.SetColor(255,255,255);
-						g.DrawStringBold("增建", rx+120-8, ry+10, bririlin.unity.ui.Graphics.GetColorOfRGB(132, 50, 0), 4);
+						g.DrawStringBold("增建", rx+120-8, ry+10, kairo.unity.ui.Graphics.GetColorOfRGB(132, 50, 0), 4);
 						g.PopFont();
 						
 						int numCol = 21;
@@ -887,7 +887,7 @@ namespace form
 						AddCommandButton(g, rx, ry, null, 0, 0xC0000 | 100, TouchOption.Create().Margin(0, 0, 0, 0), true);
 						g.PushFont(10);
 						g.SetColor(255,255,255);
-						g.DrawStringBold("开商店", rx+120-8, ry+10, bririlin.unity.ui.Graphics.GetColorOfRGB(132, 50, 0), 4);
+						g.DrawStringBold("开商店", rx+120-8, ry+10, kairo.unity.ui.Graphics.GetColorOfRGB(132, 50, 0), 4);
 						g.PopFont();
 						
 						int numCol = 21;
@@ -905,7 +905,7 @@ namespace form
 						AddCommandButton(g, rx, ry, null, 0, 0xC0000 | 100, TouchOption.Create().Margin(0, 0, 0, 0), true);
 						g.PushFont(10);
 						g.SetColor(255,255,255);
-						g.DrawStringBold("解放", rx+120-8, ry+10, bririlin.unity.ui.Graphics.GetColorOfRGB(132, 50, 0), 4);
+						g.DrawStringBold("解放", rx+120-8, ry+10, kairo.unity.ui.Graphics.GetColorOfRGB(132, 50, 0), 4);
 						g.PopFont();
 						
 						int numCol = 21;
@@ -940,7 +940,7 @@ namespace form
 								apdat_.DrawNumResearchPointImage(g, numCol, string.Empty, apdat_.gakkou_.GetHeyaPrice(heya.data_.id_), string.Empty, rect[0]+10, rect[1]+rect[3]/2, 0, 33);
 								g.PushFont(10);
 								g.SetColor(255,255,255);
-								g.DrawStringBold("升级", addX+120-8, addY+10, bririlin.unity.ui.Graphics.GetColorOfRGB(132, 50, 0), 4);
+								g.DrawStringBold("升级", addX+120-8, addY+10, kairo.unity.ui.Graphics.GetColorOfRGB(132, 50, 0), 4);
 								g.PopFont();
 							}
 						}
@@ -1052,7 +1052,7 @@ namespace form
 			errFunc_ = 11;
 			errLine_ = 0;
 			
-			bririlin.unity.surface.TouchComponent tc = e.component;
+			kairo.unity.surface.TouchComponent tc = e.component;
 			
 				int[] la = null;
 				int tx = camX_ + e.x * 100 / scale_;
@@ -1142,7 +1142,7 @@ namespace form
 							int y = sprite[7];
 							int width = FEED_IN_OUT_FRAME;
 							int height = sprite[5];
-							if (bririlin.unity.math.BririlinMath.CheckHitPointRect(tx, ty, x, y, width, height)) {
+							if (kairo.unity.math.KairoMath.CheckHitPointRect(tx, ty, x, y, width, height)) {
 								if (heyaData.type_ == 9 && heya.enable_) {
 									page_ = main.AppData.ClampMax(page_ + 1, apdat_.gakkou_.floor_.Length-1);
 								}

@@ -861,7 +861,7 @@ namespace form {
 		/** サーバー通信で不正なフォーマットのデータを受け取った時専用のダイアログを生成 */
 		public static FormBase MakeErrorDialog(string msg, string args) {
 			if(msg == null || StringEx.Length(msg) == 0) {
-				msg = KairoText.LT("无法通信。|请确认设定，|过一段时间后再挑战。");
+				msg = BririlinText.LT("无法通信。|请确认设定，|过一段时间后再挑战。");
 			}
 			if(args != null) {
 				msg = StringUtil.Replace(msg, args);

@@ -1,8 +1,8 @@
 using System;
 
-using util = bririlin.unity.util;
-using ui = bririlin.unity.ui;
-using cfg = bririlin.common.cfg;
+using util = kairo.unity.util;
+using ui = kairo.unity.ui;
+using kairoCfg = kairo.common.cfg;
 using main;
 using game;
 
@@ -45,7 +45,7 @@ namespace form
 			{
 				for (int i = 0; i < formMan_.GetFormsNum(); i++)
 				{
-					bririlin.unity.form.FormBase form = formMan_.GetForm(i);
+					kairo.unity.form.FormBase form = formMan_.GetForm(i);
 					if (form == this)
 						continue;
 					int id = form.GetId();
@@ -69,7 +69,7 @@ namespace form
 					bool subformExist = false;
 					for (int i = 0; i < stageFormMan.GetFormsNum(); i++)
 					{
-						bririlin.unity.form.FormBase stageForm = stageFormMan.GetForm(i);
+						kairo.unity.form.FormBase stageForm = stageFormMan.GetForm(i);
 						int id = 4;
 						if (stageForm.GetProcessMode() != id)
 						{
@@ -84,7 +84,7 @@ namespace form
 				}
 				catch (Exception ex)
 				{
-					if (cfg.Config.PRINT)
+					if (kairoCfg.Config.PRINT)
 						util.Log.Info(ex);
 					Push(MakeDialog(LT("<0>【<1>】", LT("保存失败") + "\t" + apdat_.saveLine_)));
 				}
@@ -111,7 +111,7 @@ namespace form
 				return true;
 			}
 
-			if (cfg.Config.DEBUG_CMD_DEV && canvas_.CheckKeyPulse(1))
+			if (kairoCfg.Config.DEBUG_CMD_DEV && canvas_.CheckKeyPulse(1))
 			{
 				return formMan_.Push(new DebugForm());
 			}
@@ -201,7 +201,7 @@ namespace form
 			apdat_.resCom_.seb[1].Frame();
 
 			int index1 = 1;
-			if (cfg.Config.DEBUG_FAST && canvas_.CheckKeyState(16))
+			if (kairoCfg.Config.DEBUG_FAST && canvas_.CheckKeyState(16))
 			{
 				index1 = 20;
 				if (canvas_.CheckKeyState(32))
@@ -210,7 +210,7 @@ namespace form
 				}
 			}
 
-			if (cfg.Config.DEBUG_FAST && canvas_.CheckKeyState(32))
+			if (kairoCfg.Config.DEBUG_FAST && canvas_.CheckKeyState(32))
 			{
 				index1 = 4;
 				if (canvas_.CheckKeyState(32))
@@ -255,7 +255,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
 				{
 					result_ = select_;
 					return Pop();
@@ -266,7 +266,7 @@ namespace form
 				textLay_.Frame();
 				apdat_.resCom_.seb[8].Frame();
 
-				if (canvas_.CheckKeyPulse(1048576) || (cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
+				if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
 				{
 					if (textLay_.IsEnd())
 					{
@@ -310,14 +310,14 @@ namespace form
 			else if (type_ == 2)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
-				if (cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM))
+				if (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM))
 				{
 					frame_ = 17;
 				}
 				if (frame_ >= 17)
 				{
 					apdat_.resCom_.seb[8].Frame();
-					if (canvas_.CheckKeyPulse(1048576) || (cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
+					if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
 					{
 						page_++;
 						if (page_ < eventIds_.Length)
@@ -328,7 +328,7 @@ namespace form
 							}
 							catch (Exception ex)
 							{
-								if (cfg.Config.PRINT)
+								if (kairoCfg.Config.PRINT)
 									util.Log.Info(ex);
 								return Pop();
 							}
@@ -406,7 +406,7 @@ namespace form
 					}
 					catch (Exception ex)
 					{
-						if (cfg.Config.PRINT)
+						if (kairoCfg.Config.PRINT)
 							util.Log.Info(ex);
 					}
 					return Pop();
@@ -452,7 +452,7 @@ namespace form
 					}
 					catch (Exception ex)
 					{
-						if (cfg.Config.PRINT)
+						if (kairoCfg.Config.PRINT)
 							util.Log.Info(ex);
 						text_ = LT("保存失败") + "【" + apdat_.saveLine_ + "】" + ex;
 					}
@@ -477,7 +477,7 @@ namespace form
 				{
 					page_ = (page_ + 1 + pagesNum_) % pagesNum_;
 				}
-				if (canvas_.CheckKeyPulse(1048576) || (cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
+				if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
 				{
 					page_++;
 					if (page_ >= pagesNum_)
@@ -537,13 +537,13 @@ namespace form
 					if (select_ == 100)
 					{
 						string url;
-						if (bririlin.unity.util.Language.Japanese())//日本語
+						if (kairo.unity.util.Language.Japanese())//日本語
 						{
-							url = "http://terms.example/android/policy/app_gm" + cfg.Config.PID + "_kiyaku.html";
+							url = "http://terms.example/android/policy/app_gm" + kairoCfg.Config.PID + "_kiyaku.html";
 						}
 						else
 						{
-							url = "http://terms.example/android/policy/en/app_gm" + cfg.Config.PID + "_kiyaku.html";
+							url = "http://terms.example/android/policy/en/app_gm" + kairoCfg.Config.PID + "_kiyaku.html";
 						}
 
 						if (!ui.Canvas.OpenBrowser(url))
@@ -563,7 +563,7 @@ namespace form
 						}
 						catch (Exception ex)
 						{
-							if (cfg.Config.PRINT)
+							if (kairoCfg.Config.PRINT)
 								util.Log.Info(ex);
 							return Push(MakeDialog(LT("<0>【<1>】<2>", LT("保存失败") + "\t" + type_ + "\t" + ex)));
 						}

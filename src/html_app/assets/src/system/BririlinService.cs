@@ -1,5 +1,5 @@
 using System;
-using bririlin.common.cfg;
+using kairo.common.cfg;
 
 using system.billing;
 using system.friend;
@@ -10,10 +10,10 @@ using system.form;
 
 using form;
 
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.unity.system;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.unity.system;
 
 using system.billing.ui;
 
@@ -24,7 +24,7 @@ using main;
 
 namespace system {
 
-	public class BririlinService : BririlinBase {
+	public class BririlinService : KairoBase {
 		public const int FLAG_BILLING_LIST_ERR		= 0x00010000;
 		public const int FLAG_BILLING_IN		= 0x00020000;
 		public const int FLAG_BILLING_OUT		= 0x00040000;

@@ -466,7 +466,7 @@ public partial class Human {
 		else if(this.type_ == 0)
 		{
 			//HPが消えた時に殺す
-			this.apdat_.stageMap_.KillResident();
+			apdat_.stageMap_.KillResident();
 		} else if (this.type_ == 1 && !BitUtil.Check(flag_, FLAG_DEATH)) {
 			// 死亡処理
 			kill_human(src);
@@ -785,19 +785,19 @@ public partial class Human {
 			}
 
 			// 特殊ドロップ
-			if(this.stageEnemyIndex_ != -1 && this.apdat_.mapEnemyData_[this.stageEnemyIndex_] != null && main.AppData.Random4battle(100) < this.apdat_.mapEnemyData_[this.stageEnemyIndex_].dropPercent_)
+			if(this.stageEnemyIndex_ != -1 && apdat_.mapEnemyData_[this.stageEnemyIndex_] != null && main.AppData.Random4battle(100) < apdat_.mapEnemyData_[this.stageEnemyIndex_].dropPercent_)
 			{
 				// 演出に合わせて、
-				foreach (int[] d in this.apdat_.mapEnemyData_[this.stageEnemyIndex_].dropScript_)
+				foreach (int[] d in apdat_.mapEnemyData_[this.stageEnemyIndex_].dropScript_)
 				{
 					if (d[0] == 21)
 					{
-						this.apdat_.AddEffectTreasureGet((Vector)this.apdat_.effect_, d[1], (int)(this.x_) - STATE_DEATH, (int)(this.y_) - 30, (int)(this.x_) - STATE_DEATH, (int)(this.y_) - 60);
-						this.apdat_.AddEffectComAnimation(this.apdat_.effect_, 59, (int)(this.x_), (int)(this.y_) - 60 + STATE_DEATH, 0x14);
-						this.apdat_.stageMap_.AddCommandUseItem(20, d[1]);
+						apdat_.AddEffectTreasureGet((Vector)apdat_.effect_, d[1], (int)(this.x_) - STATE_DEATH, (int)(this.y_) - 30, (int)(this.x_) - STATE_DEATH, (int)(this.y_) - 60);
+						apdat_.AddEffectComAnimation(apdat_.effect_, 59, (int)(this.x_), (int)(this.y_) - 60 + STATE_DEATH, 0x14);
+						apdat_.stageMap_.AddCommandUseItem(20, d[1]);
 
 						if (apdat_.CheckAlreadyEvent(EFFECT_DAMAGE_FRAME) == false){
-							this.apdat_.ExecEvent(EFFECT_DAMAGE_FRAME, null, null);
+							apdat_.ExecEvent(EFFECT_DAMAGE_FRAME, null, null);
 						}
 					}
 				}

@@ -1,14 +1,14 @@
 namespace game {
 using System;
-using bririlin.unity.m3d4.util3d;
-using bririlin.unity.util;
+using kairo.unity.m3d4.util3d;
+using kairo.unity.util;
 using data;
 using java.io;
 using java.util;
 using main;
 using system.friend;
 using java.lang;
-using bririlin.unity.android.app;
+using kairo.unity.android.app;
 
 
 public partial class Human {
@@ -935,7 +935,7 @@ public partial class Human {
 			id_ = (int) apdat_.save_.ints[10];
 
 			while (true) {
-				apdat_.save_.ints[10] = (bririlin.unity.util.SecureInt)(((int)apdat_.save_.ints[10] + 1) % int.MaxValue);
+				apdat_.save_.ints[10] = (kairo.unity.util.SecureInt)(((int)apdat_.save_.ints[10] + 1) % int.MaxValue);
 
 				bool chk = true;
 				// 同じものが無いかチェック

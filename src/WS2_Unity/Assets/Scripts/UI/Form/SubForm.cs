@@ -1,14 +1,14 @@
 namespace form
 {
 	using AppData = main.AppData;
-	using BitUtil = bririlin.unity.util.BitUtil;
-	using Config = bririlin.common.cfg.Config;
-	using Graph = bririlin.unity.graph.Graph;
-	using Http = bririlin.unity.io.Http;
+	using BitUtil = kairo.unity.util.BitUtil;
+	using Config = kairo.common.cfg.Config;
+	using Graph = kairo.unity.graph.Graph;
+	using Http = kairo.unity.io.Http;
 	using Syugyou = game.Syugyou;
-	using Log = bririlin.unity.util.Log;
-	using SecureInt = bririlin.unity.util.SecureInt;
-	using StringUtil = bririlin.unity.util.StringUtil;
+	using Log = kairo.unity.util.Log;
+	using SecureInt = kairo.unity.util.SecureInt;
+	using StringUtil = kairo.unity.util.StringUtil;
 
 	public partial class SubForm : MyFormBase
 	{
@@ -2009,7 +2009,7 @@ namespace form
 						}
 						else if (index == 16)
 						{
-							bririlin.unity.ui.Canvas.OpenBrowser(Config.URL_SITE);
+							kairo.unity.ui.Canvas.OpenBrowser(Config.URL_SITE);
 							return true;
 						}
 					}

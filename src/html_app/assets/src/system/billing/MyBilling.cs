@@ -5,9 +5,9 @@ using system.form;
 
 using form;
 
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.util;
 
 using main;
 

@@ -19,10 +19,10 @@ namespace system.friend.ui
 	public abstract class FriendData
 	{
 		public int FRIEND_MAX = 5;
-		public string INTRODUCTION_APPLY_SUBJECT = KairoText.LT("フレンド申請 お住まい夢物語");
-		public string INTRODUCTION_APPLY_TEXT = KairoText.LT("住宅梦物语for Android\n发来申请好友!\n通过吧。");
-		public string INTRODUCTION_SUBJECT = KairoText.LT("フレンド申請 お住まい夢物語");
-		public string INTRODUCTION_TEXT = KairoText.LT("安装住宅梦物语for Android\n在好友中查找\nID：「<0>」\n吧。\n\n请在这边下载\n") + 
+		public string INTRODUCTION_APPLY_SUBJECT = BririlinText.LT("フレンド申請 お住まい夢物語");
+		public string INTRODUCTION_APPLY_TEXT = BririlinText.LT("住宅梦物语for Android\n发来申请好友!\n通过吧。");
+		public string INTRODUCTION_SUBJECT = BririlinText.LT("フレンド申請 お住まい夢物語");
+		public string INTRODUCTION_TEXT = BririlinText.LT("安装住宅梦物语for Android\n在好友中查找\nID：「<0>」\n吧。\n\n请在这边下载\n") + 
 			"http://friends.example/friend/?gm=" + Config.PID + "&dl=store";
 		public int PLAY_BONUS_INTERVAL_MINUTE = 40;
 		public int PLAY_BONUS_MAX = 20;

@@ -1,6 +1,6 @@
 using System;
 
-using bririlin.unity.util;
+using kairo.unity.util;
 
 using java.io;
 using java.lang;
