@@ -1,0 +1,478 @@
+using System;
+using java.lang;
+using java.util;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
+using game;
+using main;
+
+namespace form
+{
+	public partial class SubForm : MyFormBase
+	{
+		// GameView から保存画面を開く番号
+		public const int SAVE = TYPE_SAVE;
+
+		// デバッグ画面から開く種類
+		public enum Form
+		{
+			TIME = TYPE_DEBUG_TIMEADVANCE,
+			RESULT = TYPE_STAGE_RESULT,
+			NEW_SHINKA = TYPE_HONBU_LEVEL_UP,
+			NEW_CHARACTER = TYPE_NEW_RESIDENT,
+			GET_ITEM = TYPE_ITEM_GET,
+			NEW_SKILL = TYPE_ITEM_SKILL_OBOETA,
+			NEW_NOUYOKU = TYPE_ITEM_NOURYOKU_OBOETA,
+		}
+
+		/// <summary>
+		/// Init の続き。メニューとリストの中身を作る。
+		/// </summary>
+		private bool Init2()
+		{
+			if (type_ == TYPE_MENU_RESIDENT) {
+				for (int i = MENU_RESIDENT_00; i <= MENU_RESIDENT_05; i++) AddMenu(i, 0);
+			}
+			else if (type_ == TYPE_MENU_SHOP) {
+				for (int i = MENU_SHOP_TICKET; i <= MENU_SHOP_RECYCLE; i++) AddMenu(i, 0);
+			}
+			else if (type_ == TYPE_MENU_OTHER) {
+				for (int i = MENU_MENU_00; i <= MENU_MENU_05; i++) AddMenu(i, 0);
+			}
+			else if (type_ == TYPE_MENU_TYUUDAN) {
+				AddMenu(MENU_BATTLE_00, 0);
+				AddMenu(MENU_BATTLE_01, 0);
+				AddMenu(MENU_MENU_02, 0);
+				AddMenu(MENU_MENU_03, 0);
+			}
+			else if (type_ == TYPE_NEW_GAME) {
+				// 最初に選べるキャラ
+				ary1_ = new Vector();
+				for (int i = 0; i < apdat_.characters_.Length; i++) {
+					if (apdat_.characters_[i] != null && apdat_.characters_[i].Check(2)) {
+						ary1_.AddElement(apdat_.characters_[i]);
+					}
+				}
+				page_ = 0;
+				text2_ = string.Empty;
+			}
+			else if (type_ == TYPE_MAPGROUP_LIST) {
+				// 普通 (0 と 2) と特殊 (1)
+				ary2_ = new Vector();
+				ary2_.AddElement(new Vector<data.MapGroupData>());
+				ary2_.AddElement(new Vector<data.MapGroupData>());
+				for (int i = 0; i < apdat_.mapgroupData_.Length; i++) {
+					data.MapGroupData mg = apdat_.mapgroupData_[i];
+					if (mg == null || mg.GetMapList().Size() == 0) continue;
+					((Vector<data.MapGroupData>)ary2_.ElementAt(mg.type_ == 1 ? 1 : 0)).AddElement(mg);
+				}
+				ary1_ = (Vector)ary2_.ElementAt(page_);
+				SetList(ary1_.Size(), 1, VIEW_H - 46 - MAPGROUP_LIST_TOP - 4, 30);
+			}
+			else if (type_ == TYPE_MAP_LIST) {
+				ary1_ = (Vector)apdat_.mapgroupData_[value1_].GetMapList();
+				SetList(ary1_.Size(), 1, 6 * 31, 31);
+			}
+			else if (type_ == TYPE_RESIDENT_INFO) {
+				ary2_ = (Vector)human_.GetEquipNouryokuList(true);
+				SetList(ary2_.Size(), 2, 5 * 12, 12);
+			}
+			else if (type_ == TYPE_RESIDENT_LIST || type_ == TYPE_RESIDENT_CELL_LIST || type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST
+					|| type_ == TYPE_ITEM_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == TYPE_GOUSEI_RESIDENT_LIST
+					|| type_ == TYPE_RESIDENT_RECYCLE_LIST || type_ == TYPE_RESIDENT_LIST_SKILL_RESET || type_ == TYPE_RESIDENT_LIST_NOURYOKU_RESET
+					|| type_ == TYPE_RESIDENT_POWERUP_LIST) {
+				// 斗士の一覧 (ary3_)。ary1_/ary2_ は選んだ斗士
+				if (ary1_ == null) ary1_ = new Vector();
+				if (ary2_ == null) ary2_ = new Vector();
+				if (ary4_ == null) ary4_ = new Vector();
+				Vector list = new Vector();
+				for (int i = 0; i < apdat_.residents_.Size(); i++) {
+					list.AddElement(apdat_.residents_.ElementAt(i));
+				}
+				ary3_ = apdat_.SortResidentList(list, value1_);
+				selectButtons_ = StringUtil.Split(TEXT_EDIT_SORT, "\t");
+				if (text_ == null) {
+					text_ = (type_ == TYPE_RESIDENT_LIST && value2_ == 1) ? LT("斗士BOX") : LT("选择斗士");
+				}
+				int listH = VIEW_H - 46 - 34 - 8;
+				SetList(ary3_.Size(), (VIEW_W - 8 + 12) / 54, listH, 56);
+			}
+			else if (type_ == TYPE_SKILL_LIST) {
+				ary1_ = (Vector)human_.skill_;
+			}
+			else if (type_ == TYPE_NOURYOKU_LIST) {
+				ary1_ = (Vector)human_.nouryoku_;
+			}
+			else if (type_ == TYPE_EDIT_ITEM) {
+				// 持っている道具 (戦闘用でないものは選ぶと断る)
+				ary1_ = new Vector();
+				for (int i = 0; i < apdat_.stageItemData_.Length; i++) {
+					data.StageItemData d = apdat_.stageItemData_[i];
+					if (d != null && d.GetStock() > 0) ary1_.AddElement(d);
+				}
+			}
+			else if (type_ == TYPE_ITEM_LIST) {
+				ary1_ = (Vector)apdat_.GetResidentItemList();
+			}
+			else if (type_ == TYPE_TAKARABAKO_LIST) {
+				ary1_ = (Vector)apdat_.takarabako_;
+			}
+			else if (type_ == TYPE_ITEM_SHOP) {
+				// 店の格までの売り物
+				ary1_ = new Vector();
+				int level = apdat_.GetItemShopLevel();
+				for (int i = 0; i < apdat_.stageItemData_.Length; i++) {
+					data.StageItemData d = apdat_.stageItemData_[i];
+					if (d != null && d.price_ > 0 && d.level_ <= level) ary1_.AddElement(d);
+				}
+			}
+			else if (type_ == TYPE_ZISSEKI) {
+				ary1_ = new Vector();
+				for (int i = 0; i < apdat_.zissekiData_.Length; i++) {
+					if (apdat_.zissekiData_[i] != null) ary1_.AddElement(apdat_.zissekiData_[i]);
+				}
+			}
+			else if (type_ == TYPE_HEYA_LIST) {
+				// 同じ大きさのほかの部屋
+				ary1_ = new Vector();
+				data.HeyaData now = apdat_.heyaData_[value1_];
+				for (int i = 0; i < apdat_.heyaData_.Length; i++) {
+					data.HeyaData d = apdat_.heyaData_[i];
+					if (d != null && d != now && d.size_ == now.size_) ary1_.AddElement(d);
+				}
+			}
+			if (IsNameList()) {
+				SetList(ary1_.Size(), 1, VIEW_H - 46 - 40 - 4, 30);
+			}
+			return true;
+		}
+
+		// 名前を並べるだけのリスト
+		private bool IsNameList()
+		{
+			return type_ == TYPE_SKILL_LIST || type_ == TYPE_NOURYOKU_LIST || type_ == TYPE_EDIT_ITEM || type_ == TYPE_ITEM_LIST
+				|| type_ == TYPE_TAKARABAKO_LIST || type_ == TYPE_ITEM_SHOP || type_ == TYPE_ZISSEKI || type_ == TYPE_HEYA_LIST;
+		}
+
+		// リストの要素の名前
+		private static string GetListName(object o)
+		{
+			if (o is data.StageItemData) return ((data.StageItemData)o).name_;
+			if (o is data.ZissekiData) return ((data.ZissekiData)o).GetName();
+			if (o is data.HeyaData) return ((data.HeyaData)o).name_;
+			if (o is Skill) return ((Skill)o).GetName();
+			if (o is Nouryoku) return ((Nouryoku)o).GetData().name_;
+			Takarabako t = (Takarabako)o;
+			return t.type_ == Takarabako.TYPE_CHARA ? t.GetCharacter().name_ : t.GetStageItemData().name_;
+		}
+
+		// リストの要素数と表示の大きさ
+		private void SetList(int num, int viewW, int viewH, int lineH)
+		{
+			numElements_ = num;
+			numMaxElements_ = num;
+			numMaxViewW_ = viewW;
+			listViewH_ = viewH;
+			numMaxViewH_ = viewH / lineH;
+			scrollValue_ = 0;
+			touchScroll_ = 0;
+		}
+
+		/// <summary>
+		/// _draw3 の続き。ほかで描いていない種類を描く。
+		/// </summary>
+		private void _draw4(Graphics g)
+		{
+			if (type_ == TYPE_MENU_TYUUDAN) {
+				DrawMenu(g);
+			}
+			else if (type_ == TYPE_NEW_GAME) {
+				int[] wnd = DrawWindow6(g, LT("选择斗士"));
+				int cx = VIEW_W / 2;
+				int cy = wnd[WNDRET_TOP] + 90;
+				if (ary1_.Size() > 0) {
+					data.Character chara = (data.Character)ary1_.ElementAt(page_);
+					chara.DrawScale(g, cx, cy, 0, chara.GetSebWait(), apdat_.drawCounter_ % apdat_.resBody_.seb[chara.GetSebWait()].GetMaxFrame(), 200);
+					main.AppData.DrawStringBold(g, chara.name_, cx, cy + 8, main.AppData.COLOR_WHITE, main.AppData.COLOR_BLACK, 34, 10);
+					if (ary1_.Size() > 1) {
+						AddCommandButtonSmallCenter(g, cx - 90, cy - 30, "<", 1114112 | ((page_ - 1 + ary1_.Size()) % ary1_.Size()));
+						AddCommandButtonSmallCenter(g, cx + 90, cy - 30, ">", 1114112 | ((page_ + 1) % ary1_.Size()));
+					}
+				}
+				string name = text2_.Length > 0 ? text2_ : LT("名字(全角8字)");
+				AddCommandButtonSmallCenter(g, cx, cy + 30, name, 131072 | 100);
+				AddCommandButtonSmallCenter(g, cx, cy + 60, "OK", 131072 | 200, text2_.Length > 0);
+			}
+			else if (type_ == TYPE_ITEM_GET || type_ == TYPE_ITEM_SKILL_OBOETA || type_ == TYPE_ITEM_NOURYOKU_OBOETA) {
+				data.StageItemData item = apdat_.stageItemData_[value1_];
+				string text;
+				if (type_ == TYPE_ITEM_GET) {
+					text = StringUtil.Replace(StringUtil.Replace(LT("得到了「<0>」×<1>"), item.name_), "<1>", JString.ValueOf(value2_));
+				}
+				else {
+					text = StringUtil.Replace(StringUtil.Replace(LT("<0>学会了「<1>」"), human_.GetName()), "<1>", item.name_);
+				}
+				DrawGetWindow(g, text);
+			}
+			else if (type_ == TYPE_ZISSEKI_GET || type_ == TYPE_TICKET_GET || type_ == TYPE_GETSUGAKU_LOGIN_BONUS) {
+				DrawGetWindow(g, StringUtil.Replace(LT("得到了<0>点券"), JString.ValueOf(value1_)));
+			}
+			else if (type_ == TYPE_ZISSEKI_GET_RESEARCH_POINT || type_ == TYPE_RESEARCH_POINT_GET) {
+				DrawGetWindow(g, StringUtil.Replace(LT("得到了<0>研究点数"), JString.ValueOf(value1_)));
+			}
+			else if (IsNameList()) {
+				DrawFullScreenTitle(g, MENU_TITLE[System.Array.IndexOf(NAME_LIST_TYPES, type_)]);
+				int top = 40;
+				int left = (VIEW_W - 200) / 2;
+				ScrollList(28, 2, false, false);
+				g.ClipRect(0, top, VIEW_W, listViewH_, true);
+				surface.GameView.AddTouch(g, 17, left, top, 200, listViewH_, 0, TouchOption.Drag(1, 1).Flag(1));
+				for (int i = 0; i < numElements_; i++) {
+					if (i < scrollValue_ - 1 || i > scrollValue_ + numMaxViewH_ + 1) continue;
+					int py = top + i * 30 + touchScroll_;
+					main.AppData.DrawListBox(g, left, py, 200, 28, select_ == i, false);
+					AddScrollListTouch(g, left, py, 200, 28, top, listViewH_, i, 5, 131072);
+					main.AppData.DrawString(g, GetListName(ary1_.ElementAt(i)), left + 6, py + 14, main.AppData.COLOR_BLACK, 1, 10);
+				}
+				g.PopClip();
+			}
+		}
+
+		static readonly int[] NAME_LIST_TYPES = { TYPE_SKILL_LIST, TYPE_NOURYOKU_LIST, TYPE_EDIT_ITEM, TYPE_ITEM_LIST, TYPE_TAKARABAKO_LIST, TYPE_ITEM_SHOP, TYPE_ZISSEKI, TYPE_HEYA_LIST };
+		static readonly string[] MENU_TITLE = { "技能", "能力", "道具", "道具", "宝箱", "道具商店", "实绩", "房间" };
+
+		// 何かを得た時の窓
+		private void DrawGetWindow(Graphics g, string text)
+		{
+			int[] draws = DrawDialog(g, null, WNDFLAG_BOX);
+			TextLayout.Draw(g, text, (float)(draws[WNDRET_BOX_LEFT] + 3), (float)(draws[WNDRET_BOX_TOP] + 3), (float)(draws[WNDRET_BOX_WIDTH] - 6), (float)(draws[WNDRET_BOX_HEIGHT] - 6), main.AppData.COLOR_BLACK, 4, 34);
+			AddCommandButtonSmallCenter(g, VIEW_W / 2, draws[WNDRET_BOX_BOTTOM] + 6, "OK", 65536 | 20);
+		}
+
+		// 斗士の枠 (42x44)
+		private void DrawCharaBox01(Graphics g, int x, int y, Human human, bool select)
+		{
+			main.AppData.DrawListBox(g, x, y, 42, 44, select, false);
+			g.ClipRect(x + 1, y + 1, 40, 42);
+			human.GetCharacter().DrawPanelChara(g, x + 21, y + 41);
+			g.PopClip();
+			apdat_.resCom_.seb[170].DrawFrame(g, (float)(x + 1), (float)(y + 1), apdat_.resCom_.img, human.GetElement());
+		}
+
+		// 下の枠に斗士の情報
+		private void DrawResidentInfo(Graphics g, Human human, int x, int y, int w, int h)
+		{
+			apdat_.resCom_.seb[170].DrawFrame(g, (float)(x + 4), (float)(y + 2), apdat_.resCom_.img, human.GetElement());
+			main.AppData.DrawString(g, human.GetName(), x + 22, y + 10, main.AppData.COLOR_BLACK, 1, 10);
+			int wx = apdat_.DrawNumImage(g, 12, string.Empty, human.GetLevel(), string.Empty, x + w - 4, y + 10, 0, 4);
+			apdat_.resCom_.seb[TYPE_NOURYOKU_SYUUTOKU].DrawFrame(g, wx - 2, y + 10, apdat_.resCom_.img, 1, -1);
+			int colW = (w - 8) / 4;
+			for (int i = 0; i < 4; i++) {
+				int px = x + 4 + colW * i;
+				main.AppData.DrawString(g, data.Character.PARAM_NAME[i + 2 * (i / 2)], px, y + h - 18, main.AppData.COLOR_BLACK, 1, 8);
+				apdat_.DrawNumImage(g, 4, string.Empty, human.GetParam(i + 2 * (i / 2)), string.Empty, px + colW - 4, y + h - 8, 0, 4);
+			}
+		}
+
+		/// <summary>
+		/// フォームが画面に残っている間 true (ダイアログを閉じるまで待つのに使う)
+		/// </summary>
+		public bool CheckUsable()
+		{
+			return FormManager.GetInstance().GetFormIndex(this) != -1;
+		}
+
+		// リストのドラッグ
+		public void OnTouchCamera(int type, int v, TouchEvent e)
+		{
+			float diffX = e.dx;
+			float diffY = e.dy;
+			dragY_ = 0;
+			switch (type) {
+			case 0:
+				touchCameraPoint_.RemoveAllElements();
+				if (!autoSliding_) {
+					touchScrollSpeed_ = 0;
+				}
+				touchDragCamera_ = true;
+				listTouchComponentEnable_ = true;
+				isSliding_ = false;
+				break;
+			case 8:
+				if (touchDragCamera_) {
+					if (listBoxHeight_ > 0) {
+						touchScroll_ += (int)diffY;
+						// ビュー幅を越えた時にスクロールを止める
+						int viewH = listBoxHeight_ * numMaxViewH_ + space_ * (numMaxViewH_ - 1);
+						int entireH = listBoxHeight_ * GetLinesNum() + space_ * (GetLinesNum() - 1);
+						int overH = GetLinesNum() < numMaxViewH_ ? 0 : entireH - viewH;
+						touchScroll_ = AppData.Clamp(touchScroll_, -overH, 0);
+						touchDragDistance_ += diffY;
+					}
+					else if (listBoxWidth_ > 0) {
+						touchScroll_ += (int)diffX;
+						int viewW = listBoxWidth_ * numMaxViewW_ + space_ * (numMaxViewW_ - 1);
+						int entireW = listBoxWidth_ * numElements_ + space_ * (numElements_ - 1);
+						int overW = numElements_ < numMaxViewW_ ? 0 : entireW - viewW;
+						touchScroll_ = AppData.Clamp(touchScroll_, -overW, 0);
+						touchDragDistance_ += diffX;
+					}
+					if (JMath.Abs(touchDragDistance_) > 3.0f) {
+						listTouchComponentEnable_ = false;
+					}
+				}
+				int[] point;
+				if (touchCameraPoint_.Size() < 5) {
+					point = new int[] { (int)diffX, (int)diffY };
+				}
+				else {
+					point = (int[])touchCameraPoint_.LastElement();
+					point[0] = (int)diffX;
+					point[1] = (int)diffY;
+					touchCameraPoint_.RemoveElementAt(touchCameraPoint_.Size() - 1);
+				}
+				touchCameraPoint_.InsertElementAt(point, 0);
+				break;
+			case 1:
+				if (touchCameraPoint_.Size() > 0 && touchDragCamera_) {
+					int[] first = (int[])touchCameraPoint_.FirstElement();
+					touchScrollSpeed_ = listBoxHeight_ > 0 ? (int)diffY - first[1] : (int)diffX - first[0];
+					if (slideDirection_ != 0) {
+						isSliding_ = true;
+						autoSliding_ = true;
+					}
+					touchScrollDecimal_ = 0;
+				}
+				touchDragDistance_ = 0;
+				touchDragCamera_ = false;
+				break;
+			}
+		}
+
+		/// <summary>
+		/// 描画中に呼ぶと、その範囲にリストのタッチを登録する。
+		/// x,y,w,h は要素の範囲、topY はリストの上端、areaH はリストの高さ、index は要素の番号
+		/// </summary>
+		internal void AddScrollListTouch(Graphics g, int x, int y, int w, int h, int topY, int areaH, int index, int flag)
+		{
+			AddScrollListTouch(g, x, y, w, h, topY, areaH, index, flag, 131072);
+		}
+
+		internal void AddScrollListTouch(Graphics g, int x, int y, int w, int h, int topY, int areaH, int index, int flag, int value)
+		{
+			AddScrollListTouch(g, x, y, w, h, topY, areaH, index, flag, value, 10);
+		}
+
+		internal void AddScrollListTouch(Graphics g, int x, int y, int w, int h, int topY, int areaH, int index, int flag, int value, int id)
+		{
+			if (!listTouchComponentEnable_) return;
+			int btmOver = y - (topY - 2);
+			int upOver = y + h - (topY - 2 + areaH + 4);
+			if (btmOver < 0) {
+				y = topY - 2;
+				h += btmOver;
+			}
+			else if (upOver > 0) {
+				h -= upOver;
+			}
+			if (h > 0) {
+				surface.GameView.AddTouch(g, id, x, y, w, h, value | index, TouchOption.Create().Flag(flag).Margin(0, 0, 0, 0));
+			}
+		}
+
+		/// <summary>
+		/// 上下方向にスクロールする。
+		/// </summary>
+		internal int ScrollList(int h, int space, bool forceScroll, bool keyEnable)
+		{
+			if (!apdat_.IsTopForm(this)) {
+				return 0;
+			}
+			if (!view_.IsTouch()) {
+				overTouchScroll_ = overTouchScroll_ * 70 / 100;
+			}
+			listBoxHeight_ = h;
+			space_ = space;
+			int cellHeight = h + space;
+			int viewHeight = h * numMaxViewH_ + space * (numMaxViewH_ - 1);
+			int areaHeight = h * GetLinesNum() + space * (GetLinesNum() - 1);
+			if (listViewH_ != -1 && listViewH_ < areaHeight) {
+				viewHeight = listViewH_;
+			}
+			UpdateScrollSpeed();
+			scrollValue_ = AppData.Clamp(JMath.Abs(touchScroll_) / cellHeight, 0, numElements_ - numMaxViewH_);
+			int nearEdgeH = GetLinesNum() < numMaxViewH_ ? 0 : areaHeight - viewHeight;
+			touchScroll_ = AppData.Clamp(touchScroll_, -nearEdgeH, 0);
+			UpdateScrollBar(keyEnable && (canvas_.CheckKeyState(524288) || canvas_.CheckKeyState(131072)));
+			return 0;
+		}
+
+		/// <summary>
+		/// 左右方向にスクロールする。
+		/// </summary>
+		internal int ScrollListH(int w, int space, bool forceScroll, bool keyEnable)
+		{
+			if (!apdat_.IsTopForm(this)) {
+				return 0;
+			}
+			if (!view_.IsTouch()) {
+				overTouchScroll_ = overTouchScroll_ * 70 / 100;
+			}
+			listBoxWidth_ = w;
+			space_ = space;
+			int cellWidth = w + space;
+			int viewWidth = w * numMaxViewW_ + space * (numMaxViewW_ - 1);
+			int areaWidth = w * GetColumnNum() + space * (GetColumnNum() - 1);
+			if (listViewW_ != -1 && listViewW_ < areaWidth) {
+				viewWidth = listViewW_;
+			}
+			UpdateScrollSpeed();
+			scrollValue_ = AppData.Clamp(JMath.Abs(touchScroll_) / cellWidth, 0, numElements_ - numMaxViewW_);
+			int nearEdgeW = GetColumnNum() < numMaxViewW_ ? 0 : areaWidth - viewWidth;
+			touchScroll_ = AppData.Clamp(touchScroll_, -nearEdgeW, 0);
+			UpdateScrollBar(keyEnable && (canvas_.CheckKeyState(65536) || canvas_.CheckKeyState(262144)));
+			return 0;
+		}
+
+		// 指を離した後の慣性
+		private void UpdateScrollSpeed()
+		{
+			if (touchScrollSpeed_ != 0) {
+				touchScrollDecimal_ += touchScrollSpeed_;
+				touchScrollSpeed_ /= 1.2f;
+				if (JMath.Abs(touchScrollSpeed_) < 0.5f) {
+					touchScrollSpeed_ = 0;
+				}
+				int d = (int)touchScrollDecimal_;
+				touchScrollDecimal_ -= d;
+				touchScroll_ -= d;
+			}
+		}
+
+		// 動いている間はスクロールバーを出す
+		private void UpdateScrollBar(bool key)
+		{
+			if (touchScrollSpeed_ > 0 || touchDragCamera_ || key) {
+				scrollBarFrame_ = -10;
+			}
+			else if (scrollBarFrame_ < 10) {
+				scrollBarFrame_++;
+			}
+		}
+
+		// 行の数
+		internal int GetLinesNum()
+		{
+			if (numMaxViewW_ == 0) return 0;
+			return (numMaxElements_ + numMaxViewW_ - 1) / numMaxViewW_;
+		}
+
+		// 列の数
+		private int GetColumnNum()
+		{
+			if (numMaxViewH_ == 0) return 0;
+			return (numMaxElements_ + numMaxViewH_ - 1) / numMaxViewH_;
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using kairo.unity.util;
+
+using java.io;
+
+namespace system.friend.ui {
+
+	//========================================
+	// フレンドのプレイ時間の記録
+	//========================================
+	public class FriendPlayTimeData {
+		public SecureString friendId_;
+		public SecureInt minute_ = new SecureInt(0);
+		public SecureInt state_ = new SecureInt(0);
+
+		public FriendPlayTimeData() {}
+
+		public FriendPlayTimeData(string friendId, int minute, int state) {
+			friendId_ = SecureString.ValueOf(friendId);
+			minute_ = new SecureInt(minute);
+			state_ = new SecureInt(state);
+		}
+
+		public void Serialize(OutputStream os) {
+			StreamUtil.WriteString(os, SecureString.ToString(friendId_));
+			StreamUtil.WriteInt(os, minute_.Get());
+			StreamUtil.WriteInt(os, state_.Get());
+		}
+
+		public void Deserialize(InputStream stream) {
+			friendId_ = new SecureString(StreamUtil.ReadString(stream));
+			minute_ = new SecureInt(StreamUtil.ReadInt(stream));
+			state_ = new SecureInt(StreamUtil.ReadInt(stream));
+		}
+	}
+}

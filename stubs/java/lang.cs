@@ -1,0 +1,90 @@
+// Stand-in for the kairo framework's Java layer (java.lang): boxed numbers, parsing, strings, system, math, threads.
+using System;
+using System.Globalization;
+using System.Text;
+using System.Threading;
+
+namespace java.lang
+{
+	public class JInteger
+	{
+		private readonly int value_;
+		public JInteger(int value) { value_ = value; }
+		public int IntValue() { return value_; }
+		public override string ToString() { return value_.ToString(); }
+		public static int ParseInt(string s) { return int.Parse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture); }
+	}
+
+	public static class JLong
+	{
+		public static long ParseLong(string s) { return long.Parse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture); }
+	}
+
+	public static class JFloat
+	{
+		public static float ParseFloat(string s) { return float.Parse(s.Trim().TrimEnd('f', 'F', 'd', 'D'), NumberStyles.Float, CultureInfo.InvariantCulture); }
+	}
+
+	public static class JString
+	{
+		public static string New(byte[] bytes) { return Encoding.UTF8.GetString(bytes); }
+		public static string New(string s) { return s; }
+		public static string ValueOf(long v) { return v.ToString(CultureInfo.InvariantCulture); }
+	}
+
+	// Java String methods, callable as s.Length() and as StringEx.Length(s).
+	public static class StringEx
+	{
+		public static int Length(this string s) { return s.Length; }
+		public static char CharAt(this string s, int i) { return s[i]; }
+		public static string SubstringJ(this string s, int begin) { return s.Substring(begin); }
+		public static string SubstringJ(this string s, int begin, int end) { return s.Substring(begin, end - begin); }
+		public static byte[] GetBytes(this string s) { return Encoding.UTF8.GetBytes(s); }
+	}
+
+	public static class JSystem
+	{
+		public static long CurrentTimeMillis() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+		public static void Arraycopy(Array src, int srcPos, Array dest, int destPos, int length) { Array.Copy(src, srcPos, dest, destPos, length); }
+		public static void Gc() { GC.Collect(); }
+	}
+
+	public static class JMath
+	{
+		public const double PI = Math.PI;
+		public static int Abs(int v) { return v < 0 ? -v : v; }
+		public static long Abs(long v) { return v < 0 ? -v : v; }
+		public static float Abs(float v) { return Math.Abs(v); }
+		public static double Sin(double a) { return Math.Sin(a); }
+		public static double Cos(double a) { return Math.Cos(a); }
+		public static double ToRadians(double deg) { return deg / 180.0 * Math.PI; }
+	}
+
+	public class JRuntime
+	{
+		private static readonly JRuntime runtime_ = new JRuntime();
+		public static JRuntime GetRuntime() { return runtime_; }
+		public long TotalMemory() { return Environment.WorkingSet; }
+		public long FreeMemory() { return Math.Max(0, TotalMemory() - GC.GetTotalMemory(false)); }
+	}
+
+	public interface JRunnable
+	{
+		void Run();
+	}
+
+	public class JThread
+	{
+		private readonly Thread thread_;
+		public JThread(JRunnable target) : this(target.Run) { }
+		public JThread(Action run)
+		{
+			// as in Java, an exception that leaves run() ends only this thread
+			thread_ = new Thread(() => { try { run(); } catch (Exception e) { Console.Error.WriteLine(e); } }) { IsBackground = true };
+		}
+		public void Start() { thread_.Start(); }
+		public void Interrupt() { thread_.Interrupt(); }
+		public static void Sleep(long millis) { Thread.Sleep((int)millis); }
+		public static void Yield() { Thread.Yield(); }
+	}
+}
