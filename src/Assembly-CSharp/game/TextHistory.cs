@@ -1,7 +1,6 @@
 using java.io;
 using kairo.unity.util;
 using main;
-using state;
 
 namespace game {
 	public class TextHistory {

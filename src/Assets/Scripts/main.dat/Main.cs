@@ -5,7 +5,6 @@ using kairo.unity.ui;
 using kairo.unity.util;
 using surface;
 using form;
-using form._parts;
 
 namespace main
 {

@@ -47,7 +47,7 @@ namespace form
 		int		talk_;
 		int		eventMsg_;
 		int		news_;
-		public DebugForm() : base((int)MyFormBase.Form.DEBUG)
+		public DebugForm() : base(FormId.DEBUG)
 		{
 		}
 		public static string[]	HP_TEXT	= new string[]	{

@@ -11,6 +11,7 @@ namespace form
 		public const int SUBFORM	= 4;
 		public const int DANTAISEN	= 6;
 		public const int STAGE		= 7;
+		public const int DEBUG		= 5;
 		public const int GAKKOU		= 8;
 	}
 }

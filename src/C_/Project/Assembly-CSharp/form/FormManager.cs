@@ -16,6 +16,7 @@ namespace form
 		{
 			if (instance_ == null) {
 				instance_ = new FormManager();
+				surface.SurfaceManager.Setup();
 			}
 			return instance_;
 		}

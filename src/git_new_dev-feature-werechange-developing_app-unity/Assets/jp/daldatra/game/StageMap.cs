@@ -350,7 +350,7 @@ namespace game
             StreamUtil.WriteBoolean(os, bonusReward_);
 
             //Stage
-            if (mapData_.type_ == MapData.MAPTYPE_STORY)
+            if (mapData_.type_ == MapData.TYPE_NORMAL)
             {
                 StreamUtil.WriteInt(os, apdat_.frmStage_.state_);
                 StreamUtil.WriteInt(os, apdat_.frmStage_.frame_);
@@ -529,7 +529,7 @@ namespace game
                 bonusReward_ = StreamUtil.ReadBoolean(stream);
 
                 //Stage
-                if (mapData_.type_ == MapData.MAPTYPE_STORY)
+                if (mapData_.type_ == MapData.TYPE_NORMAL)
                 {
                     apdat_.frmStage_.state_ = StreamUtil.ReadInt(stream);
                     apdat_.frmStage_.frame_ = StreamUtil.ReadInt(stream);
@@ -651,7 +651,7 @@ namespace game
 
             if (!deserialize)
             {
-                if (mapData_.type_ == MapData.MAPTYPE_TAISEN)
+                if (mapData_.type_ == MapData.TYPE_DANTAISEN)
                 {
                     SetStageResidentsTotalHP(GetStageResidentsTotalHPMaxDantaisen());
                     SetStageResidentsTotalMP(GetStageResidentsTotalMPMax());
@@ -692,7 +692,7 @@ namespace game
             {
                 MapGroupData mapGroup = mapData_.GetMapGroupData();
                 bool speciallictCall = false;
-                if (mapData_.type_ == MapData.MAPTYPE_TAISEN)
+                if (mapData_.type_ == MapData.TYPE_DANTAISEN)
                 {
                     stageEnemies_ = new Vector<Vector<Human>>();
                     stageEnemies_.AddElement(new Vector<Human>());
@@ -719,7 +719,7 @@ namespace game
                         }
                     }
                 }
-                else if (mapData_.type_ == MapData.MAPTYPE_STORY)
+                else if (mapData_.type_ == MapData.TYPE_NORMAL)
                 {
                     stageEnemies_ = new Vector<Vector<Human>>();
                     for (int k = 0; k < stageList_.Size(); k++)

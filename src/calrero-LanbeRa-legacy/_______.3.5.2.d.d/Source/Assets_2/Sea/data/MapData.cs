@@ -55,6 +55,7 @@ namespace data
 		/// </summary>
 		public const int TYPE_NORMAL					= 0;
 		public const int TYPE_DANTAISEN					= 1;
+		public const int TYPE_INFINITE					= 2;
 
 		//状態
 		public const int STATE_UNFINDED					= 0;
