@@ -1,0 +1,39 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Game.Tests
+{
+	// Starts the game the README's way: the host in its own process (the game's state is static), on a save folder.
+	public static class HostRun
+	{
+		static readonly string BIN = AppContext.BaseDirectory;
+
+		public static string NewSave()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "tatakau-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return Path.Combine(dir, "save");
+		}
+
+		// Runs the host with the script lines (host options without "--") and returns what it printed.
+		public static string Run(string save, params string[] script)
+		{
+			string file = save + "-" + Guid.NewGuid().ToString("N") + ".txt";
+			File.WriteAllLines(file, script);
+			ProcessStartInfo psi = new ProcessStartInfo("dotnet");
+			foreach (string a in new[] { Path.Combine(BIN, "Host.dll"), "--save", save, "--res", Path.Combine(BIN, "res"), "--script", file })
+				psi.ArgumentList.Add(a);
+			psi.RedirectStandardOutput = true;
+			psi.RedirectStandardError = true;
+			psi.StandardOutputEncoding = System.Text.Encoding.UTF8;
+			using (Process p = Process.Start(psi))
+			{
+				System.Threading.Tasks.Task<string> err = p.StandardError.ReadToEndAsync();
+				string output = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				return output + err.Result;
+			}
+		}
+	}
+}
