@@ -77,6 +77,7 @@ namespace host
 				if (t[0] + t[3] == FrameCount) canvas.PostTouch(new MotionEvent(MotionEvent.ACTION_UP, t[1], t[2]));
 			}
 			app_.Frame();
+			java.lang.JThread.WaitIdle(5000);
 			FrameCount++;
 			return !app_.IsTerminated();
 		}

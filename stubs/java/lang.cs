@@ -76,13 +76,19 @@ namespace java.lang
 	public class JThread
 	{
 		private readonly Thread thread_;
+		private static int running_;
 		public JThread(JRunnable target) : this(target.Run) { }
 		public JThread(Action run)
 		{
 			// as in Java, an exception that leaves run() ends only this thread
-			thread_ = new Thread(() => { try { run(); } catch (Exception e) { Console.Error.WriteLine(e); } }) { IsBackground = true };
+			thread_ = new Thread(() => { try { run(); } catch (Exception e) { Console.Error.WriteLine(e); } finally { Interlocked.Decrement(ref running_); } }) { IsBackground = true };
 		}
-		public void Start() { thread_.Start(); }
+		public void Start() { Interlocked.Increment(ref running_); thread_.Start(); }
+		// The host waits for the game's threads between frames, so that a frame's work is done in frame time.
+		public static void WaitIdle(int millis)
+		{
+			for (int i = 0; i < millis && Volatile.Read(ref running_) > 0; i++) Thread.Sleep(1);
+		}
 		public void Interrupt() { thread_.Interrupt(); }
 		public static void Sleep(long millis) { Thread.Sleep((int)millis); }
 		public static void Yield() { Thread.Yield(); }
