@@ -18,6 +18,7 @@ namespace host
 
 		private readonly List<int[]> keys_ = new List<int[]>();
 		private readonly List<int[]> touches_ = new List<int[]>();
+		private readonly List<int[]> clocks_ = new List<int[]>();
 		private IApplication app_;
 
 		// Frames run so far; the next frame has this number.
@@ -48,6 +49,12 @@ namespace host
 			lock (Dialog.Answers) Dialog.Answers.Enqueue(button);
 		}
 
+		// Sets the device's clock forward by the seconds at the frame.
+		public void Clock(int frame, int seconds)
+		{
+			clocks_.Add(new int[] { frame, seconds });
+		}
+
 		// The text for the next input panel.
 		public void Text(string text)
 		{
@@ -76,6 +83,7 @@ namespace host
 				if (t[0] == FrameCount) canvas.PostTouch(new MotionEvent(MotionEvent.ACTION_DOWN, t[1], t[2]));
 				if (t[0] + t[3] == FrameCount) canvas.PostTouch(new MotionEvent(MotionEvent.ACTION_UP, t[1], t[2]));
 			}
+			foreach (int[] c in clocks_) if (c[0] == FrameCount) java.lang.JSystem.ClockOffset += c[1] * 1000L;
 			app_.Frame();
 			java.lang.JThread.WaitIdle(5000);
 			FrameCount++;

@@ -1,6 +1,6 @@
 // The start command: runs the game in the console, prints each screen's strings when they change.
 // Options (also one a line, without "--", in a --script file): --save DIR, --res DIR, --frames N, --key FRAME:KEY[xN],
-// --touch FRAME:X,Y[xN], --answer N, --text STR, --areas (print the touch areas too).
+// --touch FRAME:X,Y[xN], --answer N, --text STR, --clock FRAME:SECONDS (set the device's clock forward), --areas (print the touch areas too).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +45,7 @@ namespace host
 			{
 				if (o[0] == "answer") host.Answer(int.Parse(o[1]));
 				else if (o[0] == "text") host.Text(o[1]);
+				else if (o[0] == "clock") host.Clock(int.Parse(o[1].Split(':')[0]), int.Parse(o[1].Split(':')[1]));
 				else if (o[0] == "key" || o[0] == "touch")
 				{
 					string[] a = o[1].Split(':');

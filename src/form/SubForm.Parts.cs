@@ -46,6 +46,9 @@ namespace form
 				AddMenu(MENU_MENU_02, 0);
 				AddMenu(MENU_MENU_03, 0);
 			}
+			else if (type_ == TYPE_TICKET_TARINAI || type_ == 24 || type_ == 26) {
+				selectButtons_ = StringUtil.Split(BUTTONSTR_HAI_IIE, "\t");
+			}
 			else if (type_ == TYPE_NEW_GAME) {
 				// 最初に選べるキャラ
 				ary1_ = new Vector();
@@ -73,6 +76,23 @@ namespace form
 			else if (type_ == TYPE_MAP_LIST) {
 				ary1_ = (Vector)apdat_.mapgroupData_[value1_].GetMapList();
 				SetList(ary1_.Size(), 1, 6 * 31, 31);
+			}
+			else if (type_ == TYPE_FRIEND_SENTAKU_LIST) {
+				// 好友 (0、FriendForm のあとで詰める) と入学した好友 (1)
+				ary1_ = new Vector();
+				ary1_.AddElement(new Vector());
+				ary1_.AddElement(apdat_.GetResidentFriendList());
+				ary3_ = (Vector)ary1_.ElementAt(0);
+			}
+			else if (type_ == TYPE_STAGE_RESULT) {
+				// 拾った斗士・宝箱・道具、金・研究点・経験値を数え始める時刻、渡す経験値
+				ary1_ = new Vector();
+				for (int i = 0; i < apdat_.stageMap_.rewards_.Size(); i++) {
+					Reward r = apdat_.stageMap_.rewards_.ElementAt(i);
+					if (r.state_ == Reward.STATE_GETTED && (r.type_ == Reward.TYPE_CHARA || r.type_ >= Reward.TYPE_TAKARABAKO_CHARA && r.type_ <= Reward.TYPE_ITEM)) ary1_.AddElement(r);
+				}
+				list1_ = new int[] { 10, 30, 50, 70 };
+				value3_ = apdat_.stageMap_.mapData_.GetExp((int)apdat_.save_.ints[67]);
 			}
 			else if (type_ == TYPE_RESIDENT_INFO) {
 				ary2_ = (Vector)human_.GetEquipNouryokuList(true);
@@ -116,7 +136,12 @@ namespace form
 				ary1_ = (Vector)apdat_.GetResidentItemList();
 			}
 			else if (type_ == TYPE_TAKARABAKO_LIST) {
-				ary1_ = (Vector)apdat_.takarabako_;
+				// 持っている宝箱と動画の宝箱 (動画の宝箱は閉じる時に外す)
+				ary1_ = new Vector();
+				for (int i = 0; i < apdat_.takarabako_.Size(); i++) ary1_.AddElement(apdat_.takarabako_.ElementAt(i));
+				Takarabako douga = new Takarabako();
+				douga.type_ = Takarabako.TYPE_DOUGA;
+				ary1_.AddElement(douga);
 			}
 			else if (type_ == TYPE_ITEM_SHOP) {
 				// 店の格までの売り物
@@ -142,6 +167,23 @@ namespace form
 					if (d != null && d != now && d.size_ == now.size_) ary1_.AddElement(d);
 				}
 			}
+			else if (type_ == TYPE_SYUGYOU_LIST) {
+				ary1_ = (Vector)apdat_.syugyouList_;
+			}
+			else if (type_ == TYPE_SYUGYOU_MAPGROUP_LIST) {
+				// 修行のできる地区
+				ary1_ = new Vector();
+				for (int i = 0; i < apdat_.mapgroupData_.Length; i++) {
+					if (apdat_.mapgroupData_[i] != null && apdat_.mapgroupData_[i].Check(2)) ary1_.AddElement(apdat_.mapgroupData_[i]);
+				}
+			}
+			else if (type_ == TYPE_SYUGYOU_CONFIRM) {
+				ary1_ = new Vector();
+				value1_ = -1;
+			}
+			else if (type_ == TYPE_SYUGYOU_RESULT) {
+				apdat_.syugyouList_.ElementAt(value1_).Result();
+			}
 			if (IsNameList()) {
 				SetList(ary1_.Size(), 1, VIEW_H - 46 - 40 - 4, 30);
 			}
@@ -152,7 +194,8 @@ namespace form
 		private bool IsNameList()
 		{
 			return type_ == TYPE_SKILL_LIST || type_ == TYPE_NOURYOKU_LIST || type_ == TYPE_EDIT_ITEM || type_ == TYPE_ITEM_LIST
-				|| type_ == TYPE_TAKARABAKO_LIST || type_ == TYPE_ITEM_SHOP || type_ == TYPE_ZISSEKI || type_ == TYPE_HEYA_LIST;
+				|| type_ == TYPE_TAKARABAKO_LIST || type_ == TYPE_ITEM_SHOP || type_ == TYPE_ZISSEKI || type_ == TYPE_HEYA_LIST
+				|| type_ == TYPE_SYUGYOU_LIST || type_ == TYPE_SYUGYOU_MAPGROUP_LIST;
 		}
 
 		// リストの要素の名前
@@ -163,8 +206,15 @@ namespace form
 			if (o is data.HeyaData) return ((data.HeyaData)o).name_;
 			if (o is Skill) return ((Skill)o).GetName();
 			if (o is Nouryoku) return ((Nouryoku)o).GetData().name_;
+			if (o is data.MapGroupData) return ((data.MapGroupData)o).name_;
+			if (o is Syugyou) {
+				Syugyou y = (Syugyou)o;
+				if (!y.enable_) return "？？？？ " + y.GetOpenCost() + "张券";
+				return y.mapgroup_ == null ? "空" : y.mapgroup_.name_ + " " + y.residents_.Size() + "人";
+			}
 			Takarabako t = (Takarabako)o;
-			return t.type_ == Takarabako.TYPE_CHARA ? t.GetCharacter().name_ : t.GetStageItemData().name_;
+			if (t.type_ == Takarabako.TYPE_DOUGA) return "动画宝箱";
+			return (t.type_ == Takarabako.TYPE_CHARA ? t.GetCharacter().name_ : t.GetStageItemData().name_) + " " + t.GetTicket() + "张券";
 		}
 
 		// リストの要素数と表示の大きさ
@@ -221,6 +271,26 @@ namespace form
 			else if (type_ == TYPE_ZISSEKI_GET_RESEARCH_POINT || type_ == TYPE_RESEARCH_POINT_GET) {
 				DrawGetWindow(g, StringUtil.Replace(LT("得到了<0>研究点数"), JString.ValueOf(value1_)));
 			}
+			else if (type_ == TYPE_SYUGYOU_CONFIRM) {
+				int[] wnd = DrawWindow6(g, LT("修行"));
+				int cx = VIEW_W / 2;
+				int cy = wnd[WNDRET_TOP] + 40;
+				AddCommandButtonSmallCenter(g, cx, cy, value1_ == -1 ? "地区" : apdat_.mapgroupData_[value1_].name_, 131072 | 100);
+				AddCommandButtonSmallCenter(g, cx, cy + 30, "斗士 " + ary1_.Size() + "/3", 131072 | 200);
+				if (value1_ != -1 && ary1_.Size() > 0) {
+					AddCommandButtonSmallCenter(g, cx, cy + 60, "开始 " + ary1_.Size() * apdat_.mapgroupData_[value1_].syugyouMoney_, 131072 | 300);
+				}
+			}
+			else if (type_ == TYPE_SYUGYOU_RESULT) {
+				// 修行の結果：得たもの
+				Syugyou y = apdat_.syugyouList_.ElementAt(value1_);
+				string text = "修行结束";
+				for (int i = 0; i < y.rewards_.Size(); i++) {
+					Reward r = y.rewards_.ElementAt(i);
+					text += "\n" + (r.type_ == 5 ? apdat_.characters_[r.value_].name_ : apdat_.stageItemData_[r.value_].name_) + (r.type_ == 7 ? "" : "宝箱");
+				}
+				DrawGetWindow(g, text);
+			}
 			else if (IsNameList()) {
 				DrawFullScreenTitle(g, MENU_TITLE[System.Array.IndexOf(NAME_LIST_TYPES, type_)]);
 				int top = 40;
@@ -236,11 +306,14 @@ namespace form
 					main.AppData.DrawString(g, GetListName(ary1_.ElementAt(i)), left + 6, py + 14, main.AppData.COLOR_BLACK, 1, 10);
 				}
 				g.PopClip();
+				if (type_ == TYPE_TAKARABAKO_LIST && numElements_ > 0) {
+					AddCommandButtonSmallCenter(g, VIEW_W / 2, top + listViewH_ + 20, "打开", 786432 | 100);
+				}
 			}
 		}
 
-		static readonly int[] NAME_LIST_TYPES = { TYPE_SKILL_LIST, TYPE_NOURYOKU_LIST, TYPE_EDIT_ITEM, TYPE_ITEM_LIST, TYPE_TAKARABAKO_LIST, TYPE_ITEM_SHOP, TYPE_ZISSEKI, TYPE_HEYA_LIST };
-		static readonly string[] MENU_TITLE = { "技能", "能力", "道具", "道具", "宝箱", "道具商店", "实绩", "房间" };
+		static readonly int[] NAME_LIST_TYPES = { TYPE_SKILL_LIST, TYPE_NOURYOKU_LIST, TYPE_EDIT_ITEM, TYPE_ITEM_LIST, TYPE_TAKARABAKO_LIST, TYPE_ITEM_SHOP, TYPE_ZISSEKI, TYPE_HEYA_LIST, TYPE_SYUGYOU_LIST, TYPE_SYUGYOU_MAPGROUP_LIST };
+		static readonly string[] MENU_TITLE = { "技能", "能力", "道具", "道具", "宝箱", "道具商店", "实绩", "房间", "修行", "修行地区" };
 
 		// 何かを得た時の窓
 		private void DrawGetWindow(Graphics g, string text)

@@ -44,7 +44,9 @@ namespace java.lang
 
 	public static class JSystem
 	{
-		public static long CurrentTimeMillis() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+		// The device's clock; the host may set it forward (ms), as a user sets a phone's clock.
+		public static long ClockOffset;
+		public static long CurrentTimeMillis() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + ClockOffset; }
 		public static void Arraycopy(Array src, int srcPos, Array dest, int destPos, int length) { Array.Copy(src, srcPos, dest, destPos, length); }
 		public static void Gc() { GC.Collect(); }
 	}
@@ -77,20 +79,31 @@ namespace java.lang
 	{
 		private readonly Thread thread_;
 		private static int running_;
+		// threads run only while the host waits between frames (as on a device, a started thread's work lands after the frame that started it)
+		private static readonly ManualResetEventSlim gate_ = new ManualResetEventSlim(false);
 		public JThread(JRunnable target) : this(target.Run) { }
 		public JThread(Action run)
 		{
 			// as in Java, an exception that leaves run() ends only this thread
-			thread_ = new Thread(() => { try { run(); } catch (Exception e) { Console.Error.WriteLine(e); } finally { Interlocked.Decrement(ref running_); } }) { IsBackground = true };
+			thread_ = new Thread(() => { try { gate_.Wait(); game_ = true; run(); } catch (Exception e) { Console.Error.WriteLine(e); } finally { Interlocked.Decrement(ref running_); } }) { IsBackground = true };
 		}
 		public void Start() { Interlocked.Increment(ref running_); thread_.Start(); }
 		// The host waits for the game's threads between frames, so that a frame's work is done in frame time.
 		public static void WaitIdle(int millis)
 		{
+			gate_.Set();
 			for (int i = 0; i < millis && Volatile.Read(ref running_) > 0; i++) Thread.Sleep(1);
+			gate_.Reset();
 		}
 		public void Interrupt() { thread_.Interrupt(); }
-		public static void Sleep(long millis) { Thread.Sleep((int)millis); }
+		// a game thread that sleeps is waiting (for the screen, or polling): the host does not wait for it meanwhile
+		[ThreadStatic] private static bool game_;
+		public static void Sleep(long millis)
+		{
+			if (game_) Interlocked.Decrement(ref running_);
+			try { Thread.Sleep((int)millis); }
+			finally { if (game_) Interlocked.Increment(ref running_); }
+		}
 		public static void Yield() { Thread.Yield(); }
 	}
 }

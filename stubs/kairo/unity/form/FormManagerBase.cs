@@ -103,8 +103,8 @@ namespace kairo.unity.form
 			{
 				if (form != null && !form.inited_)
 				{
-					form.inited_ = true;
 					form.Init();
+					form.inited_ = true;
 				}
 				form = current_ = GetTopForm();
 				if (form != null && form.inited_) form.Update();
@@ -124,9 +124,9 @@ namespace kairo.unity.form
 			if (surfaces != null) surfaces.Draw(g); else Draw(g);
 		}
 
+		// Unity draws only in its render step: the next OnDraw draws every form (drawing now would catch a form mid-Init).
 		public void DrawAllForms()
 		{
-			OnDraw();
 		}
 
 		// Draws the initialised forms from the topmost main window up.

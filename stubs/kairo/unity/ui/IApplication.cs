@@ -36,7 +36,7 @@ namespace kairo.unity.ui
 		public int GetHeight() { return height_; }
 		public bool IsSide() { return false; }
 		public float GetScaleRatio(bool x) { return 100; }
-		public void SetResolutionScaleRatio(int ratio) { }
+		public void SetResolutionScaleRatio(int ratio) { System.Console.WriteLine("[app] resolution " + ratio + "%"); }
 		public int GetOrientation() { return orientation_; }
 		public void SetOrientation(int orientation) { orientation_ = orientation; }
 		public bool Focus() { return true; }

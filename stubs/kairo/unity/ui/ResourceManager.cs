@@ -79,10 +79,11 @@ namespace kairo.unity.ui
 			return new short[] { 0, 0, WIDTH, HEIGHT };
 		}
 
-		// A sprite: [1] image, [2..5] u, v, width, height, [6..7] offset, [8..9] flips.
+		// A sprite: [1] image, [2..5] u, v, width, height, [6..7] offset, [8..9] flips. Layer 5 holds the battle's
+		// markers instead of an image (-1 none, -2 the attack hits): a placeholder animation hits at its middle frame.
 		public int[] GetSprite(int frame, int index)
 		{
-			return new int[] { 0, 0, 0, 0, WIDTH, HEIGHT, 0, 0, 0, 0 };
+			return new int[] { 0, index != 5 ? 0 : frame == FRAMES / 2 ? -2 : -1, 0, 0, WIDTH, HEIGHT, 0, 0, 0, 0 };
 		}
 
 		public int[][] GetSprites(int frame)

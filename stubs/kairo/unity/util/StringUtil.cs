@@ -23,9 +23,10 @@ namespace kairo.unity.util
 			return text.Replace(oldStr, newStr);
 		}
 
-		// Puts the tab-separated values of args in place of <0>, <1>, ...
+		// Puts the tab-separated values of args in place of <0>, <1>, ... (none when args is null: SubForm.MakeEvent from ExecEvent(id, null, null))
 		public static string Replace(string text, string args)
 		{
+			if (args == null) return text;
 			string[] values = Split(args, "\t");
 			for (int i = 0; i < values.Length; i++) text = text.Replace("<" + i + ">", values[i]);
 			return text;

@@ -280,7 +280,7 @@ namespace system.friend.ui
 			if (CheckRegistFriend() == false)
 				throw new System.Exception();
 
-			string query1 = KairoBase.MakeQuery("friendid=", friendId);
+			string query1 = KairoBase.MakeQuery("friendid", friendId);
 			string query3 = KairoBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
 			byte[] data = KairoBase.Connect("friend/friend_approve.php" + query1 + query3);
 		}
@@ -290,7 +290,7 @@ namespace system.friend.ui
 			if (CheckRegistFriend() == false)
 				throw new System.Exception();
 
-			string query1 = KairoBase.MakeQuery("friendid=", friendId);
+			string query1 = KairoBase.MakeQuery("friendid", friendId);
 			byte[] data = KairoBase.Connect("friend/friend_refuse.php" + query1);
 		}
 
