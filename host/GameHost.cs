@@ -85,7 +85,7 @@ namespace host
 			}
 			foreach (int[] c in clocks_) if (c[0] == FrameCount) java.lang.JSystem.ClockOffset += c[1] * 1000L;
 			app_.Frame();
-			java.lang.JThread.WaitIdle(5000);
+			java.lang.JThread.WaitIdle(20000);
 			FrameCount++;
 			return !app_.IsTerminated();
 		}

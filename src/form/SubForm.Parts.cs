@@ -46,7 +46,7 @@ namespace form
 				AddMenu(MENU_MENU_02, 0);
 				AddMenu(MENU_MENU_03, 0);
 			}
-			else if (type_ == TYPE_TICKET_TARINAI || type_ == 24 || type_ == 26) {
+			else if (type_ == TYPE_CONFIRM_CONTINUE || type_ == TYPE_TICKET_TARINAI || type_ == 24 || type_ == 26) {
 				selectButtons_ = StringUtil.Split(BUTTONSTR_HAI_IIE, "\t");
 			}
 			else if (type_ == TYPE_NEW_GAME) {
@@ -151,6 +151,8 @@ namespace form
 					data.StageItemData d = apdat_.stageItemData_[i];
 					if (d != null && d.price_ > 0 && d.level_ <= level) ary1_.AddElement(d);
 				}
+				ary2_ = new Vector();
+				ary2_.AddElement(ary1_);
 			}
 			else if (type_ == TYPE_ZISSEKI) {
 				ary1_ = new Vector();
@@ -166,6 +168,10 @@ namespace form
 					data.HeyaData d = apdat_.heyaData_[i];
 					if (d != null && d != now && d.size_ == now.size_) ary1_.AddElement(d);
 				}
+			}
+			else if (type_ == TYPE_RESIDENT_GOUSEI) {
+				// 素材の斗士 (最大 4、空きは -1)
+				list1_ = new int[] { -1, -1, -1, -1 };
 			}
 			else if (type_ == TYPE_SYUGYOU_LIST) {
 				ary1_ = (Vector)apdat_.syugyouList_;
@@ -271,6 +277,36 @@ namespace form
 			else if (type_ == TYPE_ZISSEKI_GET_RESEARCH_POINT || type_ == TYPE_RESEARCH_POINT_GET) {
 				DrawGetWindow(g, StringUtil.Replace(LT("得到了<0>研究点数"), JString.ValueOf(value1_)));
 			}
+			else if (type_ == TYPE_RESIDENT_GOUSEI || type_ == TYPE_NOURYOKU_SYUUTOKU) {
+				// 強化 (対象 7、素材 0-3、合成 6) と能力習得 (対象 100、先生 200、習得 300) のボタン
+				int[] wnd = DrawWindow6(g, type_ == TYPE_RESIDENT_GOUSEI ? LT("强化斗士") : LT("学习能力"));
+				int cx = VIEW_W / 2;
+				int cy = wnd[WNDRET_TOP] + 40;
+				string name = human_ == null ? "？？？？" : human_.GetName();
+				if (type_ == TYPE_RESIDENT_GOUSEI) {
+					AddCommandButtonSmallCenter(g, cx, cy, name, 131072 | 7);
+					for (int i = 0; i < 4; i++) {
+						game.Human h = apdat_.GetHuman(list1_[i]);
+						AddCommandButtonSmallCenter(g, cx - 75 + i * 50, cy + 30, h == null ? "+" : h.GetName(), 131072 | i);
+					}
+					AddCommandButtonSmallCenter(g, cx, cy + 60, LT("合成"), 131072 | 6);
+				}
+				else {
+					AddCommandButtonSmallCenter(g, cx, cy, name, 131072 | 100);
+					AddCommandButtonSmallCenter(g, cx, cy + 30, human2_ == null ? "+" : human2_.GetName(), 131072 | 200);
+					AddCommandButtonSmallCenter(g, cx, cy + 60, LT("学习"), 131072 | 300, ary1_ != null);
+				}
+			}
+			else if (type_ == TYPE_HEYA_CONFIRM || type_ == TYPE_HEYA_LEVEL_UP || type_ == TYPE_HEYA_KAIHOU_CONFIRM) {
+				// 部屋の変更・升级・解放の確認：値段 (斗士徽章) と 决定 (0) / 取消 (1)
+				data.HeyaData heya = type_ == TYPE_HEYA_CONFIRM ? (data.HeyaData)ary1_.ElementAt(page_) : apdat_.heyaData_[value1_];
+				int[] wnd = DrawWindow6(g, heya.name_);
+				int cx = VIEW_W / 2;
+				int cy = wnd[WNDRET_TOP] + 40;
+				main.AppData.DrawString(g, "Lv" + heya.level_ + "/" + heya.levelMax_ + " " + apdat_.gakkou_.GetHeyaPrice(heya.id_) + "徽章", cx, cy, main.AppData.COLOR_BLACK, 1, 10);
+				AddCommandButtonSmallCenter(g, cx - 40, cy + 40, LT("决定"), 131072 | 0);
+				AddCommandButtonSmallCenter(g, cx + 40, cy + 40, LT("取消"), 131072 | 1);
+			}
 			else if (type_ == TYPE_SYUGYOU_CONFIRM) {
 				int[] wnd = DrawWindow6(g, LT("修行"));
 				int cx = VIEW_W / 2;
@@ -310,6 +346,16 @@ namespace form
 					AddCommandButtonSmallCenter(g, VIEW_W / 2, top + listViewH_ + 20, "打开", 786432 | 100);
 				}
 			}
+		}
+
+		// お知らせ (6)：題名の窓に本文の一頁 (6 行)
+		private void DrawNews(Graphics g)
+		{
+			if (type_ != TYPE_NEWS) return;
+			int[] wnd = DrawWindow(g, 180, 130, text_, WNDFLAG_BOX);
+			g.ClipRect(wnd[WNDRET_BOX_LEFT], wnd[WNDRET_BOX_TOP], wnd[WNDRET_BOX_WIDTH], wnd[WNDRET_BOX_HEIGHT], true);
+			textLay_.Draw(g, wnd[WNDRET_BOX_LEFT] + 10, wnd[WNDRET_BOX_TOP] + 6 - page_ * 108);
+			g.PopClip();
 		}
 
 		static readonly int[] NAME_LIST_TYPES = { TYPE_SKILL_LIST, TYPE_NOURYOKU_LIST, TYPE_EDIT_ITEM, TYPE_ITEM_LIST, TYPE_TAKARABAKO_LIST, TYPE_ITEM_SHOP, TYPE_ZISSEKI, TYPE_HEYA_LIST, TYPE_SYUGYOU_LIST, TYPE_SYUGYOU_MAPGROUP_LIST };

@@ -363,7 +363,7 @@ namespace form
                 }
                 if (type_ == 6 || type_ == 7)
                 {
-
+                    DrawNews(g);
                 }
                 else
                 {

@@ -51,9 +51,17 @@ namespace kairo.unity.form
 			return Manager().GetFormIndex(this) >= 0;
 		}
 
+		// The labels are the form's own: the canvas shows them again when the form comes back to the top.
+		private string[] softLabels_;
 		public void SetSoftLabel(string left, string right, object leftIcon, object rightIcon)
 		{
+			softLabels_ = new string[] { left, right };
 			Canvas.GetInstance().SetSoftLabel(left, right);
+		}
+
+		internal void ShowSoftLabel()
+		{
+			if (softLabels_ != null) Canvas.GetInstance().SetSoftLabel(softLabels_[0], softLabels_[1]);
 		}
 
 		private static FormManagerBase Manager()

@@ -41,7 +41,11 @@ namespace kairo.unity.form
 			}
 			form.Finish();
 			FormBase next = GetTopForm();
-			if (top && next != null && next.inited_) next.Resume();
+			if (top && next != null && next.inited_)
+			{
+				next.ShowSoftLabel();
+				next.Resume();
+			}
 			return true;
 		}
 

@@ -89,7 +89,7 @@ namespace kairo.unity.surface
 			return events_.Find(e => e.component.GetKey() == key && e.type == type);
 		}
 
-		// A finger down: every area under it gets DOWN, PRESS and REPEAT. A finger up: UP (or RELEASE if it left the area), then LEAVE.
+		// A finger down: every area under it gets DOWN, PRESS and REPEAT (a drag area only if nothing else is there). A finger up: UP (or RELEASE if it left the area), then LEAVE.
 		public virtual void OnReceiveTouchEvent(MotionEvent motion)
 		{
 			int px = (int)((motion.x - x_) * 100 / scale_);
@@ -102,9 +102,11 @@ namespace kairo.unity.surface
 				lastTouchX = px;
 				lastTouchY = py;
 				touching_.Clear();
+				// A drag area (a camera, a list) under a button or a list line leaves the touch to it.
+				bool button = components_.Exists(c => c.Contains(px, py) && (c.option == null || c.option.dragCell == null));
 				foreach (TouchComponent c in components_)
 				{
-					if (!c.Contains(px, py)) continue;
+					if (!c.Contains(px, py) || (button && c.option != null && c.option.dragCell != null)) continue;
 					touching_.Add(c.GetKey());
 					AddEvent(TouchEvent.DOWN, c, px, py);
 					AddEvent(TouchEvent.PRESS, c, px, py);

@@ -101,7 +101,8 @@ namespace kairo.unity.ui
 		public bool IsGetStatusBarPosition() { return true; }
 		public void GetStatusBarHeight() { }
 		public void GetStatusBarPosition() { }
-		public void UpdateAdMobView() { }
+		// The AdMob banner is asked for (or taken away) as Config.ADMOB_ENABLE says; printed, nothing is shown.
+		public void UpdateAdMobView() { System.Console.WriteLine("[ad] AdMobView banner " + (kairo.common.cfg.Config.ADMOB_ENABLE ? "on" : "off")); }
 
 		// Host: a finger goes down (MotionEvent.ACTION_DOWN) or up at a screen point; given to the surfaces at the next frame.
 		public void PostTouch(MotionEvent e)

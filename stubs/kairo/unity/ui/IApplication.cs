@@ -74,14 +74,15 @@ namespace kairo.unity.ui
 		{
 			if (terminated_) return;
 			Canvas canvas = Canvas.GetInstance();
+			canvas.DispatchTouches();
+			canvas.DecideKeyState();
+			OnUpdate();
+			// laid out after the first form's first update, as on the device: the service and the saves are up (the banner asks IsAdmobOff)
 			if (!laidOut_ && canvas.GetSurfaceManager() != null && GetFormManager() != null && GetFormManager().GetFormsNum() > 0)
 			{
 				laidOut_ = true;
 				canvas.GetSurfaceManager().AdjustSurfaceLayout();
 			}
-			canvas.DispatchTouches();
-			canvas.DecideKeyState();
-			OnUpdate();
 			if (GetFormManager() != null && GetFormManager().GetFormsNum() == 0) Terminate();
 			if (!terminated_) OnDraw();
 		}

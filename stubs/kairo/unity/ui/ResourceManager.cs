@@ -32,6 +32,20 @@ namespace kairo.unity.ui
 			for (int i = 0; i < sound.Length; i++) sound[i] = new SoundBase();
 			list_ = new string[][] { new string[img.Length], new string[seb.Length], new string[sound.Length] };
 			for (int k = 0; k < 3; k++) for (int i = 0; i < list_[k].Length; i++) list_[k][i] = "" + i;
+			// A pack the build made from a text layout (the school's, data/gakkou_layout.dat): lines "seb frame img x y w h",
+			// each a sprite of that frame in order; the frame's first sprite is its bounding rect.
+			byte[] bytes = data as byte[];
+			if (bytes == null || bytes.Length == 0 || bytes[0] != (byte)'#') return;
+			foreach (string line in System.Text.Encoding.UTF8.GetString(bytes).Split('\n'))
+			{
+				string[] f = line.Trim().Split('\t');
+				if (f.Length < 7 || f[0].StartsWith("#")) continue;
+				int[] v = System.Array.ConvertAll(f, int.Parse);
+				Seb sb = seb[v[0]];
+				if (sb.frames_ == null) sb.frames_ = new System.Collections.Generic.List<System.Collections.Generic.List<int[]>>();
+				while (sb.frames_.Count <= v[1]) sb.frames_.Add(new System.Collections.Generic.List<int[]>());
+				sb.frames_[v[1]].Add(new int[] { 0, v[2], 0, 0, v[5], v[6], v[3], v[4], 0, 0 });
+			}
 		}
 
 		public void Dispose()
@@ -55,6 +69,8 @@ namespace kairo.unity.ui
 
 		private readonly ResourceManager manager_;
 		private int frame_;
+		// The sprites of a text layout pack, a list a frame; null for a blank sheet.
+		internal System.Collections.Generic.List<System.Collections.Generic.List<int[]>> frames_;
 
 		internal Seb(ResourceManager manager)
 		{
@@ -65,7 +81,7 @@ namespace kairo.unity.ui
 
 		public ResourceManager GetManager() { return manager_; }
 
-		public int GetMaxFrame() { return FRAMES; }
+		public int GetMaxFrame() { return frames_ == null ? FRAMES : frames_.Count; }
 
 		public void Frame() { frame_ = (frame_ + 1) % FRAMES; }
 
@@ -76,6 +92,7 @@ namespace kairo.unity.ui
 		// x, y, width, height of a frame.
 		public short[] GetBoundingRect(int frame = 0)
 		{
+			if (frames_ != null) { int[] b = frames_[frame][0]; return new short[] { (short)b[6], (short)b[7], (short)b[4], (short)b[5] }; }
 			return new short[] { 0, 0, WIDTH, HEIGHT };
 		}
 
@@ -83,12 +100,13 @@ namespace kairo.unity.ui
 		// markers instead of an image (-1 none, -2 the attack hits): a placeholder animation hits at its middle frame.
 		public int[] GetSprite(int frame, int index)
 		{
+			if (frames_ != null) return frames_[frame][index];
 			return new int[] { 0, index != 5 ? 0 : frame == FRAMES / 2 ? -2 : -1, 0, 0, WIDTH, HEIGHT, 0, 0, 0, 0 };
 		}
 
 		public int[][] GetSprites(int frame)
 		{
-			return new int[][] { GetSprite(frame, 0) };
+			return frames_ != null ? frames_[frame].ToArray() : new int[][] { GetSprite(frame, 0) };
 		}
 	}
 }

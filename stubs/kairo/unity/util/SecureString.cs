@@ -58,6 +58,17 @@ namespace kairo.unity.util
 			return Get();
 		}
 
+		// equal to a SecureString or a string of the same text (friend ids, provision types are compared this way)
+		public override bool Equals(object o)
+		{
+			return (o is SecureString || o is string) && o.ToString() == Get();
+		}
+
+		public override int GetHashCode()
+		{
+			return Get().GetHashCode();
+		}
+
 		public static SecureString ValueOf(string s)
 		{
 			return s == null ? null : new SecureString(s);

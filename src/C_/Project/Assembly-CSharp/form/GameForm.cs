@@ -36,6 +36,10 @@ namespace form {
 			if (!system.friend.MyFriend.GetInstance().CheckRegistFriend()) {
 				return Push(new SubForm(SubForm.TYPE_NEW_GAME));
 			}
+			// 中断した戦闘（save_.bins[12]）があれば再開する
+			if (apdat_.save_.bins[12] != null && apdat_.save_.bins[12].Length > 0) {
+				return Push(apdat_.mapData_[(int)apdat_.save_.ints[19]].GetMapGroupData().type_ == data.MapGroupData.TYPE_SPECIAL ? (MyFormBase)apdat_.frmDantaisen_ : apdat_.frmStage_);
+			}
 			CheckLoginBonus();
 			return true;
 		}

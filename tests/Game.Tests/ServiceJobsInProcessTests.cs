@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Linq;
+using host;
+using kairo.common.cfg;
+using main;
+using system.coin;
+using system.coin.ui;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Jobs of issue 13 that need a test's own setting (the debug keys, a purchase that completes, a score of its own): one boot
+	// in this process, driven through host.GameHost; the saves it leaves are then started again through the host.
+	[Collection("InProcessGame")]
+	public class ServiceJobsInProcessTests
+	{
+		GameHost host_;
+
+		string Screen { get { return string.Join("\n", host_.Strings); } }
+
+		void Key(string key, int frames = 15)
+		{
+			int code;
+			host_.Key(host_.FrameCount, GameHost.KEYS.TryGetValue(key, out code) ? code : int.Parse(key));
+			host_.Run(frames);
+		}
+
+		void Touch(int x, int y, int frames = 15)
+		{
+			host_.Touch(host_.FrameCount, x, y);
+			host_.Run(frames);
+		}
+
+		void Select(int times)
+		{
+			for (int i = 0; i < times; i++) Key("SELECT");
+		}
+
+		[Fact]
+		public void DebugCheatPurchasesSpendingRankingAndTheAdsOffSubscription()
+		{
+			string save = HostRun.NewSave();
+			AppData a;
+			Config.DEBUG_CMD_DEV = true;
+			try
+			{
+				host_ = new GameHost(save, Path.Combine(AppContext.BaseDirectory, "res"));
+				host_.Run(20);
+				Touch(100, 180, 40);
+				Select(2);
+				host_.Text("小明");
+				Touch(140, 175);
+				Touch(140, 203, 30);
+				a = AppData.GetInstance();
+				// J24: key 0 in a menu opens the debug menu; RIGHT on 资金 adds 10000; closing the menu saves
+				Touch(120, 165);
+				Key("0");
+				Assert.IsType<form.DebugForm>(host_.TopForm);
+				Key("DOWN");
+				Key("RIGHT");
+				Key("SOFT2");
+				Key("SOFT2");
+			}
+			finally
+			{
+				Config.DEBUG_CMD_DEV = false;
+			}
+			Assert.Equal(10000L, a.GetMoney());
+			// J13: a purchase the test completes; its 200 tickets come with the report when the shop opens again, in the coin log
+			Touch(120, 145);
+			Select(4);
+			GooglePlay.GooglePlayBilling.TestCompleteNextPurchase = true;
+			Key("SELECT", 30);
+			Assert.Equal(0, a.GetMedal());
+			Key("SOFT2");
+			Select(4);
+			host_.Run(40);
+			Assert.Contains("券200张\n报告\n道具顺利送达", Screen);
+			Key("SELECT");
+			Assert.Equal(200, a.GetMedal());
+			CoinLogRecord log = MyCoin.GetInstance().logs_[0];
+			Assert.Equal(new[] { MyCoin.LOGTYPE_SHOP, 0, 200 }, new[] { log.Type.Get(), log.Before.Get(), log.After.Get() });
+			// the purchase log (the shop's DEBUG key)
+			Config.DEBUG = true;
+			Key("#");
+			Config.DEBUG = false;
+			Assert.Contains(host_.Dialogs, d => d.StartsWith("过去的购买记录: 1") && d.Contains("ticket_200_case0"));
+			// the cap: a pack that would pass 99999 tickets is not sold
+			a.AddMedal(99700, 0);
+			GooglePlay.GooglePlayBilling.TestCompleteNextPurchase = true;
+			Key("SELECT");
+			Assert.Contains("点券超过了上限99,999张。", Screen);
+			Assert.True(GooglePlay.GooglePlayBilling.TestCompleteNextPurchase);
+			Key("SELECT");
+			// the subscription (the 7th line): bought, then given when the shop opens again; the ads go off
+			for (int i = 0; i < 6; i++) Key("DOWN");
+			Select(2);
+			Key("SOFT2");
+			Select(4);
+			host_.Run(40);
+			Key("SELECT");
+			Assert.True(a.IsAdmobOff());
+			Key("SELECT");
+			// J14: 800 tickets for the box; the balance falls and the coin log has it
+			Key("SOFT2");
+			Select(1);
+			Key("DOWN");
+			Key("DOWN");
+			Select(2);
+			Assert.Equal(99100, a.GetMedal());
+			log = MyCoin.GetInstance().logs_[0];
+			Assert.Equal(new[] { MyCoin.LOGTYPE_GAME, 99900, 99100 }, new[] { log.Type.Get(), log.Before.Get(), log.After.Get() });
+			Key("SELECT");
+			Key("SOFT2", 100);
+			Key("SELECT");
+			// J19: a score of its own (no present code keeps one) is registered; the rank the server gives is shown
+			a.SetHighScore(1234);
+			Touch(120, 265);
+			Key("SELECT");
+			Assert.Contains("1名/1名", Screen);
+			Assert.Equal("1234", File.ReadAllLines(Path.Combine(Path.GetDirectoryName(save), "server", "scores.txt"))[0].Split('\t')[2]);
+			// the saves: the next start shows the cheat's money, and with the subscription asks for no ad
+			string o = HostRun.Run(save, "frames 210", "key 2:SELECT", "key 200:SELECT");
+			Assert.Contains("金钱 10,000", o);
+			Assert.Contains("[ad] AdMobView banner off", o);
+			Assert.DoesNotContain("InterstitialAd", o);
+		}
+	}
+}

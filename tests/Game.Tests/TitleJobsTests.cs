@@ -1,0 +1,130 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Issue 10: the jobs from the title: new game, continue, delete, save transfer, support, official site and quit.
+	public class TitleJobsTests
+	{
+		const string HUB = "小明\n金钱 0\n体力 20/20";
+
+		// First boot: terms, "开始", the second starter (小美), the name 小明, OK; then 其他 opened and closed saves the game.
+		static string NewGame(string save, params string[] more)
+		{
+			return Run(save, new[] { "frames 450", "touch 20:120,182", "touch 180:80,180", "touch 250:230,115", "touch 260:140,175",
+				"text 小明", "touch 300:140,215", "touch 350:100,165", "key 400:SOFT2" }.Concat(more).ToArray());
+		}
+
+		// A later boot: SELECT closes the house-ad lineup a second boot may show; the title's menu is up by frame 180.
+		static string Run(string save, params string[] script)
+		{
+			return HostRun.Run(save, new[] { "key 5:SELECT" }.Concat(script).ToArray()).Replace("\r", "");
+		}
+
+		// The fighter list (斗士 menu, third entry) opened at the frame.
+		static string[] Fighters(int at)
+		{
+			return new[] { "touch " + at + ":100,125", "key " + (at + 20) + ":DOWN", "key " + (at + 25) + ":DOWN", "key " + (at + 30) + ":DOWN", "key " + (at + 40) + ":SELECT" };
+		}
+
+		static string Sibling(string save)
+		{
+			return Path.Combine(Path.GetDirectoryName(save), "save2");
+		}
+
+		[Fact]
+		public void NewGameAsksTheNameRefusesAnEmptyOneAndReachesTheHub()
+		{
+			string o = Run(HostRun.NewSave(), "frames 330", "touch 20:120,182", "touch 180:80,180", "touch 200:140,175", "text ",
+				"touch 230:140,205", "touch 260:140,175", "text 小明", "touch 300:140,215");
+			Assert.Contains("选择斗士\n阿勇", o);
+			Assert.Contains("请输入空格以外的字符", o);
+			Assert.EndsWith(HUB + "\n点券 0\n出击\n斗士\n商店\n其他\n学校\n宝箱\n修行\n成就\n排名\n", o);
+		}
+
+		[Fact]
+		public void ContinueLoadsTheSavedGameThroughTheFriendCheck()
+		{
+			string save = HostRun.NewSave();
+			NewGame(save);
+			string o = Run(save, new[] { "frames 320", "touch 200:80,180" }.Concat(Fighters(250)).ToArray());
+			Assert.Contains("通信中", o);
+			Assert.Contains(HUB, o);
+			Assert.DoesNotContain("名字(全角8字)", o);
+			Assert.Contains("小美", o);
+		}
+
+		[Fact]
+		public void DeleteMarksTheSlotEmptyAndTheNextStartMakesANewGame()
+		{
+			string save = HostRun.NewSave();
+			NewGame(save);
+			string o = Run(save, new[] { "frames 370", "key 200:DOWN", "key 205:DOWN", "key 210:SELECT", "touch 240:140,205", "touch 270:80,180" }.Concat(Fighters(300)).ToArray());
+			Assert.Contains("存档删除", o);
+			Assert.Contains(HUB, o);
+			Assert.DoesNotContain("小美", o);
+			Assert.Contains("阿勇", o);
+		}
+
+		[Fact]
+		public void SaveTransferSendsACodeAndTheOtherDeviceReceivesTheGame()
+		{
+			string save = HostRun.NewSave();
+			NewGame(save);
+			string sent = Run(save, "frames 260", "touch 200:120,257", "touch 220:120,195", "touch 240:100,190");
+			string code = Regex.Match(sent, "存档密码『(\\w+)』").Groups[1].Value;
+			Assert.NotEqual("", code);
+			string o = Run(Sibling(save), "touch 20:120,182", "touch 180:120,257", "touch 200:120,223", "text " + code, "answer 1", "touch 600:80,180", "frames 620");
+			Assert.Contains("存档转移完毕。\n请重新启动游戏", o);
+			Assert.Contains(HUB, o.Substring(o.IndexOf("读取中", o.IndexOf("存档转移完毕"))));
+		}
+
+		[Fact]
+		public void SupportSendsTheSaveAndReceivesItBackByCode()
+		{
+			string save = HostRun.NewSave();
+			NewGame(save);
+			string sent = Run(save, "frames 40000", "key 180:#x100", "touch 300:120,108", "touch 320:100,190", "answer 1");
+			Assert.Contains("发送存档\n发送所有的数据", sent);
+			Assert.Contains("发送存档完毕", sent);
+			string code = Regex.Match(sent, "receive code (\\d+)").Groups[1].Value;
+			Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(save), "server", "sp", code + ".bin")));
+			string got = Run(Sibling(save), "frames 40000", "touch 20:120,182", "key 180:#x100", "touch 300:120,143", "text " + code, "answer 4", "answer 1");
+			Assert.Contains("接收完毕。\n结束游戏", got);
+			Assert.Contains(HUB, Run(Sibling(save), "frames 250", "touch 200:80,180"));
+		}
+
+		[Fact]
+		public void OfficialSiteOpensTheBrowserAndQuitEndsOnYes()
+		{
+			string o = Run(HostRun.NewSave(), "frames 300", "touch 20:120,182", "key 180:SOFT1", "key 200:SOFT2", "touch 230:180,190", "key 250:SOFT2", "touch 270:100,190");
+			Assert.Contains("[browser] " + kairo.common.cfg.Config.URL_SITE, o);
+			Assert.Equal(2, Regex.Matches(o, "结束游戏\n是\n否").Count);
+			Assert.Contains("== terminated at frame 27", o);
+		}
+
+		// Rules and error paths the jobs rest on.
+
+		[Fact]
+		public void ABadSaveRecordIsRestoredFromTheBackupAndBothBadFailToLoad()
+		{
+			string save = HostRun.NewSave();
+			NewGame(save);
+			File.WriteAllBytes(Path.Combine(save, "rs0", "1.dat"), new byte[] { 1, 2, 3 });
+			Assert.Contains(HUB, Run(save, "frames 250", "touch 200:80,180"));
+			File.WriteAllBytes(Path.Combine(save, "rs0", "1.dat"), new byte[] { 1, 2, 3 });
+			File.WriteAllBytes(Path.Combine(save, "rs0", "3.dat"), new byte[] { 1, 2, 3 });
+			Assert.Contains("读取失败", Run(save, "frames 250", "touch 200:80,180"));
+		}
+
+		[Fact]
+		public void AWrongCodeEndsInTheErrorTextForTransferAndSupport()
+		{
+			string save = HostRun.NewSave();
+			Assert.Contains("存档密码不正确。", Run(save, "frames 220", "touch 20:120,182", "touch 180:120,257", "touch 200:120,223", "text WRONGCODE"));
+			Assert.Contains("[dialog] 失败: 不存在指定数据。", Run(save, "frames 40000", "key 180:#x100", "touch 300:120,143", "text 1"));
+		}
+	}
+}
