@@ -67,6 +67,12 @@ namespace host
 			app_.Create();
 		}
 
+		// The game goes to the background (the device's home key).
+		public void Suspend()
+		{
+			app_.Suspend();
+		}
+
 		// Runs one frame; false once the game has terminated.
 		public bool Step()
 		{

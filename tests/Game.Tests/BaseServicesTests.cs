@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -14,23 +16,36 @@ namespace Game.Tests
 			"touch 300:120,145", "key 340:SELECT", "key 400:SELECT", "key 450:SELECT", "key 500:SELECT",
 			"key 560:SOFT1", "text GIFT1", "key 620:SELECT", "key 640:SOFT2", "key 680:SELECT",
 		};
-		// A saved game from the title to the hub (up by frame 150), whether the house ad shows first or not.
-		static readonly string[] CONTINUE = { "key 3:SELECT", "touch 40:200,30", "key 80:SELECT" };
+		// A new game whose first stage (商店街入口, no helper) is fought with SELECTs and taps; back on the hub by 2550 with
+		// 17/20 stamina and the money of the clear. Then the lines, with the gift in the server stand-in.
+		static string AfterAStage(string gift, params string[] lines)
+		{
+			string save = Gift(HostRun.NewSave(), gift);
+			List<string> s = new List<string> { "touch 40:100,180", "key 80:SELECT", "key 100:SELECT", "text 勇者", "touch 120:140,175", "touch 150:140,200",
+				"touch 170:120,105", "touch 190:120,100", "touch 210:80,250", "key 230:SOFT2", "touch 250:80,250", "key 2510:SOFT2", "key 2530:SOFT2" };
+			for (int f = 330; f < 2500; f += 30) s.AddRange(new[] { "key " + f + ":SELECT", "key " + (f + 10) + ":SELECT", "key " + (f + 20) + ":SELECT", "touch " + (f + 5) + ":10,100", "touch " + (f + 20) + ":10,100" });
+			s.AddRange(lines);
+			return HostRun.Run(save, s.ToArray());
+		}
 
 		// A new game; with a gift the server gives it (GIFT runs), else the hub's menu `menu` opens at 300. Then the lines.
 		static string Play(string save, string gift, int menu, params string[] lines)
 		{
 			List<string> s = new List<string>(NEW_GAME);
-			if (gift != null)
-			{
-				File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(save), "server")).FullName, "gifts.txt"), "GIFT1\t" + gift + "\n");
-				s.AddRange(GIFT);
-			}
+			if (gift != null) s.AddRange(GIFT);
 			else s.Add("touch 300:120," + (menu == 0 ? 96 : 105 + menu * 20));
 			s.AddRange(lines);
-			return HostRun.Run(save, s.ToArray());
+			return HostRun.Run(Gift(save, gift), s.ToArray());
 		}
 
+		// The shop code GIFT1 of the server stand-in (<save>/../server/gifts.txt) gives the gift.
+		static string Gift(string save, string gift)
+		{
+			File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(save), "server")).FullName, "gifts.txt"), "GIFT1\t" + gift + "\n");
+			return save;
+		}
+
+		// The keys, one every 20 frames after the frame.
 		static string Keys(int frame, params string[] keys)
 		{
 			List<string> s = new List<string>();
@@ -49,12 +64,25 @@ namespace Game.Tests
 			Assert.Contains("现在最多能容纳26个。", o);
 		}
 
+		// 商店 after a stage: 体力回复 fills the stamina for 100 tickets (a shop code's); 道具商店 sells for the money.
+		[Fact]
+		public void StaminaRecoveryAndItemShopAfterAStage()
+		{
+			string o = AfterAStage("ticket_1000", "frames 3220", "touch 2550:120,145", "key 2590:SELECT", "key 2650:SELECT", "key 2700:SELECT", "key 2750:SELECT",
+				"key 2810:SOFT1", "text GIFT1", "key 2870:SELECT", "key 2890:SOFT2", "key 2930:SELECT", "key 2950:DOWN",
+				Keys(2950, "SELECT", "SELECT", "SELECT", "DOWN", "DOWN", "SELECT", "SELECT", "SELECT", "SELECT", "SELECT"));
+			Assert.Contains("体力 17/20\n点券 1000", o);
+			Assert.Contains("体力 20/20\n点券 900", o);
+			Assert.Contains("本部的体力回满了！", o);
+			long[] money = Regex.Matches(o, "金钱 ([0-9,]+)").Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).Distinct().ToArray();
+			Assert.Equal(money[money.Length - 2] - 50, money[money.Length - 1]);
+		}
+
 		// 商店 refusals: the box without 800 tickets, stamina when full, the item shop without the money.
 		[Fact]
 		public void ShopsRefuseWhenShort()
 		{
-			string save = HostRun.NewSave();
-			string o = Play(save, null, 2, "frames 720", Keys(320, "DOWN", "DOWN", "SELECT", "SELECT", "RIGHT", "SELECT", "RIGHT", "SELECT", "UP", "SELECT", "SELECT", "DOWN", "DOWN", "SELECT", "SELECT", "SELECT", "SELECT", "SELECT"));
+			string o = Play(HostRun.NewSave(), null, 2, "frames 720", Keys(320, "DOWN", "DOWN", "SELECT", "SELECT", "RIGHT", "SELECT", "RIGHT", "SELECT", "UP", "SELECT", "SELECT", "DOWN", "DOWN", "SELECT", "SELECT", "SELECT", "SELECT", "SELECT"));
 			Assert.Contains("哎？券不够啊。", o);
 			Assert.Contains("现在最多能容纳20个。", o);
 			Assert.Contains("体力满了", o);
@@ -70,6 +98,7 @@ namespace Game.Tests
 			string o = Play(save, null, 3, "frames 600", Keys(320, "DOWN", "DOWN", "SELECT", "RIGHT", "DOWN", "RIGHT", "DOWN", "LEFT", "SOFT2", "SOFT2"));
 			Assert.Contains("[app] resolution 50%", o);
 			Assert.DoesNotContain("得到了50点券", o);
+			// the title to the hub, with or without the house ad first; 其他 > 设定, quality changed again
 			o = HostRun.Run(save, "frames 300", "key 3:SELECT", "touch 40:200,30", "key 80:SELECT", "touch 150:120,165", Keys(170, "DOWN", "DOWN", "SELECT", "RIGHT"));
 			Assert.Contains("BG\n4\n音效\n2\n", o);
 			Assert.Contains("[app] resolution 100%", o);
@@ -92,6 +121,15 @@ namespace Game.Tests
 			Assert.Contains("欢迎\n感谢您游玩放学后格斗俱乐部！", o);
 			Assert.Contains("先去出击吧！", o);
 			Assert.Contains("加油！", o);
+		}
+
+		// An event scene: the clear of 商店街入口 runs event 300 (its term met) on the next sortie: evtmsgs.txt's text.
+		[Fact]
+		public void MapClearsEventShowsItsScene()
+		{
+			string o = AfterAStage("", "frames 2720", "touch 2550:120,96", "touch 2570:120,100", "touch 2590:80,250", "key 2610:SOFT2", "touch 2630:80,250");
+			Assert.Contains("体力 14/20", o);
+			Assert.Contains("地图出现了！", o);
 		}
 
 		// The login bonus: a holder of the pass (here a gift of the server) gets it on the hub, which checks each frame, once a day.

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using host;
 using kairo.common.cfg;
 using main;
@@ -11,7 +10,8 @@ using Xunit;
 namespace Game.Tests
 {
 	// Jobs of issue 13 that need a test's own setting (the debug keys, a purchase that completes, a score of its own): one boot
-	// in this process, driven through host.GameHost; the saves it leaves are then started again through the host.
+	// in this process, driven through host.GameHost; the saves it leaves are then started again through the host. The game's
+	// static state is not all reset by a second boot (CoreTests boots too), so steps wait for screens rather than count them.
 	[Collection("InProcessGame")]
 	public class ServiceJobsInProcessTests
 	{
@@ -32,6 +32,26 @@ namespace Game.Tests
 			host_.Run(frames);
 		}
 
+		void WaitFor(string text)
+		{
+			for (int i = 0; i < 600 && !Screen.Contains(text); i++) host_.Run(1);
+			host_.Run(10);
+		}
+
+		// SELECT while the top form is `top` (the shop keeper's talks, a bonus)
+		void SelectWhile(string top)
+		{
+			for (int i = 0; i < 10 && host_.TopForm.ToString() == top; i++) Key("SELECT");
+		}
+
+		// 点券商店 from the shop menu: past the talks to the list, or to the report of what was bought
+		void Shop()
+		{
+			Key("SELECT");
+			SelectWhile("SubForm:0");
+			host_.Run(40);
+		}
+
 		void Select(int times)
 		{
 			for (int i = 0; i < times; i++) Key("SELECT");
@@ -46,8 +66,9 @@ namespace Game.Tests
 			try
 			{
 				host_ = new GameHost(save, Path.Combine(AppContext.BaseDirectory, "res"));
-				host_.Run(20);
-				Touch(100, 180, 40);
+				WaitFor("同意开始游戏");
+				Touch(100, 180);
+				WaitFor("官方网站");
 				Select(2);
 				host_.Text("小明");
 				Touch(140, 175);
@@ -69,13 +90,13 @@ namespace Game.Tests
 			Assert.Equal(10000L, a.GetMoney());
 			// J13: a purchase the test completes; its 200 tickets come with the report when the shop opens again, in the coin log
 			Touch(120, 145);
-			Select(4);
+			Shop();
 			GooglePlay.GooglePlayBilling.TestCompleteNextPurchase = true;
 			Key("SELECT", 30);
 			Assert.Equal(0, a.GetMedal());
 			Key("SOFT2");
-			Select(4);
-			host_.Run(40);
+			SelectWhile("SubForm:0");
+			Shop();
 			Assert.Contains("券200张\n报告\n道具顺利送达", Screen);
 			Key("SELECT");
 			Assert.Equal(200, a.GetMedal());
@@ -97,14 +118,14 @@ namespace Game.Tests
 			for (int i = 0; i < 6; i++) Key("DOWN");
 			Select(2);
 			Key("SOFT2");
-			Select(4);
-			host_.Run(40);
+			SelectWhile("SubForm:0");
+			Shop();
 			Key("SELECT");
 			Assert.True(a.IsAdmobOff());
 			Key("SELECT");
 			// J14: 800 tickets for the box; the balance falls and the coin log has it
 			Key("SOFT2");
-			Select(1);
+			SelectWhile("SubForm:0");
 			Key("DOWN");
 			Key("DOWN");
 			Select(2);
@@ -113,13 +134,16 @@ namespace Game.Tests
 			Assert.Equal(new[] { MyCoin.LOGTYPE_GAME, 99900, 99100 }, new[] { log.Type.Get(), log.Before.Get(), log.After.Get() });
 			Key("SELECT");
 			Key("SOFT2", 100);
-			Key("SELECT");
+			SelectWhile("SubForm:75");
 			// J19: a score of its own (no present code keeps one) is registered; the rank the server gives is shown
 			a.SetHighScore(1234);
 			Touch(120, 265);
 			Key("SELECT");
 			Assert.Contains("1名/1名", Screen);
 			Assert.Equal("1234", File.ReadAllLines(Path.Combine(Path.GetDirectoryName(save), "server", "scores.txt"))[0].Split('\t')[2]);
+			// J26: the device's home key suspends the game (Main.OnSuspend dispatches the page views); it goes on after
+			host_.Suspend();
+			Assert.True(host_.Run(2));
 			// the saves: the next start shows the cheat's money, and with the subscription asks for no ad
 			string o = HostRun.Run(save, "frames 210", "key 2:SELECT", "key 200:SELECT");
 			Assert.Contains("金钱 10,000", o);

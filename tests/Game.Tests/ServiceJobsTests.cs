@@ -9,10 +9,10 @@ namespace Game.Tests
 	// Jobs that reach outside services (issue 13), through the host and the stand-ins: friends, the ticket shop, ranking, ads.
 	public class ServiceJobsTests
 	{
-		// A new game named `name` to the hub, 其他 opened and closed (saved), by frame 170; then the lines.
+		// A new game named `name` to the hub (the terms by frame 40), 其他 opened and closed (saved), by frame 170; then the lines.
 		static string New(string save, string name, params string[] lines)
 		{
-			string[] s = { "touch 20:100,180", "key 60:SELECT", "key 80:SELECT", "text " + name, "touch 110:140,175", "touch 130:140,203", "touch 150:120,165", "key 160:SOFT2" };
+			string[] s = { "touch 40:100,180", "key 60:SELECT", "key 80:SELECT", "text " + name, "touch 110:140,175", "touch 130:140,203", "touch 150:120,165", "key 160:SOFT2" };
 			return HostRun.Run(save, s.Concat(lines).ToArray());
 		}
 

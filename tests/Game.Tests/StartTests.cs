@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 8 and 9: the start from main.Main through the boot, the terms and the title to the hub.
+	// The start from main.Main through the boot and the terms to the title (the hub and a battle: BattleTests).
 	public class StartTests
 	{
 		[Fact]
@@ -15,7 +15,7 @@ namespace Game.Tests
 			string first = HostRun.Run(save, "frames 60", "touch 20:120,182", "key 40:SELECT");
 			Assert.Contains("请阅读并同意用户守则。", first);
 			Assert.Contains("存档转移", first);
-			string second = HostRun.Run(save, "frames 40", "key 15:SELECT");
+			string second = HostRun.Run(save, "frames 60", "key 15:SELECT", "key 30:SELECT", "key 45:SELECT");
 			Assert.DoesNotContain("请阅读并同意用户守则。", second);
 			Assert.Contains("存档转移", second);
 		}
@@ -35,15 +35,6 @@ namespace Game.Tests
 			string output = HostRun.Run(HostRun.NewSave(), "frames 30", "res " + res);
 			Assert.Contains("读取失败。", output);
 			Assert.DoesNotContain("请阅读并同意用户守则。", output);
-		}
-
-		[Fact]
-		public void ANewGameReachesTheHubAndAChosenMapStartsTheStageBattle()
-		{
-			string output = HostRun.Run(HostRun.NewSave(), "frames 330", "touch 20:120,182", "key 120:SELECT", "key 150:SELECT",
-				"text 小明", "touch 170:140,175", "touch 200:140,203", "key 220:SELECT", "key 240:SELECT", "touch 260:80,250");
-			Assert.Contains("出击", output);
-			Assert.Contains("选择斗士", output);
 		}
 	}
 }

@@ -76,7 +76,7 @@ namespace Game.Tests
 			string sent = Run(save, "frames 260", "touch 200:120,257", "touch 220:120,195", "touch 240:100,190");
 			string code = Regex.Match(sent, "存档密码『(\\w+)』").Groups[1].Value;
 			Assert.NotEqual("", code);
-			string o = Run(Sibling(save), "touch 20:120,182", "touch 180:120,257", "touch 200:120,223", "text " + code, "answer 1", "touch 600:80,180", "frames 620");
+			string o = Run(Sibling(save), "touch 20:120,182", "touch 180:120,257", "touch 200:120,223", "text " + code, "answer 1", "touch 600:80,180", "key 610:SOFT2", "frames 900");
 			Assert.Contains("存档转移完毕。\n请重新启动游戏", o);
 			Assert.Contains(HUB, o.Substring(o.IndexOf("读取中", o.IndexOf("存档转移完毕"))));
 		}
@@ -123,7 +123,9 @@ namespace Game.Tests
 		public void AWrongCodeEndsInTheErrorTextForTransferAndSupport()
 		{
 			string save = HostRun.NewSave();
-			Assert.Contains("存档密码不正确。", Run(save, "frames 220", "touch 20:120,182", "touch 180:120,257", "touch 200:120,223", "text WRONGCODE"));
+			string o = Run(save, "frames 250", "touch 20:120,182", "touch 180:120,257", "touch 200:120,223", "text WRONGCODE", "touch 230:140,205");
+			Assert.Contains("存档密码不正确。", o);
+			Assert.Contains("发生了错误。\n了解", o);
 			Assert.Contains("[dialog] 失败: 不存在指定数据。", Run(save, "frames 40000", "key 180:#x100", "touch 300:120,143", "text 1"));
 		}
 	}

@@ -44,6 +44,7 @@ namespace kairo.unity.io
 		{
 			string t = errorText_;
 			errorText_ = null;
+			errorCode_ = 0;	// the error is taken (TitleForm then reads code 0 and adds its own text)
 			return t;
 		}
 	}

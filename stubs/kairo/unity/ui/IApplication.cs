@@ -69,6 +69,12 @@ namespace kairo.unity.ui
 			OnCreate();
 		}
 
+		// Host: the application goes to the background (Unity's pause).
+		public void Suspend()
+		{
+			OnSuspend();
+		}
+
 		// Host: one frame. Touches go to the surfaces, the keys are decided, then OnUpdate and OnDraw; with no form left the application ends.
 		public void Frame()
 		{
