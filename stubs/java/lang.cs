@@ -91,18 +91,33 @@ namespace java.lang
 		// The host waits for the game's threads between frames, so that a frame's work is done in frame time.
 		public static void WaitIdle(int millis)
 		{
+			lock (wakes_)
+			{
+				frame_++;
+				foreach (long w in wakes_) if (w == frame_) Interlocked.Increment(ref running_);
+				Monitor.PulseAll(wakes_);
+			}
 			gate_.Set();
 			for (int i = 0; i < millis && Volatile.Read(ref running_) > 0; i++) Thread.Sleep(1);
 			gate_.Reset();
 		}
 		public void Interrupt() { thread_.Interrupt(); }
-		// a game thread that sleeps is waiting (for the screen, or polling): the host does not wait for it meanwhile
+		// A game thread that sleeps waits (for the screen, or polling) in whole frames of the game's 20 a second, so
+		// that it wakes at the same frame on every run; the host does not wait for it meanwhile.
 		[ThreadStatic] private static bool game_;
+		private static long frame_;
+		private static readonly System.Collections.Generic.List<long> wakes_ = new System.Collections.Generic.List<long>();
 		public static void Sleep(long millis)
 		{
-			if (game_) Interlocked.Decrement(ref running_);
-			try { Thread.Sleep((int)millis); }
-			finally { if (game_) Interlocked.Increment(ref running_); }
+			if (!game_) { Thread.Sleep((int)millis); return; }
+			lock (wakes_)
+			{
+				long until = frame_ + Math.Max(1, (millis + 49) / 50);
+				wakes_.Add(until);
+				Interlocked.Decrement(ref running_);
+				try { while (frame_ < until) Monitor.Wait(wakes_); }
+				finally { wakes_.Remove(until); if (frame_ < until) Interlocked.Increment(ref running_); }
+			}
 		}
 		public static void Yield() { Thread.Yield(); }
 	}
