@@ -55,6 +55,8 @@ namespace Game.Tests
 			string again = Run(save, 200, Every(80, 200, 10, "key @:SELECT"));
 			Assert.Equal(money, LastMoney(again));
 			Assert.Contains("体力 17/20", again);
+			// the stamina recovers while the game is closed (a quarter of an hour later)
+			Assert.Contains("体力 20/20", Run(save, 300, new[] { "clock 1:900" }, Every(80, 250, 10, "key @:SELECT")));
 		}
 
 		[Fact]

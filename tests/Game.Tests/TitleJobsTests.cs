@@ -63,6 +63,7 @@ namespace Game.Tests
 			NewGame(save);
 			string o = Run(save, new[] { "frames 370", "key 200:DOWN", "key 205:DOWN", "key 210:SELECT", "touch 240:140,205", "touch 270:80,180" }.Concat(Fighters(300)).ToArray());
 			Assert.Contains("存档删除", o);
+			Assert.Contains("选择斗士", o.Substring(o.IndexOf("存档删除")));
 			Assert.Contains(HUB, o);
 			Assert.DoesNotContain("小美", o);
 			Assert.Contains("阿勇", o);

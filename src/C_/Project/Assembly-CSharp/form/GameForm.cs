@@ -33,8 +33,10 @@ namespace form {
 			SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[0], null, null);
 			dialog_ = null;
 			// 新しいゲーム：名前と最初の斗士を決める
-			if (!system.friend.MyFriend.GetInstance().CheckRegistFriend()) {
-				return Push(new SubForm(SubForm.TYPE_NEW_GAME));
+			if (apdat_.newGame_) {
+				apdat_.newGame_ = false;
+				dialog_ = new SubForm(SubForm.TYPE_NEW_GAME);
+				return Push(dialog_);
 			}
 			// 中断した戦闘（save_.bins[12]）があれば再開する
 			if (apdat_.save_.bins[12] != null && apdat_.save_.bins[12].Length > 0) {
@@ -63,6 +65,10 @@ namespace form {
 						return Push(apdat_.frmDantaisen_);
 					}
 					return Push(apdat_.frmStage_);
+				}
+				// 名前と最初の斗士が決まった新しいゲームを保存する（SubForm 55 は閉じても自動保存しない）
+				if (sub.type_ == SubForm.TYPE_NEW_GAME) {
+					system.BririlinService.GetInstance().SaveAll();
 				}
 				return true;
 			}
