@@ -38,12 +38,6 @@ namespace kairo.unity.util
 			texts_ = ToMap(table);
 		}
 
-		// The soft-key label in the current language, or label itself.
-		public static string SoftLabel(string label)
-		{
-			return Lookup(softLabels_, label);
-		}
-
 		public static string TranslateText(string text, bool unused)
 		{
 			return Lookup(texts_, text);
