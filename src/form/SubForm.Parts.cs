@@ -46,7 +46,7 @@ namespace form
 				AddMenu(MENU_MENU_02, 0);
 				AddMenu(MENU_MENU_03, 0);
 			}
-			else if (type_ == TYPE_CONFIRM_CONTINUE || type_ == TYPE_TICKET_TARINAI || type_ == 24 || type_ == 26) {
+			else if (type_ == TYPE_CONFIRM_CELL || type_ == TYPE_CONFIRM_CONTINUE || type_ == TYPE_TICKET_TARINAI || type_ == 24 || type_ == 26) {
 				selectButtons_ = StringUtil.Split(BUTTONSTR_HAI_IIE, "\t");
 			}
 			else if (type_ == TYPE_NEW_GAME) {
@@ -83,6 +83,16 @@ namespace form
 				ary1_.AddElement(new Vector());
 				ary1_.AddElement(apdat_.GetResidentFriendList());
 				ary3_ = (Vector)ary1_.ElementAt(0);
+				SetList(0, 1, VIEW_H - 46 - 40 - 4, 30);
+			}
+			else if (type_ == TYPE_FRIEND_LIST || type_ == TYPE_FRIEND_OWAKARE_LIST) {
+				// 好友の写し (ary3_)。select3_ は好友情報のボタン (押していなければ -1)
+				ary1_ = new Vector();
+				ary1_.AddElement(new Vector());
+				ary3_ = (Vector)ary1_.ElementAt(0);
+				for (int i = 0; i < apdat_.friends_.Size(); i++) ary3_.AddElement(apdat_.friends_.ElementAt(i));
+				select3_ = -1;
+				SetList(ary3_.Size(), 1, VIEW_H - 46 - 40 - 4, 30);
 			}
 			else if (type_ == TYPE_STAGE_RESULT) {
 				// 拾った斗士・宝箱・道具、金・研究点・経験値を数え始める時刻、渡す経験値
@@ -94,7 +104,7 @@ namespace form
 				list1_ = new int[] { 10, 30, 50, 70 };
 				value3_ = apdat_.stageMap_.mapData_.GetExp((int)apdat_.save_.ints[67]);
 			}
-			else if (type_ == TYPE_RESIDENT_INFO) {
+			else if (type_ == TYPE_RESIDENT_INFO || type_ == TYPE_FRIEND_INFO) {
 				ary2_ = (Vector)human_.GetEquipNouryokuList(true);
 				SetList(ary2_.Size(), 2, 5 * 12, 12);
 			}
@@ -190,6 +200,36 @@ namespace form
 			else if (type_ == TYPE_SYUGYOU_RESULT) {
 				apdat_.syugyouList_.ElementAt(value1_).Result();
 			}
+			else if (type_ == TYPE_RECYCLE_SHOP_TOP) {
+				// 交換に出す数
+				ary1_ = new Vector();
+				for (int i = 0; i < AppData.RECYCLE_KOUKAN_TERM_VALUE.Length; i++) ary1_.AddElement("×" + AppData.RECYCLE_KOUKAN_TERM_VALUE[i]);
+			}
+			else if (type_ == TYPE_RECYCLE_SHOP) {
+				// 道具と換える斗士 (0、居民になる斗士)、道具と換える道具 (1) と斗士と換える道具 (2) (DebugForm の道具ALL の種類)
+				Vector charas = new Vector();
+				for (int i = 0; i < apdat_.characters_.Length; i++) {
+					if (apdat_.characters_[i] != null && apdat_.characters_[i].Check(4)) charas.AddElement(apdat_.characters_[i]);
+				}
+				Vector items = new Vector();
+				for (int i = 0; i < apdat_.stageItemData_.Length; i++) {
+					data.StageItemData d = apdat_.stageItemData_[i];
+					if (d != null && (d.type_ == 1 || d.type_ == 2 || d.type_ == 3 || d.type_ == 5)) items.AddElement(d);
+				}
+				ary2_ = new Vector();
+				ary2_.AddElement(charas);
+				ary2_.AddElement(items);
+				ary2_.AddElement(items);
+				ary1_ = (Vector)ary2_.ElementAt(page_);
+			}
+			else if (type_ == TYPE_ITEM_RECYCLE_LIST) {
+				// 出せる道具 (持っているもの) と出す数
+				ary1_ = new Vector();
+				for (int i = 0; i < apdat_.stageItemData_.Length; i++) {
+					if (apdat_.stageItemData_[i] != null && apdat_.stageItemData_[i].GetStock() > 0) ary1_.AddElement(apdat_.stageItemData_[i]);
+				}
+				list1_ = new int[ary1_.Size()];
+			}
 			if (IsNameList()) {
 				SetList(ary1_.Size(), 1, VIEW_H - 46 - 40 - 4, 30);
 			}
@@ -201,7 +241,8 @@ namespace form
 		{
 			return type_ == TYPE_SKILL_LIST || type_ == TYPE_NOURYOKU_LIST || type_ == TYPE_EDIT_ITEM || type_ == TYPE_ITEM_LIST
 				|| type_ == TYPE_TAKARABAKO_LIST || type_ == TYPE_ITEM_SHOP || type_ == TYPE_ZISSEKI || type_ == TYPE_HEYA_LIST
-				|| type_ == TYPE_SYUGYOU_LIST || type_ == TYPE_SYUGYOU_MAPGROUP_LIST;
+				|| type_ == TYPE_SYUGYOU_LIST || type_ == TYPE_SYUGYOU_MAPGROUP_LIST
+				|| type_ == TYPE_RECYCLE_SHOP_TOP || type_ == TYPE_RECYCLE_SHOP || type_ == TYPE_ITEM_RECYCLE_LIST;
 		}
 
 		// リストの要素の名前
@@ -211,8 +252,11 @@ namespace form
 			if (o is data.ZissekiData) return ((data.ZissekiData)o).GetName();
 			if (o is data.HeyaData) return ((data.HeyaData)o).name_;
 			if (o is Skill) return ((Skill)o).GetName();
+			if (o is Human) return ((Human)o).GetName();
 			if (o is Nouryoku) return ((Nouryoku)o).GetData().name_;
 			if (o is data.MapGroupData) return ((data.MapGroupData)o).name_;
+			if (o is data.Character) return ((data.Character)o).name_;
+			if (o is string) return (string)o;
 			if (o is Syugyou) {
 				Syugyou y = (Syugyou)o;
 				if (!y.enable_) return "？？？？ " + y.GetOpenCost() + "张券";
@@ -327,23 +371,50 @@ namespace form
 				}
 				DrawGetWindow(g, text);
 			}
-			else if (IsNameList()) {
+			else if (System.Array.IndexOf(NAME_LIST_TYPES, type_) != -1) {
+				// 好友のリストは今の頁 (ary3_)
+				Vector list = IsNameList() ? ary1_ : ary3_;
 				DrawFullScreenTitle(g, MENU_TITLE[System.Array.IndexOf(NAME_LIST_TYPES, type_)]);
 				int top = 40;
 				int left = (VIEW_W - 200) / 2;
 				ScrollList(28, 2, false, false);
 				g.ClipRect(0, top, VIEW_W, listViewH_, true);
 				surface.GameView.AddTouch(g, 17, left, top, 200, listViewH_, 0, TouchOption.Drag(1, 1).Flag(1));
-				for (int i = 0; i < numElements_; i++) {
+				for (int i = 0; i < list.Size(); i++) {
 					if (i < scrollValue_ - 1 || i > scrollValue_ + numMaxViewH_ + 1) continue;
 					int py = top + i * 30 + touchScroll_;
 					main.AppData.DrawListBox(g, left, py, 200, 28, select_ == i, false);
 					AddScrollListTouch(g, left, py, 200, 28, top, listViewH_, i, 5, 131072);
-					main.AppData.DrawString(g, GetListName(ary1_.ElementAt(i)), left + 6, py + 14, main.AppData.COLOR_BLACK, 1, 10);
+					string name = GetListName(list.ElementAt(i));
+					if (type_ == TYPE_ITEM_RECYCLE_LIST) name += " " + list1_[i] + "/" + ((data.StageItemData)ary1_.ElementAt(i)).GetStock();
+					main.AppData.DrawString(g, name, left + 6, py + 14, main.AppData.COLOR_BLACK, 1, 10);
 				}
 				g.PopClip();
 				if (type_ == TYPE_TAKARABAKO_LIST && numElements_ > 0) {
 					AddCommandButtonSmallCenter(g, VIEW_W / 2, top + listViewH_ + 20, "打开", 786432 | 100);
+				}
+				int by = top + listViewH_ + 20;
+				if (type_ == TYPE_RECYCLE_SHOP) {
+					// 頁 (1114112) の札
+					for (int p = 0; p < 3; p++) {
+						int px = VIEW_W / 2 - 111 + p * 75;
+						main.AppData.DrawListBox(g, px, by - 14, 72, 28, page_ == p, false);
+						surface.GameView.AddTouch(g, 33, px, by - 14, 72, 28, 1114112 | p);
+						main.AppData.DrawString(g, RECYCLE_TAB[p], px + 36, by, main.AppData.COLOR_BLACK, 34, 10);
+					}
+				}
+				else if (type_ == TYPE_ITEM_RECYCLE_LIST) {
+					// 選んだ道具の数を - (LEFT)・+ (RIGHT)、数が揃えば交換 (select2_)
+					int total = 0;
+					for (int i = 0; i < list1_.Length; i++) total += list1_[i];
+					int need = AppData.RECYCLE_KOUKAN_TERM_VALUE[value1_];
+					for (int k = 0; k < 2; k++) {
+						int px = VIEW_W / 2 - 110 + k * 190;
+						main.AppData.DrawListBox(g, px, by - 14, 30, 28, false, false);
+						surface.GameView.AddTouch(g, 4, px, by - 14, 30, 28, k == 0 ? 16 : 18);
+						main.AppData.DrawString(g, k == 0 ? "-" : "+", px + 15, by, main.AppData.COLOR_BLACK, 34, 10);
+					}
+					AddCommandButtonSmallCenter(g, VIEW_W / 2, by, LT("交换") + " " + total + "/" + need, 786432 | 1, total == need);
 				}
 			}
 		}
@@ -358,8 +429,9 @@ namespace form
 			g.PopClip();
 		}
 
-		static readonly int[] NAME_LIST_TYPES = { TYPE_SKILL_LIST, TYPE_NOURYOKU_LIST, TYPE_EDIT_ITEM, TYPE_ITEM_LIST, TYPE_TAKARABAKO_LIST, TYPE_ITEM_SHOP, TYPE_ZISSEKI, TYPE_HEYA_LIST, TYPE_SYUGYOU_LIST, TYPE_SYUGYOU_MAPGROUP_LIST };
-		static readonly string[] MENU_TITLE = { "技能", "能力", "道具", "道具", "宝箱", "道具商店", "实绩", "房间", "修行", "修行地区" };
+		static readonly int[] NAME_LIST_TYPES = { TYPE_SKILL_LIST, TYPE_NOURYOKU_LIST, TYPE_EDIT_ITEM, TYPE_ITEM_LIST, TYPE_TAKARABAKO_LIST, TYPE_ITEM_SHOP, TYPE_ZISSEKI, TYPE_HEYA_LIST, TYPE_SYUGYOU_LIST, TYPE_SYUGYOU_MAPGROUP_LIST, TYPE_RECYCLE_SHOP_TOP, TYPE_RECYCLE_SHOP, TYPE_ITEM_RECYCLE_LIST, TYPE_FRIEND_SENTAKU_LIST, TYPE_FRIEND_LIST, TYPE_FRIEND_OWAKARE_LIST };
+		static readonly string[] MENU_TITLE = { "技能", "能力", "道具", "道具", "宝箱", "道具商店", "实绩", "房间", "修行", "修行地区", "回收商店", "回收商店", "交换的道具", "好友", "好友一览", "告别" };
+		static readonly string[] RECYCLE_TAB = { "换斗士", "换道具", "用斗士换" };
 
 		// 何かを得た時の窓
 		private void DrawGetWindow(Graphics g, string text)

@@ -90,6 +90,28 @@ namespace Game.Tests
 			Assert.Contains("钱不够。", o);
 		}
 
+		// 商店 > 回收商店 ×3 > 换斗士: the new game's three 回复药 are traded for a fighter (阿勇) and are gone.
+		[Fact]
+		public void RecycleShopTradesItemsForAFighter()
+		{
+			string o = Play(HostRun.NewSave(), null, 2, "frames 730", Keys(320, "DOWN", "DOWN", "DOWN", "DOWN", "SELECT", "SELECT", "SELECT", "RIGHT", "RIGHT", "RIGHT"),
+				"touch 600:140,255", "key 630:SELECT", "key 680:SELECT", "key 720:SELECT");
+			Assert.Contains("回复药 3/3\n-\n+\n交换 3/3", o);
+			Assert.Contains("新斗士GET!!", o);
+			Assert.Contains("交换的道具\n-\n+\n交换 0/3", o);
+		}
+
+		// 回收商店 refusals: ×5 with three 回复药 can't be traded; 用斗士换 asks for five fighters of ★3.5 and up.
+		[Fact]
+		public void RecycleShopRefusesWhenShort()
+		{
+			string o = Play(HostRun.NewSave(), null, 2, "frames 670", Keys(320, "DOWN", "DOWN", "DOWN", "DOWN", "SELECT"), "touch 450:120,104",
+				Keys(460, "SELECT", "RIGHT", "RIGHT", "RIGHT", "RIGHT"), "touch 580:140,255", "key 600:SOFT2", "touch 630:195,250", "key 650:SELECT");
+			Assert.Contains("回复药 3/3\n-\n+\n交换 3/5", o);
+			Assert.DoesNotContain("要交换吗？", o);
+			Assert.Contains("请再选择★3.5以上 5个人", o);
+		}
+
 		// 其他 > 设定: picture quality (the game save), BGM and SE volume (the system save) are there on the next start.
 		[Fact]
 		public void SettingsAreKeptInTheSaves()

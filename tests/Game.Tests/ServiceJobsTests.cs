@@ -68,6 +68,25 @@ namespace Game.Tests
 			Assert.Empty(File.ReadAllText(Server(a, "rel.txt")).Trim());
 		}
 
+		// 好友一览: 小明, a friend of 小红 on the server, takes her as a helper (56), wins and registers her (59, SELECT); the list
+		// (57, 斗士 item 5) shows her, her info (60) says farewell, and the list is empty then and at the next start.
+		[Fact]
+		public void FriendListShowsTheRegisteredHelperAndFarewellRemovesThem()
+		{
+			string save = HostRun.NewSave();
+			New(save, "小明", "frames 170");
+			File.AppendAllText(Server(save, "users.txt"), "u2\t222222222\t小红\t0\trank=1&chara=0&level=1&skill=2&nouryoku=1%260\t0\n");
+			File.WriteAllText(Server(save, "rel.txt"), FriendId(save, "小明") + "\t222222222\t3\n");
+			// 出击 → 商店街 → 商店街入口 → 出动 → 小红 → 出动; SELECT and a tap on the field take the battle, the result and 59
+			IEnumerable<string> fight = Enumerable.Range(30, 270).Select(i => (i % 2 == 0 ? "key " : "touch ") + i * 10 + (i % 2 == 0 ? ":SELECT" : ":10,100"));
+			Again(save, new[] { "frames 3000", "touch 220:120,96", "key 240:SELECT", "touch 260:80,250", "touch 280:120,74", "touch 295:80,250" }.Concat(fight).ToArray());
+			string o = Again(save, "frames 360", "touch 220:120,125", "touch 240:120,217", "touch 260:120,74", "touch 280:80,250", "touch 300:100,193", "key 320:SOFT2", "key 340:SOFT2");
+			Assert.Contains("排名\n好友一览\n小红", o);
+			Assert.Contains("要告别吗？", o);
+			Assert.Contains("排名\n好友一览\n关闭", o);
+			Assert.Contains("排名\n好友一览\n关闭", Again(save, "frames 260", "touch 220:120,125", "touch 240:120,217"));
+		}
+
 		// 点券商店: the packs and the subscription are listed; a purchase ends unpaid at the billing stand-in, no tickets.
 		[Fact]
 		public void ShopPurchaseEndsUnpaidWithoutTickets()
