@@ -164,6 +164,22 @@ namespace form
 				ary2_ = new Vector();
 				ary2_.AddElement(ary1_);
 			}
+			else if (type_ == TYPE_RESIDENT_POWERUP) {
+				// 合成: 素材 (ary1_) ごとに経験値 value1_ を分けて届け (list2_ のフレームに list3_)、value2_ から斗士に入れる
+				int n = ary1_.Size();
+				qlist2_ = new int[n][];
+				flist1_ = new float[n];
+				list2_ = new int[n];
+				list3_ = new int[n];
+				for (int i = 0; i < n; i++) {
+					qlist2_[i] = new int[2];
+					list2_[i] = 10 + i * 10;
+					list3_[i] = value1_ / n + (i == n - 1 ? value1_ % n : 0);
+				}
+				qlist3_ = new int[][] { new int[2] };
+				value2_ = 20 + n * 10;
+				value1_ = 0;
+			}
 			else if (type_ == TYPE_ZISSEKI) {
 				ary1_ = new Vector();
 				for (int i = 0; i < apdat_.zissekiData_.Length; i++) {
