@@ -31,6 +31,13 @@ namespace host
 			System.IO.Directory.CreateDirectory(saveFolder);
 		}
 
+		// Makes the game's dice the same on every run (a test replays a game): each of AppData's random generators is seeded.
+		public static void Seed(int seed)
+		{
+			foreach (System.Reflection.FieldInfo f in typeof(main.AppData).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
+				if (f.FieldType == typeof(System.Random)) f.SetValue(null, new System.Random(seed++));
+		}
+
 		// Holds the key down from the frame for the given number of frames.
 		public void Key(int frame, int code, int frames = 1)
 		{

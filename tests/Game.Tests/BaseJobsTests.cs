@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using game;
 using main;
 using Xunit;
@@ -32,9 +34,23 @@ namespace Game.Tests
 		// lines, whose frames count from the first key on the hub.
 		static string Play(bool tickets, int menu, params string[] lines)
 		{
+			return Play(false, tickets, menu, lines);
+		}
+
+		// The same after the first stage (商店街入口, no helper) fought with SELECTs and taps: it gives money, two new
+		// fighters (before the leader 阿勇 in the lists, newest first) and two boxes; the hub is back by 2150 with 出击 selected.
+		static string Play(bool stage, bool tickets, int menu, params string[] lines)
+		{
 			string save = HostRun.NewSave();
 			List<string> s = new List<string>(NEW_GAME);
 			int f = HUB;
+			if (stage)
+			{
+				s.AddRange(new[] { "key 253:SELECT", "touch 273:120,100", "touch 293:80,250", "key 313:SOFT2", "touch 333:80,250", "key 2110:SOFT2", "key 2120:SOFT2", "key 2130:SOFT2" });
+				for (int k = 413; k < 2100; k += 10) s.Add("key " + k + ":SELECT");
+				for (int k = 418; k < 2100; k += 15) s.Add("touch " + k + ":10,100");
+				f = 2150;
+			}
 			if (tickets)
 			{
 				File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(save), "server")).FullName, "gifts.txt"), "GIFT1\tticket_2000\n");
@@ -67,6 +83,20 @@ namespace Game.Tests
 			Assert.Contains("斗士徽章不够", o);
 		}
 
+		// 成就 after a stage: 通关关卡 gives its research points (badges), the period's 击败敌人 its script (300 more); then
+		// 学校: the closed 空地 becomes a 教室 (100 badges) that levels up (69, 200): the fighters' box grows with its level.
+		[Fact]
+		public void StageAchievementsPayBadgesThatBuildAndLevelUpAClassroom()
+		{
+			string o = Play(true, false, 7, "frames 520", "touch 57:60,160", "touch 77:60,130", "key 100:SELECT", "key 110:SELECT", "key 140:SOFT2",
+				"key 190:UP", "key 193:UP", "key 196:UP", "key 210:SELECT", "touch 267:110,110", "touch 287:70,145", "touch 307:60,160",
+				"touch 327:90,130", "touch 367:70,145", "touch 387:100,135", "key 450:SELECT", "touch 470:180,135");
+			Assert.Contains("得到了10研究点数", o);
+			Assert.Contains("斗士BOX\n21人", o);
+			Assert.Contains("教室\nLv2/5 200徽章", o);
+			Assert.Contains("斗士BOX\n22人", o);
+		}
+
 		// 修行: a closed slot opens for its tickets.
 		[Fact]
 		public void TrainingSlotOpensForTickets()
@@ -87,6 +117,20 @@ namespace Game.Tests
 			Assert.Contains("出击的斗士\n无法选择。", o);
 		}
 
+		// 修行 after a stage: a new fighter (off the team) trains at 商店街 for 100; when the hour has passed (the device's
+		// clock moved on) the result shows and the slot is free again.
+		[Fact]
+		public void TrainingGivesItsResultWhenTheTimeHasPassed()
+		{
+			string o = Play(true, false, 6, "frames 340", "touch 57:60,70", "touch 77:130,90", "touch 97:60,70", "touch 117:130,120", "touch 137:90,75",
+				"touch 157:170,210", "touch 177:130,150", "clock 200:4000", "key 240:SELECT", "key 280:SELECT", "key 300:SELECT", "key 320:SELECT");
+			Assert.Contains("商店街\n斗士 1/3\n开始 100", o);
+			Assert.Contains("商店街 1人", o);
+			Assert.Contains("空\n？？？？", o.Substring(o.IndexOf("修行结束")));
+			long[] money = Regex.Matches(o, "金钱 ([0-9,]+)").Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).Distinct().ToArray();
+			Assert.Equal(money[money.Length - 2] - 100, money[money.Length - 1]);
+		}
+
 		// 宝箱: the video box goes to the ad stand-in.
 		[Fact]
 		public void VideoBoxShowsTheAd()
@@ -94,6 +138,16 @@ namespace Game.Tests
 			string o = Play(false, 5, "frames 97", "touch 57:130,255");
 			Assert.Contains("动画宝箱", o);
 			Assert.Contains("InterstitialAd.Show YOUR_AD_UNIT_ID", o);
+		}
+
+		// 宝箱 after a stage, with tickets: its first box opens for its price, a new fighter (500) or an item (300).
+		[Fact]
+		public void StageBoxOpensForItsTickets()
+		{
+			string o = Play(true, true, 5, "frames 120", "touch 57:60,70", "touch 77:140,260");
+			Assert.Contains("点券 2000", o);
+			Assert.Contains(o.Contains("新斗士GET!!") ? "点券 1500" : "点券 1700", o);
+			Assert.Matches("新斗士GET!!|得到了「.+」×1", o);
 		}
 
 		// 成就: after three login days (the device's clock set forward) the login achievement gives its tickets.
@@ -134,6 +188,29 @@ namespace Game.Tests
 			string o = Play(false, 1, "frames 137", "key 62:SELECT", "key 87:SELECT", "touch 117:130,150");
 			Assert.Contains("强化斗士\n阿勇", o);
 			Assert.Contains("请选择斗士。", o);
+		}
+
+		// 斗士 > 使用道具: the new game's 体力之书 teaches 阿勇 its ability.
+		[Fact]
+		public void AbilityBookTeachesTheLeader()
+		{
+			Assert.Contains("阿勇学会了「体力之书」", Play(false, 1, "frames 160", "key 47:DOWN", "key 50:DOWN", "key 62:SELECT", "touch 97:60,70", "touch 137:39,75"));
+		}
+
+		// 斗士 after a stage: 出售 sells the older new fighter for money; 强化斗士 fuses the other into 阿勇 for money.
+		[Fact]
+		public void StageFightersAreSoldAndFusedIntoTheLeader()
+		{
+			List<string> s = new List<string> { "frames 700", "key 47:DOWN", "key 50:DOWN", "key 53:DOWN", "key 62:SELECT", "touch 97:93,75", "touch 117:175,210",
+				"touch 137:90,175", "key 200:SOFT2", "key 230:UP", "key 233:UP", "key 236:UP", "key 250:SELECT", "touch 290:93,75", "touch 317:65,123",
+				"touch 347:39,75", "touch 367:170,210", "touch 397:140,153" };
+			for (int f = 450; f < 700; f += 20) s.Add("key " + f + ":SELECT");
+			string o = Play(true, false, 1, s.ToArray());
+			Assert.Contains("确定要出售选中的\n所有斗士吗？", o);
+			Assert.Contains("强化斗士\n阿勇\n不良少年\n+\n合成", o);
+			Assert.Contains("请选择斗士。", o);
+			long[] money = Regex.Matches(o, "金钱 ([0-9,]+)").Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).Distinct().ToArray();
+			Assert.True(money[money.Length - 2] > money[money.Length - 3] && money[money.Length - 1] < money[money.Length - 2]);
 		}
 	}
 

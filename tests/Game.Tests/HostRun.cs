@@ -4,7 +4,8 @@ using System.IO;
 
 namespace Game.Tests
 {
-	// Starts the game the README's way: the host in its own process (the game's state is static), on a save folder.
+	// Starts the game the README's way: the host in its own process (the game's state is static), on a save folder, with
+	// the game's dice seeded so that a run repeats.
 	public static class HostRun
 	{
 		static readonly string BIN = AppContext.BaseDirectory;
@@ -22,7 +23,7 @@ namespace Game.Tests
 			string file = save + "-" + Guid.NewGuid().ToString("N") + ".txt";
 			File.WriteAllLines(file, script);
 			ProcessStartInfo psi = new ProcessStartInfo("dotnet");
-			foreach (string a in new[] { Path.Combine(BIN, "Host.dll"), "--save", save, "--res", Path.Combine(BIN, "res"), "--script", file })
+			foreach (string a in new[] { Path.Combine(BIN, "Host.dll"), "--save", save, "--res", Path.Combine(BIN, "res"), "--script", file, "--seed", "1" })
 				psi.ArgumentList.Add(a);
 			psi.RedirectStandardOutput = true;
 			psi.RedirectStandardError = true;

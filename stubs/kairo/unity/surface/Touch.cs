@@ -49,7 +49,7 @@ namespace kairo.unity.surface
 		public const int BACK_ANIMATION = 1 << 1;
 		public const int COVER = 1 << 2;
 		public const int VIBRATE = 1 << 3;
-		public const int NO_TOUCH = 1 << 4;
+		public const int NO_TOUCH = 1 << 11;
 		public const int SYNCHRONIZE = 1 << 5;
 		public const int WITHOUT_KEYCLICK = 1 << 6;
 		public const int QUEUE_ANIMATION = 1 << 7;
