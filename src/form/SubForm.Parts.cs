@@ -180,6 +180,16 @@ namespace form
 				value2_ = 20 + n * 10;
 				value1_ = 0;
 			}
+			else if (type_ == TYPE_NOURYOKU_SYUUTOKU_LIST) {
+				// 先生 (human_) の能力から習う能力 (ary3_) を選ぶ。習う斗士 (human2_) の能力 (ary2_) は選べない
+				ary1_ = new Vector();
+				ary2_ = new Vector();
+				ary3_ = new Vector();
+				ary4_ = new Vector();
+				ary5_ = new Vector();
+				for (int i = 0; i < human_.nouryoku_.Size(); i++) if (human_.nouryoku_.ElementAt(i).enable_) ary1_.AddElement(human_.nouryoku_.ElementAt(i).GetData());
+				for (int i = 0; i < human2_.nouryoku_.Size(); i++) if (human2_.nouryoku_.ElementAt(i).enable_) ary2_.AddElement(human2_.nouryoku_.ElementAt(i).GetData());
+			}
 			else if (type_ == TYPE_ZISSEKI) {
 				ary1_ = new Vector();
 				for (int i = 0; i < apdat_.zissekiData_.Length; i++) {
@@ -258,7 +268,7 @@ namespace form
 			return type_ == TYPE_SKILL_LIST || type_ == TYPE_NOURYOKU_LIST || type_ == TYPE_EDIT_ITEM || type_ == TYPE_ITEM_LIST
 				|| type_ == TYPE_TAKARABAKO_LIST || type_ == TYPE_ITEM_SHOP || type_ == TYPE_ZISSEKI || type_ == TYPE_HEYA_LIST
 				|| type_ == TYPE_SYUGYOU_LIST || type_ == TYPE_SYUGYOU_MAPGROUP_LIST
-				|| type_ == TYPE_RECYCLE_SHOP_TOP || type_ == TYPE_RECYCLE_SHOP || type_ == TYPE_ITEM_RECYCLE_LIST;
+				|| type_ == TYPE_RECYCLE_SHOP_TOP || type_ == TYPE_RECYCLE_SHOP || type_ == TYPE_ITEM_RECYCLE_LIST || type_ == TYPE_NOURYOKU_SYUUTOKU_LIST;
 		}
 
 		// リストの要素の名前
@@ -267,6 +277,7 @@ namespace form
 			if (o is data.StageItemData) return ((data.StageItemData)o).name_;
 			if (o is data.ZissekiData) return ((data.ZissekiData)o).GetName();
 			if (o is data.HeyaData) return ((data.HeyaData)o).name_;
+			if (o is data.NouryokuData) return ((data.NouryokuData)o).name_;
 			if (o is Skill) return ((Skill)o).GetName();
 			if (o is Human) return ((Human)o).GetName();
 			if (o is Nouryoku) return ((Nouryoku)o).GetData().name_;
@@ -406,6 +417,9 @@ namespace form
 					main.AppData.DrawString(g, name, left + 6, py + 14, main.AppData.COLOR_BLACK, 1, 10);
 				}
 				g.PopClip();
+				if (type_ == TYPE_NOURYOKU_SYUUTOKU_LIST) {
+					AddCommandButtonSmallCenter(g, VIEW_W / 2, top + listViewH_ + 20, LT("决定") + " " + ary3_.Size(), 786432 | 1);
+				}
 				if (type_ == TYPE_TAKARABAKO_LIST && numElements_ > 0) {
 					AddCommandButtonSmallCenter(g, VIEW_W / 2, top + listViewH_ + 20, "打开", 786432 | 100);
 				}
@@ -445,8 +459,8 @@ namespace form
 			g.PopClip();
 		}
 
-		static readonly int[] NAME_LIST_TYPES = { TYPE_SKILL_LIST, TYPE_NOURYOKU_LIST, TYPE_EDIT_ITEM, TYPE_ITEM_LIST, TYPE_TAKARABAKO_LIST, TYPE_ITEM_SHOP, TYPE_ZISSEKI, TYPE_HEYA_LIST, TYPE_SYUGYOU_LIST, TYPE_SYUGYOU_MAPGROUP_LIST, TYPE_RECYCLE_SHOP_TOP, TYPE_RECYCLE_SHOP, TYPE_ITEM_RECYCLE_LIST, TYPE_FRIEND_SENTAKU_LIST, TYPE_FRIEND_LIST, TYPE_FRIEND_OWAKARE_LIST };
-		static readonly string[] MENU_TITLE = { "技能", "能力", "道具", "道具", "宝箱", "道具商店", "实绩", "房间", "修行", "修行地区", "回收商店", "回收商店", "交换的道具", "好友", "好友一览", "告别" };
+		static readonly int[] NAME_LIST_TYPES = { TYPE_SKILL_LIST, TYPE_NOURYOKU_LIST, TYPE_EDIT_ITEM, TYPE_ITEM_LIST, TYPE_TAKARABAKO_LIST, TYPE_ITEM_SHOP, TYPE_ZISSEKI, TYPE_HEYA_LIST, TYPE_SYUGYOU_LIST, TYPE_SYUGYOU_MAPGROUP_LIST, TYPE_RECYCLE_SHOP_TOP, TYPE_RECYCLE_SHOP, TYPE_ITEM_RECYCLE_LIST, TYPE_FRIEND_SENTAKU_LIST, TYPE_FRIEND_LIST, TYPE_FRIEND_OWAKARE_LIST, TYPE_NOURYOKU_SYUUTOKU_LIST };
+		static readonly string[] MENU_TITLE = { "技能", "能力", "道具", "道具", "宝箱", "道具商店", "实绩", "房间", "修行", "修行地区", "回收商店", "回收商店", "交换的道具", "好友", "好友一览", "告别", "学习的能力" };
 		static readonly string[] RECYCLE_TAB = { "换斗士", "换道具", "用斗士换" };
 
 		// 何かを得た時の窓

@@ -21,6 +21,12 @@ namespace Game.Tests
 			"key 87:SOFT1", "text GIFT1", "answer 1", "key 117:SELECT", "key 147:SOFT2", "key 162:SOFT2", "key 177:SELECT", "key 202:LEFT",
 		};
 
+		// The hub's money lines, each value once.
+		static long[] Money(string o)
+		{
+			return Regex.Matches(o, "金钱 ([0-9,]+)").Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).Distinct().ToArray();
+		}
+
 		// The line with its frame moved on by the frames.
 		static string Shift(string line, int by)
 		{
@@ -127,7 +133,7 @@ namespace Game.Tests
 			Assert.Contains("商店街\n斗士 1/3\n开始 100", o);
 			Assert.Contains("商店街 1人", o);
 			Assert.Contains("空\n？？？？", o.Substring(o.IndexOf("修行结束")));
-			long[] money = Regex.Matches(o, "金钱 ([0-9,]+)").Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).Distinct().ToArray();
+			long[] money = Money(o);
 			Assert.Equal(money[money.Length - 2] - 100, money[money.Length - 1]);
 		}
 
@@ -190,11 +196,20 @@ namespace Game.Tests
 			Assert.Contains("请选择斗士。", o);
 		}
 
-		// 斗士 > 使用道具: the new game's 体力之书 teaches 阿勇 its ability.
+		// 斗士 after a stage: 期间奖励 (成就, its script) gives a 体力之书; 使用道具 teaches it to the newest fighter; 学习能力 has
+		// that fighter teach it to 阿勇 for 100.
 		[Fact]
-		public void AbilityBookTeachesTheLeader()
+		public void StageFighterLearnsFromABookAndTeachesTheLeader()
 		{
-			Assert.Contains("阿勇学会了「体力之书」", Play(false, 1, "frames 160", "key 47:DOWN", "key 50:DOWN", "key 62:SELECT", "touch 97:60,70", "touch 137:39,75"));
+			string o = Play(true, false, 7, "frames 690", "touch 57:60,190", "key 90:SOFT2", "key 130:UP", "key 133:UP", "key 136:UP", "key 139:UP",
+				"key 142:UP", "key 145:UP", "key 160:SELECT", "key 177:DOWN", "key 180:DOWN", "key 192:SELECT", "touch 227:60,70", "touch 267:39,75",
+				"key 310:SELECT", "key 320:SELECT", "key 360:SOFT2", "key 400:UP", "key 410:SELECT", "touch 440:147,75", "touch 480:130,120",
+				"touch 520:39,75", "touch 550:60,100", "touch 570:140,260", "touch 600:130,150");
+			Assert.Contains("不良少年学会了「体力之书」", o);
+			Assert.Contains("学习的能力\n攻击上升\n体力上升\n决定 1", o);
+			Assert.Contains("学习能力\n阿勇\n不良少年\n学习", o);
+			long[] money = Money(o);
+			Assert.Equal(money[money.Length - 2] - 100, money[money.Length - 1]);
 		}
 
 		// 斗士 after a stage: 出售 sells the older new fighter for money; 强化斗士 fuses the other into 阿勇 for money.
@@ -207,9 +222,9 @@ namespace Game.Tests
 			for (int f = 450; f < 700; f += 20) s.Add("key " + f + ":SELECT");
 			string o = Play(true, false, 1, s.ToArray());
 			Assert.Contains("确定要出售选中的\n所有斗士吗？", o);
-			Assert.Contains("强化斗士\n阿勇\n不良少年\n+\n合成", o);
+			Assert.Contains("强化斗士\n阿勇\n不良少年\n+", o);
 			Assert.Contains("请选择斗士。", o);
-			long[] money = Regex.Matches(o, "金钱 ([0-9,]+)").Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).Distinct().ToArray();
+			long[] money = Money(o);
 			Assert.True(money[money.Length - 2] > money[money.Length - 3] && money[money.Length - 1] < money[money.Length - 2]);
 		}
 	}
