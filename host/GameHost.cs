@@ -31,6 +31,12 @@ namespace host
 			System.IO.Directory.CreateDirectory(saveFolder);
 		}
 
+		// Sets the device's clock to noon of the day (a test replays a game on the day it was made: the game's bonuses go by weekday).
+		public static void SetDate(System.DateTime day)
+		{
+			java.lang.JSystem.ClockOffset = new System.DateTimeOffset(day.Date.AddHours(12)).ToUnixTimeMilliseconds() - System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		}
+
 		// Makes the game's dice the same on every run (a test replays a game): each of AppData's random generators is seeded.
 		public static void Seed(int seed)
 		{
@@ -113,7 +119,6 @@ namespace host
 			return true;
 		}
 
-		public bool Terminated { get { return app_ != null && app_.IsTerminated(); } }
 
 		// The strings the last frame drew, in drawing order.
 		public IList<string> Strings { get { return Graphics.GetDrawnStrings(); } }

@@ -1,7 +1,7 @@
 // The start command: runs the game in the console, prints each screen's strings when they change.
 // Options (also one a line, without "--", in a --script file): --save DIR, --res DIR, --frames N, --key FRAME:KEY[xN],
 // --touch FRAME:X,Y[xN], --answer N, --text STR, --clock FRAME:SECONDS (set the device's clock forward), --seed N (the same
-// dice on every run), --areas (print the touch areas too).
+// dice on every run), --date YYYY-MM-DD (the device's day), --areas (print the touch areas too).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +39,7 @@ namespace host
 				if (o[0] == "save") save = o[1];
 				else if (o[0] == "res") res = o[1];
 				else if (o[0] == "seed") GameHost.Seed(int.Parse(o[1]));
+				else if (o[0] == "date") GameHost.SetDate(DateTime.Parse(o[1], System.Globalization.CultureInfo.InvariantCulture));
 				else if (o[0] == "frames") frames = int.Parse(o[1]);
 				else if (o[0] == "areas") areas = true;
 			}

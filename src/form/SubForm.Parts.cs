@@ -501,7 +501,7 @@ namespace form
 		/// </summary>
 		public bool CheckUsable()
 		{
-			return FormManager.GetInstance().GetFormIndex(this) != -1;
+			return IsAlive();
 		}
 
 		// リストのドラッグ

@@ -146,14 +146,14 @@ namespace Game.Tests
 			Assert.Contains("InterstitialAd.Show YOUR_AD_UNIT_ID", o);
 		}
 
-		// 宝箱 after a stage, with tickets: its first box opens for its price, a new fighter (500) or an item (300).
+		// 宝箱 after a stage, with tickets: its first box, a fighter box, opens for its price (500 on a Thursday).
 		[Fact]
 		public void StageBoxOpensForItsTickets()
 		{
 			string o = Play(true, true, 5, "frames 120", "touch 57:60,70", "touch 77:140,260");
 			Assert.Contains("点券 2000", o);
-			Assert.Contains(o.Contains("新斗士GET!!") ? "点券 1500" : "点券 1700", o);
-			Assert.Matches("新斗士GET!!|得到了「.+」×1", o);
+			Assert.Contains("新斗士GET!!", o);
+			Assert.Contains("点券 1500", o);
 		}
 
 		// 成就: after three login days (the device's clock set forward) the login achievement gives its tickets.
@@ -238,18 +238,19 @@ namespace Game.Tests
 		{
 			AppData a = AppData.GetInstance();
 			Takarabako chara = new Takarabako(a.characters_[0]), item = new Takarabako(a.stageItemData_[0]);
+			long day = java.lang.JSystem.ClockOffset;
 			try
 			{
 				for (int d = 0; d < 7; d++)
 				{
-					java.lang.JSystem.ClockOffset = d * 86400000L;
+					java.lang.JSystem.ClockOffset = day + d * 86400000L;
 					int less = a.GetDayOfWeek() == 1 ? 50 : 0;
 					Assert.Equal(new[] { 500 - less, 300 - less }, new[] { chara.GetTicket(), item.GetTicket() });
 				}
 			}
 			finally
 			{
-				java.lang.JSystem.ClockOffset = 0;
+				java.lang.JSystem.ClockOffset = day;
 			}
 		}
 	}

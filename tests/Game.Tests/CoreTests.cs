@@ -15,6 +15,7 @@ namespace Game.Tests
 	{
 		public GameBoot()
 		{
+			host.GameHost.SetDate(DateTime.Parse(HostRun.DAY));
 			new host.GameHost(HostRun.NewSave(), Path.Combine(AppContext.BaseDirectory, "res")).Run(60);
 		}
 	}

@@ -8,9 +8,7 @@ namespace form {
 	/// <summary>ゲームのメイン画面（拠点）：各メニューと出撃の入り口</summary>
 	public class GameForm : MyFormBase {
 		private const int TOUCH_MENU_SELECT = 0x30000;
-		private const int KEY_ENTER = 1048576;
 
-		private const int MENU_SYUTUGEKI = 0;
 		private const int MENU_RANK = 8;
 		private const int MENU_GAKKOU = 4;
 		/// <summary>メニュー項目ごとに開く SubForm の種類（-1 は SubForm 以外）</summary>
@@ -23,7 +21,6 @@ namespace form {
 		private const int LOGIN_BONUS_MEDAL = 50;
 
 		private int selMenu_;
-		private Image.Format offscreenImageFormat_;
 
 		public GameForm() : base(FormId.GAME) {
 		}
@@ -39,8 +36,8 @@ namespace form {
 				return Push(dialog_);
 			}
 			// 中断した戦闘（save_.bins[12]）があれば再開する
-			if (apdat_.save_.bins[12] != null && apdat_.save_.bins[12].Length > 0) {
-				return Push(apdat_.mapData_[(int)apdat_.save_.ints[19]].GetMapGroupData().type_ == data.MapGroupData.TYPE_SPECIAL ? (MyFormBase)apdat_.frmDantaisen_ : apdat_.frmStage_);
+			if (apdat_.save_.bins[AppData.SAVEB_BATTLE] != null && apdat_.save_.bins[AppData.SAVEB_BATTLE].Length > 0) {
+				return Push(BattleForm((int)apdat_.save_.ints[19]));
 			}
 			CheckLoginBonus();
 			return true;
@@ -61,10 +58,7 @@ namespace form {
 				// マップを選んで出撃：マップグループの種類で戦闘画面を選ぶ
 				if (sub.type_ == SubForm.TYPE_MAPGROUP_LIST && sub.result_ != -1) {
 					apdat_.save_.ints[19] = sub.result_;
-					if (apdat_.mapData_[sub.result_].GetMapGroupData().type_ == data.MapGroupData.TYPE_SPECIAL) {
-						return Push(apdat_.frmDantaisen_);
-					}
-					return Push(apdat_.frmStage_);
+					return Push(BattleForm(sub.result_));
 				}
 				// 名前と最初の斗士が決まった新しいゲームを保存する（SubForm 55 は閉じても自動保存しない）
 				if (sub.type_ == SubForm.TYPE_NEW_GAME) {
@@ -81,7 +75,7 @@ namespace form {
 			if (canvas_.CheckKeyRepeat(KEY_DOWN)) {
 				selMenu_ = (selMenu_ + 1) % MENU_NAMES.Length;
 			}
-			if (canvas_.CheckKeyPulse(KEY_ENTER)) {
+			if (canvas_.CheckKeyPulse(KEY_DECIDE)) {
 				if (selMenu_ == MENU_GAKKOU) {
 					return Push(new GakkouForm());
 				}
@@ -94,7 +88,15 @@ namespace form {
 			return true;
 		}
 
-		/// <summary>月額課金中なら一日一回ログインボーナスを渡す</summary>
+		/// <summary>マップのグループが特殊なら団体戦、そうでなければステージの戦闘</summary>
+		private MyFormBase BattleForm(int map) {
+			if (apdat_.mapData_[map].GetMapGroupData().type_ == data.MapGroupData.TYPE_SPECIAL) {
+				return apdat_.frmDantaisen_;
+			}
+			return apdat_.frmStage_;
+		}
+
+				/// <summary>月額課金中なら一日一回ログインボーナスを渡す</summary>
 		private bool CheckLoginBonus() {
 			if (!apdat_.IsSubscriptionBonus() || (long)apdat_.save_.lngs[3] == (long)apdat_.save_.lngs[2]) {
 				return false;
@@ -134,17 +136,16 @@ namespace form {
 		public override void SetTouchValue(int type, int value) {
 			if ((type & unchecked((int)0xFFFF0000)) == TOUCH_MENU_SELECT) {
 				selMenu_ = value;
-				canvas_.KeyClick(KEY_ENTER);
+				canvas_.KeyClick(KEY_DECIDE);
 				return;
 			}
 			base.SetTouchValue(type, value);
 		}
 
+		/// <summary>拠点はオフスクリーンを持たないので、画質の形式も描き直すものもない</summary>
 		public void SetRenderTextureFormat(Image.Format format) {
-			offscreenImageFormat_ = format;
 		}
 
-		/// <summary>拠点はオフスクリーンを持たないので描き直すものはない</summary>
 		public void ResetOffscreen() {
 		}
 	}

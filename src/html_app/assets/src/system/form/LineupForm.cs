@@ -15,7 +15,6 @@ namespace system.form {
 		public const int FORMID_LINEUP = 903;
 
 		public int type_;
-		private bool finished_;
 
 		public LineupForm(int type) : base(FORMID_LINEUP) {
 			type_ = type;
@@ -48,14 +47,9 @@ namespace system.form {
 			g.DrawString(BririlinText.LT("来看看我们的其他游戏吧！"), 120, r[WNDRET_BOX_TOP] + 16, 2);
 		}
 
-		public override bool Finish() {
-			finished_ = true;
-			return base.Finish();
-		}
-
 		// 表示中か
 		public bool CheckUsable() {
-			return !finished_;
+			return IsAlive();
 		}
 	}
 }
