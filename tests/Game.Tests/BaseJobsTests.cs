@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using game;
 using main;
 using Xunit;
@@ -11,8 +9,7 @@ namespace Game.Tests
 	// The base work from the hub (form.GameForm), through the host: school, training, treasure boxes, achievements, fighters.
 	public class BaseJobsTests
 	{
-		// A new game up to the hub (terms, title, name); the hub is up by frame HUB with 出击 selected.
-		static readonly string[] NEW_GAME = { "touch 40:100,180", "key 140:SELECT", "key 160:SELECT", "touch 190:130,170", "text 小明", "touch 210:130,200", "answer 1" };
+		// The new game's hub is waiting at frame HUB with 出击 selected.
 		const int HUB = 223;
 		// Then 2000 tickets from a shop code in the ticket shop (商店 > 点券商店 > 购物代码), from HUB; the hub is back by
 		// HUB + 230 with 商店 selected.
@@ -24,16 +21,7 @@ namespace Game.Tests
 		// The hub's money lines, each value once.
 		static long[] Money(string o)
 		{
-			return Regex.Matches(o, "金钱 ([0-9,]+)").Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).Distinct().ToArray();
-		}
-
-		// The line with its frame moved on by the frames.
-		static string Shift(string line, int by)
-		{
-			string[] p = line.Split(' ');
-			if (p[0] == "frames") return "frames " + (int.Parse(p[1]) + by);
-			int c = p[1].IndexOf(':');
-			return c < 0 ? line : p[0] + " " + (int.Parse(p[1].Substring(0, c)) + by) + p[1].Substring(c);
+			return HostRun.Money(o).Distinct().ToArray();
 		}
 
 		// Opens hub menu item `menu` (0 出击 ... 8 排名), with 2000 tickets first if asked; the menu opens at frame 31 of the
@@ -48,25 +36,24 @@ namespace Game.Tests
 		static string Play(bool stage, bool tickets, int menu, params string[] lines)
 		{
 			string save = HostRun.NewSave();
-			List<string> s = new List<string>(NEW_GAME);
+			List<string> s = new List<string>(HostRun.NewGame("小明"));
 			int f = HUB;
 			if (stage)
 			{
-				s.AddRange(new[] { "key 253:SELECT", "touch 273:120,100", "touch 293:80,250", "key 313:SOFT2", "touch 333:80,250", "key 2110:SOFT2", "key 2120:SOFT2", "key 2130:SOFT2" });
-				for (int k = 413; k < 2100; k += 10) s.Add("key " + k + ":SELECT");
-				for (int k = 418; k < 2100; k += 15) s.Add("touch " + k + ":10,100");
+				s.Add("key 253:SELECT");
+				s.AddRange(HostRun.STAGE.Select(l => HostRun.Shift(l, 83)).Concat(new[] { "key 2110:SOFT2", "key 2120:SOFT2", "key 2130:SOFT2" }).Concat(HostRun.Fight(413, 2100)));
 				f = 2150;
 			}
 			if (tickets)
 			{
-				File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(save), "server")).FullName, "gifts.txt"), "GIFT1\tticket_2000\n");
-				foreach (string l in GIFT) s.Add(Shift(l, f));
+				HostRun.Gift(save, "ticket_2000");
+				foreach (string l in GIFT) s.Add(HostRun.Shift(l, f));
 				f += 230;
 				menu -= 2;
 			}
 			for (int i = 0; i < menu; i++) s.Add("key " + (f + i * 3) + ":DOWN");
 			s.Add("key " + (f + 30) + ":SELECT");
-			foreach (string l in lines) s.Add(Shift(l, f));
+			foreach (string l in lines) s.Add(HostRun.Shift(l, f));
 			return HostRun.Run(save, s.ToArray());
 		}
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -9,8 +7,6 @@ namespace Game.Tests
 	// The base services from the hub (form.GameForm), through the host: shops, settings, texts, saves, the login bonus.
 	public class BaseServicesTests
 	{
-		// A new game up to the hub (terms, title, name): up by frame 264.
-		static readonly string[] NEW_GAME = { "touch 30:100,180", "key 150:SELECT", "key 200:SELECT", "touch 230:140,175", "touch 260:140,200", "text 测试" };
 		// 商店 > 点券商店, a shop code of the server stand-in (购物代码), back at the shop menu by frame 680.
 		static readonly string[] GIFT = {
 			"touch 300:120,145", "key 340:SELECT", "key 400:SELECT", "key 450:SELECT", "key 500:SELECT",
@@ -20,29 +16,18 @@ namespace Game.Tests
 		// 17/20 stamina and the money of the clear. Then the lines, with the gift in the server stand-in.
 		static string AfterAStage(string gift, params string[] lines)
 		{
-			string save = Gift(HostRun.NewSave(), gift);
-			List<string> s = new List<string> { "touch 40:100,180", "key 80:SELECT", "key 100:SELECT", "text 勇者", "touch 120:140,175", "touch 150:140,200",
-				"touch 170:120,105", "touch 190:120,100", "touch 210:80,250", "key 230:SOFT2", "touch 250:80,250", "key 2510:SOFT2", "key 2530:SOFT2" };
-			for (int f = 330; f < 2500; f += 30) s.AddRange(new[] { "key " + f + ":SELECT", "key " + (f + 10) + ":SELECT", "key " + (f + 20) + ":SELECT", "touch " + (f + 5) + ":10,100", "touch " + (f + 20) + ":10,100" });
-			s.AddRange(lines);
-			return HostRun.Run(save, s.ToArray());
+			return HostRun.Run(HostRun.Gift(HostRun.NewSave(), gift), HostRun.NewGame("勇者").Append("touch 170:120,105").Concat(HostRun.STAGE)
+				.Append("key 2510:SOFT2").Append("key 2530:SOFT2").Concat(HostRun.Fight(330, 2520)).Concat(lines).ToArray());
 		}
 
-		// A new game; with a gift the server gives it (GIFT runs), else the hub's menu `menu` opens at 300. Then the lines.
+		// A new game (up by 150); with a gift the server gives it (GIFT runs), else the hub's menu `menu` opens at 300. Then the lines.
 		static string Play(string save, string gift, int menu, params string[] lines)
 		{
-			List<string> s = new List<string>(NEW_GAME);
+			List<string> s = new List<string>(HostRun.NewGame("测试"));
 			if (gift != null) s.AddRange(GIFT);
 			else s.Add("touch 300:120," + (menu == 0 ? 96 : 105 + menu * 20));
 			s.AddRange(lines);
-			return HostRun.Run(Gift(save, gift), s.ToArray());
-		}
-
-		// The shop code GIFT1 of the server stand-in (<save>/../server/gifts.txt) gives the gift.
-		static string Gift(string save, string gift)
-		{
-			File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(save), "server")).FullName, "gifts.txt"), "GIFT1\t" + gift + "\n");
-			return save;
+			return HostRun.Run(HostRun.Gift(save, gift), s.ToArray());
 		}
 
 		// The keys, one every 20 frames after the frame.
@@ -68,13 +53,12 @@ namespace Game.Tests
 		[Fact]
 		public void StaminaRecoveryAndItemShopAfterAStage()
 		{
-			string o = AfterAStage("ticket_1000", "frames 3220", "touch 2550:120,145", "key 2590:SELECT", "key 2650:SELECT", "key 2700:SELECT", "key 2750:SELECT",
-				"key 2810:SOFT1", "text GIFT1", "key 2870:SELECT", "key 2890:SOFT2", "key 2930:SELECT", "key 2950:DOWN",
+			string o = AfterAStage("ticket_1000", "frames 3220", string.Join("\n", GIFT.Select(l => HostRun.Shift(l, 2250))), "key 2950:DOWN",
 				Keys(2950, "SELECT", "SELECT", "SELECT", "DOWN", "DOWN", "SELECT", "SELECT", "SELECT", "SELECT", "SELECT"));
 			Assert.Contains("体力 17/20\n点券 1000", o);
 			Assert.Contains("体力 20/20\n点券 900", o);
 			Assert.Contains("本部的体力回满了！", o);
-			long[] money = Regex.Matches(o, "金钱 ([0-9,]+)").Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).Distinct().ToArray();
+			long[] money = HostRun.Money(o).Distinct().ToArray();
 			Assert.Equal(money[money.Length - 2] - 50, money[money.Length - 1]);
 		}
 

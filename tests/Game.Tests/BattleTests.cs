@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using data;
 using game;
 using main;
@@ -11,58 +10,39 @@ namespace Game.Tests
 	// The battles through the host, from a new game's hub: the stage (J6) and the team battle (J7).
 	public class BattleTests
 	{
-		// Terms, title, new game (name, OK), then 出击 on the hub.
-		static readonly string[] NEW_GAME = { "touch 40:100,180", "key 80:SELECT", "key 100:SELECT", "text 勇者", "touch 120:140,175", "touch 150:140,200", "touch 170:120,105" };
-		// 商店街 → 商店街入口 → 出动, no helper (back), 出动.
-		static readonly string[] STAGE = { "touch 190:120,100", "touch 210:80,250", "key 230:SOFT2", "touch 250:80,250" };
+		// A new game, then 出击 on the hub.
+		static readonly string[] NEW_GAME = HostRun.NewGame("勇者").Append("touch 170:120,105").ToArray();
 		// The same on 超难 (+5 levels): the lone starter loses.
 		static readonly string[] STAGE_HARD = { "touch 190:120,100", "touch 200:186,200", "touch 210:80,250", "key 230:SOFT2", "touch 250:80,250" };
 		// The 特殊 tab → 团体战 → 出动, 出动.
 		static readonly string[] TEAM = { "touch 185:164,63", "touch 200:120,100", "touch 220:80,250", "touch 240:80,210" };
-
-		static IEnumerable<string> Every(int from, int to, int step, string line)
-		{
-			for (int f = from; f < to; f += step) yield return line.Replace("@", "" + f);
-		}
-
-		// SELECT goes through the title (a house ad may come first on a second start), the tutorials, the result and the
-		// continue dialogs; a tap on the field goes on to the next stage.
-		static IEnumerable<string> Fight(int from)
-		{
-			return Every(from, 3000, 10, "key @:SELECT").Concat(Every(from + 5, 3000, 15, "touch @:10,100"));
-		}
 
 		static string Run(string save, int frames, params IEnumerable<string>[] parts)
 		{
 			return HostRun.Run(save, parts.SelectMany(p => p).Append("frames " + frames).ToArray()).Replace("\r", "");
 		}
 
-		static long LastMoney(string output)
-		{
-			return long.Parse(Regex.Matches(output, "金钱 ([0-9,]+)").Last().Groups[1].Value.Replace(",", ""));
-		}
-
 		[Fact]
 		public void StageClearGivesMoneyTheSaveKeepsAndAnInterruptedBattleResumes()
 		{
 			string save = HostRun.NewSave();
-			Assert.Contains("全力进攻", Run(save, 420, NEW_GAME, STAGE, Fight(330)));
+			Assert.Contains("全力进攻", Run(save, 420, NEW_GAME, HostRun.STAGE, HostRun.Fight(330, 3000)));
 			// restarted mid-battle: the battle in save_.bins[12] goes on from the hub to its result
-			string resumed = Run(save, 2500, Fight(80));
+			string resumed = Run(save, 2500, HostRun.Fight(80, 3000));
 			Assert.Contains("商店街入口\nOK", resumed);
-			long money = LastMoney(resumed);
+			long money = HostRun.Money(resumed).Last();
 			Assert.True(money > 0);
-			string again = Run(save, 200, Every(80, 200, 10, "key @:SELECT"));
-			Assert.Equal(money, LastMoney(again));
+			string again = Run(save, 200, HostRun.Every(80, 200, 10, "key @:SELECT"));
+			Assert.Equal(money, HostRun.Money(again).Last());
 			Assert.Contains("体力 17/20", again);
-			// the stamina recovers while the game is closed (a quarter of an hour later)
-			Assert.Contains("体力 20/20", Run(save, 300, new[] { "clock 1:900" }, Every(80, 250, 10, "key @:SELECT")));
+			// the stamina recovers while the game is closed (an hour later; each run's clock starts at noon of the fixed day)
+			Assert.Contains("体力 20/20", Run(save, 300, new[] { "clock 1:3600" }, HostRun.Every(80, 250, 10, "key @:SELECT")));
 		}
 
 		[Fact]
 		public void StageLossOffersTheContinueAndTheTicketShopStaysUnpaid()
 		{
-			string output = Run(HostRun.NewSave(), 900, NEW_GAME, STAGE_HARD, Fight(330));
+			string output = Run(HostRun.NewSave(), 900, NEW_GAME, STAGE_HARD, HostRun.Fight(330, 3000));
 			Assert.Contains("使用150张券", output);
 			Assert.Contains("那个…你现在好像有0张券。", output);
 			Assert.Contains("哎？券不够啊。", output);
@@ -73,11 +53,12 @@ namespace Game.Tests
 		public void TeamBattleClearStartsTheCoolDownThatBlocksTheMap()
 		{
 			// tap the first element's panel to send the fighter; OK on the result; then the same map again
-			string output = Run(HostRun.NewSave(), 1400, NEW_GAME, TEAM, Every(270, 1200, 15, "touch @:5,180"),
+			string output = Run(HostRun.NewSave(), 1400, NEW_GAME, TEAM, HostRun.Every(270, 1200, 15, "touch @:5,180"),
 				new[] { "touch 1200:80,235", "touch 1215:80,235", "touch 1300:120,105", "touch 1320:164,63", "touch 1340:120,100", "touch 1360:80,250" });
 			Assert.Contains("COST", output);
 			Assert.Contains("团体战 初级\nOK", output);
-			Assert.Matches("还有4小时00分00秒\n无法出击。", output);
+			// four hours, less the real seconds that passed since the clear
+			Assert.Matches("还有(4小时00分00秒|3小时59分5[0-9]秒)\n无法出击。", output);
 		}
 	}
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -9,11 +8,10 @@ namespace Game.Tests
 	// Jobs that reach outside services (issue 13), through the host and the stand-ins: friends, the ticket shop, ranking, ads.
 	public class ServiceJobsTests
 	{
-		// A new game named `name` to the hub (the terms by frame 40), 其他 opened and closed (saved), by frame 170; then the lines.
+		// A new game named `name` to the hub, 其他 opened and closed (saved), by frame 170; then the lines.
 		static string New(string save, string name, params string[] lines)
 		{
-			string[] s = { "touch 40:100,180", "key 60:SELECT", "key 80:SELECT", "text " + name, "touch 110:140,175", "touch 130:140,203", "touch 150:120,165", "key 160:SOFT2" };
-			return HostRun.Run(save, s.Concat(lines).ToArray());
+			return HostRun.Run(save, HostRun.NewGame(name).Concat(new[] { "touch 150:120,165", "key 160:SOFT2" }).Concat(lines).ToArray());
 		}
 
 		// A saved game from the title to the hub by frame 205 (a house ad, if any, is closed first).
@@ -22,15 +20,9 @@ namespace Game.Tests
 			return HostRun.Run(save, new[] { "key 2:SELECT", "key 200:SELECT" }.Concat(lines).ToArray());
 		}
 
-		// The server stand-in's folder for saves made side by side.
-		static string Server(string save, string file)
-		{
-			return Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(save), "server")).FullName, file);
-		}
-
 		static string FriendId(string save, string name)
 		{
-			return File.ReadAllLines(Server(save, "users.txt")).Select(l => l.Split('\t')).First(u => u[2] == name)[1];
+			return File.ReadAllLines(HostRun.Server(save, "users.txt")).Select(l => l.Split('\t')).First(u => u[2] == name)[1];
 		}
 
 		// 好友: 小红 finds 小明 at random and applies; 小明 approves, picks her as a helper (56) and in the battle gets
@@ -43,7 +35,7 @@ namespace Game.Tests
 			string o = New(b, "小红", "frames 300", "touch 200:120,165", "key 220:SELECT", "key 240:DOWN", "key 245:DOWN", "key 250:SELECT", "key 270:SELECT");
 			Assert.Contains("向「小明」\n发送好友申请吗？", o);
 			Assert.Contains("已发送好友申请。", o);
-			string users = Server(a, "users.txt");
+			string users = HostRun.Server(a, "users.txt");
 			File.WriteAllLines(users, File.ReadAllLines(users).Select(l => l.Replace("\t小红\t0\t", "\t小红\t45\t")));
 			o = Again(a, "frames 540", "touch 250:120,165", "key 270:SELECT", "key 290:SELECT", "key 310:SELECT", "key 330:SELECT", "key 340:SOFT2", "key 350:SOFT2",
 				"touch 370:120,96", "key 390:SELECT", "touch 410:80,250", "key 430:SELECT", "touch 450:80,250", "key 500:SELECT");
@@ -65,7 +57,7 @@ namespace Game.Tests
 			o = Again(a, "frames 340", "touch 250:120,165", "key 270:SELECT", "key 290:SELECT", "key 300:RIGHT", "key 310:SELECT");
 			Assert.Contains("好友申请 (1)", o);
 			Assert.Contains("好友申请 (0)", o);
-			Assert.Empty(File.ReadAllText(Server(a, "rel.txt")).Trim());
+			Assert.Empty(File.ReadAllText(HostRun.Server(a, "rel.txt")).Trim());
 		}
 
 		// 好友一览: 小明, a friend of 小红 on the server, takes her as a helper (56), wins and registers her (59, SELECT); the list
@@ -75,11 +67,10 @@ namespace Game.Tests
 		{
 			string save = HostRun.NewSave();
 			New(save, "小明", "frames 170");
-			File.AppendAllText(Server(save, "users.txt"), "u2\t222222222\t小红\t0\trank=1&chara=0&level=1&skill=2&nouryoku=1%260\t0\n");
-			File.WriteAllText(Server(save, "rel.txt"), FriendId(save, "小明") + "\t222222222\t3\n");
+			File.AppendAllText(HostRun.Server(save, "users.txt"), "u2\t222222222\t小红\t0\trank=1&chara=0&level=1&skill=2&nouryoku=1%260\t0\n");
+			File.WriteAllText(HostRun.Server(save, "rel.txt"), FriendId(save, "小明") + "\t222222222\t3\n");
 			// 出击 → 商店街 → 商店街入口 → 出动 → 小红 → 出动; SELECT and a tap on the field take the battle, the result and 59
-			IEnumerable<string> fight = Enumerable.Range(30, 270).Select(i => (i % 2 == 0 ? "key " : "touch ") + i * 10 + (i % 2 == 0 ? ":SELECT" : ":10,100"));
-			Again(save, new[] { "frames 3000", "touch 220:120,96", "key 240:SELECT", "touch 260:80,250", "touch 280:120,74", "touch 295:80,250" }.Concat(fight).ToArray());
+			Again(save, new[] { "frames 3000", "touch 220:120,96", "key 240:SELECT", "touch 260:80,250", "touch 280:120,74", "touch 295:80,250" }.Concat(HostRun.Fight(300, 3000)).ToArray());
 			string o = Again(save, "frames 360", "touch 220:120,125", "touch 240:120,217", "touch 260:120,74", "touch 280:80,250", "touch 300:100,193", "key 320:SOFT2", "key 340:SOFT2");
 			Assert.Contains("排名\n好友一览\n小红", o);
 			Assert.Contains("要告别吗？", o);
@@ -102,7 +93,7 @@ namespace Game.Tests
 		public void ShopCodeRefusedThenGiven()
 		{
 			string save = HostRun.NewSave();
-			File.WriteAllText(Server(save, "gifts.txt"), "GIFT100\tticket_100\n");
+			File.WriteAllText(HostRun.Server(save, "gifts.txt"), "GIFT100\tticket_100\n");
 			string o = New(save, "小明", "frames 440", "touch 200:120,145", "key 220:SELECT", "key 250:SELECT", "key 270:SELECT", "key 290:SELECT",
 				"key 320:SOFT1", "text WRONG1", "key 350:SELECT", "key 370:SOFT1", "text GIFT100", "key 400:SELECT", "key 420:SELECT");
 			Assert.Contains("商店码不正确。", o);
@@ -115,14 +106,14 @@ namespace Game.Tests
 		public void RankingPagesListTheServersScores()
 		{
 			string save = HostRun.NewSave();
-			File.WriteAllText(Server(save, "users.txt"), "u1\t111111111\t阿强\t0\t\t0\nu2\t222222222\t阿花\t0\t\t0\n");
-			File.WriteAllText(Server(save, "scores.txt"), "0\tu1\t5000\t" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + "\n0\tu2\t7000\t1000\n");
+			File.WriteAllText(HostRun.Server(save, "users.txt"), "u1\t111111111\t阿强\t0\t\t0\nu2\t222222222\t阿花\t0\t\t0\n");
+			File.WriteAllText(HostRun.Server(save, "scores.txt"), "0\tu1\t5000\t" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + "\n0\tu2\t7000\t1000\n");
 			string o = New(save, "小明", "frames 330", "touch 200:120,265", "key 220:SELECT", "key 240:SELECT", "key 260:DOWN", "key 270:SELECT", "key 280:SELECT",
 				"key 300:SOFT2", "key 305:DOWN", "key 310:SELECT");
 			Assert.Contains("OP无法登录。", o);
 			Assert.Contains("最近一周的排名\n1名\n阿强\n5,000P\n", o);
 			Assert.Contains("1名\n阿花\n7,000P\n2名\n阿强\n5,000P", o);
-			Assert.Equal(2, File.ReadAllLines(Server(save, "scores.txt")).Length);
+			Assert.Equal(2, File.ReadAllLines(HostRun.Server(save, "scores.txt")).Length);
 		}
 
 		// 广告: without the subscription the ad stand-in is asked for the banner and, from the second start, the interstitial

@@ -10,11 +10,10 @@ namespace Game.Tests
 	{
 		const string HUB = "小明\n金钱 0\n体力 20/20";
 
-		// First boot: terms, "开始", the second starter (小美), the name 小明, OK; then 其他 opened and closed saves the game.
-		static string NewGame(string save, params string[] more)
+		// First boot: a new game of the second starter (小美) named 小明; then 其他 opened and closed saves the game.
+		static void NewGame(string save)
 		{
-			return Run(save, new[] { "frames 450", "touch 20:120,182", "touch 180:80,180", "touch 250:230,115", "touch 260:140,175",
-				"text 小明", "touch 300:140,215", "touch 350:100,165", "key 400:SOFT2" }.Concat(more).ToArray());
+			HostRun.Run(save, HostRun.NewGame("小明").Concat(new[] { "touch 100:230,115", "touch 150:100,165", "key 160:SOFT2", "frames 170" }).ToArray());
 		}
 
 		// A later boot: SELECT closes the house-ad lineup a second boot may show; the title's menu is up by frame 180.
@@ -91,7 +90,7 @@ namespace Game.Tests
 			Assert.Contains("发送存档\n发送所有的数据", sent);
 			Assert.Contains("发送存档完毕", sent);
 			string code = Regex.Match(sent, "receive code (\\d+)").Groups[1].Value;
-			Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(save), "server", "sp", code + ".bin")));
+			Assert.True(File.Exists(HostRun.Server(save, Path.Combine("sp", code + ".bin"))));
 			string got = Run(Sibling(save), "frames 40000", "touch 20:120,182", "key 180:#x100", "touch 300:120,143", "text " + code, "answer 4", "answer 1");
 			Assert.Contains("接收完毕。\n结束游戏", got);
 			Assert.Contains(HUB, Run(Sibling(save), "frames 250", "touch 200:80,180"));

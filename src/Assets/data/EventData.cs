@@ -32,7 +32,8 @@ namespace data
 	// events.txt: id, name, termsScript(SCR), script(SCR), flag (タブ区切り)
 	public class EventData : BaseData
 	{
-		// 命令名 (添字が番号)
+		// 命令名。添字が番号で、AppData の SCR_* 定数 (Assets/Scripts/Main/AppDataCore.cs: SCR_TERM_EVENT = 1 ..
+		// SCR_YUUDOU = 29) と同じ並び。命令を足すときは両方に同じ番号で足す
 		static readonly string[] COMMAND_NAME = {
 			"", "IF_EVENT", "IF_NOT_EVENT", "IF_MAP_CLEAR", "IF_RANK", "IF_SAVE", "IF_MAP_STATE",
 			"EVENT", "TALK", "SCENE", "MONEY", "RESEARCH_POINT", "MEDAL", "STAMINA", "SAVE_SET", "SAVE_ADD",
