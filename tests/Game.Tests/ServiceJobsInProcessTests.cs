@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Jobs of issue 13 that need a test's own setting (the debug keys, a purchase that completes, a score of its own): one boot
+	// Jobs that need a test's own setting (the debug keys and save button, a purchase that completes, a score of its own): one boot
 	// in this process, driven through host.GameHost; the saves it leaves are then started again through the host. The game's
 	// static state is not all reset by a second boot (CoreTests boots too), so steps wait for screens rather than count them.
 	[Collection("InProcessGame")]
@@ -88,6 +88,15 @@ namespace Game.Tests
 				Config.DEBUG_CMD_DEV = false;
 			}
 			Assert.Equal(10000L, a.GetMoney());
+			// J22: the manual save (SubForm 5) is the developer's "save" button, drawn with Config.DEBUG
+			Config.DEBUG = true;
+			surface.GamePad.debugButtonMode_ = 1;
+			host_.Run(1);
+			Touch(228, 36);
+			Config.DEBUG = false;
+			surface.GamePad.debugButtonMode_ = 0;
+			Assert.Contains("游戏保存完成", Screen);
+			Key("SELECT");
 			// J13: a purchase the test completes; its 200 tickets come with the report when the shop opens again, in the coin log
 			Touch(120, 145);
 			Shop();
