@@ -40,8 +40,8 @@ namespace host
 		// Makes the game's dice the same on every run (a test replays a game): each of AppData's random generators is seeded.
 		public static void Seed(int seed)
 		{
-			foreach (System.Reflection.FieldInfo f in typeof(main.AppData).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
-				if (f.FieldType == typeof(System.Random)) f.SetValue(null, new System.Random(seed++));
+			foreach (string name in new[] { "random_", "random2_", "random4battle_", "random4battle2_" })
+				typeof(main.AppData).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new System.Random(seed++));
 		}
 
 		// Holds the key down from the frame for the given number of frames.

@@ -607,25 +607,10 @@ namespace form
 		/// </summary>
 		internal int ScrollList(int h, int space, bool forceScroll, bool keyEnable)
 		{
-			if (!apdat_.IsTopForm(this)) {
-				return 0;
+			if (apdat_.IsTopForm(this)) {
+				listBoxHeight_ = h;
+				Scroll(h, space, GetLinesNum(), numMaxViewH_, listViewH_, keyEnable && (canvas_.CheckKeyState(524288) || canvas_.CheckKeyState(131072)));
 			}
-			if (!view_.IsTouch()) {
-				overTouchScroll_ = overTouchScroll_ * 70 / 100;
-			}
-			listBoxHeight_ = h;
-			space_ = space;
-			int cellHeight = h + space;
-			int viewHeight = h * numMaxViewH_ + space * (numMaxViewH_ - 1);
-			int areaHeight = h * GetLinesNum() + space * (GetLinesNum() - 1);
-			if (listViewH_ != -1 && listViewH_ < areaHeight) {
-				viewHeight = listViewH_;
-			}
-			UpdateScrollSpeed();
-			scrollValue_ = AppData.Clamp(JMath.Abs(touchScroll_) / cellHeight, 0, numElements_ - numMaxViewH_);
-			int nearEdgeH = GetLinesNum() < numMaxViewH_ ? 0 : areaHeight - viewHeight;
-			touchScroll_ = AppData.Clamp(touchScroll_, -nearEdgeH, 0);
-			UpdateScrollBar(keyEnable && (canvas_.CheckKeyState(524288) || canvas_.CheckKeyState(131072)));
 			return 0;
 		}
 
@@ -634,26 +619,31 @@ namespace form
 		/// </summary>
 		internal int ScrollListH(int w, int space, bool forceScroll, bool keyEnable)
 		{
-			if (!apdat_.IsTopForm(this)) {
-				return 0;
+			if (apdat_.IsTopForm(this)) {
+				listBoxWidth_ = w;
+				Scroll(w, space, GetColumnNum(), numMaxViewW_, listViewW_, keyEnable && (canvas_.CheckKeyState(65536) || canvas_.CheckKeyState(262144)));
 			}
+			return 0;
+		}
+
+		// size: セルの高さ（幅）、lines: 行（列）数、maxView: 見える数、viewLimit: 表示域（-1 でなし）
+		private void Scroll(int size, int space, int lines, int maxView, int viewLimit, bool key)
+		{
 			if (!view_.IsTouch()) {
 				overTouchScroll_ = overTouchScroll_ * 70 / 100;
 			}
-			listBoxWidth_ = w;
 			space_ = space;
-			int cellWidth = w + space;
-			int viewWidth = w * numMaxViewW_ + space * (numMaxViewW_ - 1);
-			int areaWidth = w * GetColumnNum() + space * (GetColumnNum() - 1);
-			if (listViewW_ != -1 && listViewW_ < areaWidth) {
-				viewWidth = listViewW_;
+			int cell = size + space;
+			int view = size * maxView + space * (maxView - 1);
+			int area = size * lines + space * (lines - 1);
+			if (viewLimit != -1 && viewLimit < area) {
+				view = viewLimit;
 			}
 			UpdateScrollSpeed();
-			scrollValue_ = AppData.Clamp(JMath.Abs(touchScroll_) / cellWidth, 0, numElements_ - numMaxViewW_);
-			int nearEdgeW = GetColumnNum() < numMaxViewW_ ? 0 : areaWidth - viewWidth;
-			touchScroll_ = AppData.Clamp(touchScroll_, -nearEdgeW, 0);
-			UpdateScrollBar(keyEnable && (canvas_.CheckKeyState(65536) || canvas_.CheckKeyState(262144)));
-			return 0;
+			scrollValue_ = AppData.Clamp(JMath.Abs(touchScroll_) / cell, 0, numElements_ - maxView);
+			int nearEdge = lines < maxView ? 0 : area - view;
+			touchScroll_ = AppData.Clamp(touchScroll_, -nearEdge, 0);
+			UpdateScrollBar(key);
 		}
 
 		// 指を離した後の慣性

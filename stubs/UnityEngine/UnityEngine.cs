@@ -26,7 +26,7 @@ namespace UnityEngine
 		}
 	}
 
-	// touches held at once; the host sets it
+	// touches held at once: nothing sets it (the host touches with one finger), so it stays 0
 	public class Input
 	{
 		public static int touchCount;

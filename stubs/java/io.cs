@@ -21,7 +21,6 @@ namespace java.io
 		}
 
 		public virtual int Available() { return 0; }
-		public virtual void Skip(long n) { while (n-- > 0 && Read() >= 0) { } }
 		public virtual void Close() { }
 	}
 
@@ -34,7 +33,6 @@ namespace java.io
 			for (int i = 0; i < len; i++) Write(b[off + i]);
 		}
 
-		public virtual void Flush() { }
 		public virtual void Close() { }
 	}
 
@@ -58,7 +56,7 @@ namespace java.io
 		}
 
 		public override int Available() { return buf_.Length - pos_; }
-		public override void Skip(long n) { pos_ += (int)Math.Max(0, Math.Min(n, buf_.Length - pos_)); }
+		public void Skip(long n) { pos_ += (int)Math.Max(0, Math.Min(n, buf_.Length - pos_)); }
 	}
 
 	public class ByteArrayOutputStream : OutputStream

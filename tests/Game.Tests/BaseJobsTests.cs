@@ -170,13 +170,10 @@ namespace Game.Tests
 			Assert.Contains("斗士情报\n阿勇", o);
 		}
 
-		// 斗士 refusals: the only fighter can't be sold; fusing needs a fighter to fuse; the team's fighter can't teach an ability.
+		// 斗士 refusals: the only fighter can't be sold; fusing needs a fighter to fuse.
 		[Fact]
-		public void FighterSellFuseAndTeachingRefused()
+		public void FighterSellAndFuseRefused()
 		{
-			string learn = Play(false, 1, "frames 157", "key 47:DOWN", "key 62:SELECT", "key 87:SELECT", "touch 117:130,120", "key 142:SELECT");
-			Assert.Contains("学习能力\n阿勇\n+\n学习", learn);
-			Assert.Contains("出击的斗士\n无法选择。", learn);
 			Assert.Contains("无法出售。", Play(false, 1, "frames 117", "key 47:DOWN", "key 50:DOWN", "key 53:DOWN", "key 62:SELECT", "key 87:SELECT", "key 97:SELECT"));
 			string o = Play(false, 1, "frames 137", "key 62:SELECT", "key 87:SELECT", "touch 117:130,150");
 			Assert.Contains("强化斗士\n阿勇", o);

@@ -4,6 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
+
+[assembly: Game.Tests.DeleteSaves]
 
 namespace Game.Tests
 {
@@ -15,10 +18,14 @@ namespace Game.Tests
 		// The day the runs were made (a Thursday): the game's bonuses (drops, prices, stamina) go by weekday.
 		public const string DAY = "2026-12-10";
 
+		// The folders the running test made (its save folders, their server and sibling folders): deleted after it (DeleteSaves).
+		internal static readonly AsyncLocal<List<string>> MADE = new AsyncLocal<List<string>>();
+
 		public static string NewSave()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "tatakau-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
+			MADE.Value?.Add(dir);
 			return Path.Combine(dir, "save");
 		}
 
@@ -90,6 +97,20 @@ namespace Game.Tests
 		public static long[] Money(string o)
 		{
 			return Regex.Matches(o, "金钱 ([0-9,]+)").Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).ToArray();
+		}
+	}
+
+	// Each test deletes the folders it made once it has run.
+	public class DeleteSavesAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+	{
+		public override void Before(System.Reflection.MethodInfo methodUnderTest)
+		{
+			HostRun.MADE.Value = new List<string>();
+		}
+
+		public override void After(System.Reflection.MethodInfo methodUnderTest)
+		{
+			foreach (string dir in HostRun.MADE.Value) if (Directory.Exists(dir)) Directory.Delete(dir, true);
 		}
 	}
 }

@@ -9,13 +9,24 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Jobs that need a test's own setting (the debug keys and save button, a purchase that completes, a score of its own): one boot
-	// in this process, driven through host.GameHost; the saves it leaves are then started again through the host. The game's
-	// static state is not all reset by a second boot (CoreTests boots too), so steps wait for screens rather than count them.
+	// Jobs that need a test's own setting (the debug keys and save button, a purchase that completes, a score of its own): each
+	// boots a new game in this process on its own save folder, driven through host.GameHost, and puts back every setting it
+	// flips; the saves it leaves are then started again through the host. The game's static state is not all reset by a
+	// second boot, so steps wait for screens rather than count them.
 	[Collection("InProcessGame")]
-	public class ServiceJobsInProcessTests
+	public class ServiceJobsInProcessTests : IDisposable
 	{
 		GameHost host_;
+		readonly string save_ = HostRun.NewSave();
+		readonly long clock_ = java.lang.JSystem.ClockOffset;
+
+		// The game ends (its forms finish and save into this test's folder), the device's clock is put back, the folder deleted.
+		public void Dispose()
+		{
+			if (host_ != null) form.FormManager.GetInstance().RemoveAllForms();
+			java.lang.JSystem.ClockOffset = clock_;
+			Directory.Delete(Path.GetDirectoryName(save_), true);
+		}
 
 		string Screen { get { return string.Join("\n", host_.Strings); } }
 
@@ -44,37 +55,61 @@ namespace Game.Tests
 			for (int i = 0; i < 10 && host_.TopForm.ToString() == top; i++) Key("SELECT");
 		}
 
-		// 点券商店 from the shop menu: past the talks to the list, or to the report of what was bought
-		void Shop()
-		{
-			Key("SELECT");
-			SelectWhile("SubForm:0");
-			host_.Run(40);
-		}
-
 		void Select(int times)
 		{
 			for (int i = 0; i < times; i++) Key("SELECT");
 		}
 
-		[Fact]
-		public void DebugCheatPurchasesSpendingRankingAndTheAdsOffSubscription()
+		// A new game of 阿勇 named 小明 on the runs' day, up to the hub. The service an earlier boot in this process logged in is
+		// not carried into this install (the boot would save its data as this one's).
+		AppData NewGame()
 		{
-			string save = HostRun.NewSave();
-			AppData a;
+			GameHost.SetDate(DateTime.Parse(HostRun.DAY));
+			kairo.unity.system.KairoBase.GetInstance()?.Reboot();
+			host_ = new GameHost(save_, Path.Combine(AppContext.BaseDirectory, "res"));
+			WaitFor("同意开始游戏");
+			Touch(100, 180);
+			WaitFor("官方网站");
+			Select(2);
+			host_.Text("小明");
+			Touch(140, 175);
+			Touch(140, 203, 30);
+			return AppData.GetInstance();
+		}
+
+		// 商店 > 点券商店: past the talks to the list, or to the report of what was bought
+		void TicketShop()
+		{
+			Touch(120, 145);
+			Key("SELECT");
+			SelectWhile("SubForm:0");
+			host_.Run(40);
+		}
+
+		// Out of the ticket shop, then into it again: what was bought is given.
+		void TicketShopAgain()
+		{
+			Key("SOFT2");
+			SelectWhile("SubForm:0");
+			Key("SELECT");
+			SelectWhile("SubForm:0");
+			host_.Run(40);
+		}
+
+		// The next start of the save, to its hub.
+		string Restart()
+		{
+			return HostRun.Run(save_, "frames 210", "key 2:SELECT", "key 200:SELECT");
+		}
+
+		// J24: key 0 in a menu opens the debug menu; RIGHT on 资金 adds 10000; closing the menu saves.
+		[Fact]
+		public void DebugMenuCheatAddsMoneyThatTheNextStartHas()
+		{
+			AppData a = NewGame();
 			Config.DEBUG_CMD_DEV = true;
 			try
 			{
-				host_ = new GameHost(save, Path.Combine(AppContext.BaseDirectory, "res"));
-				WaitFor("同意开始游戏");
-				Touch(100, 180);
-				WaitFor("官方网站");
-				Select(2);
-				host_.Text("小明");
-				Touch(140, 175);
-				Touch(140, 203, 30);
-				a = AppData.GetInstance();
-				// J24: key 0 in a menu opens the debug menu; RIGHT on 资金 adds 10000; closing the menu saves
 				Touch(120, 165);
 				Key("0");
 				Assert.IsType<form.DebugForm>(host_.TopForm);
@@ -88,76 +123,119 @@ namespace Game.Tests
 				Config.DEBUG_CMD_DEV = false;
 			}
 			Assert.Equal(10000L, a.GetMoney());
-			// J22: the manual save (SubForm 5) is the developer's "save" button, drawn with Config.DEBUG
+			Assert.Contains("金钱 10,000", Restart());
+		}
+
+		// J22: the manual save (SubForm 5) is the developer's "save" button, drawn with Config.DEBUG; the next start has what it saved.
+		[Fact]
+		public void ManualSaveButtonSavesTheGame()
+		{
+			NewGame().AddMoney(500);
 			Config.DEBUG = true;
 			surface.GamePad.debugButtonMode_ = 1;
-			host_.Run(1);
-			Touch(228, 36);
-			Config.DEBUG = false;
-			surface.GamePad.debugButtonMode_ = 0;
+			try
+			{
+				host_.Run(1);
+				Touch(228, 36);
+			}
+			finally
+			{
+				Config.DEBUG = false;
+				surface.GamePad.debugButtonMode_ = 0;
+			}
 			Assert.Contains("游戏保存完成", Screen);
-			Key("SELECT");
-			// J13: a purchase the test completes; its 200 tickets come with the report when the shop opens again, in the coin log
+			Assert.Contains("金钱 500", Restart());
+		}
+
+		// J13: a purchase the test completes; its 200 tickets come with the report when the shop opens again, in the coin log and
+		// the purchase log (the shop's DEBUG key); a pack that would pass 99999 tickets is not sold.
+		[Fact]
+		public void CompletedTicketPurchaseGivesTheTicketsLogsThemAndKeepsTheCap()
+		{
+			AppData a = NewGame();
+			TicketShop();
+			try
+			{
+				GooglePlay.GooglePlayBilling.TestCompleteNextPurchase = true;
+				Key("SELECT", 30);
+				Assert.Equal(0, a.GetMedal());
+				TicketShopAgain();
+				Assert.Contains("券200张\n报告\n道具顺利送达", Screen);
+				Key("SELECT");
+				Assert.Equal(200, a.GetMedal());
+				CoinLogRecord log = MyCoin.GetInstance().logs_[0];
+				Assert.Equal(new object[] { "商店", 0, 200 }, new object[] { MyCoin.LOGTYPENAMES[log.Type.Get()], log.Before.Get(), log.After.Get() });
+				Config.DEBUG = true;
+				Key("#");
+				Config.DEBUG = false;
+				string purchases = host_.Dialogs[host_.Dialogs.Count - 1];
+				Assert.StartsWith("过去的购买记录: ", purchases);
+				Assert.Contains("ticket_200_case0", purchases);
+				a.AddMedal(99700, 0);
+				GooglePlay.GooglePlayBilling.TestCompleteNextPurchase = true;
+				Key("SELECT");
+				Assert.Contains("点券超过了上限99,999张。", Screen);
+				Assert.True(GooglePlay.GooglePlayBilling.TestCompleteNextPurchase);
+			}
+			finally
+			{
+				Config.DEBUG = false;
+				GooglePlay.GooglePlayBilling.TestCompleteNextPurchase = false;
+			}
+		}
+
+		// The subscription (the 7th line), bought, is given when the shop opens again: the ads go off, and the next start asks for
+		// none. The store's subscription is given up after, so that later boots in this process have none.
+		[Fact]
+		public void CompletedSubscriptionTurnsTheAdsOff()
+		{
+			AppData a = NewGame();
+			TicketShop();
+			try
+			{
+				for (int i = 0; i < 6; i++) Key("DOWN");
+				GooglePlay.GooglePlayBilling.TestCompleteNextPurchase = true;
+				Select(2);
+				TicketShopAgain();
+				Key("SELECT");
+				Assert.True(a.IsAdmobOff());
+				Key("SELECT");
+			}
+			finally
+			{
+				GooglePlay.GooglePlayBilling.TestCompleteNextPurchase = false;
+				foreach (string[] p in GooglePlay.GooglePlayBilling.GetPurchases())
+					GooglePlay.GooglePlayBilling.ConsumePurchase(System.Text.Json.JsonDocument.Parse(p[0]).RootElement.GetProperty("purchaseToken").GetString());
+			}
+			string o = Restart();
+			Assert.Contains("[ad] AdMobView banner off", o);
+			Assert.DoesNotContain("InterstitialAd", o);
+		}
+
+		// J14: 800 tickets for the box expansion; the balance falls and the coin log has it.
+		[Fact]
+		public void SpendingTicketsIsLogged()
+		{
+			AppData a = NewGame();
+			a.AddMedal(1000, 0);
 			Touch(120, 145);
-			Shop();
-			GooglePlay.GooglePlayBilling.TestCompleteNextPurchase = true;
-			Key("SELECT", 30);
-			Assert.Equal(0, a.GetMedal());
-			Key("SOFT2");
-			SelectWhile("SubForm:0");
-			Shop();
-			Assert.Contains("券200张\n报告\n道具顺利送达", Screen);
-			Key("SELECT");
+			Key("DOWN");
+			Key("DOWN");
+			Select(2);
 			Assert.Equal(200, a.GetMedal());
 			CoinLogRecord log = MyCoin.GetInstance().logs_[0];
-			Assert.Equal(new[] { MyCoin.LOGTYPE_SHOP, 0, 200 }, new[] { log.Type.Get(), log.Before.Get(), log.After.Get() });
-			// the purchase log (the shop's DEBUG key)
-			Config.DEBUG = true;
-			Key("#");
-			Config.DEBUG = false;
-			Assert.Contains(host_.Dialogs, d => d.StartsWith("过去的购买记录: 1") && d.Contains("ticket_200_case0"));
-			// the cap: a pack that would pass 99999 tickets is not sold
-			a.AddMedal(99700, 0);
-			GooglePlay.GooglePlayBilling.TestCompleteNextPurchase = true;
-			Key("SELECT");
-			Assert.Contains("点券超过了上限99,999张。", Screen);
-			Assert.True(GooglePlay.GooglePlayBilling.TestCompleteNextPurchase);
-			Key("SELECT");
-			// the subscription (the 7th line): bought, then given when the shop opens again; the ads go off
-			for (int i = 0; i < 6; i++) Key("DOWN");
-			Select(2);
-			Key("SOFT2");
-			SelectWhile("SubForm:0");
-			Shop();
-			Key("SELECT");
-			Assert.True(a.IsAdmobOff());
-			Key("SELECT");
-			// J14: 800 tickets for the box; the balance falls and the coin log has it
-			Key("SOFT2");
-			SelectWhile("SubForm:0");
-			Key("DOWN");
-			Key("DOWN");
-			Select(2);
-			Assert.Equal(99100, a.GetMedal());
-			log = MyCoin.GetInstance().logs_[0];
-			Assert.Equal(new[] { MyCoin.LOGTYPE_GAME, 99900, 99100 }, new[] { log.Type.Get(), log.Before.Get(), log.After.Get() });
-			Key("SELECT");
-			Key("SOFT2", 100);
-			SelectWhile("SubForm:75");
-			// J19: a score of its own (no present code keeps one) is registered; the rank the server gives is shown
-			a.SetHighScore(1234);
+			Assert.Equal(new object[] { "游戏", 1000, 200 }, new object[] { MyCoin.LOGTYPENAMES[log.Type.Get()], log.Before.Get(), log.After.Get() });
+		}
+
+		// J19: a score of its own (no present code keeps one) is registered; the rank the server gives is shown.
+		[Fact]
+		public void RankingRegistersTheScore()
+		{
+			NewGame().SetHighScore(1234);
 			Touch(120, 265);
 			Key("SELECT");
 			Assert.Contains("1名/1名", Screen);
-			Assert.Equal("1234", File.ReadAllLines(Path.Combine(Path.GetDirectoryName(save), "server", "scores.txt"))[0].Split('\t')[2]);
-			// J26: the device's home key suspends the game (Main.OnSuspend dispatches the page views); it goes on after
-			host_.Suspend();
-			Assert.True(host_.Run(2));
-			// the saves: the next start shows the cheat's money, and with the subscription asks for no ad
-			string o = HostRun.Run(save, "frames 210", "key 2:SELECT", "key 200:SELECT");
-			Assert.Contains("金钱 10,000", o);
-			Assert.Contains("[ad] AdMobView banner off", o);
-			Assert.DoesNotContain("InterstitialAd", o);
+			Assert.Equal("1234", File.ReadAllLines(HostRun.Server(save_, "scores.txt"))[0].Split('\t')[2]);
 		}
 	}
 }

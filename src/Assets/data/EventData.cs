@@ -40,7 +40,7 @@ namespace data
 			"MAP_STATE", "ITEM_RARE", "CHARA", "ITEM", "NEWS", "ITEM_DROP", "WAIT",
 			"RANDOM_CHARA", "RANDOM_SKILL", "RANDOM_NOURYOKU", "RANDOM_RARE", "RANDOM_ITEM", "DIALOG", "YUUDOU" };
 
-	// 文字列テーブル
+		// 文字列テーブル
 		public static string[] strTbl_;
 
 		public string name_;

@@ -8,8 +8,6 @@ namespace surface
 	{
 		public const int NONE = 0;
 		public const int SKS1 = 1;		// 横にソフトキー
-		public const int SKS2 = 2;
-		public const int BOTTOM = 3;	// 下にボタン欄
 
 		public const int SIZE_FULL = 120;
 		public static int SIZE_PLAIN = 65;

@@ -11,8 +11,6 @@ namespace kairo.unity.form
 		public const int KEY_RIGHT = 1 << 18;
 		public const int KEY_DOWN = 1 << 19;
 		public const int KEY_DECIDE = 1 << 20;
-		public const int KEY_SOFT1 = 1 << 21;
-		public const int KEY_SOFT2 = 1 << 22;
 
 		private readonly int id_;
 		internal bool inited_;

@@ -5,11 +5,9 @@ namespace kairo.unity.ui
 {
 	public class Dialog
 	{
-		public const int INFO = 0;
 		public const int ERROR = 2;
 		public const int YES_NO = 3;
 		public const int BUTTON_OK = 1;
-		public const int BUTTON_YES = 4;
 		public const int BUTTON_NO = 8;
 
 		// Answers (button codes) the host queues for the next dialogs; when empty, OK (or No for a yes/no dialog).

@@ -28,10 +28,5 @@ namespace kairo.unity.ui
 		{
 			return format_;
 		}
-
-		public static implicit operator string(TextFormat f)
-		{
-			return f == null ? null : f.format_;
-		}
 	}
 }

@@ -96,7 +96,7 @@ namespace form {
 			return apdat_.frmStage_;
 		}
 
-				/// <summary>月額課金中なら一日一回ログインボーナスを渡す</summary>
+		/// <summary>月額課金中なら一日一回ログインボーナスを渡す</summary>
 		private bool CheckLoginBonus() {
 			if (!apdat_.IsSubscriptionBonus() || (long)apdat_.save_.lngs[3] == (long)apdat_.save_.lngs[2]) {
 				return false;

@@ -18,9 +18,7 @@ namespace system.coin {
 		public const int COIN_MAX = 99999;
 		public const int LOG_MAX = 100;
 
-		public const int LOGTYPE_GAME = 0;
 		public const int LOGTYPE_FRIEND = 1;
-		public const int LOGTYPE_SHOP = 2;
 		public const int LOGTYPE_EXPIRE = 3;
 		public static readonly string[] LOGTYPENAMES = {
 			"游戏", "好友", "商店", "过期",
