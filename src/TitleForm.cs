@@ -473,6 +473,7 @@ namespace form {
 						if (selMenu_ == MENU_DELETE) {
 							// 削除選択
 							apdat_.sysSave_.ints[SYS_INT_META + selectSave_] = -1;
+							apdat_.SaveSystem();
 							selMenu_ = MENU_START;
 							return Push(SubForm.MakeDialog("存档删除"));
 						}

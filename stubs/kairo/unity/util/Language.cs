@@ -1,4 +1,5 @@
-// Stand-in for the kairo framework's Language: the soft-key and text tables (column 0 the game's text, column N language N).
+// Stand-in for the kairo framework's Language: the soft-key and text tables (column 0 the game's text, column N language N;
+// a key that is an identifier, such as hirc_prefix, has language N's text in column N + 1).
 using System.Collections.Generic;
 
 namespace kairo.unity.util
@@ -70,7 +71,8 @@ namespace kairo.unity.util
 		{
 			string[] row;
 			if (table == null || text == null || !table.TryGetValue(text, out row)) return text;
-			return language_ < row.Length && row[language_].Length > 0 ? row[language_] : text;
+			int column = System.Text.RegularExpressions.Regex.IsMatch(text, "^[A-Za-z_][A-Za-z0-9_]*$") ? language_ + 1 : language_;
+			return column < row.Length && row[column].Length > 0 ? row[column] : text;
 		}
 	}
 }

@@ -5,6 +5,7 @@ using kairo.unity.system;
 using form;
 using main;
 using system.lineup;
+using surface;
 
 namespace system.form {
 
@@ -45,6 +46,8 @@ namespace system.form {
 			int[] r = DrawWindow(g, 200, 100, BririlinText.LT("推荐应用"), WNDFLAG_BOX);
 			g.SetColor(AppData.COLOR_BLACK);
 			g.DrawString(BririlinText.LT("来看看我们的其他游戏吧！"), 120, r[WNDRET_BOX_TOP] + 16, 2);
+			GameView.AddTouch(g, GameView.ID_DLGCMD, r[WNDRET_LEFT], r[WNDRET_TOP], r[WNDRET_WIDTH], r[WNDRET_HEIGHT]);
+			apdat_.DrawSoftMenu(g, canvas_.GetSoftLabelL(), canvas_.GetSoftLabelR());
 		}
 
 		// 表示中か
