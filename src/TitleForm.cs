@@ -474,6 +474,7 @@ namespace form {
 							// 削除選択
 							apdat_.sysSave_.ints[SYS_INT_META + selectSave_] = -1;
 							apdat_.SaveSystem();
+							RecordStore.WriteRecord(0, 1, new byte[0]);
 							selMenu_ = MENU_START;
 							return Push(SubForm.MakeDialog("存档删除"));
 						}
