@@ -9,14 +9,16 @@ namespace Game.Tests
 	public class StartTests
 	{
 		[Fact]
-		public void FirstBootShowsTheTermsThenTheTitleAndTheSecondGoesStraightToTheTitle()
+		public void FirstBootShowsTheTermsThenTheTitleAndTheSecondTheHouseAdThenTheTitle()
 		{
 			string save = HostRun.NewSave();
-			string first = HostRun.Run(save, "frames 60", "touch 20:120,182", "key 40:SELECT");
+			string first = HostRun.Run(save, "frames 60", "touch 20:120,182", "touch 40:120,100");
 			Assert.Contains("请阅读并同意用户守则。", first);
 			Assert.Contains("存档转移", first);
-			string second = HostRun.Run(save, "frames 60", "key 15:SELECT", "key 30:SELECT", "key 45:SELECT");
+			Assert.Matches("好友ID  [1-9][0-9,]+", first);
+			string second = HostRun.Run(save, "frames 60", "touch 10:120,140", "touch 40:120,100");
 			Assert.DoesNotContain("请阅读并同意用户守则。", second);
+			Assert.Contains("[browser] ", second.Substring(second.IndexOf("推荐应用")));
 			Assert.Contains("存档转移", second);
 		}
 

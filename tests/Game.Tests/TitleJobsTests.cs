@@ -16,10 +16,10 @@ namespace Game.Tests
 			HostRun.Run(save, HostRun.NewGame("小明").Concat(new[] { "touch 100:230,115", "touch 150:100,165", "key 160:SOFT2", "frames 170" }).ToArray());
 		}
 
-		// A later boot: SELECT closes the house-ad lineup a second boot may show; the title's menu is up by frame 180.
+		// A later boot: a touch on 返回 closes the house ad a second boot may show; the title's menu is up by frame 180.
 		static string Run(string save, params string[] script)
 		{
-			return HostRun.Run(save, new[] { "key 5:SELECT" }.Concat(script).ToArray()).Replace("\r", "");
+			return HostRun.Run(save, new[] { "touch 5:230,272" }.Concat(script).ToArray()).Replace("\r", "");
 		}
 
 		// The fighter list (斗士 menu, third entry) opened at the frame.
@@ -34,13 +34,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void NewGameAsksTheNameRefusesAnEmptyOneAndReachesTheHub()
+		public void NewGameAsksTheNameRefusesAnEmptyOneCutsALongOneAndReachesTheHub()
 		{
 			string o = Run(HostRun.NewSave(), "frames 330", "touch 20:120,182", "touch 180:80,180", "touch 200:140,175", "text ",
-				"touch 230:140,205", "touch 260:140,175", "text 小明", "touch 300:140,215");
+				"touch 230:140,205", "touch 260:140,175", "text 小明一二三四五六七八九十", "touch 300:140,215");
 			Assert.Contains("选择斗士\n阿勇", o);
 			Assert.Contains("请输入空格以外的字符", o);
-			Assert.EndsWith(HUB + "\n点券 0\n出击\n斗士\n商店\n其他\n学校\n宝箱\n修行\n成就\n排名\n", o);
+			Assert.EndsWith(HUB.Replace("小明", "小明一二三四五六") + "\n点券 0\n出击\n斗士\n商店\n其他\n学校\n宝箱\n修行\n成就\n排名\n", o);
 		}
 
 		[Fact]
@@ -55,17 +55,19 @@ namespace Game.Tests
 			Assert.Contains("小美", o);
 		}
 
+		// The second boot shows the house ad first; delete (keys: the title draws no touch for it), 了解, 结束 → 是; a new run.
 		[Fact]
 		public void DeleteMarksTheSlotEmptyAndTheNextStartMakesANewGame()
 		{
 			string save = HostRun.NewSave();
 			NewGame(save);
-			string o = Run(save, new[] { "frames 370", "key 200:DOWN", "key 205:DOWN", "key 210:SELECT", "touch 240:140,205", "touch 270:80,180" }.Concat(Fighters(300)).ToArray());
+			string o = Run(save, "frames 300", "key 200:DOWN", "key 205:DOWN", "key 210:SELECT", "touch 240:140,205", "touch 260:230,272", "touch 280:100,190");
+			Assert.Contains("== frame 1 ==\n推荐应用", o);
 			Assert.Contains("存档删除", o);
-			Assert.Contains("选择斗士", o.Substring(o.IndexOf("存档删除")));
-			Assert.Contains(HUB, o);
-			Assert.DoesNotContain("小美", o);
-			Assert.Contains("阿勇", o);
+			Assert.Contains("== terminated at frame 28", o);
+			o = Run(save, "frames 250", "touch 200:80,180");
+			Assert.Contains("选择斗士", o);
+			Assert.Contains("名字(全角8字)", o);
 		}
 
 		[Fact]
@@ -99,7 +101,7 @@ namespace Game.Tests
 		[Fact]
 		public void OfficialSiteOpensTheBrowserAndQuitEndsOnYes()
 		{
-			string o = Run(HostRun.NewSave(), "frames 300", "touch 20:120,182", "key 180:SOFT1", "key 200:SOFT2", "touch 230:180,190", "key 250:SOFT2", "touch 270:100,190");
+			string o = Run(HostRun.NewSave(), "frames 300", "touch 20:120,182", "touch 180:20,272", "touch 200:230,272", "touch 230:180,190", "touch 250:230,272", "touch 270:100,190");
 			Assert.Contains("[browser] " + kairo.common.cfg.Config.URL_SITE, o);
 			Assert.Equal(2, Regex.Matches(o, "结束游戏\n是\n否").Count);
 			Assert.Contains("== terminated at frame 27", o);
