@@ -3,7 +3,8 @@
 // here, in-process, by kairo.unity.io.Http. State is kept as text files in a folder: env TATAKAU_SERVER, or
 // <RecordStore.SaveFolder>/../server, so that another save folder or process sees it.
 // Routes (path after the host, without ".php"; KairoBase adds uid= and ver=) and answers:
-//   start, regist                   -> "<uid>\n<latest version (the one sent)>\n<friend id>" (a new uid: a new user)
+//   start, regist                   -> "<uid>\n<latest version>\n<friend id>" (a new uid: a new user); the latest
+//                                      version is the number in version.txt, the one sent when there is none
 //   friend/regist_friend  name= m=  -> "<friend id>"; keeps the name, the play minutes and any other parameter
 //   friend/friend_get               -> "id|urlname|state|minute|0,..." (state 1 applied to me, 2 I applied, 3 friend)
 //   friend/friend_search  friendid= -> one such line, or "" when there is no such id
@@ -16,7 +17,8 @@
 //   ranking/ranking page= range=(1 week, 3 all) index=(-1 my page) -> "page,next\nrank|score|base64name,..." (10 a page)
 //   ranking/get_score     page=0,1  -> "<page>\n<my best of each page, empty when none>"
 //   gift code=                      -> "gift\ngift...": the lines "code<TAB>gift" of gifts.txt (written by whoever runs
-//                                      the server; a gift as ApplyTask reads it), once a user; another code is refused
+//                                      the server; a gift as ApplyTask reads it), once a user; another code is refused,
+//                                      and so is the paid pass (item_*) there: only a test's own TestNextGift gives it
 //   migration/start (posted data) -> "<code>"; migration/read|complete|cancel|state code= -> data | "1" | state | state
 //   sp (Config.URL_SP) file=info|save index= date= (posted) -> "OK": an upload, kept as sp/<code>.bin and sp/save.bin;
 //      load=<code>.bin size=1 -> "<size>"; load= pos= len= -> bytes; delete=<code>[.bin] -> "OK"
@@ -36,6 +38,9 @@ namespace server
 		private static readonly object lock_ = new object();
 		private static readonly Random random_ = new Random();
 		private const int PAGE_ROWS = 10;
+
+		// Set by a test only: the next gift request, whatever its code, gives this gift (once)
+		public static string TestNextGift;
 
 		private static string Folder
 		{
@@ -112,7 +117,8 @@ namespace server
 				}
 				me[5] = "" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 				Keep("users.txt", users);
-				return me[0] + "\n" + Get(p, "ver") + "\n" + me[1];
+				string latest = File.Exists(Path.Combine(Folder, "version.txt")) ? File.ReadAllText(Path.Combine(Folder, "version.txt")).Trim() : Get(p, "ver");
+				return me[0] + "\n" + latest + "\n" + me[1];
 			}
 			if (me == null) {
 				return Ng(100, "请重新启动游戏。");
@@ -124,8 +130,13 @@ namespace server
 				return Ranking(path.Substring(8), p, users, me);
 			}
 			if (path == "gift") {
+				if (TestNextGift != null) {
+					string gift = TestNextGift;
+					TestNextGift = null;
+					return gift;
+				}
 				string code = Get(p, "code").Trim();
-				List<string> gifts = Rows("gifts.txt").Where(g => g[0] == code).Select(g => string.Join("\t", g.Skip(1))).ToList();
+				List<string> gifts = Rows("gifts.txt").Where(g => g[0] == code).Select(g => string.Join("\t", g.Skip(1))).Where(g => !g.StartsWith("item_")).ToList();
 				List<string[]> used = Rows("giftused.txt");
 				if (gifts.Count == 0 || used.Any(u => u[0] == code && u[1] == me[0])) {
 					return Ng(210, "商店码不正确。");

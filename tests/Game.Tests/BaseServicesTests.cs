@@ -104,8 +104,9 @@ namespace Game.Tests
 			string o = Play(save, null, 3, "frames 600", Keys(320, "DOWN", "DOWN", "SELECT", "RIGHT", "DOWN", "RIGHT", "DOWN", "LEFT", "SOFT2", "SOFT2"));
 			Assert.Contains("[app] resolution 50%", o);
 			Assert.DoesNotContain("得到了50点券", o);
-			// the title to the hub, with or without the house ad first; 其他 > 设定, quality changed again
+			// the title to the hub (at the saved quality), with or without the house ad first; 其他 > 设定, quality changed again
 			o = HostRun.Run(save, "frames 300", "key 3:SELECT", "touch 40:200,30", "key 80:SELECT", "touch 150:120,165", Keys(170, "DOWN", "DOWN", "SELECT", "RIGHT"));
+			Assert.Contains("[app] resolution 50%", o);
 			Assert.Contains("BG\n4\n音效\n2\n", o);
 			Assert.Contains("[app] resolution 100%", o);
 		}
@@ -136,16 +137,6 @@ namespace Game.Tests
 			string o = AfterAStage("", "frames 2720", "touch 2550:120,96", "touch 2570:120,100", "touch 2590:80,250", "key 2610:SOFT2", "touch 2630:80,250");
 			Assert.Contains("体力 14/20", o);
 			Assert.Contains("地图出现了！", o);
-		}
-
-		// The login bonus: a holder of the pass (here a gift of the server) gets it on the hub, which checks each frame, once a day.
-		[Fact]
-		public void LoginBonusIsGivenOnceADay()
-		{
-			string o = Play(HostRun.NewSave(), "item_on", 2, "frames 860", Keys(680, "SOFT2", "SELECT", "SOFT2", "SELECT", "SELECT"));
-			Assert.Contains("斗士通行证\n有效了！", o);
-			Assert.Contains("得到了50点券", o);
-			Assert.DoesNotContain("点券 100", o);
 		}
 	}
 }

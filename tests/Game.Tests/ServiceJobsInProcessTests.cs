@@ -57,6 +57,52 @@ namespace Game.Tests
 			for (int i = 0; i < times; i++) Key("SELECT");
 		}
 
+		// The pass: the test's own gift (a shop code; the server refuses it from gifts.txt) turns the ads off; the game is quit
+		// in the shop. The next day's start gives one login bonus, saved at once: quit then and started again that day, none.
+		[Fact]
+		public void ThePassGivenByTheTestGivesTheLoginBonusOnceADay()
+		{
+			string save = HostRun.NewSave();
+			long clock = java.lang.JSystem.ClockOffset;
+			GameHost.SetDate(DateTime.Parse(HostRun.DAY));
+			try
+			{
+				host_ = new GameHost(save, Path.Combine(AppContext.BaseDirectory, "res"));
+				WaitFor("同意开始游戏");
+				Touch(100, 180);
+				WaitFor("官方网站");
+				Select(2);
+				host_.Text("小明");
+				Touch(140, 175);
+				Touch(140, 203, 30);
+				Touch(120, 145);
+				Shop();
+				server.GameServer.TestNextGift = "item_on";
+				host_.Text("ANY");
+				Key("SOFT1", 40);
+				Select(2);
+				Assert.Contains("斗士通行证\n有效了！", Screen);
+				Assert.True(AppData.GetInstance().IsAdmobOff());
+			}
+			finally
+			{
+				server.GameServer.TestNextGift = null;
+				java.lang.JSystem.ClockOffset = clock;
+				// the next boot in this process starts without this game's forms (a menu saves when it ends) and service data
+				form.FormManager.GetInstance().RemoveAllForms();
+				system.BririlinService.GetInstance().Reboot();
+			}
+			// the next day: one bonus (the hub checks once the day is current), then the run ends
+			string o = HostRun.Run(save, "frames 210", "clock 1:86400", "key 2:SELECT", "key 200:SELECT");
+			Assert.Contains("[ad] AdMobView banner off", o);
+			Assert.Contains("得到了50点券", o);
+			Assert.DoesNotContain("点券 100", o);
+			// that day again: the bonus was saved when given
+			o = HostRun.Run(save, "frames 210", "clock 1:86400", "key 2:SELECT", "key 200:SELECT");
+			Assert.Contains("点券 50", o);
+			Assert.DoesNotContain("得到了50点券", o);
+		}
+
 		[Fact]
 		public void DebugCheatPurchasesSpendingRankingAndTheAdsOffSubscription()
 		{

@@ -88,14 +88,14 @@ namespace Game.Tests
 			Assert.DoesNotContain("点券 200", o);
 		}
 
-		// 购物代码: a code the server does not hold is refused; its own code gives the tickets.
+		// 购物代码: the server's code for the pass is refused (only billing gives it); its code for tickets gives them.
 		[Fact]
 		public void ShopCodeRefusedThenGiven()
 		{
 			string save = HostRun.NewSave();
-			File.WriteAllText(HostRun.Server(save, "gifts.txt"), "GIFT100\tticket_100\n");
+			File.WriteAllText(HostRun.Server(save, "gifts.txt"), "GIFT100\tticket_100\nPASS1\titem_on\n");
 			string o = New(save, "小明", "frames 440", "touch 200:120,145", "key 220:SELECT", "key 250:SELECT", "key 270:SELECT", "key 290:SELECT",
-				"key 320:SOFT1", "text WRONG1", "key 350:SELECT", "key 370:SOFT1", "text GIFT100", "key 400:SELECT", "key 420:SELECT");
+				"key 320:SOFT1", "text PASS1", "key 350:SELECT", "key 370:SOFT1", "text GIFT100", "key 400:SELECT", "key 420:SELECT");
 			Assert.Contains("商店码不正确。", o);
 			Assert.Contains("券100张\n报告\n道具顺利送达", o);
 			Assert.Contains("点券 100", o);

@@ -20,6 +20,18 @@ namespace Game.Tests
 			Assert.Contains("存档转移", second);
 		}
 
+		// A newer latest version on the server: the boot asks for the version-up, opens the store and ends.
+		[Fact]
+		public void ANewerVersionOnTheServerSendsToTheStore()
+		{
+			string save = HostRun.NewSave();
+			File.WriteAllText(HostRun.Server(save, "version.txt"), "102");
+			string output = HostRun.Run(save, "frames 60", "key 20:SELECT");
+			Assert.Contains("进行版本升级。", output);
+			Assert.Contains("[browser] market://details?id=", output);
+			Assert.Contains("== terminated", output);
+		}
+
 		[Fact]
 		public void AMissingTableEndsInTheBootsOwnErrorText()
 		{

@@ -29,6 +29,7 @@ namespace form {
 			base.Init();
 			SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[0], null, null);
 			dialog_ = null;
+			SetTouchValue(0x60000, GetTouchValue(0x60000, 0));
 			// 新しいゲーム：名前と最初の斗士を決める
 			if (apdat_.newGame_) {
 				apdat_.newGame_ = false;
@@ -39,7 +40,7 @@ namespace form {
 			if (apdat_.save_.bins[AppData.SAVEB_BATTLE] != null && apdat_.save_.bins[AppData.SAVEB_BATTLE].Length > 0) {
 				return Push(BattleForm((int)apdat_.save_.ints[19]));
 			}
-			CheckLoginBonus();
+			// ログインボーナスは Update で日付が進んでから確認する
 			return true;
 		}
 
@@ -103,6 +104,7 @@ namespace form {
 			}
 			apdat_.save_.lngs[3] = apdat_.save_.lngs[2];
 			apdat_.AddMedal(LOGIN_BONUS_MEDAL, 0);
+			system.BririlinService.GetInstance().SaveAll();
 			SubForm sub = new SubForm(SubForm.TYPE_GETSUGAKU_LOGIN_BONUS);
 			sub.value1_ = LOGIN_BONUS_MEDAL;
 			return Push(sub);
