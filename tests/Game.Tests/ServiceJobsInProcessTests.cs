@@ -102,6 +102,37 @@ namespace Game.Tests
 			return HostRun.Run(save_, "frames 210", "key 2:SELECT", "key 200:SELECT");
 		}
 
+		// The pass: the test's own gift (a shop code; the server refuses it from gifts.txt) turns the ads off; the game is quit
+		// in the shop. The next day's start gives one login bonus, saved at once: quit then and started again that day, none.
+		[Fact]
+		public void ThePassGivenByTheTestGivesTheLoginBonusOnceADay()
+		{
+			AppData a = NewGame();
+			TicketShop();
+			try
+			{
+				server.GameServer.TestNextGift = "item_on";
+				host_.Text("ANY");
+				Key("SOFT1", 40);
+				Select(2);
+			}
+			finally
+			{
+				server.GameServer.TestNextGift = null;
+			}
+			Assert.Contains("斗士通行证\n有效了！", Screen);
+			Assert.True(a.IsAdmobOff());
+			// the next day: one bonus (the hub checks once the day is current), then the run ends
+			string o = HostRun.Run(save_, "frames 210", "clock 1:86400", "key 2:SELECT", "key 200:SELECT");
+			Assert.Contains("[ad] AdMobView banner off", o);
+			Assert.Contains("得到了50点券", o);
+			Assert.DoesNotContain("点券 100", o);
+			// that day again: the bonus was saved when given
+			o = HostRun.Run(save_, "frames 210", "clock 1:86400", "key 2:SELECT", "key 200:SELECT");
+			Assert.Contains("点券 50", o);
+			Assert.DoesNotContain("得到了50点券", o);
+		}
+
 		// J24: key 0 in a menu opens the debug menu; RIGHT on 资金 adds 10000; closing the menu saves.
 		[Fact]
 		public void DebugMenuCheatAddsMoneyThatTheNextStartHas()
