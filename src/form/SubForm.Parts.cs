@@ -94,6 +94,10 @@ namespace form
 				select3_ = -1;
 				SetList(ary3_.Size(), 1, VIEW_H - 46 - 40 - 4, 30);
 			}
+			else if (type_ == TYPE_CANCEL || type_ == TYPE_FRIEND_TOUROKU_KAKUNIN) {
+				// ステージをあきらめる確認と好友登録の確認: 是/否
+				selectButtons_ = StringUtil.Split(BUTTONSTR_HAI_IIE, "\t");
+			}
 			else if (type_ == TYPE_STAGE_RESULT) {
 				// 拾った斗士・宝箱・道具、金・研究点・経験値を数え始める時刻、渡す経験値
 				ary1_ = new Vector();
@@ -377,6 +381,14 @@ namespace form
 				main.AppData.DrawString(g, "Lv" + heya.level_ + "/" + heya.levelMax_ + " " + apdat_.gakkou_.GetHeyaPrice(heya.id_) + "徽章", cx, cy, main.AppData.COLOR_BLACK, 1, 10);
 				AddCommandButtonSmallCenter(g, cx - 40, cy + 40, LT("决定"), 131072 | 0);
 				AddCommandButtonSmallCenter(g, cx + 40, cy + 40, LT("取消"), 131072 | 1);
+			}
+			else if (type_ == TYPE_FRIEND_TOUROKU_KAKUNIN) {
+				// 好友登録の確認：斗士の名前と 是 (0) / 否 (1)
+				int[] wnd = DrawWindow6(g, LT("登录好友"));
+				int cx = VIEW_W / 2;
+				int cy = wnd[WNDRET_TOP] + 40;
+				main.AppData.DrawString(g, human_.GetName(), cx, cy, main.AppData.COLOR_BLACK, 1, 10);
+				for (int i = 0; i < selectButtons_.Length; i++) AddCommandButtonSmallCenter(g, cx - 40 + i * 80, cy + 40, selectButtons_[i], 131072 | i);
 			}
 			else if (type_ == TYPE_SYUGYOU_CONFIRM) {
 				int[] wnd = DrawWindow6(g, LT("修行"));
