@@ -26,7 +26,8 @@ namespace Game.Tests
 		}
 
 		// 好友: 小红 finds 小明 at random and applies; 小明 approves, picks her as a helper (56) and in the battle gets
-		// the new-friend bonus and the play-time bonus (her 45 minutes on the server).
+		// the new-friend bonus and the play-time bonus (her 45 minutes on the server); after the win he declines to register
+		// her (59, 否) and 好友一览 stays empty.
 		[Fact]
 		public void FriendAppliedApprovedPickedAsHelperGivesTheBonuses()
 		{
@@ -37,13 +38,16 @@ namespace Game.Tests
 			Assert.Contains("已发送好友申请。", o);
 			string users = HostRun.Server(a, "users.txt");
 			File.WriteAllLines(users, File.ReadAllLines(users).Select(l => l.Replace("\t小红\t0\t", "\t小红\t45\t")));
-			o = Again(a, "frames 540", "touch 250:120,165", "key 270:SELECT", "key 290:SELECT", "key 310:SELECT", "key 330:SELECT", "key 340:SOFT2", "key 350:SOFT2",
-				"touch 370:120,96", "key 390:SELECT", "touch 410:80,250", "key 430:SELECT", "touch 450:80,250", "key 500:SELECT");
+			o = Again(a, new[] { "frames 1450", "touch 250:120,165", "key 270:SELECT", "key 290:SELECT", "key 310:SELECT", "key 330:SELECT", "key 340:SOFT2", "key 350:SOFT2",
+				"touch 370:120,96", "key 390:SELECT", "touch 410:80,250", "key 430:SELECT", "touch 450:80,250", "key 500:SELECT" }
+				.Concat(HostRun.Fight(510, 1265)).Concat(new[] { "touch 1280:180,125", "touch 1400:120,125", "touch 1420:120,217" }).ToArray());
 			Assert.Contains("「小红」\n发来了好友申请。", o);
 			Assert.Contains("和「小红」成为了好友。", o);
 			Assert.Contains("旋风腿\nMP\n旋风腿\nMP", o);
 			Assert.Contains("新好友奖励\n获得了7张券", o);
 			Assert.Contains("好友游戏时间奖励\n获得了1张券", o);
+			Assert.Contains("登录好友\n小红", o);
+			Assert.Contains("排名\n好友一览\n关闭", o);
 		}
 
 		// 好友: 小红 applies to 小明's id; 小明 refuses and the request is gone from the server.
