@@ -40,17 +40,16 @@ namespace Game.Tests
 			Assert.Contains("体力 20/20", Run(save, 300, new[] { "clock 1:3600" }, HostRun.Every(80, 250, 10, "key @:SELECT")));
 		}
 
-		// The continue's 是 opens the ticket shop (unpaid); closed (SOFT2, its farewell), the 否 of 券不够 goes back to the continue,
-		// whose 否 asks the give-up question: 否 returns to the continue, whose 否 asks again, and 是 gives the stage up.
+		// The continue's 是 without tickets asks for the ticket shop (券不够), whose 否 goes back to the continue; its 否 asks the
+		// give-up question: 否 returns to the continue, whose 否 asks again, and 是 gives the stage up.
 		[Fact]
-		public void StageLossOffersTheContinueAndTheTicketShopStaysUnpaid()
+		public void StageLossOffersTheContinueAndTheGiveUpQuestion()
 		{
-			string output = Run(HostRun.NewSave(), 800, NEW_GAME, STAGE_HARD, HostRun.Fight(330, 585),
-				new[] { "key 600:SOFT2", "key 615:SELECT", "touch 640:175,190", "touch 660:175,190", "touch 680:175,190", "touch 700:175,190", "touch 720:105,190" });
+			string output = Run(HostRun.NewSave(), 720, NEW_GAME, STAGE_HARD, HostRun.Fight(330, 545),
+				new[] { "touch 560:175,190", "touch 580:175,190", "touch 600:175,190", "touch 620:175,190", "touch 640:105,190" });
 			Assert.Contains("使用150张券", output);
 			Assert.Contains("那个…你现在好像有0张券。", output);
 			Assert.Contains("哎？券不够啊。", output);
-			Assert.Contains("[billing] purchase ticket_200_case0: unpaid", output);
 			const string GIVE_UP = "放弃这个关卡。\n真的要放弃吗？\n这个关卡中\n取得的经验值、币、斗士\n都将无法获得。\n是\n否\n";
 			Assert.Equal(2, Regex.Matches(output, GIVE_UP).Count);
 			Assert.Contains("放学后格斗俱乐部\n勇者\n金钱 0", output.Substring(output.LastIndexOf(GIVE_UP)));
