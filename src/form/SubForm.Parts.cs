@@ -154,12 +154,12 @@ namespace form
 				ary1_.AddElement(douga);
 			}
 			else if (type_ == TYPE_ITEM_SHOP) {
-				// 店の格までの売り物
+				// 店の格までの売り物 (FLAG_PURCHASE)
 				ary1_ = new Vector();
 				int level = apdat_.GetItemShopLevel();
 				for (int i = 0; i < apdat_.stageItemData_.Length; i++) {
 					data.StageItemData d = apdat_.stageItemData_[i];
-					if (d != null && d.price_ > 0 && d.level_ <= level) ary1_.AddElement(d);
+					if (d != null && d.price_ > 0 && d.level_ <= level && d.Check(data.StageItemData.FLAG_PURCHASE)) ary1_.AddElement(d);
 				}
 				ary2_ = new Vector();
 				ary2_.AddElement(ary1_);
@@ -197,12 +197,12 @@ namespace form
 				}
 			}
 			else if (type_ == TYPE_HEYA_LIST) {
-				// 同じ大きさのほかの部屋
+				// 同じ大きさの、置けるほかの部屋 (FLAG_SAIHAICHI_KANOU)
 				ary1_ = new Vector();
 				data.HeyaData now = apdat_.heyaData_[value1_];
 				for (int i = 0; i < apdat_.heyaData_.Length; i++) {
 					data.HeyaData d = apdat_.heyaData_[i];
-					if (d != null && d != now && d.size_ == now.size_) ary1_.AddElement(d);
+					if (d != null && d != now && d.size_ == now.size_ && d.Check(data.HeyaData.FLAG_SAIHAICHI_KANOU)) ary1_.AddElement(d);
 				}
 			}
 			else if (type_ == TYPE_RESIDENT_GOUSEI) {
@@ -247,6 +247,15 @@ namespace form
 				ary2_.AddElement(items);
 				ary2_.AddElement(items);
 				ary1_ = (Vector)ary2_.ElementAt(page_);
+			}
+			else if (type_ == TYPE_TICKET_RIREKI) {
+				// 購入した券 (頁 0、ary2_) と券の増減の記録 (頁 1、ary1_)
+				system.coin.MyCoin coin = system.coin.MyCoin.GetInstance();
+				ary2_ = new Vector();
+				foreach (system.coin.ui.CoinSet set in coin.coinSets_) ary2_.AddElement(set);
+				ary1_ = new Vector();
+				foreach (system.coin.ui.CoinLogRecord log in coin.logs_) ary1_.AddElement(log);
+				SetList(ary2_.Size(), TICKET_SHOP_LIST_X_NUM, 17 * TICKET_SHOP_LIST_Y_NUM, 17);
 			}
 			else if (type_ == TYPE_ITEM_RECYCLE_LIST) {
 				// 出せる道具 (持っているもの) と出す数
@@ -365,7 +374,8 @@ namespace form
 				else {
 					AddCommandButtonSmallCenter(g, cx, cy, name, 131072 | 100);
 					AddCommandButtonSmallCenter(g, cx, cy + 30, human2_ == null ? "+" : human2_.GetName(), 131072 | 200);
-					AddCommandButtonSmallCenter(g, cx, cy + 60, LT("学习"), 131072 | 300, ary1_ != null);
+					// 学習のアニメーション (page_ 1, 2) の間は出さない
+					AddCommandButtonSmallCenter(g, cx, cy + 60, LT("学习"), 131072 | 300, ary1_ != null && page_ == 0);
 				}
 			}
 			else if (type_ == TYPE_HEYA_CONFIRM || type_ == TYPE_HEYA_LEVEL_UP || type_ == TYPE_HEYA_KAIHOU_CONFIRM) {

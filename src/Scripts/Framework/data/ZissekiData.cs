@@ -249,6 +249,11 @@ namespace data {
         //逕伜宛??
         public bool IsTassei() {
 
+            //毎日・期間限定は受け取った期間 (count_) にはもう達成しない
+            if ( type_ != TYPE_NORMAL && count_ > 0 ) {
+                return false;
+            }
+
             if ( id_ == ZissekiData.ID_LOGIN ) {
                 return ( (long)apdat_.save_.lngs[4] ) >= ( GetTermValue() );
             }

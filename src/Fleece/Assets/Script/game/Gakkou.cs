@@ -18,6 +18,12 @@ namespace game
 			for (int i = 0; i < floor_.Length; i++)
 			{
 				floor_[i] = new GakkouFloor(i);
+				//絵の番号が 1 以上の部屋は、その番号の部屋 (小卖部など) が閉じて置かれます
+				int[][] sprites = apdat_.resGakkou_.seb[0].GetSprites(i);
+				for (int j = 1; j < sprites.Length; j++)
+				{
+					if (sprites[j][1] > 0) floor_[i].heya_[j].data_ = apdat_.heyaData_[sprites[j][1]];
+				}
 			}
 		}
 
