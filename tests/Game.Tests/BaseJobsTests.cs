@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using game;
 using main;
 using Xunit;
@@ -57,37 +58,60 @@ namespace Game.Tests
 			return HostRun.Run(save, s.ToArray());
 		}
 
-		// 学校: a closed 空地 (the second room) becomes another room of its size; the floor shows the limits AppData computes.
+		// 学校: a closed 空地 (the second room) may become only a room that may be placed, here for more badges (research
+		// points) than there are; the floor shows the limits AppData computes.
 		[Fact]
-		public void SchoolRoomChangesItsType()
+		public void SchoolRoomListOffersOnlyPlaceableRooms()
 		{
-			string o = Play(false, 4, "frames 237", "touch 57:110,110", "touch 77:70,145", "touch 97:60,100", "touch 117:90,130");
+			string o = Play(false, 4, "frames 157", "touch 57:110,110", "touch 77:70,145", "touch 97:60,70", "touch 117:90,130");
 			Assert.Contains("斗士BOX\n20人\n好友最大数\n5人\n体力回复时间\n5:00\n体力最大值\n20个", o);
-			Assert.Contains("校长室\nLv1/1 0徽章", o);
-			Assert.Contains("校长室\n学费\n/h\n校长的房间。", o);
-		}
-
-		// 学校 refusal: a room whose price is more than the badges (research points).
-		[Fact]
-		public void SchoolRoomRefusedWithoutBadges()
-		{
-			string o = Play(false, 4, "frames 157", "touch 57:110,110", "touch 77:70,145", "touch 97:60,160", "touch 117:90,130");
+			Assert.Contains("房间\n教室\n小卖部\n保健室\n关闭", o);
 			Assert.Contains("教室\nLv1/5 100徽章", o);
 			Assert.Contains("斗士徽章不够", o);
 		}
 
-		// 成就 after a stage: 通关关卡 gives its research points (badges), the period's 击败敌人 its script (300 more); then
-		// 学校: the closed 空地 becomes a 教室 (100 badges) that levels up (69, 200): the fighters' box grows with its level.
+		// 学校 refusal: 开商店 of the closed 小卖部 (the third room) costs more badges than there are.
+		[Fact]
+		public void SchoolShopRefusedWithoutBadges()
+		{
+			string o = Play(false, 4, "frames 117", "touch 57:180,110", "touch 77:140,145", "touch 97:100,135");
+			Assert.Contains("小卖部\n学费\n/h\n道具商店的商品增加。\n开商店", o);
+			Assert.Contains("小卖部\nLv1/5 100徽章", o);
+			Assert.Contains("斗士徽章不够", o);
+		}
+
+		// 成就 after a stage: 通关关卡 gives its research points (badges), the period's 击败敌人 its script (300 more) once,
+		// however often tapped; then 学校: the closed 空地 becomes a 教室 (100 badges) that levels up (69, 200): the fighters'
+		// box grows with its level. The 10 badges left can't change it into a 保健室 (its list: the other placeable rooms).
 		[Fact]
 		public void StageAchievementsPayBadgesThatBuildAndLevelUpAClassroom()
 		{
-			string o = Play(true, false, 7, "frames 520", "touch 57:60,160", "touch 77:60,130", "key 100:SELECT", "key 110:SELECT", "key 140:SOFT2",
-				"key 190:UP", "key 193:UP", "key 196:UP", "key 210:SELECT", "touch 267:110,110", "touch 287:70,145", "touch 307:60,160",
-				"touch 327:90,130", "touch 367:70,145", "touch 387:100,135", "key 450:SELECT", "touch 470:180,135");
+			string o = Play(true, false, 7, "frames 580", "touch 57:60,190", "touch 67:60,190", "touch 77:60,130", "key 100:SELECT", "key 110:SELECT",
+				"key 140:SOFT2", "key 190:UP", "key 193:UP", "key 196:UP", "key 210:SELECT", "touch 267:110,110", "touch 287:70,145", "touch 307:60,70",
+				"touch 327:90,130", "touch 367:70,145", "touch 387:100,135", "key 450:SELECT", "touch 470:180,135", "touch 500:115,130",
+				"touch 520:60,100", "touch 540:90,130");
 			Assert.Contains("得到了10研究点数", o);
 			Assert.Contains("斗士BOX\n21人", o);
 			Assert.Contains("教室\nLv2/5 200徽章", o);
 			Assert.Contains("斗士BOX\n22人", o);
+			Assert.Contains("房间\n小卖部\n保健室\n关闭", o);
+			Assert.Contains("保健室\nLv1/5 100徽章", o.Substring(o.IndexOf("斗士BOX\n22人")));
+			Assert.Contains("斗士徽章不够", o.Substring(o.IndexOf("斗士BOX\n22人")));
+		}
+
+		// 学校 after a stage with its achievements' 310 badges: the closed 空地 becomes a 教室 that is changed into a 保健室,
+		// and the closed 小卖部 opens (77, 100 badges): the item shop (商店 > 道具商店) sells the things for sale of its level.
+		[Fact]
+		public void StageBadgesChangeAClassroomIntoASickbayAndOpenTheShop()
+		{
+			string o = Play(true, false, 7, "frames 820", "touch 57:60,190", "touch 77:60,130", "key 100:SELECT", "key 110:SELECT", "key 140:SOFT2",
+				"key 190:UP", "key 193:UP", "key 196:UP", "key 210:SELECT", "touch 267:110,110", "touch 287:70,145", "touch 307:60,70",
+				"touch 327:90,130", "touch 367:115,130", "touch 387:60,100", "touch 407:90,130", "touch 447:180,110", "touch 467:140,145",
+				"touch 487:100,135", "key 520:SOFT2", "key 560:UP", "key 563:UP", "key 580:SELECT", "key 610:DOWN", "key 613:DOWN", "key 616:DOWN",
+				"key 630:SELECT", "key 660:SELECT", "key 690:SELECT", "key 720:SELECT");
+			Assert.Contains("保健室\n学费\n/h\n斗士的健康增加。\n变更\n升级", o);
+			Assert.Contains("小卖部\n学费\n/h\n道具商店的商品增加。\n变更\n升级", o);
+			Assert.Contains("道具商店\n回复药\n旋风腿之书\n回避之书\n体力之书\n", o);
 		}
 
 		// 修行: a closed slot opens for its tickets.
@@ -161,6 +185,25 @@ namespace Game.Tests
 			Assert.DoesNotContain("得到了", o);
 		}
 
+		// 成就 after a stage: the daily 击败木属性敌人 pays its tickets once, however often tapped. A day later (the device's
+		// clock moved on) the next sortie runs the map clear's events, which open 强化斗士, 学习能力 (斗士) and 道具商店 (商店)
+		// to touch, and the daily one, met again, pays again.
+		[Fact]
+		public void DailyAchievementPaysOnceADayAndTheNextSortieOpensTheMenus()
+		{
+			List<string> s = new List<string> { "frames 2620", "touch 57:60,160", "key 90:SELECT", "key 100:SELECT", "touch 130:60,160", "key 160:SOFT2",
+				"clock 170:86400", "touch 200:120,96", "touch 220:120,100", "touch 240:80,250", "key 260:SOFT2", "touch 280:80,250" };
+			s.AddRange(HostRun.Fight(300, 2100));
+			s.AddRange(new[] { "key 2110:SOFT2", "key 2120:SOFT2", "key 2130:SOFT2", "touch 2200:120,245", "touch 2250:60,160", "key 2290:SELECT",
+				"key 2300:SELECT", "key 2330:SOFT2", "touch 2370:120,125", "touch 2400:120,37", "key 2430:SOFT2", "touch 2460:120,73", "key 2490:SOFT2",
+				"key 2510:SOFT2", "touch 2540:120,145", "touch 2570:120,163" });
+			string o = Play(true, false, 7, s.ToArray());
+			Assert.Equal(new[] { "0", "10", "20" }, Regex.Matches(o, "点券 (\\d+)").Select(m => m.Groups[1].Value).Distinct());
+			Assert.Contains("要强化谁？", o);
+			Assert.Contains("要让谁学习能力？", o);
+			Assert.Contains("欢迎\n感谢您游玩放学后格斗俱乐部！", o);
+		}
+
 		// 斗士 > 查看斗士BOX: the box, then a fighter's details.
 		[Fact]
 		public void FighterBoxShowsTheFighter()
@@ -184,19 +227,19 @@ namespace Game.Tests
 		}
 
 		// 斗士 after a stage: 期间奖励 (成就, its script) gives a 体力之书; 使用道具 teaches it to the newest fighter; 学习能力 has
-		// that fighter teach it to 阿勇 for 100.
+		// that fighter teach it to 阿勇 for 100, once for taps on 学习 during its animation.
 		[Fact]
 		public void StageFighterLearnsFromABookAndTeachesTheLeader()
 		{
-			string o = Play(true, false, 7, "frames 690", "touch 57:60,190", "key 90:SOFT2", "key 130:UP", "key 133:UP", "key 136:UP", "key 139:UP",
+			string o = Play(true, false, 7, "frames 690", "touch 57:60,220", "key 90:SOFT2", "key 130:UP", "key 133:UP", "key 136:UP", "key 139:UP",
 				"key 142:UP", "key 145:UP", "key 160:SELECT", "key 177:DOWN", "key 180:DOWN", "key 192:SELECT", "touch 227:60,70", "touch 267:39,75",
 				"key 310:SELECT", "key 320:SELECT", "key 360:SOFT2", "key 400:UP", "key 410:SELECT", "touch 440:147,75", "touch 480:130,120",
-				"touch 520:39,75", "touch 550:60,100", "touch 570:140,260", "touch 600:130,150");
+				"touch 520:39,75", "touch 550:60,100", "touch 570:140,260", "touch 600:130,150", "touch 610:130,150", "touch 620:130,150");
 			Assert.Contains("不良少年学会了「体力之书」", o);
 			Assert.Contains("学习的能力\n攻击上升\n体力上升\n决定 1", o);
 			Assert.Contains("学习能力\n阿勇\n不良少年\n学习", o);
 			long[] money = Money(o);
-			Assert.Equal(money[money.Length - 2] - 100, money[money.Length - 1]);
+			Assert.Equal(new[] { 0, money[1], money[1] - 100 }, money);
 		}
 
 		// 斗士 after a stage: 出售 sells the older new fighter for money; 强化斗士 fuses the other into 阿勇 for money.

@@ -38,6 +38,17 @@ namespace Game.Tests
 			return string.Join("\n", s);
 		}
 
+		// 商店 > 点券商店 after a shop code's tickets: the ticket count opens 券的购买状况 (none bought), RIGHT its log.
+		[Fact]
+		public void TicketCountOpensTheTicketHistory()
+		{
+			string o = HostRun.Run(HostRun.Gift(HostRun.NewSave(), "ticket_2000"), HostRun.NewGame("测试").Concat(GIFT.Take(8))
+				.Concat(new[] { "touch 640:200,10", "key 700:RIGHT", "frames 720" }).ToArray());
+			Assert.Contains("券的购买状况\n没有购买过券", o);
+			Assert.Contains("券的增减状况   最近50件", o);
+			Assert.Contains("0⇒2000", o);
+		}
+
 		// 商店 > 扩张斗士BOX: 800 tickets for six more places.
 		[Fact]
 		public void BoxExpansionSpends800TicketsForSixPlaces()
@@ -110,13 +121,15 @@ namespace Game.Tests
 			Assert.Contains("[app] resolution 100%", o);
 		}
 
-		// 其他 > 玩法: the pages of manual.txt.
+		// 其他 > 玩法: the pages of manual.txt, its last entry the credits.
 		[Fact]
 		public void ManualShowsThePagesOfItsTable()
 		{
-			string o = Play(HostRun.NewSave(), null, 3, "frames 480", Keys(320, "DOWN", "DOWN", "DOWN", "SELECT", "RIGHT"));
-			Assert.Contains("玩法　1/3\n欢迎来到放学后格斗俱乐部！\n培养斗士，去各地出击吧。", o);
-			Assert.Contains("玩法　2/3\n【出击】", o);
+			string o = Play(HostRun.NewSave(), null, 3, "frames 520", Keys(320, "DOWN", "DOWN", "DOWN", "SELECT", "RIGHT", "RIGHT", "RIGHT"));
+			Assert.Contains("玩法　1/4\n欢迎来到放学后格斗俱乐部！\n培养斗士，去各地出击吧。", o);
+			Assert.Contains("玩法　2/4\n【出击】", o);
+			Assert.Contains("玩法　3/4\n【团体战】", o);
+			Assert.Contains("玩法　4/4\n放学后斗士俱乐部", o);
 		}
 
 		// 商店 > 道具商店, the first time: event 29 shows a news and a talk of news.txt and talk.txt.
