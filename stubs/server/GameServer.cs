@@ -117,8 +117,8 @@ namespace server
 				}
 				me[5] = "" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 				Keep("users.txt", users);
-				string latest = File.Exists(Path.Combine(Folder, "version.txt")) ? File.ReadAllText(Path.Combine(Folder, "version.txt")).Trim() : Get(p, "ver");
-				return me[0] + "\n" + latest + "\n" + me[1];
+				List<string[]> latest = Rows("version.txt");
+				return me[0] + "\n" + (latest.Count > 0 ? latest[0][0].Trim() : Get(p, "ver")) + "\n" + me[1];
 			}
 			if (me == null) {
 				return Ng(100, "请重新启动游戏。");
