@@ -745,7 +745,8 @@ namespace form {
 			}
 
 			// ---- メニューコマンド表示 ----
-			apdat_.DrawSoftMenu(g, canvas_.GetSoftLabelL(), canvas_.GetSoftLabelR());
+			// 公式サイトのラベルは TOUCH_ID_WEB (押すとサイト、長押しで SpForm)
+			apdat_.DrawSoftMenu(g, canvas_.GetSoftLabelL(), canvas_.GetSoftLabelR(), AppData.softLabels_[SLABEL_SITE].Equals(canvas_.GetSoftLabelL()) ? TOUCH_ID_WEB : surface.GameView.ID_SOFTKEY);
 
 			if (thread_ != null) {
 				ConnectForm.DrawConnect(g);

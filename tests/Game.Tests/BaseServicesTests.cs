@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -122,13 +123,17 @@ namespace Game.Tests
 			Assert.Contains("[app] resolution 100%", o);
 		}
 
-		// 其他 > 玩法: the pages of manual.txt, its last entry the credits.
+		// 其他 > 玩法 by touch: the pages of manual.txt by its arrows (right round to 1/4, left from 1/4 to the credits), a touch
+		// elsewhere closes it.
 		[Fact]
 		public void ManualShowsThePagesOfItsTable()
 		{
-			string o = Play(HostRun.NewSave(), null, 3, "frames 520", Keys(320, "DOWN", "DOWN", "DOWN", "SELECT", "RIGHT", "RIGHT", "RIGHT"));
+			string o = Play(HostRun.NewSave(), null, 3, "touch 330:120,145", "touch 370:200,60", "touch 390:200,60", "touch 410:200,60",
+				"touch 430:200,60", "touch 450:60,60", "touch 470:120,200", "frames 480");
+			string pages = string.Concat(Regex.Matches(o, "玩法　(\\d)/4").Select(m => m.Groups[1].Value));
+			Assert.Equal("123414", Regex.Replace(pages, "(.)\\1+", "$1"));
+			Assert.DoesNotContain("玩法　", o.Substring(o.LastIndexOf("== frame")));
 			Assert.Contains("玩法　1/4\n欢迎来到放学后格斗俱乐部！\n培养斗士，去各地出击吧。", o);
-			Assert.Contains("玩法　2/4\n【出击】", o);
 			Assert.Contains("玩法　3/4\n【团体战】", o);
 			Assert.Contains("玩法　4/4\n放学后斗士俱乐部", o);
 		}

@@ -88,7 +88,8 @@ namespace Game.Tests
 		{
 			string save = HostRun.NewSave();
 			NewGame(save);
-			string sent = Run(save, "frames 40000", "key 180:#x100", "touch 300:120,108", "touch 320:100,190", "answer 1");
+			// The support form by touch: 官方网站 held for over 5 s.
+			string sent = Run(save, "frames 40000", "touch 180:20,272x40", "clock 200:6", "touch 300:120,108", "touch 320:100,190", "answer 1");
 			Assert.Contains("发送存档\n发送所有的数据", sent);
 			Assert.Contains("发送存档完毕", sent);
 			string code = Regex.Match(sent, "receive code (\\d+)").Groups[1].Value;
@@ -102,7 +103,7 @@ namespace Game.Tests
 		public void OfficialSiteOpensTheBrowserAndQuitEndsOnYes()
 		{
 			string o = Run(HostRun.NewSave(), "frames 300", "touch 20:120,182", "touch 180:20,272", "touch 200:230,272", "touch 230:180,190", "touch 250:230,272", "touch 270:100,190");
-			Assert.Contains("[browser] " + kairo.common.cfg.Config.URL_SITE, o);
+			Assert.Single(Regex.Matches(o, "\\[browser\\] " + kairo.common.cfg.Config.URL_SITE));
 			Assert.Equal(2, Regex.Matches(o, "结束游戏\n是\n否").Count);
 			Assert.Contains("== terminated at frame 27", o);
 		}

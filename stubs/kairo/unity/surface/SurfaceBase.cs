@@ -89,7 +89,7 @@ namespace kairo.unity.surface
 			return events_.Find(e => e.component.GetKey() == key && e.type == type);
 		}
 
-		// A finger down: every area under it gets DOWN, PRESS and REPEAT (a drag area only if nothing else is there). A finger up: UP (or RELEASE if it left the area), then LEAVE.
+		// A finger down: every area under it gets DOWN, PRESS and REPEAT (a drag area only if nothing else is there, a "touch anywhere" area only if no button is). A finger up: UP (or RELEASE if it left the area), then LEAVE.
 		public virtual void OnReceiveTouchEvent(MotionEvent motion)
 		{
 			int px = (int)((motion.x - x_) * 100 / scale_);
@@ -102,11 +102,13 @@ namespace kairo.unity.surface
 				lastTouchX = px;
 				lastTouchY = py;
 				touching_.Clear();
-				// A drag area (a camera, a list) under a button or a list line leaves the touch to it.
+				// A drag area (a camera, a list) under a button or a list line leaves the touch to it; so does a "touch anywhere"
+				// area (flag 0x400, GameView's ID_DLGCMD) under a button.
 				bool button = components_.Exists(c => c.Contains(px, py) && (c.option == null || c.option.dragCell == null));
+				bool plain = components_.Exists(c => c.Contains(px, py) && (c.option == null || c.option.dragCell == null) && !Anywhere(c));
 				foreach (TouchComponent c in components_)
 				{
-					if (!c.Contains(px, py) || (button && c.option != null && c.option.dragCell != null)) continue;
+					if (!c.Contains(px, py) || (button && c.option != null && c.option.dragCell != null) || (plain && Anywhere(c))) continue;
 					touching_.Add(c.GetKey());
 					AddEvent(TouchEvent.DOWN, c, px, py);
 					AddEvent(TouchEvent.PRESS, c, px, py);
@@ -129,6 +131,11 @@ namespace kairo.unity.surface
 				down_ = false;
 				touching_.Clear();
 			}
+		}
+
+		private static bool Anywhere(TouchComponent c)
+		{
+			return c.option != null && (c.option.flag & 0x400) != 0;
 		}
 
 		private void AddEvent(int type, TouchComponent c, int px, int py)
