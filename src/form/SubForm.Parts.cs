@@ -382,6 +382,16 @@ namespace form
 					AddCommandButtonSmallCenter(g, cx, cy + 60, LT("学习"), 131072 | 300, ary1_ != null && page_ == 0);
 				}
 			}
+			else if (type_ == TYPE_RESIDENT_POWERUP) {
+				// 合成の結果：斗士と名前・等级、入る経験値 (value3_)、升级の間 (frame2_) はその行。どこを触っても SELECT
+				int[] wnd = DrawWindow6(g, LT("强化斗士"));
+				int cx = VIEW_W / 2;
+				int cy = wnd[WNDRET_TOP] + 30;
+				DrawCharaBox01(g, cx - 21, cy, human_, false);
+				main.AppData.DrawString(g, human_.GetName() + " Lv" + human_.GetLevel(), cx, cy + 60, main.AppData.COLOR_BLACK, 34, 10);
+				main.AppData.DrawString(g, frame2_ > 0 ? "升级了！" : "经验值 +" + value3_, cx, cy + 80, main.AppData.COLOR_BLACK, 34, 10);
+				surface.GameView.AddTouch(2, TouchOption.Create(2));
+			}
 			else if (type_ == TYPE_HEYA_CONFIRM || type_ == TYPE_HEYA_LEVEL_UP || type_ == TYPE_HEYA_KAIHOU_CONFIRM) {
 				// 部屋の変更・升级・解放の確認：値段 (斗士徽章) と 决定 (0) / 取消 (1)
 				data.HeyaData heya = type_ == TYPE_HEYA_CONFIRM ? (data.HeyaData)ary1_.ElementAt(page_) : apdat_.heyaData_[value1_];

@@ -239,17 +239,19 @@ namespace Game.Tests
 			Assert.Equal(new[] { 0, money[1], money[1] - 100 }, money);
 		}
 
-		// 斗士 after a stage: 出售 sells the older new fighter for money; 强化斗士 fuses the other into 阿勇 for money.
+		// 斗士 after a stage: 出售 sells the older new fighter for money; 强化斗士 fuses the other into 阿勇 for money, once: the
+		// result shows 阿勇's new level, and touches go through it (the level-up, the rest of the experience) and leave it.
 		[Fact]
 		public void StageFightersAreSoldAndFusedIntoTheLeader()
 		{
 			List<string> s = new List<string> { "frames 700", "key 47:DOWN", "key 50:DOWN", "key 53:DOWN", "key 62:SELECT", "touch 97:93,75", "touch 117:175,210",
 				"touch 137:90,175", "key 200:SOFT2", "key 230:UP", "key 233:UP", "key 236:UP", "key 250:SELECT", "touch 290:93,75", "touch 317:65,123",
 				"touch 347:39,75", "touch 367:170,210", "touch 397:140,153" };
-			for (int f = 450; f < 700; f += 20) s.Add("key " + f + ":SELECT");
+			s.AddRange(HostRun.Every(450, 700, 20, "touch @:120,140"));
 			string o = Play(true, false, 1, s.ToArray());
 			Assert.Contains("确定要出售选中的\n所有斗士吗？", o);
 			Assert.Contains("强化斗士\n阿勇\n不良少年\n+", o);
+			Assert.Contains("强化斗士\n阿勇 Lv2\n升级了！", o);
 			Assert.Contains("请选择斗士。", o);
 			long[] money = Money(o);
 			Assert.True(money[money.Length - 2] > money[money.Length - 3] && money[money.Length - 1] < money[money.Length - 2]);
