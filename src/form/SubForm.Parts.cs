@@ -389,7 +389,7 @@ namespace form
 				int cy = wnd[WNDRET_TOP] + 30;
 				DrawCharaBox01(g, cx - 21, cy, human_, false);
 				main.AppData.DrawString(g, human_.GetName() + " Lv" + human_.GetLevel(), cx, cy + 60, main.AppData.COLOR_BLACK, 34, 10);
-				main.AppData.DrawString(g, frame2_ > 0 ? "升级了！" : "经验值 +" + value3_, cx, cy + 80, main.AppData.COLOR_BLACK, 34, 10);
+				main.AppData.DrawString(g, frame2_ > 0 ? LT("升级了！") : LT("经验值 +") + value3_, cx, cy + 80, main.AppData.COLOR_BLACK, 34, 10);
 				surface.GameView.AddTouch(2, TouchOption.Create(2));
 			}
 			else if (type_ == TYPE_HEYA_CONFIRM || type_ == TYPE_HEYA_LEVEL_UP || type_ == TYPE_HEYA_KAIHOU_CONFIRM) {
