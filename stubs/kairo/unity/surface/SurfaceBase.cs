@@ -104,11 +104,11 @@ namespace kairo.unity.surface
 				touching_.Clear();
 				// A drag area (a camera, a list) under a button or a list line leaves the touch to it; so does a "touch anywhere"
 				// area (flag 0x400, GameView's ID_DLGCMD) under a button.
-				bool button = components_.Exists(c => c.Contains(px, py) && (c.option == null || c.option.dragCell == null));
-				bool plain = components_.Exists(c => c.Contains(px, py) && (c.option == null || c.option.dragCell == null) && !Anywhere(c));
+				bool button = components_.Exists(c => c.Contains(px, py) && !Drag(c));
+				bool plain = components_.Exists(c => c.Contains(px, py) && !Drag(c) && !Anywhere(c));
 				foreach (TouchComponent c in components_)
 				{
-					if (!c.Contains(px, py) || (button && c.option != null && c.option.dragCell != null) || (plain && Anywhere(c))) continue;
+					if (!c.Contains(px, py) || (button && Drag(c)) || (plain && Anywhere(c))) continue;
 					touching_.Add(c.GetKey());
 					AddEvent(TouchEvent.DOWN, c, px, py);
 					AddEvent(TouchEvent.PRESS, c, px, py);
@@ -131,6 +131,11 @@ namespace kairo.unity.surface
 				down_ = false;
 				touching_.Clear();
 			}
+		}
+
+		private static bool Drag(TouchComponent c)
+		{
+			return c.option != null && c.option.dragCell != null;
 		}
 
 		private static bool Anywhere(TouchComponent c)
