@@ -162,7 +162,7 @@ public partial class Human {
 				if (atkLocation[i][1] < 0) {
 					yFlg	= -1;
 				}
-				vLocations.AddElement(new int[]{atkLocation[i][0]+xFlg, atkLocation[i][1]+yFlg});
+				vLocations.AddElement(new int[]{atkLocation[i][0]+xFlg*(j+1), atkLocation[i][1]+yFlg*(j+1)});
 			}
 		}
 		int[][]	hitLocaiton	= new int[vLocations.Size()][];
