@@ -887,7 +887,7 @@ public partial class AppData : SaveRecorder {
 			}
 			if(h.target_ == human)
 			{
-				h.target_.SetTarget(null);
+				h.SetTarget(null);
 			}
 			if(h.lock_ == human)
 			{
