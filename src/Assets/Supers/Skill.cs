@@ -53,7 +53,7 @@ namespace game
 
 		//こうげきの回数を取得
 		public int GetCount(){
-			return apdat_.attackMotionData_[attackId_].GetFrame();
+			return apdat_.attackMotionData_[attackId_].GetCount();
 		}
 
 		//攻撃モーションのコストを取得
