@@ -260,10 +260,10 @@ namespace form {
 				apdat_.save_.ints[7] = value;
 				AppData.GetInstance().ChangeResolution();
 
-		if( value==0)
+		if( apdat_.frmGame_!=null && value==0)
 		{
 			apdat_.frmGame_.SetRenderTextureFormat(Image.Format.RGBA32);
-		}else{
+		}else if(apdat_.frmGame_!=null){
 			apdat_.frmGame_.SetRenderTextureFormat(Image.Format.RGB565);
 		}
 				if(apdat_.frmGame_!=null)apdat_.frmGame_.ResetOffscreen();
@@ -395,7 +395,7 @@ namespace form {
 		}
 		
 		public int[] DrawFillWindow(Graphics g, int x, int y, int width, int height, string title, int sideSpace, int topSpace, int bottomSpace, int flag = 0) {
-			return DrawWindow(g, width, height, title, sideSpace, topSpace, bottomSpace, BitUtil.On(flag, WNDFLAG_FILL_WINDOW));
+			return DrawWindow(g, x, y, width, height, title, sideSpace, topSpace, bottomSpace, -1, BitUtil.On(flag, WNDFLAG_FILL_WINDOW), 0, -1);
 		}
 		
 		/** 横240縦200の標準ウィンドウを描画する */		
