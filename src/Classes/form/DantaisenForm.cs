@@ -1915,13 +1915,13 @@ namespace form
              GakkouFloor.Heya heya = floor.heya_[heyaIndex];
              if (!heya.enable_) continue;
              denkiHaTuku += heya.data_.bonusDantaisenCost_ * heya.data_.level_;
-             denkiHaTuku2 = heya.data_.bonusDantaisenCost_ * heya.data_.level_;
+             if (kaifuku < 10) denkiHaTuku2 += heya.data_.bonusDantaisenCost_ * heya.data_.level_;
              kaifuku ++;
            }
         }
         // 10部屋を超えた分は半減
         if (kaifuku > 10) {
-          denkiHaTuku = denkiHaTuku2 * 10 + denkiHaTuku2 * (kaifuku - 10) / 2;
+          denkiHaTuku = denkiHaTuku2 + (denkiHaTuku - denkiHaTuku2) / 2;
         }
         // 減算させる
         int costFrame = 40 - denkiHaTuku;
@@ -2146,7 +2146,7 @@ namespace form
           }
           else
           {
-            apdat_.stageMap_.enemyInterval_ += apdat_.stageMap_.GetAttackInterval(residentFirst);
+            apdat_.stageMap_.enemyInterval_ += apdat_.stageMap_.GetAttackInterval(enemyFirst);
           }
           Human h1;
           Human h2;
