@@ -899,7 +899,7 @@ namespace main
                     if (x + dx > (clip[0] + clip[2]))
                     {
                         // クリップの範囲外＝＞描画しない
-                        return;
+                        continue;
                     }
                     if (x + dx < clip[0])
                     {
@@ -940,16 +940,16 @@ namespace main
                     if (pw <= 0)
                     {
                         // 描画してよいスペースがない＝＞描画しない
-                        return;
+                        continue;
                     }
                     if ((x + dx + px2 * scale / 100 + pw * scale / TICKET_STAMINA) < clip[0])
                     {
-                        return;
+                        continue;
                     }
                     if (y + dy > (clip[1] + clip[3]))
                     {
                         // クリップの範囲外＝＞描画しない
-                        return;
+                        continue;
                     }
                     if (y + dy < clip[1])
                     {
@@ -990,11 +990,11 @@ namespace main
                     if (ph <= 0)
                     {
                         // 描画してよいスペースがない＝＞描画しない
-                        return;
+                        continue;
                     }
                     if ((y + dy + py2 * scale / 100 + ph * scale / TICKET_STAMINA) < clip[1])
                     {
-                        return;
+                        continue;
                     }
                 }
                 if (matrixs != null)
