@@ -483,7 +483,7 @@ namespace game
 			bunshin.y_ = y_;
 			bunshin.SetDir(1);
 			bunshin.flag_ = BitUtil.On(bunshin.flag_, 2);
-			bunshin.items_.AddElement(new int[]{item.id_, item.frame_, item.value_, item.count_});
+			bunshin.items_.AddElement(new int[]{item.id_, item.value_, item.frame_, item.count_});
 			if(bunshin.type_ == 1){
 				bunshin.stageIndex_ = stageIndex_;
 				Vector<Human> list = apdat_.stageMap_.stageEnemies_.ElementAt(stageIndex_);
@@ -1092,14 +1092,19 @@ namespace game
 			{
 				return AppData.Random4battle(meityuu, this)<GetKaihi();
 			}
-			return false;
+			return true;
 		}
 		
 		public void AddHp(int add)
 		{
 			if(type_==0){
-				if(apdat_.stageMap_!=null){
+				if(!IsBunshin() && apdat_.stageMap_!=null){
 					apdat_.stageMap_.AddStageResidentsTotalHP(add);
+				}
+				if(IsBunshin() || (apdat_.stageMap_!=null && apdat_.stageMap_.mapData_.type_ == 1)){
+					oldHp_ = hp_;
+					hpEffFrame_ = 25;
+					hp_ = AppData.ClampMax(hp_+add, GetHpMax());
 				}
 			}else{
 				oldHp_ = hp_;
