@@ -598,6 +598,11 @@ namespace form
 						}
 						catch (System.Exception)
 						{
+							Dialog dialogErr = new Dialog(0, MyFormBase.LT("失败"));
+							dialogErr.SetText(MyFormBase.LT("发生了错误。"));
+							dialogErr.Show();
+							ChangeState(0);
+							return true;
 						}
 						Dialog dialog5 = new Dialog(0, MyFormBase.LT("结束"));
 						dialog5.SetText(MyFormBase.LT("接收完毕。"));
