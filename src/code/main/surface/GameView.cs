@@ -1611,6 +1611,7 @@ namespace surface
 						canvas_.KeyClick (1 << KEYID_SELECT);
 					}
 				}else{
+					music = (FormBase) formMan_.GetCurrentForm();
 					if (Get(music, v) != (v & 0xffff)) {
 						formMan_.Pop (formMan_.GetTopForm ());
 						Set(music, v, e.component);
