@@ -561,7 +561,7 @@ namespace game
                     apdat_.frmStage_.frameSecond_ = StreamUtil.ReadInt(stream);
                     apdat_.frmStage_.nokoriSecondFrame_ = StreamUtil.ReadInt(stream);
                 }
-                else
+                else if (apdat_.frmDantaisen_ != null)
                 {
                     apdat_.frmDantaisen_.state_ = StreamUtil.ReadInt(stream);
                     apdat_.frmDantaisen_.frame_ = StreamUtil.ReadInt(stream);
