@@ -128,7 +128,7 @@ namespace game
 							Human enemy = GetAttackTarget();
 							if (enemy != null && target_ != enemy) {
 								// 攻撃対象が変わった
-								SetTarget(target_);
+								SetTarget(enemy);
 								ClearScript();
 								Action();
 							}
@@ -380,7 +380,7 @@ namespace game
 									ballet.toY_ = toXY[1];
 								}
 								else {
-									ballet.toX_= x_ + 90 * ((dir_ == 1) ? -1: 1);
+									ballet.toX_= x_ + 90 * ((dir_ == 1) ? 1: -1);
 									ballet.toY_= (target != null) ? target.y_ : y_;
 									int[] to = apdat_.stageMap_.GetCellLocation(
 											ballet.toX_, ballet.toY_);
