@@ -1243,7 +1243,7 @@ namespace game
                         (GetLevel() >= kosei.GetSyuutokuLevel(i)));
                 nouryoku_.AddElement(noryoku);
                 if (GetLevel() >= kosei.GetSyuutokuLevel(i)
-                        && GetCost() + apdat_.nouryokuData_[i].cost_ <= GetCostMax())
+                        && GetCost() + noryoku.GetData().cost_ <= GetCostMax())
                 {
                     // 低レベルの特殊能力を先に付加する（強制セット）
                     noryoku.Equip();
