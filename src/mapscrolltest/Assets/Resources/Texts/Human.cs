@@ -299,7 +299,7 @@ public partial class Human {
 		int newFrame = 14;
 		int VSyure = 1;
 
-		int af = apdat_.GetElementAffinity(human.GetElement(), GetElement());
+		int af = (human != null) ? apdat_.GetElementAffinity(human.GetElement(), GetElement()) : -1;
 		if (af == 0) {
 			newFrame = 35;
 			VSyure = 2;
@@ -321,9 +321,9 @@ public partial class Human {
 		_damagePosIndex %= DAMAGE_POS.Length;
 
 		if (critical) {
-			apdat_.AddEffectCritical(apdat_.effect_, ex, ey, damage, newFrame + human.GetElement());
+			apdat_.AddEffectCritical(apdat_.effect_, ex, ey, damage, newFrame + (human != null ? human.GetElement() : 0));
 		} else {
-			apdat_.AddEffectDamageShort(apdat_.effect_, ex, ey, damage, newFrame + human.GetElement());
+			apdat_.AddEffectDamageShort(apdat_.effect_, ex, ey, damage, newFrame + (human != null ? human.GetElement() : 0));
 		}
 
 		// 死んだ場合、死んだやつがバクダンだったら
@@ -636,11 +636,6 @@ public partial class Human {
 					}
 				}
 			}
-			// ボーナスドロップマネー高騰日
-			if (apdat_.stageMap_.mapData_.bonusDropMoney_ > 0) {
-				moneyNum *= apdat_.stageMap_.mapData_.bonusDropMoney_;
-			}
-
 			// 分身からは金剤貨ドロップしない
 			if (IsBunshin()) {
 				moneyNum = 0;
