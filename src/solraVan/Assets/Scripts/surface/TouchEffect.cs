@@ -601,7 +601,7 @@ namespace surface
                     float viewScale = 1;
                     Matrix tempMatrix = new Matrix();
                     tempMatrix.PostScale(scaleRatio, scaleRatio, 0, 0);
-                    tempMatrix.PostTranslate(0, 0);
+                    tempMatrix.PostTranslate(surface_.GetX(), surface_.GetY());
                     tempMatrix.PostScale(expand, expand, surface_.GetX() + (int)(rect[0] * scaleRatio + rect[2] / 2 * scaleRatio), surface_.GetY() + (int)(rect[1] * scaleRatio + rect[3] / 2 * scaleRatio));
                     tempMatrix.PostScale(viewScale, viewScale, surface_.GetX(), surface_.GetY());
                     tempMatrix.PostTranslate(0, (int)(0 * (1f - viewScale) * scaleRatio));
