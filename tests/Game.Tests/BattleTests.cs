@@ -117,6 +117,24 @@ namespace Game.Tests
 			Assert.True(fighter.CheckHitAttackCells(enemy, 0, false, 2, false));
 		}
 
+		// A fighter taken out of the battle is no longer the target of the one that went for it; an evasion at or above the
+		// attacker's accuracy always dodges.
+		[Fact]
+		public void ARemovedFighterIsNoTargetAndAnEvasionAtTheAccuracyDodges()
+		{
+			A.NewGame(0, "小明");
+			A.stageMap_ = new StageMap();
+			A.stageMap_.SetMap(A.mapData_[0]);
+			Human fighter = new Human(0, 0), enemy = new Human(1, 2);
+			A.battleHumans_.AddElement(fighter);
+			A.battleHumans_.AddElement(enemy);
+			enemy.SetTarget(fighter);
+			fighter.SetTarget(enemy);
+			A.RemoveHuman(fighter);
+			Assert.Null(enemy.target_);
+			Assert.True(enemy.RandomKaihi(enemy.GetKaihi()));
+		}
+
 		[Fact]
 		public void DropsFollowTheCharacterTableAndLuckRaisesTheRealOnes()
 		{

@@ -130,6 +130,11 @@ namespace Game.Tests
 			Assert.Contains("存档密码不正确。", o);
 			Assert.Contains("发生了错误。\n了解", o);
 			Assert.Contains("[dialog] 失败: 不存在指定数据。", Run(save, "frames 40000", "key 180:#x100", "touch 300:120,143", "text 1"));
+			// support data that breaks off ("save", a record of 100 bytes that holds 3) is a failure, not 接收完毕
+			File.WriteAllBytes(HostRun.Server(save, Path.Combine("sp", "2.bin")), new byte[] { 115, 97, 118, 101, 1, 1, 0, 0, 0, 0, 100, 1, 2, 3 });
+			o = Run(save, "frames 40000", "key 180:#x100", "touch 300:120,143", "text 2");
+			Assert.Contains("[dialog] 失败: 发生了错误。", o);
+			Assert.DoesNotContain("接收完毕", o);
 		}
 	}
 }
