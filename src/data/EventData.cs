@@ -4,7 +4,7 @@ using kairo.unity.util;
 namespace data
 {
 	// スクリプト (テーブルの SCR 欄。ReadScript が int[][] にし、AppData.ExecuteScript / CheckTermScript が実行する。
-	// 番号は AppData の SCR_* (Assets/Scripts/Main/AppDataCore.cs))
+	// 番号は AppData の SCR_* (main/AppData.cs))
 	//   "" か "-"            : 命令なし (int[0][])
 	//   命令1;命令2;...      : 命令は ";" 区切り。命令は "名前,引数,引数..." (名前の代わりに番号も可)。引数は整数
 	//   例 "IF_EVENT,3;MONEY,500;CHARA,2" -> {{1,3},{10,500},{18,2}}
@@ -27,12 +27,12 @@ namespace data
 	//   27 RANDOM_ITEM [level]
 	//   28 DIALOG strId          文字列テーブルの strId を表示
 	//   29 YUUDOU id state       誘導テキストの状態
-	// クリア・ドロップのスクリプトは Human も番号で見る (17,18,19,21,23-27: mapscrolltest/.../Human.cs:791,839-)
+	// クリア・ドロップのスクリプトは Human も番号で見る (17,18,19,21,23-27: Human.Damage.cs)
 	// 文字列テーブル (strtbl.txt): 1 行 1 文字列、行番号 (0 から) が strId。"\n" は改行
 	// events.txt: id, name, termsScript(SCR), script(SCR), flag (タブ区切り)
 	public class EventData : BaseData
 	{
-		// 命令名。添字が番号で、AppData の SCR_* 定数 (Assets/Scripts/Main/AppDataCore.cs: SCR_TERM_EVENT = 1 ..
+		// 命令名。添字が番号で、AppData の SCR_* 定数 (main/AppData.cs: SCR_TERM_EVENT = 1 ..
 		// SCR_YUUDOU = 29) と同じ並び。命令を足すときは両方に同じ番号で足す
 		static readonly string[] COMMAND_NAME = {
 			"", "IF_EVENT", "IF_NOT_EVENT", "IF_MAP_CLEAR", "IF_RANK", "IF_SAVE", "IF_MAP_STATE",

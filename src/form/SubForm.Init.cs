@@ -1,0 +1,171 @@
+using System;
+using java.lang;
+using java.util;
+using kairo.common.cfg;
+using kairo.unity.ui;
+using kairo.unity.util;
+using game;
+using main;
+
+namespace form
+{
+	public partial class SubForm : MyFormBase
+	{
+		public static SubForm MakeTalkHuman(int msgId, int humanIndex, string arg)
+		{
+			AppData aPDat = AppData.GetInstance();
+			string text = AppData.talks_[msgId];
+			if (arg != null)
+			{
+				text = StringUtil.Replace(text, arg);
+			}
+			if (aPDat.save_ != null)
+			{
+				text = StringUtil.Replace(text, "<name>", (string)aPDat.save_.strs[0]);
+			}
+			string[] array = StringUtil.Split(text, "\t");
+			SubForm subForm = new SubForm();
+			subForm.talkArg_ = arg;
+			subForm.type_ = 0;
+			subForm.x_ = 0;
+			subForm.y_ = 0;
+			subForm.select_ = 0;
+			subForm.human_ = aPDat.GetHuman(humanIndex);
+			subForm.nextIndex_ = JInteger.ParseInt(array[1]);
+			subForm.textAry_ = new string[array.Length - 2];
+			JSystem.Arraycopy(array, 2, subForm.textAry_, 0, array.Length - 2);
+			subForm.textIdx_ = 0;
+			subForm.textLay_ = new TextLayout();
+			subForm.textLay_.SetSize(184, 82);
+			subForm.textLay_.SetSpeed(3000);
+			subForm.textLay_.SetColor(AppData.COLOR_BLACK);
+			subForm.textLay_.SetLineSpace(10);
+			subForm.textLay_.SetText(subForm.textAry_[subForm.textIdx_]);
+			return subForm;
+		}
+
+		public static SubForm MakeEvent(string var_event, string arg)
+		{
+			AppData aPDat = AppData.GetInstance();
+			var_event = StringUtil.Replace(var_event, arg);
+			if (aPDat.save_ != null)
+			{
+				var_event = StringUtil.Replace(var_event, "<name>", (string)aPDat.save_.strs[0]);
+			}
+			string[] array = StringUtil.Split(var_event, "\t");
+			SubForm subForm = new SubForm();
+			subForm.eventIds_ = new int[array.Length];
+			subForm.eventTexts_ = new string[array.Length];
+			for (int i = 0; i < array.Length; i++)
+			{
+				string[] array2 = StringUtil.Split(array[i], "&", false, false, false);
+				subForm.eventIds_[i] = JInteger.ParseInt(array2[0]);
+				subForm.eventTexts_[i] = array2[1];
+			}
+			subForm.type_ = 2;
+			subForm.x_ = 0;
+			subForm.y_ = 0;
+			subForm.select_ = 0;
+			subForm.eventAnim_ = new int[4];
+			return subForm;
+		}
+
+		public static SubForm MakeNews(int id, string arg)
+		{
+			AppData aPDat = AppData.GetInstance();
+			string text = StringUtil.Replace(aPDat.newsTexts_[id], arg);
+			if (aPDat.save_ != null)
+			{
+				text = StringUtil.Replace(text, "<name>", (string)aPDat.save_.strs[0]);
+			}
+			SubForm subForm = new SubForm();
+			subForm.type_ = 6;
+			subForm.x_ = 0;
+			subForm.y_ = 0;
+			subForm.select_ = 0;
+			subForm.text_ = text;
+			subForm.textLay_ = new TextLayout();
+			subForm.textLay_.SetSize(158, 106);
+			subForm.textLay_.SetColor(Graphics.GetColorOfRGB(80, 79, 75));
+			subForm.textLay_.SetLineSpace(6);
+			subForm.textLay_.SetText(text);
+			subForm.textLay_.Flush();
+			subForm.page_ = 0;
+			subForm.pagesNum_ = (subForm.textLay_.GetHeight() + 6) / 18 / 6;
+			if ((subForm.textLay_.GetHeight() + 6) / 18 % 6 != 0)
+			{
+				subForm.pagesNum_++;
+			}
+			subForm.text_ = aPDat.newsTitles_[id];
+			return subForm;
+		}
+
+		public override bool Init()
+		{
+			base.Init();
+			if (Config.PRINT)
+			{
+				Log.Info("SubForm.init " + type_);
+			}
+			apdat_ = AppData.GetInstance();
+			canvas_ = Canvas.GetInstance();
+			formMan_ = FormManager.GetInstance();
+			canvas_.DecideKeyState();
+			pad_.SetMode(3);
+			VIEW_W = view_.GetGameWidth();
+			VIEW_X = (view_.GetGameWidth() - VIEW_W) / 2;
+			VIEW_Y = apdat_.GetTopBarHeight();
+			VIEW_H = view_.GetGameHeight() - VIEW_Y;
+			jingle_ = -1;
+			frame_ = 0;
+			if (SubForm.configData_[type_][4] != 0)
+			{
+				feedInFrame_ = 0;
+			}
+			if (type_ == 29 || type_ == 18)
+			{
+				apdat_.bgm_ = 4;
+			}
+			else if (type_ == 12)
+			{
+				apdat_.bgm_ = 6;
+			}
+			int newValue = SubForm.configData_[type_][0];
+			int newValue2 = SubForm.configData_[type_][1];
+			SetSoftLabel(AppData.softLabels_[newValue], AppData.softLabels_[newValue2], null, null);
+			if (type_ == 4)
+			{
+				textLay_ = new TextLayout();
+				textLay_.SetSize(204, 120);
+				textLay_.SetLineSpace(6);
+				textLay_.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
+				textLay_.SetText(apdat_.manualTexts_[page_]);
+				textLay_.Flush();
+				resEvents_ = new ResourceManager[13];
+				eventIds_ = new int[] { 3 };
+				SetEvent(0);
+			}
+			else if (type_ == 5)
+			{
+				InitDialog(LT("游戏保存中"), string.Empty);
+			}
+			else
+			{
+				if (type_ == 6)
+				{
+					return true;
+				}
+				if (type_ == 2)
+				{
+					resEvents_ = new ResourceManager[13];
+					SetEvent(0);
+				}
+				else
+				{
+					return Init2();
+				}
+			}
+			return true;
+		}
+	}
+}
