@@ -54,9 +54,9 @@ namespace form
 				}
 				
 				// キャラ表示
-				int[] ary5 = main.AppData.FillRect(g, a2[WNDRET_LEFT] + 14, a2[WNDRET_TOP] + TYPE_RESIDENT_BOX_KAKUTYOU, 95, 66, Graphics.GetColorOfRGB(52, 56, 147));
+				int[] ary5 = main.AppData.FillRect(g, a2[WNDRET_LEFT] + 14, a2[WNDRET_TOP] + 27, 95, 66, Graphics.GetColorOfRGB(52, 56, 147));
 				g.ClipRect(ary5[0] + 1, ary5[1] + 1, ary5[2] - 2, ary5[3] - 2);
-				apdat_.resBG_.seb[8].DrawFrame(g, ary5[0] - POWERUP_FRAME, ary5[1] - TYPE_FRIEND_INFO, apdat_.resBG_.img, 0);
+				apdat_.resBG_.seb[8].DrawFrame(g, ary5[0] - POWERUP_FRAME, ary5[1] - 60, apdat_.resBG_.img, 0);
 				g.PopClip();
 				tmp_chara.DrawScale(g, ary5[0] + ary5[2] / 2, ary5[1] + ary5[3] - 10, 0, tmp_chara.GetSebWait());
 				if(type_ == TYPE_NEW_RESIDENT && frame_ > 10)
@@ -96,11 +96,11 @@ namespace form
 				int tmp_statlas_y2 = tmp_statlas_y + 2;
 				
 				// LEVEL
-				apdat_.resCom_.seb[TYPE_NOURYOKU_SYUUTOKU].DrawFrame(g, (float)(tmp_statlas_x), (float)(tmp_statlas_y2), apdat_.resCom_.img, 0);
+				apdat_.resCom_.seb[40].DrawFrame(g, (float)(tmp_statlas_x), (float)(tmp_statlas_y2), apdat_.resCom_.img, 0);
 				apdat_.DrawNumImage(g, 12, "", human_.GetLevel(), "", tmp_statlas_x + 30, tmp_statlas_y2, 0, 2);
 				int x3_ = apdat_.DrawNumImage(g, 12, "", tmp_chara_level_max, "", tmp_statlas_x2, tmp_statlas_y2, 0, 4);
-				apdat_.resCom_.seb[97].DrawFrame(g, (float)(x3_ - 18 - TYPE_CONTINUE), (float)(tmp_statlas_y2 - 2), apdat_.resCom_.img, 0);
-				apdat_.resCom_.seb[TYPE_NOURYOKU_SYUUTOKU].DrawFrame(g, (float)(x3_ - 18), (float)(tmp_statlas_y2), apdat_.resCom_.img, 0);
+				apdat_.resCom_.seb[97].DrawFrame(g, (float)(x3_ - 18 - 22), (float)(tmp_statlas_y2 - 2), apdat_.resCom_.img, 0);
+				apdat_.resCom_.seb[40].DrawFrame(g, (float)(x3_ - 18), (float)(tmp_statlas_y2), apdat_.resCom_.img, 0);
 				
 				// EXP
 				int tmp_want_exp = human_.GetNextExp(human_.GetLevel()) - (int)human_.exp_;
@@ -119,8 +119,8 @@ namespace form
 					x3_ = tmp_statlas_x2 - 11;
 				}
 				x3_ -= 17;
-				apdat_.resCom_.seb[TYPE_RESIDENT_GOUSEI].DrawFrame(g, (float)x3_, (float)(tmp_statlas_y2 + 13), apdat_.resCom_.img, 0);
-				x3_ -= TYPE_RESIDENT_CELL_LIST;
+				apdat_.resCom_.seb[29].DrawFrame(g, (float)x3_, (float)(tmp_statlas_y2 + 13), apdat_.resCom_.img, 0);
+				x3_ -= 19;
 				apdat_.resCom_.seb[86].DrawFrame(g, (float)x3_, (float)(tmp_statlas_y2 + 13 + 1), apdat_.resCom_.img, 0);
 				
 				int tmp_want_y = tmp_statlas_y + 32 - 6;
@@ -162,8 +162,8 @@ namespace form
 				
 				apdat_.resCom_.seb[99].DrawFrame(g, (float)ary3[0], (float)(ary3[1] + 1), apdat_.resCom_.img, 0);
 				apdat_.resCom_.seb[168].DrawFrame(g, (float)(ary3[0] + 5), (float)(ary3[1] + 1 + 1), apdat_.resCom_.img, 0);
-				apdat_.resNum_.seb[20].DrawFrame(g, (float)(ary3[0] + 1 + TYPE_RECYCLE_SHOP_TOP), (float)(ary3[1] + 2 + 2), apdat_.resNum_.img, TYPE_TICKET_TARINAI);
-				apdat_.DrawNumImage(g, 20, "", human_.GetCost(), "", ary3[0] + 1 + TYPE_RESEARCH_POINT_GET, ary3[1] + 2 + 2, 0, 4);
+				apdat_.resNum_.seb[20].DrawFrame(g, (float)(ary3[0] + 1 + 78), (float)(ary3[1] + 2 + 2), apdat_.resNum_.img, 23);
+				apdat_.DrawNumImage(g, 20, "", human_.GetCost(), "", ary3[0] + 1 + 76, ary3[1] + 2 + 2, 0, 4);
 				apdat_.DrawNumImage(g, 20, "", human_.GetCostMax(), "", ary3[0] + 1 + 86, ary3[1] + 2 + 2, 0, 1);
 				
 				// 技
@@ -213,10 +213,10 @@ namespace form
 				
 				if(type_ == 10)
 				{
-					apdat_.resCom_.seb[TYPE_RESEARCH_POINT_GET].DrawFrame(g, (float)(ary3[0] + (ary3[2] - TYPE_NEW_GAME) / 2), (float)(ary3[1] + ary3[3] - 24), apdat_.resCom_.img, 1);
-					TextLayout.Draw(g, "变更", ary3[0] + (ary3[2] - TYPE_NEW_GAME) / 2, ary3[1] + ary3[3] - 24, 55, 20, main.AppData.COLOR_BLACK, 0, 34);
+					apdat_.resCom_.seb[76].DrawFrame(g, (float)(ary3[0] + (ary3[2] - 55) / 2), (float)(ary3[1] + ary3[3] - 24), apdat_.resCom_.img, 1);
+					TextLayout.Draw(g, "变更", ary3[0] + (ary3[2] - 55) / 2, ary3[1] + ary3[3] - 24, 55, 20, main.AppData.COLOR_BLACK, 0, 34);
 					
-					surface.GameView.AddTouch(g, 32, ary3[0] + (ary3[2] - TYPE_NEW_GAME) / 2, ary3[1] + ary3[3] - 24, TYPE_NEW_GAME, 20, 133072, TouchOption.Create().Margin(10, 10, 0, 10));
+					surface.GameView.AddTouch(g, 32, ary3[0] + (ary3[2] - 55) / 2, ary3[1] + ary3[3] - 24, 55, 20, 133072, TouchOption.Create().Margin(10, 10, 0, 10));
 				}
 				else if(type_ == TYPE_NEW_RESIDENT)
 				{
@@ -225,8 +225,8 @@ namespace form
 					
 					g.ClipRect(0, 0, VIEW_W, ary35_2[1] + ary35_2[3]);
 					
-					apdat_.DrawSebScale2(g, ary35_2[0] + 24, ary35_2[1] + ary35_2[3] + 5, apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT], 0, 100, null, null);
-					apdat_.DrawSebScale2(g, ary35_2[0] + ary35_2[2] - 24, ary35_2[1] + ary35_2[3] + 5, apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT], 1, 100, null, null);
+					apdat_.DrawSebScale2(g, ary35_2[0] + 24, ary35_2[1] + ary35_2[3] + 5, apdat_.resCom_.seb[65], 0, 100, null, null);
+					apdat_.DrawSebScale2(g, ary35_2[0] + ary35_2[2] - 24, ary35_2[1] + ary35_2[3] + 5, apdat_.resCom_.seb[65], 1, 100, null, null);
 					
 					g.PopClip();
 					
@@ -273,7 +273,7 @@ namespace form
 				string tmp_want_str = StringUtil.Replace("哎？券不够啊。", java.lang.JString.ValueOf(150));
 				TextLayout.Draw(g, tmp_want_str, ary6[WNDRET_BOX_LEFT], ary6[WNDRET_BOX_TOP]+30, ary6[WNDRET_BOX_WIDTH], 52, main.AppData.COLOR_BLACK, 2, 2);
 				string tmp_want_str2 = StringUtil.Replace("要进入券商店吗？", java.lang.JString.ValueOf(150));
-				TextLayout.Draw(g, tmp_want_str2, ary6[WNDRET_BOX_LEFT], ary6[WNDRET_BOX_TOP]+TYPE_TICKET_RIREKI, ary6[WNDRET_BOX_WIDTH], 52, main.AppData.COLOR_BLACK, 2, 2);
+				TextLayout.Draw(g, tmp_want_str2, ary6[WNDRET_BOX_LEFT], ary6[WNDRET_BOX_TOP]+74, ary6[WNDRET_BOX_WIDTH], 52, main.AppData.COLOR_BLACK, 2, 2);
 				
 				int x_space = 100;
 				int tmp_length_y2 = ary6[WNDRET_BOX_BOTTOM] + 6;
@@ -300,7 +300,7 @@ namespace form
 				
 				int flag = 0;
 				int tmp_window_h = 156;
-				if(ary1_.Size() > 5) tmp_window_h += TYPE_NEW_RESIDENT;
+				if(ary1_.Size() > 5) tmp_window_h += 48;
 				int[] ary11 = DrawWindow(g, 240, tmp_window_h, null, 0, 0, 0, 0, flag);
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
@@ -308,20 +308,20 @@ namespace form
 				main.AppData.DrawStringShadow(g, "出售斗士", 120, ary11[WNDRET_TOP] + 6, main.AppData.COLOR_WHITE, main.AppData.COLOR_BLACK, 2);
 				string tmp_want_str = StringUtil.Replace("确定要出售选中的\n所有斗士吗？", java.lang.JString.ValueOf(value1_));
 				g.PushFont(10);
-				TextLayout.Draw(g, tmp_want_str, ary11[WNDRET_LEFT] + 3, ary11[WNDRET_BOTTOM] - TYPE_RESIDENT_LIST_SKILL_RESET, ary11[WNDRET_WIDTH] - 6, 24, main.AppData.COLOR_WHITE, 2, 2);
+				TextLayout.Draw(g, tmp_want_str, ary11[WNDRET_LEFT] + 3, ary11[WNDRET_BOTTOM] - 82, ary11[WNDRET_WIDTH] - 6, 24, main.AppData.COLOR_WHITE, 2, 2);
 				g.PopFont();
 				
 				// 合計金額
-				int tmp_box_w = apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].GetBoundingRect()[2];
-				int tmp_box_h = apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].GetBoundingRect()[3];
+				int tmp_box_w = apdat_.resInterface_.seb[70].GetBoundingRect()[2];
+				int tmp_box_h = apdat_.resInterface_.seb[70].GetBoundingRect()[3];
 				int tmp_box_x = ary11[WNDRET_LEFT] + (ary11[WNDRET_WIDTH] - tmp_box_w) / 2;
-				int tmp_box_y = ary11[WNDRET_BOTTOM] - TYPE_FRIEND_OWAKARE_LIST;
-				apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].DrawFrame(g, (float)tmp_box_x, (float)tmp_box_y, apdat_.resInterface_.img, 0);
+				int tmp_box_y = ary11[WNDRET_BOTTOM] - 58;
+				apdat_.resInterface_.seb[70].DrawFrame(g, (float)tmp_box_x, (float)tmp_box_y, apdat_.resInterface_.img, 0);
 				g.PushFont(10);
 				g.SetColor(main.AppData.COLOR_WHITE);
 				g.DrawString("合计金额", tmp_box_x + 9, tmp_box_y + tmp_box_h / 2, 32);
 				g.PopFont();
-				apdat_.DrawNumMoneyImage(g, TYPE_CONFIRM_CONTINUE, "", value1_, "", tmp_box_x + tmp_box_w - 9, tmp_box_y + tmp_box_h / 2, 0, 36);
+				apdat_.DrawNumMoneyImage(g, 21, "", value1_, "", tmp_box_x + tmp_box_w - 9, tmp_box_y + tmp_box_h / 2, 0, 36);
 				
 				// 売却する斗士
 				int tmp_cols = ary1_.Size();
@@ -329,7 +329,7 @@ namespace form
 				int tmp_left = (ary11[WNDRET_WIDTH] - 44 * tmp_cols) / 2 - 4;
 				for(int j2=0; j2<2; j2++)
 				{
-					int tmp_row_y = j2 * TYPE_NEW_RESIDENT + ary11[WNDRET_TOP] + 20;
+					int tmp_row_y = j2 * 48 + ary11[WNDRET_TOP] + 20;
 					for(int i2=0; i2<tmp_cols; i2++)
 					{
 						int tmp_index = i2 + j2 * 5;
@@ -339,7 +339,7 @@ namespace form
 						Human tmp_human = (Human)ary1_.ElementAt(tmp_index);
 						DrawCharaBox01(g, tmp_col_x, tmp_row_y, tmp_human, false);
 						int tmp_level_x = apdat_.DrawNumImage(g, 12, "", tmp_human.GetLevel(), "", tmp_col_x + 42, tmp_row_y + 36 + 2, 0, 4);
-						apdat_.resCom_.seb[TYPE_NOURYOKU_SYUUTOKU].DrawFrame(g, (float)(tmp_level_x - 2), (float)(tmp_row_y + 36 + 2), apdat_.resCom_.img, 1);
+						apdat_.resCom_.seb[40].DrawFrame(g, (float)(tmp_level_x - 2), (float)(tmp_row_y + 36 + 2), apdat_.resCom_.img, 1);
 						if(tmp_human.GetLevel() >= tmp_human.GetLevelMax() && update_ / 10 % 2 == 0)
 						{
 							apdat_.resCom_.seb[121].DrawFrame(g, (float)(tmp_level_x - 1), (float)(tmp_row_y + 36 + 2 + 2), apdat_.resCom_.img, 0);
@@ -393,7 +393,7 @@ namespace form
 					TextLayout.Draw(g, tmp_want_str2, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+92+14, ary10[WNDRET_BOX_WIDTH]-6, 12, main.AppData.COLOR_BLACK, 0, 2);
 					
 					string tmp_want_str3 = StringUtil.Replace("那个…你现在好像有<co=183,0,0><0>张</co>券。", java.lang.JString.ValueOf(apdat_.GetMedal()));
-					TextLayout.Draw(g, tmp_want_str3, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+TYPE_FRIEND_INFO+14, ary10[WNDRET_BOX_WIDTH]-6, 12, main.AppData.COLOR_BLACK, 0, 2);
+					TextLayout.Draw(g, tmp_want_str3, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+60+14, ary10[WNDRET_BOX_WIDTH]-6, 12, main.AppData.COLOR_BLACK, 0, 2);
 				}
 				else if(type_ == 24)
 				{
@@ -406,16 +406,16 @@ namespace form
 				else if(type_ == 26)
 				{
 					string tmp_want_str = StringUtil.Replace("使用<co=25,85,255><0></co>张券\n扩张斗士BOX<co=25,85,255><1></co>。", "" + 800 + "\t" + 6);
-					TextLayout.Draw(g, tmp_want_str, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+TYPE_TICKET_TARINAI, ary10[WNDRET_BOX_WIDTH]-6, 40, main.AppData.COLOR_BLACK, 8, 2);
+					TextLayout.Draw(g, tmp_want_str, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+23, ary10[WNDRET_BOX_WIDTH]-6, 40, main.AppData.COLOR_BLACK, 8, 2);
 					
 					string tmp_want_str2 = StringUtil.Replace("现在最多能容纳<co=25,85,255><0></co>个。", java.lang.JString.ValueOf(apdat_.GetResidentLimitNum()));
-					TextLayout.Draw(g, tmp_want_str2, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+TYPE_SYUGYOU_RESULT+11, ary10[WNDRET_BOX_WIDTH]-6, 12, main.AppData.COLOR_BLACK, 0, 2);
+					TextLayout.Draw(g, tmp_want_str2, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+65+11, ary10[WNDRET_BOX_WIDTH]-6, 12, main.AppData.COLOR_BLACK, 0, 2);
 					
 					string tmp_want_str3 = StringUtil.Replace("你现在有<co=183,0,0><0>张</co>券。", java.lang.JString.ValueOf(apdat_.GetMedal()));
 					TextLayout.Draw(g, tmp_want_str3, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+98+14, ary10[WNDRET_BOX_WIDTH]-6, 12, main.AppData.COLOR_BLACK, 0, 2);
 				}
 				
-				int x_space = TYPE_HEYA_CONFIRM;
+				int x_space = 70;
 				int tmp_length_y2 = ary10[WNDRET_BOX_BOTTOM] + 6;
 				
 				int touch = 131072;
@@ -453,16 +453,16 @@ namespace form
 					g.SetColor(main.AppData.COLOR_WHITE);
 					string tmp_wan_str = "太好了！\n我方的HP回满了！";
 					TextLayout.Draw(g, tmp_wan_str, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+3, ary10[WNDRET_BOX_WIDTH]-6, ary10[WNDRET_BOX_HEIGHT]-6, main.AppData.COLOR_BLACK, 2, 34);
-					apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT].DrawFrame(g, ary10[WNDRET_BOX_LEFT] + 30 - 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 0);
-					apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT].DrawFrame(g, ary10[WNDRET_BOX_RIGHT] - 30 + 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 1);
+					apdat_.resCom_.seb[65].DrawFrame(g, ary10[WNDRET_BOX_LEFT] + 30 - 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 0);
+					apdat_.resCom_.seb[65].DrawFrame(g, ary10[WNDRET_BOX_RIGHT] - 30 + 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 1);
 				}
 				else if(type_ == TYPE_STAMINA_KAIHUKU)
 				{
 					g.SetColor(main.AppData.COLOR_WHITE);
 					string tmp_wan_str = "太好了！\n本部的体力回满了！";
 					TextLayout.Draw(g, tmp_wan_str, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+3, ary10[WNDRET_BOX_WIDTH]-6, ary10[WNDRET_BOX_HEIGHT]-6, main.AppData.COLOR_BLACK, 10, 34);
-					apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT].DrawFrame(g, ary10[WNDRET_BOX_LEFT] + 30 - 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 0);
-					apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT].DrawFrame(g, ary10[WNDRET_BOX_RIGHT] - 30 + 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 1);
+					apdat_.resCom_.seb[65].DrawFrame(g, ary10[WNDRET_BOX_LEFT] + 30 - 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 0);
+					apdat_.resCom_.seb[65].DrawFrame(g, ary10[WNDRET_BOX_RIGHT] - 30 + 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 1);
 				}
 				else if(type_ == TYPE_RESIDENT_BOX_KAKUTYOU)
 				{
@@ -499,7 +499,7 @@ namespace form
 					{
 						TextLayout.Draw(g, tmp_wan_str, ary10[WNDRET_BOX_LEFT], ary10[WNDRET_BOX_TOP]+26, ary10[WNDRET_BOX_WIDTH], ary10[WNDRET_BOX_HEIGHT], main.AppData.COLOR_BLACK, 10, 2);
 						if(java.lang.StringEx.Length(str1) > 0)
-							TextLayout.Draw(g, str1, ary10[WNDRET_BOX_LEFT], ary10[WNDRET_BOX_TOP]+TYPE_TICKET_RIREKI, ary10[WNDRET_BOX_WIDTH], ary10[WNDRET_BOX_HEIGHT], main.AppData.COLOR_BLACK, 10, 2);
+							TextLayout.Draw(g, str1, ary10[WNDRET_BOX_LEFT], ary10[WNDRET_BOX_TOP]+74, ary10[WNDRET_BOX_WIDTH], ary10[WNDRET_BOX_HEIGHT], main.AppData.COLOR_BLACK, 10, 2);
 						if(java.lang.StringEx.Length(str2) > 0)
 							TextLayout.Draw(g, str2, ary10[WNDRET_BOX_LEFT], ary10[WNDRET_BOX_TOP]+86, ary10[WNDRET_BOX_WIDTH], ary10[WNDRET_BOX_HEIGHT], main.AppData.COLOR_BLACK, 10, 2);
 					}
@@ -509,12 +509,12 @@ namespace form
 					int tmp_event_data_id2 = 1;
 					resEvents_[tmp_want_event_id].seb[tmp_event_data_id2].DrawFrame(g, VIEW_W / 2, ary10[WNDRET_TOP] - 30, resEvents_[tmp_want_event_id].img, 0);
 					
-					apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT].DrawFrame(g, ary10[WNDRET_BOX_LEFT] + 30 - 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 0);
-					apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT].DrawFrame(g, ary10[WNDRET_BOX_RIGHT] - 30 + 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 1);
+					apdat_.resCom_.seb[65].DrawFrame(g, ary10[WNDRET_BOX_LEFT] + 30 - 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 0);
+					apdat_.resCom_.seb[65].DrawFrame(g, ary10[WNDRET_BOX_RIGHT] - 30 + 14, ary10[WNDRET_BOX_TOP]+98, apdat_.resCom_.img, 1);
 				}
 				
 				// OKボタン
-				int[] ary5 = AddCommandButtonOK(g, ary10[WNDRET_LEFT] + (ary10[WNDRET_WIDTH] - 120) / 2, ary10[WNDRET_BOTTOM] - TYPE_HONBU_LEVEL_UP, true, 131072);
+				int[] ary5 = AddCommandButtonOK(g, ary10[WNDRET_LEFT] + (ary10[WNDRET_WIDTH] - 120) / 2, ary10[WNDRET_BOTTOM] - 35, true, 131072);
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(0, 255, 0);
 			}
@@ -538,9 +538,9 @@ namespace form
 				
 				g.SetColor(main.AppData.COLOR_WHITE);
 				string want_str = StringUtil.Replace("斗士BOX满了！\n有<co=183,0,0><0>个</co>装不进去……\n从三个中进行选择吧。", java.lang.JString.ValueOf(residents_kurai));
-				TextLayout.Draw(g, want_str, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+3, ary10[WNDRET_BOX_WIDTH]-6, ary10[WNDRET_BOX_HEIGHT]-6, main.AppData.COLOR_BLACK, TYPE_STAMINA_KAIHUKU, 34);
+				TextLayout.Draw(g, want_str, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+3, ary10[WNDRET_BOX_WIDTH]-6, ary10[WNDRET_BOX_HEIGHT]-6, main.AppData.COLOR_BLACK, 25, 34);
 				
-				int x_space = TYPE_HEYA_CONFIRM;
+				int x_space = 70;
 				int tmp_length_y2 = ary10[WNDRET_BOX_BOTTOM] + 6;
 				int touch = 131072;
 				
@@ -564,32 +564,32 @@ namespace form
 				g.DrawString(apdat_.stageMap_.mapData_.name_, ary8[WNDRET_LEFT] + ary8[WNDRET_WIDTH] / 2, ary8[WNDRET_TOP] + 10, 2);
 				g.PopFont();
 				
-				apdat_.resInterface_.seb[TYPE_NEW_RESIDENT].DrawFrame(g, VIEW_W / 2, ary8[WNDRET_TOP] - 20, apdat_.resInterface_.img);
+				apdat_.resInterface_.seb[48].DrawFrame(g, VIEW_W / 2, ary8[WNDRET_TOP] - 20, apdat_.resInterface_.img);
 				apdat_.resCom_.seb[30].DrawFrame(g, VIEW_W / 2, ary8[WNDRET_TOP] - 20 + 6, apdat_.resCom_.img);
 				
-				int[] ary9 = main.AppData.FillRect2(g, ary8[WNDRET_LEFT] + 10, ary8[WNDRET_TOP] + TYPE_STAMINA_KAIHUKU, ary8[WNDRET_WIDTH] - 20, 76, Graphics.GetColorOfRGB(102, 164, 193), Graphics.GetColorOfRGB(239, 250, 255));
+				int[] ary9 = main.AppData.FillRect2(g, ary8[WNDRET_LEFT] + 10, ary8[WNDRET_TOP] + 25, ary8[WNDRET_WIDTH] - 20, 76, Graphics.GetColorOfRGB(102, 164, 193), Graphics.GetColorOfRGB(239, 250, 255));
 				
 				apdat_.resCom_.seb[17].DrawFrame(g, (float)(ary9[0] + 46), (float)(ary9[1] + 3), apdat_.resCom_.img);
 				apdat_.resCom_.seb[165].DrawFrame(g, (float)(ary9[0] + 111), (float)(ary9[1] + 3 - 1), apdat_.resCom_.img, 1);
 				long tmp_want_money = 0;
 				if(frame_ >= list1_[0])
 				{
-					tmp_want_money = Graph.Easing(0, apdat_.stageMap_.rewardMoney_, 20, frame_ - list1_[0], TYPE_RESIDENT_RECYCLE_LIST);
+					tmp_want_money = Graph.Easing(0, apdat_.stageMap_.rewardMoney_, 20, frame_ - list1_[0], 80);
 				}
-				apdat_.DrawNumConnmaImage(g, TYPE_CONFIRM_CONTINUE, "", tmp_want_money, "", ary9[0] + 133, ary9[1] + 3 + 1, 0, 1);
-				apdat_.resCom_.seb[17].DrawFrame(g, (float)(ary9[0] + TYPE_ITEM_RESIDENT_LIST), (float)(ary9[1] + 3 + 14), apdat_.resCom_.img);
+				apdat_.DrawNumConnmaImage(g, 21, "", tmp_want_money, "", ary9[0] + 133, ary9[1] + 3 + 1, 0, 1);
+				apdat_.resCom_.seb[17].DrawFrame(g, (float)(ary9[0] + 47), (float)(ary9[1] + 3 + 14), apdat_.resCom_.img);
 				apdat_.resCom_.seb[176].DrawFrame(g, (float)(ary9[0] + 111), (float)(ary9[1] + 3 + 14 - 1), apdat_.resCom_.img);
 				long tmp_want_research = 0;
 				if(frame_ >= list1_[1])
 				{
-					tmp_want_research = Graph.Easing(0, apdat_.stageMap_.rewardResearchPoint_, 20, frame_ - list1_[1], TYPE_RESIDENT_RECYCLE_LIST);
+					tmp_want_research = Graph.Easing(0, apdat_.stageMap_.rewardResearchPoint_, 20, frame_ - list1_[1], 80);
 				}
-				apdat_.DrawNumConnmaImage(g, TYPE_CONFIRM_CONTINUE, "", tmp_want_research, "", ary9[0] + 133, ary9[1] + 3 + 14 + 1, 0, 1);
-				apdat_.resCom_.seb[17].DrawFrame(g, (float)(ary9[0] + TYPE_ITEM_RESIDENT_LIST), (float)(ary9[1] + 3 + 28), apdat_.resCom_.img);
-				apdat_.resCom_.seb[TYPE_RESIDENT_BOX_KAKUTYOU].DrawFrame(g, (float)(ary9[0] + 110), (float)(ary9[1] + 3 + 28 + 3), apdat_.resCom_.img);
+				apdat_.DrawNumConnmaImage(g, 21, "", tmp_want_research, "", ary9[0] + 133, ary9[1] + 3 + 14 + 1, 0, 1);
+				apdat_.resCom_.seb[17].DrawFrame(g, (float)(ary9[0] + 47), (float)(ary9[1] + 3 + 28), apdat_.resCom_.img);
+				apdat_.resCom_.seb[27].DrawFrame(g, (float)(ary9[0] + 110), (float)(ary9[1] + 3 + 28 + 3), apdat_.resCom_.img);
 				
 				int tmp_want_kakutyou = value4_;
-				apdat_.DrawNumConnmaImage(g, TYPE_CONFIRM_CONTINUE, "", tmp_want_kakutyou, "", ary9[0] + 133, ary9[1] + 3 + 28 + 1, 0, 1);
+				apdat_.DrawNumConnmaImage(g, 21, "", tmp_want_kakutyou, "", ary9[0] + 133, ary9[1] + 3 + 28 + 1, 0, 1);
 				
 				int tmp_honbu_level = apdat_.GetRank();
 				if(frame2_ > 0) tmp_honbu_level--;
@@ -606,11 +606,11 @@ namespace form
 				if(tmp_honbu_level < apdat_.GetMaxHonbuLevel())
 				{
 					int x3_ = apdat_.DrawNumConnmaImage(g, 20, "", honbu_amari_next_level, "", ary9[0] + ary9[2] - 8, ary9[1] + 49, 0, 4);
-					apdat_.resCom_.seb[TYPE_RESIDENT_GOUSEI].DrawFrame(g, (float)(x3_ - 16), (float)(ary9[1] + 49), apdat_.resCom_.img, 0);
+					apdat_.resCom_.seb[29].DrawFrame(g, (float)(x3_ - 16), (float)(ary9[1] + 49), apdat_.resCom_.img, 0);
 				}
 				
 				// 経験値ゲージ
-				apdat_.DrawGaugeExp(g, ary9[0] + ary9[2] / 2, ary9[1] + TYPE_FRIEND_BONUS, total_koukeikei, apdat_.GetNextExpHonbu(tmp_honbu_level));
+				apdat_.DrawGaugeExp(g, ary9[0] + ary9[2] / 2, ary9[1] + 61, total_koukeikei, apdat_.GetNextExpHonbu(tmp_honbu_level));
 				
 				// 報酬
 				int tmp_space_x = 44;
@@ -619,7 +619,7 @@ namespace form
 				{
 					x = ary8[WNDRET_LEFT] + 11 + j2 * tmp_space_x;
 					
-					apdat_.resInterface_.seb[TYPE_ZISSEKI_GET_RESEARCH_POINT].DrawFrame(g, (float)(x), (float)(tmp_begin_y), apdat_.resInterface_.img);
+					apdat_.resInterface_.seb[71].DrawFrame(g, (float)(x), (float)(tmp_begin_y), apdat_.resInterface_.img);
 					
 					int tmp_reward_index = j2 + page_ * 5;
 					if(tmp_reward_index >= ary1_.Size()) continue;
@@ -628,50 +628,50 @@ namespace form
 					if(tmp_reward.type_ == 0)
 					{
 						Character tmp_chara = apdat_.characters_[tmp_reward.value_];
-						tmp_chara.DrawPanelChara(g, x + TYPE_CONFIRM_CONTINUE, tmp_begin_y + 54 - 5);
+						tmp_chara.DrawPanelChara(g, x + 21, tmp_begin_y + 54 - 5);
 					}
 					else if(tmp_reward.type_ == 5)
 					{
-						apdat_.resCom_.seb[159].DrawFrame(g, (float)(x + TYPE_CONFIRM_CONTINUE), (float)(tmp_begin_y + 54 - 5), apdat_.resCom_.img, 18);
+						apdat_.resCom_.seb[159].DrawFrame(g, (float)(x + 21), (float)(tmp_begin_y + 54 - 5), apdat_.resCom_.img, 18);
 						g.ClipRect(0, 0, VIEW_W, tmp_begin_y + 54 - 5 - 15);
-						apdat_.resCom_.seb[162].DrawFrame(g, (float)(x + TYPE_CONFIRM_CONTINUE), (float)(tmp_begin_y + 54 - 5 - 15 + 8), apdat_.resCom_.img);
+						apdat_.resCom_.seb[162].DrawFrame(g, (float)(x + 21), (float)(tmp_begin_y + 54 - 5 - 15 + 8), apdat_.resCom_.img);
 						g.PopClip();
-						apdat_.resCom_.seb[17].DrawFrame(g, (float)(x + TYPE_CONFIRM_CONTINUE), (float)(tmp_begin_y + update_ / 10 % 2), apdat_.resCom_.img, 1);
+						apdat_.resCom_.seb[17].DrawFrame(g, (float)(x + 21), (float)(tmp_begin_y + update_ / 10 % 2), apdat_.resCom_.img, 1);
 					}
 					else if(tmp_reward.type_ == 6)
 					{
 						StageItemData tmp_data = apdat_.stageItemData_[tmp_reward.value_];
 						if(tmp_data.type_ == 2)
 						{
-							apdat_.resCom_.seb[159].DrawFrame(g, (float)(x + TYPE_CONFIRM_CONTINUE), (float)(tmp_begin_y + 54 - 5), apdat_.resCom_.img, TYPE_RESIDENT_CELL_LIST);
+							apdat_.resCom_.seb[159].DrawFrame(g, (float)(x + 21), (float)(tmp_begin_y + 54 - 5), apdat_.resCom_.img, 19);
 							g.ClipRect(0, 0, VIEW_W, tmp_begin_y + 54 - 5 - 15);
-							tmp_data.Draw(g, x + 5, tmp_begin_y + 54 - 5 - 15 + 8 - TYPE_STAMINA_KAIHUKU, 100, false);
+							tmp_data.Draw(g, x + 5, tmp_begin_y + 54 - 5 - 15 + 8 - 25, 100, false);
 							g.PopClip();
-							apdat_.resCom_.seb[17].DrawFrame(g, (float)(x + TYPE_CONFIRM_CONTINUE), (float)(tmp_begin_y + update_ / 10 % 2), apdat_.resCom_.img, 1);
+							apdat_.resCom_.seb[17].DrawFrame(g, (float)(x + 21), (float)(tmp_begin_y + update_ / 10 % 2), apdat_.resCom_.img, 1);
 						}
 						else if(tmp_data.type_ == 3)
 						{
-							apdat_.resCom_.seb[159].DrawFrame(g, (float)(x + TYPE_CONFIRM_CONTINUE), (float)(tmp_begin_y + 54 - 5), apdat_.resCom_.img, 20);
+							apdat_.resCom_.seb[159].DrawFrame(g, (float)(x + 21), (float)(tmp_begin_y + 54 - 5), apdat_.resCom_.img, 20);
 							g.ClipRect(0, 0, VIEW_W, tmp_begin_y + 54 - 5 - 15);
-							tmp_data.Draw(g, x + 5, tmp_begin_y + 54 - 5 - 15 + 8 - TYPE_STAMINA_KAIHUKU, 100, false);
+							tmp_data.Draw(g, x + 5, tmp_begin_y + 54 - 5 - 15 + 8 - 25, 100, false);
 							g.PopClip();
-							apdat_.resCom_.seb[17].DrawFrame(g, (float)(x + TYPE_CONFIRM_CONTINUE), (float)(tmp_begin_y + update_ / 10 % 2), apdat_.resCom_.img, 1);
+							apdat_.resCom_.seb[17].DrawFrame(g, (float)(x + 21), (float)(tmp_begin_y + update_ / 10 % 2), apdat_.resCom_.img, 1);
 						}
 					}
 					else if(tmp_reward.type_ == 7)
 					{
 						StageItemData tmp_data = apdat_.stageItemData_[tmp_reward.value_];
-						tmp_data.Draw(g, x + TYPE_CONFIRM_CONTINUE - 16 + 1, tmp_begin_y + 54 - 5 - 32, 100, true);
+						tmp_data.Draw(g, x + 21 - 16 + 1, tmp_begin_y + 54 - 5 - 32, 100, true);
 					}
 					
 					if(tmp_reward.IsRare())
 					{
-						apdat_.resCom_.seb[103].DrawFrame(g, (float)(x + TYPE_CONFIRM_CONTINUE), (float)(tmp_begin_y - update_ / 10 % 2), apdat_.resCom_.img, 1);
+						apdat_.resCom_.seb[103].DrawFrame(g, (float)(x + 21), (float)(tmp_begin_y - update_ / 10 % 2), apdat_.resCom_.img, 1);
 					}
 				}
 				
 				// 了解
-				int[] ary5 = AddCommandButtonOK(g, ary8[WNDRET_LEFT] + (ary8[WNDRET_WIDTH] - 120) / 2, ary8[WNDRET_BOTTOM] - TYPE_HONBU_LEVEL_UP, frame_ >= list1_[2] && !(value3_ > 0), 131072);
+				int[] ary5 = AddCommandButtonOK(g, ary8[WNDRET_LEFT] + (ary8[WNDRET_WIDTH] - 120) / 2, ary8[WNDRET_BOTTOM] - 35, frame_ >= list1_[2] && !(value3_ > 0), 131072);
 				int tmp_page = ary1_.Size() / 5;
 				if(ary1_.Size() % 5 != 0) tmp_page++;
 				if(tmp_page > 1)

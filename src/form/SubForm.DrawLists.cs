@@ -27,7 +27,7 @@ namespace form {
 				String[] btnNames = new String[]{"普通", "特殊"};
 				int btnW = 88;
 				for(int i = 0;i < btnNames.Length;++i) {
-					int btnLeft = (VIEW_W - (btnW * (btnNames.Length - 1) + TYPE_FRIEND_OWAKARE_LIST)) / 2 + btnW * i;
+					int btnLeft = (VIEW_W - (btnW * (btnNames.Length - 1) + 58)) / 2 + btnW * i;
 					int btnY = topY21 - 28 - 5;
 			
 					int bi = 1;
@@ -38,17 +38,17 @@ namespace form {
 						col0 = Graphics.GetColorOfRGB(255, 255, 255);
 						col1 = Graphics.GetColorOfRGB(132, 50, 0);
 					}
-					apdat_.resInterface_.seb[TYPE_ITEM_SHOP].DrawFrame(g, btnLeft, btnY, apdat_.resInterface_.img, bi, -1);
-					main.AppData.DrawStringBold(g, btnNames[i], btnLeft + TYPE_RESIDENT_GOUSEI, btnY + 14, col1, col0, 34, 10);
+					apdat_.resInterface_.seb[45].DrawFrame(g, btnLeft, btnY, apdat_.resInterface_.img, bi, -1);
+					main.AppData.DrawStringBold(g, btnNames[i], btnLeft + 29, btnY + 14, col1, col0, 34, 10);
 					if(apdat_.IsMapGroupNew(i) && (update_ / 10) % 2 == 0) {
 						apdat_.resCom_.seb[85].DrawFrame(g, btnLeft - 1, btnY + 1, apdat_.resCom_.img, 0, -1);
 					}
 					java.util.Vector cou = (java.util.Vector)(java.util.Vector<data.MapGroupData>)ary2_.ElementAt(i);
-					apdat_.DrawNumImage(g, 8, String.Empty, cou.Size(), String.Empty, btnLeft + TYPE_FRIEND_OWAKARE_LIST - 1, btnY + 1, 0, 4);
-					surface.GameView.AddTouch(g, 33, btnLeft, btnY, TYPE_FRIEND_OWAKARE_LIST,  28, 1114112 | i, TouchOption.Create().Margin(10, 10, 20, 10));
+					apdat_.DrawNumImage(g, 8, String.Empty, cou.Size(), String.Empty, btnLeft + 58 - 1, btnY + 1, 0, 4);
+					surface.GameView.AddTouch(g, 33, btnLeft, btnY, 58,  28, 1114112 | i, TouchOption.Create().Margin(10, 10, 20, 10));
 				}
-				apdat_.resInterface_.seb[TYPE_ITEM_SHOP].DrawFrame(g, 0, topY21 - 5 - 4, apdat_.resInterface_.img, 2, -1);
-				apdat_.DrawSebScale(g, 0, topY21 - 5, apdat_.resInterface_.seb[TYPE_NEW_GAME], 0, 240, -1);
+				apdat_.resInterface_.seb[45].DrawFrame(g, 0, topY21 - 5 - 4, apdat_.resInterface_.img, 2, -1);
+				apdat_.DrawSebScale(g, 0, topY21 - 5, apdat_.resInterface_.seb[55], 0, 240, -1);
 				//---
 				int scy = 0;
 				int listH = this.listViewH_;
@@ -82,7 +82,7 @@ namespace form {
 							apdat_.resCom_.seb[85].DrawFrame(g, wk[0] - 1, wk[1], apdat_.resCom_.img, 0, -1);
 						} else if(tmp.IsClear())
 						{
-							apdat_.resCom_.seb[TYPE_SKIP_SETSUMEI].DrawFrame(g, wk[0] - 1, wk[1], apdat_.resCom_.img, 0, -1);
+							apdat_.resCom_.seb[84].DrawFrame(g, wk[0] - 1, wk[1], apdat_.resCom_.img, 0, -1);
 						}
 					}
 					if(tmp.type_ == 1)
@@ -90,8 +90,8 @@ namespace form {
 						apdat_.resCom_.seb[103].DrawFrame(g, wk[0] + 124 - 18, wk[1] + 5 + 2, apdat_.resCom_.img, 0, -1);
 						apdat_.resCom_.seb[165].DrawFrame(g, wk[0] + 124, wk[1] + 5, apdat_.resCom_.img, 1, -1);
 						apdat_.resCom_.seb[176].DrawFrame(g, wk[0] + 124 + 15, wk[1] + 5 - 1, apdat_.resCom_.img, 0, -1);
-						apdat_.resCom_.seb[TYPE_RESIDENT_BOX_KAKUTYOU].DrawFrame(g, wk[0] + 124 + 15 + 18, wk[1] + 5 + 4, apdat_.resCom_.img, 0, -1);
-						apdat_.resCom_.seb[123].DrawFrame(g, wk[0] + 124 + 15 + 18 + TYPE_CONFIRM_CONTINUE, wk[1] + 5, apdat_.resCom_.img, 0, -1);
+						apdat_.resCom_.seb[27].DrawFrame(g, wk[0] + 124 + 15 + 18, wk[1] + 5 + 4, apdat_.resCom_.img, 0, -1);
+						apdat_.resCom_.seb[123].DrawFrame(g, wk[0] + 124 + 15 + 18 + 21, wk[1] + 5, apdat_.resCom_.img, 0, -1);
 					}
 					AddScrollListTouch(g, wk[0], wk[1], wk[2], wk[3], wk[1], listH, i, 5); 
 				}
@@ -136,13 +136,13 @@ namespace form {
 						if(tmp.waitSecond_ > -1)
 						{
 							long tt = tmp.waitSecond_;
-							int xx = apdat_.DrawTimeImage(g, tt, boxPos[0] + boxPos[2] - 1, boxPos[1], 4, TYPE_EDIT_ITEM);
-							apdat_.resCom_.seb[TYPE_RESIDENT_GOUSEI].DrawFrame(g, xx - 16, boxPos[1] - 1, apdat_.resCom_.img, 0, -1);
+							int xx = apdat_.DrawTimeImage(g, tt, boxPos[0] + boxPos[2] - 1, boxPos[1], 4, 39);
+							apdat_.resCom_.seb[29].DrawFrame(g, xx - 16, boxPos[1] - 1, apdat_.resCom_.img, 0, -1);
 						}
 						else
 						{
-							apdat_.resCom_.seb[TYPE_RESEARCH_POINT_GET].DrawFrame(g, boxPos[0] + boxPos[2] - TYPE_NEW_GAME, boxPos[1] + 3, apdat_.resCom_.img, (select_ == i ? 1 : 0), -1);
-							apdat_.resCom_.seb[TYPE_ITEM_RECYCLE_LIST].DrawFrame(g, boxPos[0] + boxPos[2] - 49, boxPos[1] + 8, apdat_.resCom_.img, 0, -1);
+							apdat_.resCom_.seb[76].DrawFrame(g, boxPos[0] + boxPos[2] - 55, boxPos[1] + 3, apdat_.resCom_.img, (select_ == i ? 1 : 0), -1);
+							apdat_.resCom_.seb[81].DrawFrame(g, boxPos[0] + boxPos[2] - 49, boxPos[1] + 8, apdat_.resCom_.img, 0, -1);
 							g.SetColor(AppData.COLOR_BLACK);
 							if(tmp.GetStamina() > apdat_.GetStamina())
 							{
@@ -161,7 +161,7 @@ namespace form {
 								apdat_.resCom_.seb[85].DrawFrame(g, boxPos[0], boxPos[1], apdat_.resCom_.img, 0, -1);
 							} else if(tmp.state_ == 2)
 							{
-								apdat_.resCom_.seb[TYPE_SKIP_SETSUMEI].DrawFrame(g, boxPos[0], boxPos[1], apdat_.resCom_.img, 0, -1);
+								apdat_.resCom_.seb[84].DrawFrame(g, boxPos[0], boxPos[1], apdat_.resCom_.img, 0, -1);
 							}
 						}
 						if(select_ == i)
@@ -179,7 +179,7 @@ namespace form {
 				g.PushFont(10);
 				g.DrawString("难度", wk[WNDRET_LEFT] + wk[WNDRET_WIDTH] / 2, wk[WNDRET_TOP] + 124, 2);
 				for(int i = 0;i < data.MapData.NANIDO_NAME.Length;i++) {
-					int btnW = TYPE_SYUGYOU_CONFIRM;
+					int btnW = 64;
 					int btnH = 38;
 					int btnMarginX = 2;
 					int btnX = wk[WNDRET_LEFT] + (wk[WNDRET_WIDTH] - (btnW + btnMarginX) * data.MapData.NANIDO_NAME.Length + btnMarginX) / 2 + i * (btnW + btnMarginX);
@@ -189,20 +189,20 @@ namespace form {
 					g.PushFont(10);
 					g.SetColor(AppData.COLOR_BLACK);
 					g.DrawString(data.MapData.NANIDO_NAME[i], wk2[0] + wk2[2] / 2, wk2[1] + 6, 2);
-					apdat_.resCom_.seb[TYPE_ITEM_RECYCLE_LIST].DrawFrame(g, wk2[0] + 6, wk2[1] + 20, apdat_.resCom_.img, 0, -1);
+					apdat_.resCom_.seb[81].DrawFrame(g, wk2[0] + 6, wk2[1] + 20, apdat_.resCom_.img, 0, -1);
 					g.SetColor(AppData.COLOR_BLUE);
 					g.DrawString(StringUtil.Replace("+<0>", java.lang.JString.ValueOf(data.MapData.NANIDO_STAMINA[i])), wk2[0] + wk2[2] - 6, wk2[1] + 20, 4);
 					g.PopFont();
 					if((this.update_ / 10) % 2 == 0 && select_ < ary1_.Size()) {
 						data.MapData tmp = (data.MapData)ary1_.ElementAt(select_);
 						if(i == 0 && tmp.clear_) {
-							apdat_.resCom_.seb[TYPE_SKIP_SETSUMEI].DrawFrame(g, wk2[0], wk2[1], apdat_.resCom_.img, 0, -1);
+							apdat_.resCom_.seb[84].DrawFrame(g, wk2[0], wk2[1], apdat_.resCom_.img, 0, -1);
 						}
 						if(i == 1 && tmp.clearHard_) {
-							apdat_.resCom_.seb[TYPE_SKIP_SETSUMEI].DrawFrame(g, wk2[0], wk2[1], apdat_.resCom_.img, 0, -1);
+							apdat_.resCom_.seb[84].DrawFrame(g, wk2[0], wk2[1], apdat_.resCom_.img, 0, -1);
 						}
 						if(i == 2 && tmp.clearVeryHard_) {
-							apdat_.resCom_.seb[TYPE_SKIP_SETSUMEI].DrawFrame(g, wk2[0], wk2[1], apdat_.resCom_.img, 0, -1);
+							apdat_.resCom_.seb[84].DrawFrame(g, wk2[0], wk2[1], apdat_.resCom_.img, 0, -1);
 						}
 					}
 				}
@@ -220,8 +220,8 @@ namespace form {
 				}
 				if(type_ == 16 && apdat_.mapData_[value1_].type_ == 1) {
 					int boxW = 56;
-					int boxH = TYPE_EDIT_ITEM;
-					int boxW2 = TYPE_RESIDENT_BOX_KAKUTYOU;
+					int boxH = 39;
+					int boxW2 = 27;
 					int boxMarginY = boxW2 - 1;
 					int topY3 = wk4in[WNDRET_TOP] + 16;
 					String[] menutxt = new String[]{String.Empty, "斗士", "好友", "合计"};
@@ -302,14 +302,14 @@ namespace form {
 					main.AppData.DrawString(g, "长按显示详情", wk4in[WNDRET_LEFT] + wk4in[WNDRET_WIDTH] / 2, wk4in[WNDRET_TOP] + 10, AppData.COLOR_BLACK, 2, 8);
 
 					//---
-					int topY2 = wk4in[WNDRET_TOP] + TYPE_CONTINUE;
+					int topY2 = wk4in[WNDRET_TOP] + 22;
 					int allHP = 0;
 					int allMP = 0;
 					int allATK = 0;
 					int allCOST = 0;
 					int leftX = 15;
 					int margin = 1;
-					int marginX = TYPE_ZISSEKI_GET;
+					int marginX = 53;
 					for(int i = 0;i < apdat_.editResidents_.Length;i++) {
 						int j = 5;
 						if(apdat_.editResidents_[i] != null)
@@ -338,7 +338,7 @@ namespace form {
 						game.Human human = apdat_.editResidents_[i];
 						data.Character chara = human.GetCharacter();
 						margin += 1;
-						chara.DrawPanelChara(g, px + 26, topY2 + TYPE_HEYA_LEVEL_UP);
+						chara.DrawPanelChara(g, px + 26, topY2 + 69);
 						int v = 0;
 						if(value1_ == 1)
 						{
@@ -361,20 +361,20 @@ namespace form {
 							v = human.GetPrice();
 						}
 						v = human.GetLevel();
-						int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)v, String.Empty, px + 52 - 10, topY2 + TYPE_KIYAKU, 0, 4);
-						apdat_.resCom_.seb[TYPE_NOURYOKU_SYUUTOKU].DrawFrame(g, wx - 2, topY2 + TYPE_KIYAKU, apdat_.resCom_.img, 1, -1);
+						int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)v, String.Empty, px + 52 - 10, topY2 + 73, 0, 4);
+						apdat_.resCom_.seb[40].DrawFrame(g, wx - 2, topY2 + 73, apdat_.resCom_.img, 1, -1);
 						if(human.IsZekkoutyou())
 						{
-							apdat_.DrawSebScale2(g, px + 2, topY2 + 5, apdat_.resCom_.seb[160], 0, TYPE_GETSUGAKU_LOGIN_BONUS, null, null);
+							apdat_.DrawSebScale2(g, px + 2, topY2 + 5, apdat_.resCom_.seb[160], 0, 75, null, null);
 							AppData.DrawStringBold(g, "状态极佳", px + 17, topY2 + 7, AppData.COLOR_WHITE, AppData.COLOR_BLUE, 1, 10);
 						} else if(human.IsZehhutyou()) {
-							apdat_.DrawSebScale2(g, px + 2, topY2 + 5, apdat_.resCom_.seb[160], 1, TYPE_GETSUGAKU_LOGIN_BONUS, null, null);
+							apdat_.DrawSebScale2(g, px + 2, topY2 + 5, apdat_.resCom_.seb[160], 1, 75, null, null);
 							if((update_ / 10) % 2 == 0) {
 								AppData.DrawStringBold(g, "状态极差", px + 17, topY2 + 7, AppData.COLOR_WHITE, AppData.COLOR_RED, 1, 10);
 							} else {
-								apdat_.resCom_.seb[TYPE_RESIDENT_GOUSEI].DrawFrame(g, px + 17, topY2 + 7, apdat_.resCom_.img, 0, -1);
+								apdat_.resCom_.seb[29].DrawFrame(g, px + 17, topY2 + 7, apdat_.resCom_.img, 0, -1);
 								int df = (int)human.kenkou_ * -1;
-								apdat_.DrawNumImage(g, TYPE_CONTINUE, String.Empty, df, AppData.NUM_KAI, px + 17 + 16, topY2 + 7, 0, 1);
+								apdat_.DrawNumImage(g, 22, String.Empty, df, AppData.NUM_KAI, px + 17 + 16, topY2 + 7, 0, 1);
 							}
 						}
 						allHP += human.GetHpMax();
@@ -390,9 +390,9 @@ namespace form {
 					int areaH = 20;
 					g.SetColor(AppData.COLOR_BLACK);
 					main.AppData.DrawString(g, "合计HP:", leftX + marginX * 0, wk4in[WNDRET_TOP] + 123, AppData.COLOR_BLACK, 1, 10);
-					apdat_.DrawNumImage(g, 20, String.Empty, allHP, String.Empty, leftX + marginX * 0 + TYPE_NOURYOKU_SYUUTOKU, wk4in[WNDRET_TOP] + 123, 0, 1);
+					apdat_.DrawNumImage(g, 20, String.Empty, allHP, String.Empty, leftX + marginX * 0 + 40, wk4in[WNDRET_TOP] + 123, 0, 1);
 					main.AppData.DrawString(g, "合计MP:", leftX + marginX * 2, wk4in[WNDRET_TOP] + 123, AppData.COLOR_BLACK, 1, 10);
-					apdat_.DrawNumImage(g, 20, String.Empty, allMP, String.Empty, leftX + marginX * 2 + TYPE_NOURYOKU_SYUUTOKU, wk4in[WNDRET_TOP] + 123, 0, 1);
+					apdat_.DrawNumImage(g, 20, String.Empty, allMP, String.Empty, leftX + marginX * 2 + 40, wk4in[WNDRET_TOP] + 123, 0, 1);
 					//---
 					int boxW = 56;
 					int boxH = 30;
@@ -400,11 +400,11 @@ namespace form {
 					int marginX3 = boxH + 4;
 					int leftX3 = leftX + 0;
 					int topY5 = wk4in[WNDRET_TOP] + 158;
-					main.AppData.DrawStringBold(g, "道具", leftX + 0, wk4in[WNDRET_TOP] + 144, Graphics.GetColorOfRGB(TYPE_SKILL_LIST, TYPE_HONBU_LEVEL_UP, TYPE_TICKET_RIREKI), Graphics.GetColorOfRGB(MAP_LIST_W, 167, 246), 1, 10);
+					main.AppData.DrawStringBold(g, "道具", leftX + 0, wk4in[WNDRET_TOP] + 144, Graphics.GetColorOfRGB(37, 35, 74), Graphics.GetColorOfRGB(MAP_LIST_W, 167, 246), 1, 10);
 					for(int i = 0;i < 5;i++) {
 						int px3 = leftX3 + i * marginX3;
 						int py = topY5;
-						g.SetColor(46, TYPE_NEW_RESIDENT, 131);
+						g.SetColor(46, 48, 131);
 						g.DrawArc2(px3, py, boxH, boxMargin, 0, 360);
 						g.SetColor(4,4,13);
 						g.FillArc(px3 + 1, py + 1, boxH - 3, boxMargin - 3, 0, 360);
@@ -418,7 +418,7 @@ namespace form {
 							tmp.Draw(g, px3, py, 100, true);
 						}
 					}
-					int[] wk2b = main.AppData.DrawListBox(g, VIEW_W - TYPE_FRIEND_OWAKARE_LIST, wk4in[WNDRET_TOP] + 144 + 6, 36 + 8, 38, true, false);
+					int[] wk2b = main.AppData.DrawListBox(g, VIEW_W - 58, wk4in[WNDRET_TOP] + 144 + 6, 36 + 8, 38, true, false);
 					g.PushFont(10);
 					TextLayout.Draw(g, "托管", wk2b[0] + 2, wk2b[1] + 2, wk2b[2] - 4, wk2b[3] - 7, main.AppData.COLOR_BLACK, 0, 34);
 					g.PopFont();
@@ -436,9 +436,9 @@ namespace form {
 				int boxW2 = (VIEW_W - boxW) / 2 + 1;
 				int boxW3 = (VIEW_W - boxW) / 2 + 1;
 				int boxH = 20;
-				int marginY = TYPE_RESIDENT_CELL_LIST;
+				int marginY = 19;
 				//---
-				int topY21 = topY22 + TYPE_NOURYOKU_SYUUTOKU + CHARA_ICON02_H;
+				int topY21 = topY22 + 40 + CHARA_ICON02_H;
 				for(int i = 0;i < 5;i++) {
 					int plus = i - 1;
 					int py = topY21 + i * marginY;
@@ -467,11 +467,11 @@ namespace form {
 						game.Human human = apdat_.editResidents_[plus];
 						data.Character chara = human.GetCharacter();
 						chara.DrawBustup(g, wk1[0] + wk1[2] / 2, wk1[1] + wk1[3] - 1);
-						data.SakusenData sakusenData = apdat_.sakusenData_[(int)apdat_.save_.ints[TYPE_RESIDENT_BOX_KAKUTYOU]];
+						data.SakusenData sakusenData = apdat_.sakusenData_[(int)apdat_.save_.ints[27]];
 						int neraikata = sakusenData.neraikata_;
 						if(sakusenData.neraikata_ == -1)
 						{
-							neraikata = (int)apdat_.save_.ints[TYPE_RESIDENT_GOUSEI + plus];
+							neraikata = (int)apdat_.save_.ints[29 + plus];
 						}
 						int tatakaikata = sakusenData.tatakaikata_;
 						if(sakusenData.neraikata_ == -1)
@@ -483,7 +483,7 @@ namespace form {
 						TextLayout.Draw(g, data.SakusenData.NERAIKATA_TEXT[neraikata], wk2[0], wk2[1], wk2[2], wk2[3], AppData.COLOR_BLACK, 0, 34);
 						TextLayout.Draw(g, data.SakusenData.TATAKAIKATA_TEXT[tatakaikata], wk3[0], wk3[1], wk3[2], wk3[3], AppData.COLOR_BLACK, 0, 34);
 						g.PopFont();
-						if((int)apdat_.save_.ints[TYPE_RESIDENT_BOX_KAKUTYOU] == 3) {
+						if((int)apdat_.save_.ints[27] == 3) {
 							if(select2_ == plus * 100) {
 								surface.GameView.AddTouch(g, 1, wk2[0] + 16 - draw_ % 20 / 5, wk2[1] + 3, apdat_.resCom_.seb[42], 3, 16, TouchOption.Create().Margin(5, 5, 0, 0));
 								surface.GameView.AddTouch(g, 1, wk2[0] - 16 + wk2[2] + draw_ % 20 / 5, wk2[1] + 3, apdat_.resCom_.seb[42], 1, 18, TouchOption.Create().Margin(5, 5, 0, 0));
@@ -501,18 +501,18 @@ namespace form {
 				}
 				//------
 				int boxW3b = 105;
-				int boxH3 = TYPE_NOURYOKU_SYUUTOKU;
+				int boxH3 = 40;
 				int boxMarginX = boxW3b + 5;
 				int boxMarginY3 = boxH3 + 5;
 				int leftX3 = (VIEW_W - (boxMarginX * 2 - (boxMarginX - boxW3b))) / 2;
-				int topY3 = topY22 + TYPE_NOURYOKU_SYUUTOKU;
+				int topY3 = topY22 + 40;
 				for(int i = 0;i < ary1_.Size();i++) {
 					int px = leftX3 + i % 2 * boxMarginX;
 					int py = topY3 + i / 2 * boxMarginY3;
 					SakusenData tmp = (SakusenData)ary1_.ElementAt(i);
-					int[] wk4 = main.AppData.DrawMenuBox(g, px, py, boxW3b, boxH3, i == (int)apdat_.save_.ints[TYPE_RESIDENT_BOX_KAKUTYOU], false);
+					int[] wk4 = main.AppData.DrawMenuBox(g, px, py, boxW3b, boxH3, i == (int)apdat_.save_.ints[27], false);
 					int c = AppData.COLOR_WHITE;
-					if(i == (int)apdat_.save_.ints[TYPE_RESIDENT_BOX_KAKUTYOU])
+					if(i == (int)apdat_.save_.ints[27])
 					{
 						c = AppData.COLOR_BLACK;
 					}
@@ -543,7 +543,7 @@ namespace form {
 				int step2 = 12;
 				this.ScrollList(44, step2, false, false);
 				//---
-				main.AppData.DrawString(g, selectButtons_[value1_], 1, 30, AppData.COLOR_BLACK, TYPE_SYUGYOU_RESULT, 8);
+				main.AppData.DrawString(g, selectButtons_[value1_], 1, 30, AppData.COLOR_BLACK, 65, 8);
 				main.AppData.DrawString(g, "长按显示详情", VIEW_W - 1, 30, AppData.COLOR_BLACK, 68, 8);
 				//---
 				int scy = 0;
@@ -572,7 +572,7 @@ namespace form {
 					Human human = (Human)ary3_.ElementAt(i);
 					int humanChange = 5;
 					if(type_ == 17 || type_ == 42 || type_ == TYPE_ITEM_RESIDENT_LIST || type_ == 67) {
-						humanChange = TYPE_CONFIRM_CONTINUE;
+						humanChange = 21;
 					}
 					AddScrollListTouch(g, px, py, 42, 44, topY2, listH, i, humanChange, 131072);
 					bool gray = (ary1_.IndexOf(human) != -1 || ary2_.Contains(human) || human_ == human) && apdat_.GetBattleResidentIndex(human) == -1;
@@ -691,7 +691,7 @@ namespace form {
 						if(ary2_.Contains(human)) {
 							apdat_.resInterface_.seb[MAP_LIST_STEP_X].DrawFrame(g, px, py, apdat_.resInterface_.img, 0, -1);
 							int num5 = ary2_.IndexOf(human) + 1;
-							apdat_.DrawNumImage(g, 3, String.Empty, (long)num5, String.Empty, px + TYPE_HONBU_LEVEL_UP, py - 1, 0, 2);
+							apdat_.DrawNumImage(g, 3, String.Empty, (long)num5, String.Empty, px + 35, py - 1, 0, 2);
 						}
 					}
 					int num1 = 0;
@@ -718,10 +718,10 @@ namespace form {
 					}
 					if(type_ == TYPE_RESIDENT_LIST_SKILL_RESET || type_ == TYPE_RESIDENT_LIST_NOURYOKU_RESET) {
 						if(value1_ == 0) {
-							apdat_.DrawNumImage(g, TYPE_CONFIRM_CONTINUE, String.Empty, (long)num, AppData.NUM_KO, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
+							apdat_.DrawNumImage(g, 21, String.Empty, (long)num, AppData.NUM_KO, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
 						} else if(value1_ == 1 || value1_ == 0) {
 							int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)num1, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
-							apdat_.resCom_.seb[TYPE_NOURYOKU_SYUUTOKU].DrawFrame(g, wx - 2, py + 36 + 2, apdat_.resCom_.img, 1, -1);
+							apdat_.resCom_.seb[40].DrawFrame(g, wx - 2, py + 36 + 2, apdat_.resCom_.img, 1, -1);
 							if(human.GetLevel() >= human.GetLevelMax() && (update_ / 10) % 2 == 0) {
 								apdat_.resCom_.seb[121].DrawFrame(g, wx - 1, py + 36 + 2 + 2, apdat_.resCom_.img, 0, -1);
 							}
@@ -730,7 +730,7 @@ namespace form {
 						}
 					} else if(value1_ == 1 || value1_ == 0) {
 						int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)num1, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
-						apdat_.resCom_.seb[TYPE_NOURYOKU_SYUUTOKU].DrawFrame(g, wx - 2, py + 36 + 2, apdat_.resCom_.img, 1, -1);
+						apdat_.resCom_.seb[40].DrawFrame(g, wx - 2, py + 36 + 2, apdat_.resCom_.img, 1, -1);
 						if(human.GetLevel() >= human.GetLevelMax() && (update_ / 10) % 2 == 0) {
 							apdat_.resCom_.seb[121].DrawFrame(g, wx - 1, py + 36 + 2 + 2, apdat_.resCom_.img, 0, -1);
 						}
@@ -744,24 +744,24 @@ namespace form {
 						apdat_.resCom_.seb[85].DrawFrame(g, px, py, apdat_.resCom_.img, 0, -1);
 					}
 					if(apdat_.IsBattleMember(human) && (update_ / 10) % 2 == 0) {
-						main.AppData.DrawStringBold(g, "队伍", px + TYPE_CONFIRM_CONTINUE, py + TYPE_CONTINUE, AppData.COLOR_BLACK, Graphics.GetColorOfRGB(255, 252, 0), 34, 9);
+						main.AppData.DrawStringBold(g, "队伍", px + 21, py + 22, AppData.COLOR_BLACK, Graphics.GetColorOfRGB(255, 252, 0), 34, 9);
 					}
 					if(type_ == 17) {
 						if(human.IsZekkoutyou()) {
 							if((update_ / 10) % 2 == 1) {
-								apdat_.DrawSebScale2(g, px - 1, py - 1, apdat_.resCom_.seb[160], 0, TYPE_GETSUGAKU_LOGIN_BONUS, null, null);
+								apdat_.DrawSebScale2(g, px - 1, py - 1, apdat_.resCom_.seb[160], 0, 75, null, null);
 								AppData.DrawStringBold(g, "非常好", px - 1 + 15, py - 1 + 2, AppData.COLOR_WHITE, AppData.COLOR_BLUE, 1, 10);
 							}
 						} else if(human.IsZehhutyou()) {
-							apdat_.DrawSebScale2(g, px - 1, py - 1, apdat_.resCom_.seb[160], 1, TYPE_GETSUGAKU_LOGIN_BONUS, null, null);
-							apdat_.resCom_.seb[TYPE_RESIDENT_GOUSEI].DrawFrame(g, px - 1 + 14, py - 1 + 2, apdat_.resCom_.img, 0, -1);
-							apdat_.DrawNumImage(g, TYPE_CONTINUE, String.Empty, (int)human.kenkou_ * -1, AppData.NUM_KAI, px - 1 + 14 + 16, py - 1 + 2, 0, 1);
+							apdat_.DrawSebScale2(g, px - 1, py - 1, apdat_.resCom_.seb[160], 1, 75, null, null);
+							apdat_.resCom_.seb[29].DrawFrame(g, px - 1 + 14, py - 1 + 2, apdat_.resCom_.img, 0, -1);
+							apdat_.DrawNumImage(g, 22, String.Empty, (int)human.kenkou_ * -1, AppData.NUM_KAI, px - 1 + 14 + 16, py - 1 + 2, 0, 1);
 						}
 					}
 				}
 				g.PopClip();
 				int x22Y = VIEW_H - 46 + 1;
-				int[] boxPos = this.apdat_.DrawBox(g, TYPE_ITEM_SHOP, x22Y, VIEW_W - POWERUP_FRAME, 44, Graphics.GetColorOfRGB(234, 249, 255));
+				int[] boxPos = this.apdat_.DrawBox(g, 45, x22Y, VIEW_W - POWERUP_FRAME, 44, Graphics.GetColorOfRGB(234, 249, 255));
 				//---
 				if(select_ >= 0 && select_ < ary3_.Size())
 				{
@@ -769,10 +769,10 @@ namespace form {
 					this.DrawResidentInfo(g, human2, boxPos[0] - 2, boxPos[1] + 2, boxPos[2] - 2, boxPos[3]);
 				}
 				//---
-				int n = apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].GetBoundingRect()[2];
-				int n2 = apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].GetBoundingRect()[3];
+				int n = apdat_.resInterface_.seb[70].GetBoundingRect()[2];
+				int n2 = apdat_.resInterface_.seb[70].GetBoundingRect()[3];
 				int offset1 = 9;
-				int offset2 = VIEW_H - 46 - TYPE_RESIDENT_GOUSEI + 3;
+				int offset2 = VIEW_H - 46 - 29 + 3;
 				if(type_ == TYPE_RESIDENT_CELL_LIST) {
 					int price = 0;
 					for (int i = 0; i < this.ary2_.Size(); i++)
@@ -780,30 +780,30 @@ namespace form {
 						Human human2 = (Human)this.ary2_.ElementAt(i);
 						price += human2.GetPrice();
 					}
-					apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
+					apdat_.resInterface_.seb[70].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
 					g.PushFont(10);
 					g.SetColor(AppData.COLOR_WHITE);
 					g.DrawString("合计金额", offset1 + 9, offset2 + n2 / 2, 32);
 					g.PopFont();
-					apdat_.DrawNumMoneyImage(g, TYPE_CONFIRM_CONTINUE, String.Empty, price, String.Empty, offset1 + 144, offset2 + n2 / 2, 0, 36);
-					this.AddCommandButton(g, VIEW_W / 2 + TYPE_SKILL_LIST, VIEW_H - 46 - TYPE_RESIDENT_GOUSEI, "出售", 1, 786434);
+					apdat_.DrawNumMoneyImage(g, 21, String.Empty, price, String.Empty, offset1 + 144, offset2 + n2 / 2, 0, 36);
+					this.AddCommandButton(g, VIEW_W / 2 + 37, VIEW_H - 46 - 29, "出售", 1, 786434);
 				}
 				if(type_ == TYPE_SYUGYOU_RESIDENT_LIST) {
 					int price = this.apdat_.mapgroupData_[value4_].syugyouMoney_ * ary2_.Size();
-					apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
-					main.AppData.DrawString(g, "合计价格", TYPE_ITEM_SHOP, VIEW_H - 46 - TYPE_STAMINA_KAIHUKU + 6, AppData.COLOR_WHITE, 1, 10);
-					apdat_.DrawNumMoneyImage(g, TYPE_CONFIRM_CONTINUE, String.Empty, price, String.Empty, VIEW_W / 2 + 33 - 4, VIEW_H - 46 - TYPE_STAMINA_KAIHUKU + 2 + 5, 0, 4);
-					this.AddCommandButton(g, VIEW_W / 2 + 33, VIEW_H - 46 - TYPE_RESIDENT_GOUSEI, "确定", 1, 786434);
+					apdat_.resInterface_.seb[70].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
+					main.AppData.DrawString(g, "合计价格", 45, VIEW_H - 46 - 25 + 6, AppData.COLOR_WHITE, 1, 10);
+					apdat_.DrawNumMoneyImage(g, 21, String.Empty, price, String.Empty, VIEW_W / 2 + 33 - 4, VIEW_H - 46 - 25 + 2 + 5, 0, 4);
+					this.AddCommandButton(g, VIEW_W / 2 + 33, VIEW_H - 46 - 29, "确定", 1, 786434);
 				}
 				if(type_ == TYPE_RESIDENT_RECYCLE_LIST) {
 					int num3 = AppData.RECYCLE_KOUKAN_TERM_VALUE[value3_] - this.ary2_.Size();
-					apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
+					apdat_.resInterface_.seb[70].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
 					string msg = "交换";
 					if(num3 > 0) {
 						msg = StringUtil.Replace("请再选择★3.5以上 <0>个人", java.lang.JString.ValueOf(num3));
 					}
-					main.AppData.DrawString(g, msg, offset1 + 4, VIEW_H - 46 - TYPE_STAMINA_KAIHUKU + 7, AppData.COLOR_WHITE, 1, 9);
-					this.AddCommandButton(g, VIEW_W / 2 + 33, VIEW_H - 46 - TYPE_RESIDENT_GOUSEI, "确定", 1, 786434, null, num3 == 0);
+					main.AppData.DrawString(g, msg, offset1 + 4, VIEW_H - 46 - 25 + 7, AppData.COLOR_WHITE, 1, 9);
+					this.AddCommandButton(g, VIEW_W / 2 + 33, VIEW_H - 46 - 29, "确定", 1, 786434, null, num3 == 0);
 				}
 			}
 			else if(type_ == 18) {		//<=変更 使用するユニットの選択
@@ -817,7 +817,7 @@ namespace form {
 				int step2 = 12;
 				this.ScrollList(44, step2, false, false);
 				//---
-				main.AppData.DrawString(g, selectButtons_[value1_], 1, 30, AppData.COLOR_BLACK, TYPE_SYUGYOU_RESULT, 8);
+				main.AppData.DrawString(g, selectButtons_[value1_], 1, 30, AppData.COLOR_BLACK, 65, 8);
 				main.AppData.DrawString(g, "长按显示详情", VIEW_W - 1, 30, AppData.COLOR_BLACK, 68, 8);
 				//---
 				int scy = 0;
@@ -871,7 +871,7 @@ namespace form {
 					}
 					if(pur != -1) {
 						apdat_.resInterface_.seb[MAP_LIST_STEP_X].DrawFrame(g, px, py, apdat_.resInterface_.img, 0, -1);
-						apdat_.DrawNumImage(g, 3, String.Empty, (long)(pur + 1), String.Empty, px + TYPE_HONBU_LEVEL_UP, py - 1, 0, 2);
+						apdat_.DrawNumImage(g, 3, String.Empty, (long)(pur + 1), String.Empty, px + 35, py - 1, 0, 2);
 						cost77 += human.GetGouseiPrice();
 						exp77 += human.GetGouseiExp(human_);
 					}
@@ -899,7 +899,7 @@ namespace form {
 					}
 					if(value1_ == 1 || value1_ == 0) {
 						int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)num1, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
-						apdat_.resCom_.seb[TYPE_NOURYOKU_SYUUTOKU].DrawFrame(g, wx - 2, py + 36 + 2, apdat_.resCom_.img, 1, -1);
+						apdat_.resCom_.seb[40].DrawFrame(g, wx - 2, py + 36 + 2, apdat_.resCom_.img, 1, -1);
 						if(human.GetLevel() >= human.GetLevelMax() && (update_ / 10) % 2 == 0) {
 							apdat_.resCom_.seb[121].DrawFrame(g, wx - 1, py + 36 + 2 + 2, apdat_.resCom_.img, 0, -1);
 						}
@@ -913,12 +913,12 @@ namespace form {
 						apdat_.resCom_.seb[85].DrawFrame(g, px, py, apdat_.resCom_.img, 0, -1);
 					}
 					if(apdat_.IsBattleMember(human) && (update_ / 10) % 2 == 0) {
-						main.AppData.DrawStringBold(g, "队伍", px + TYPE_CONFIRM_CONTINUE, py + TYPE_CONTINUE, AppData.COLOR_BLACK, Graphics.GetColorOfRGB(255, 252, 0), 34, 9);
+						main.AppData.DrawStringBold(g, "队伍", px + 21, py + 22, AppData.COLOR_BLACK, Graphics.GetColorOfRGB(255, 252, 0), 34, 9);
 					}
 				}
 				g.PopClip();
 				int x23Y = VIEW_H - 46 + 1;
-				int[] boxPos = this.apdat_.DrawBox(g, TYPE_ITEM_SHOP, x23Y, VIEW_W - POWERUP_FRAME, 44, Graphics.GetColorOfRGB(234, 249, 255));
+				int[] boxPos = this.apdat_.DrawBox(g, 45, x23Y, VIEW_W - POWERUP_FRAME, 44, Graphics.GetColorOfRGB(234, 249, 255));
 				//---
 				if(select_ >= 0 && select_ < ary3_.Size())
 				{
@@ -926,19 +926,19 @@ namespace form {
 					this.DrawResidentInfo(g, human2, boxPos[0] - 2, boxPos[1] + 2, boxPos[2] - 2, boxPos[3]);
 				}
 				//---
-				int n = apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].GetBoundingRect()[2];
-				int n2 = apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].GetBoundingRect()[3];
+				int n = apdat_.resInterface_.seb[70].GetBoundingRect()[2];
+				int n2 = apdat_.resInterface_.seb[70].GetBoundingRect()[3];
 				int offset1 = 9;
-				int offset2 = VIEW_H - 46 - TYPE_RESIDENT_GOUSEI + 3;
-				apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
+				int offset2 = VIEW_H - 46 - 29 + 3;
+				apdat_.resInterface_.seb[70].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
 				apdat_.resCom_.seb[86].DrawFrame(g, offset1 + 9, offset2 + 9, apdat_.resCom_.img, 0, -1);
-				apdat_.DrawNumImage(g, TYPE_CONFIRM_CONTINUE, String.Empty, (long)exp77, String.Empty, offset1 + 9 + TYPE_RESIDENT_CELL_LIST, offset2 + n2 / 2, 0, 33);
-				int c2 = TYPE_CONFIRM_CONTINUE;
+				apdat_.DrawNumImage(g, 21, String.Empty, (long)exp77, String.Empty, offset1 + 9 + 19, offset2 + n2 / 2, 0, 33);
+				int c2 = 21;
 				if(apdat_.GetMoney() < cost77) {
-					c2 = TYPE_CONTINUE;
+					c2 = 22;
 				}
 				apdat_.DrawNumMoneyImage(g, c2, String.Empty, cost77, String.Empty, offset1 + 144, offset2 + n2 / 2, 0, 36);
-				this.AddCommandButton(g, VIEW_W / 2 + TYPE_SKILL_LIST, VIEW_H - 46 - TYPE_RESIDENT_GOUSEI, "OK", 1, 786434);
+				this.AddCommandButton(g, VIEW_W / 2 + 37, VIEW_H - 46 - 29, "OK", 1, 786434);
 			} else {
 				_draw4(g);
 			}

@@ -18,7 +18,7 @@ namespace form
                 int wndflag_BOX = WNDFLAG_BOX;
                 int[] draws = DrawDialog(g, null, wndflag_BOX);
                 TextLayout.Draw(g, text_, (float)(draws[WNDRET_BOX_LEFT] + 3), (float)(draws[WNDRET_BOX_TOP] + 3), (float)(draws[WNDRET_BOX_WIDTH] - 6), (float)(draws[WNDRET_BOX_HEIGHT] - 6), main.AppData.COLOR_BLACK, 4, 34);
-                int w = TYPE_RESIDENT_RECYCLE_LIST;
+                int w = 80;
                 int btnTop = draws[WNDRET_BOX_BOTTOM] + 6;
                 for (int i = 0; i < selectButtons_.Length; i++)
                 {
@@ -40,11 +40,11 @@ namespace form
             if (type_ == 34)
             {
                 DrawMenu(g);
-                int w = apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].GetBoundingRect(1)[2];
-                int h2 = apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].GetBoundingRect(1)[3];
-                int btnLeft = TYPE_ITEM_SHOP;
+                int w = apdat_.resInterface_.seb[70].GetBoundingRect(1)[2];
+                int h2 = apdat_.resInterface_.seb[70].GetBoundingRect(1)[3];
+                int btnLeft = 45;
                 int btnTop = VIEW_H - 46 + (46 - h2) / 2;
-                apdat_.resInterface_.seb[TYPE_HEYA_CONFIRM].DrawFrame(g, (float)btnLeft, (float)btnTop, apdat_.resInterface_.img, 1);
+                apdat_.resInterface_.seb[70].DrawFrame(g, (float)btnLeft, (float)btnTop, apdat_.resInterface_.img, 1);
                 g.SetColor(main.AppData.COLOR_WHITE);
                 g.PushFont(10);
                 string lightweight = StringUtil.Replace(LT("好友ID  <0>"), main.AppData.CommaSeparate(java.lang.JLong.ParseLong(system.friend.MyFriend.GetInstance().GetFriendID())));
@@ -58,17 +58,17 @@ namespace form
             if (type_ == 0)
             {
                 data.Character character = apdat_.characters_[humanCharaIndex_];
-                int h = apdat_.resInterface_.seb[TYPE_RESIDENT_RECYCLE_LIST].GetBoundingRect()[3];
+                int h = apdat_.resInterface_.seb[80].GetBoundingRect()[3];
                 int i = 0;
                 int j = (VIEW_H - h) / 2;
-                apdat_.resInterface_.seb[TYPE_RESIDENT_RECYCLE_LIST].DrawFrame(g, (float)i, (float)j, apdat_.resInterface_.img);
-                int[] ints = apdat_.resInterface_.seb[TYPE_RESIDENT_RECYCLE_LIST].GetSprite(0, 1);
+                apdat_.resInterface_.seb[80].DrawFrame(g, (float)i, (float)j, apdat_.resInterface_.img);
+                int[] ints = apdat_.resInterface_.seb[80].GetSprite(0, 1);
                 textLay_.Draw(g, (float)(i + ints[6]), (float)(j + ints[7]));
                 if (textLay_.IsEnd())
                 {
                     apdat_.resCom_.seb[8].Draw(g, (float)(i + ints[6] + ints[4] + 8), (float)(j + ints[7] + ints[5] - 6), apdat_.resCom_.img);
                 }
-                g.SetColor(Graphics.GetColorOfRGB(28, TYPE_FRIEND_BONUS, TYPE_STAMINA_KAIHUKU));
+                g.SetColor(Graphics.GetColorOfRGB(28, 61, 25));
                 if (human_ != null)
                 {
                     main.AppData.DrawStringShadow(g, human_.GetName(), VIEW_W / 2, j + h - 28, main.AppData.COLOR_WHITE, main.AppData.COLOR_BLACK, 2);
@@ -103,27 +103,27 @@ namespace form
                 int event_ = eventIds_[page_];
                 int passedResultH = 168;
                 int h3 = 56;
-                g.SetRenderMode(1, 192, TYPE_SYUGYOU_RESIDENT_LIST);
+                g.SetRenderMode(1, 192, 63);
                 int[] clientRetAry2 = main.AppData.FillRect3(g, -3f, (VIEW_H - passedResultH) / 2, VIEW_W + 6, passedResultH, Graphics.GetColorOfRGB(115, 165, 195), main.AppData.COLOR_WHITE, Graphics.GetColorOfRGB(230, 100, 171));
                 g.SetRenderMode();
                 int[] resultRetAry = main.AppData.FillRect(g, 0, clientRetAry2[1] + 100, VIEW_W, h3, main.AppData.COLOR_WHITE);
-                int submenuH = TYPE_SKIP_SETSUMEI;
+                int submenuH = 84;
                 int submenuW = passedResultH + 16;
                 int[] submenuRetAry = main.AppData.DrawRect2(g, clientRetAry2[0] + (clientRetAry2[2] - submenuW) / 2, clientRetAry2[1] + 12, submenuW - 1, submenuH - 1, Graphics.GetColorOfRGB(177, 8, 96), Graphics.GetColorOfRGB(93, MAP_LIST_STEP_X, 149));
                 g.ClipRect(submenuRetAry[0] + 2, submenuRetAry[1] + 2, submenuRetAry[2] - 3, submenuRetAry[3] - 3);
-                apdat_.resBG_.seb[8].DrawFrame(g, (float)(submenuRetAry[0] - 20), (float)(submenuRetAry[1] - TYPE_NOURYOKU_SYUUTOKU_LIST), apdat_.resBG_.img);
-                apdat_.DrawSebScale2(g, submenuRetAry[0] + 44, submenuRetAry[1] + 1 + TYPE_RESIDENT_RECYCLE_LIST + 18, apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT], 0, 300, null, null);
-                apdat_.DrawSebScale2(g, submenuRetAry[0] + submenuRetAry[2] - 44, submenuRetAry[1] + 1 + TYPE_RESIDENT_RECYCLE_LIST + 18, apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT], 1, 300, null, null);
+                apdat_.resBG_.seb[8].DrawFrame(g, (float)(submenuRetAry[0] - 20), (float)(submenuRetAry[1] - 41), apdat_.resBG_.img);
+                apdat_.DrawSebScale2(g, submenuRetAry[0] + 44, submenuRetAry[1] + 1 + 80 + 18, apdat_.resCom_.seb[65], 0, 300, null, null);
+                apdat_.DrawSebScale2(g, submenuRetAry[0] + submenuRetAry[2] - 44, submenuRetAry[1] + 1 + 80 + 18, apdat_.resCom_.seb[65], 1, 300, null, null);
                 g.PopClip();
                 resEvents_[event_].seb[1].DrawFrame(g, (float)(clientRetAry2[0] + clientRetAry2[2] / 2), (float)(clientRetAry2[1] - 10), resEvents_[event_].img);
                 int clip = frame_ % apdat_.resCom_.seb[167].GetMaxFrame();
-                apdat_.resCom_.seb[167].DrawFrame(g, submenuRetAry[0] - TYPE_CONTINUE, submenuRetAry[1] - 8, apdat_.resCom_.img, clip);
+                apdat_.resCom_.seb[167].DrawFrame(g, submenuRetAry[0] - 22, submenuRetAry[1] - 8, apdat_.resCom_.img, clip);
                 clip = (frame_ + 3) % apdat_.resCom_.seb[167].GetMaxFrame();
                 apdat_.resCom_.seb[167].DrawFrame(g, submenuRetAry[0] - 10, submenuRetAry[1] + submenuRetAry[3] + 4, apdat_.resCom_.img, clip);
                 clip = (frame_ + 6) % apdat_.resCom_.seb[167].GetMaxFrame();
                 apdat_.resCom_.seb[167].DrawFrame(g, submenuRetAry[0] + submenuRetAry[2] + 12, submenuRetAry[1] - 16, apdat_.resCom_.img, clip);
                 clip = (frame_ + 6) % apdat_.resCom_.seb[167].GetMaxFrame();
-                apdat_.resCom_.seb[167].DrawFrame(g, submenuRetAry[0] + submenuRetAry[2] + TYPE_CONTINUE, submenuRetAry[1] + submenuRetAry[3] - 4, apdat_.resCom_.img, clip);
+                apdat_.resCom_.seb[167].DrawFrame(g, submenuRetAry[0] + submenuRetAry[2] + 22, submenuRetAry[1] + submenuRetAry[3] - 4, apdat_.resCom_.img, clip);
                 int scrollMax = frame_ * 3;
                 if (scrollMax >= h3)
                 {
@@ -131,7 +131,7 @@ namespace form
                 }
                 g.SetClip(resultRetAry[0], resultRetAry[1], resultRetAry[2], scrollMax);
                 g.PushFont(10);
-                TextLayout.Draw(g, eventTexts_[page_], resultRetAry[0], resultRetAry[1], resultRetAry[2], resultRetAry[3], Graphics.GetColorOfRGB(TYPE_SKILL_LIST, TYPE_HONBU_LEVEL_UP, 54), 4, 34);
+                TextLayout.Draw(g, eventTexts_[page_], resultRetAry[0], resultRetAry[1], resultRetAry[2], resultRetAry[3], Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
                 g.PopFont();
                 g.ClearClip();
                 if (frame_ >= 17)
@@ -146,8 +146,8 @@ namespace form
                 int[] windowRetAry = DrawWindow(g, LT("设定"), 0);
                 int labelX = windowRetAry[WNDRET_BOX_LEFT] + 10;
                 int labelY = windowRetAry[WNDRET_BOX_TOP] + 31;
-                int labelH = TYPE_HONBU_LEVEL_UP;
-                int valueX = labelX + TYPE_SYUGYOU_RESULT;
+                int labelH = 35;
+                int valueX = labelX + 65;
                 int arwRX = windowRetAry[WNDRET_BOX_RIGHT] - 15;
                 for (int i = 0; i < CONFIG_NAMES.Length; i++)
                 {
@@ -158,7 +158,7 @@ namespace form
                     }
                     else if (i == CONFIG_ORIENTATION)
                     {
-                        tw = TYPE_NEW_RESIDENT;
+                        tw = 48;
                     }
                     if (select_ == i)
                     {
@@ -185,9 +185,9 @@ namespace form
                     {
                         g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
                         g.DrawString(val, valueX - 12, labelY, 4);
-                        surface.GameView.AddTouch(g, TYPE_CONFIRM_CONTINUE, x5, labelY - 10, valueX + 20 - x5, labelH, 131072 | i, kairo.unity.surface.TouchOption.Create().ExtendValues(65552));
+                        surface.GameView.AddTouch(g, 21, x5, labelY - 10, valueX + 20 - x5, labelH, 131072 | i, kairo.unity.surface.TouchOption.Create().ExtendValues(65552));
                         surface.GameView.AddTouch(g, 20, arwRX - 20, labelY - 10, 240, labelH, 131072 | i, kairo.unity.surface.TouchOption.Create().ExtendValues(65554));
-                        surface.GameView.AddTouch(g, TYPE_RESIDENT_CELL_LIST, valueX + (arwRX - valueX - 50) / 2, labelY - 10, 50, labelH, CONFIG_VALUES[i], kairo.unity.surface.TouchOption.Drag(g.GetOriginX() + valueX + TYPE_STAMINA_KAIHUKU, g.GetOriginY(), arwRX - valueX - 50, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
+                        surface.GameView.AddTouch(g, 19, valueX + (arwRX - valueX - 50) / 2, labelY - 10, 50, labelH, CONFIG_VALUES[i], kairo.unity.surface.TouchOption.Drag(g.GetOriginX() + valueX + 25, g.GetOriginY(), arwRX - valueX - 50, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
                     }
                     else
                     {
@@ -212,7 +212,7 @@ namespace form
                             }
                             if (on)
                             {
-                                int hlW = TYPE_NEW_RESIDENT;
+                                int hlW = 48;
                                 if (CONFIG_VALUE_NAMES[i].Length == 3)
                                 {
                                     hlW = 24;
@@ -264,8 +264,8 @@ namespace form
                                 surface.GameView.AddTouch(g, 6, area[0] - 2, labelY - 6, area[1] - area[0] + 4, labelH, Tv(CONFIG_VALUES[i], v1), kairo.unity.surface.TouchOption.Create().ExtendValues(131072 | i));
                             }
                         }
-                        apdat_.resInterface_.DrawSeb(g, valueX - 7 - loopCounter_ % 20 / 5, labelY - 1, TYPE_TICKET_TARINAI, 3);
-                        apdat_.resInterface_.DrawSeb(g, arwRX + loopCounter_ % 20 / 5, labelY - 1, TYPE_TICKET_TARINAI, 1);
+                        apdat_.resInterface_.DrawSeb(g, valueX - 7 - loopCounter_ % 20 / 5, labelY - 1, 23, 3);
+                        apdat_.resInterface_.DrawSeb(g, arwRX + loopCounter_ % 20 / 5, labelY - 1, 23, 1);
                     }
                     labelY += labelH;
                 }
@@ -312,10 +312,10 @@ namespace form
 
                     arwFrame_ = (arwFrame_ + 1) % int.MaxValue;
 
-                    int lx = draws[WNDRET_LEFT] + TYPE_NEW_RESIDENT - draw_ % 20 / 5;
-                    int rx = draws[WNDRET_RIGHT] - TYPE_NEW_RESIDENT + draw_ % 20 / 5;
-                    surface.GameView.AddTouch(g, 1, lx, draws[WNDRET_TOP] + 12, apdat_.resCom_.seb[42], 3, 16, kairo.unity.surface.TouchOption.Create().Margin(20, 20, TYPE_NOURYOKU_SYUUTOKU, TYPE_NOURYOKU_SYUUTOKU));
-                    surface.GameView.AddTouch(g, 1, rx, draws[WNDRET_TOP] + 12, apdat_.resCom_.seb[42], 1, 18, kairo.unity.surface.TouchOption.Create().Margin(20, 20, TYPE_NOURYOKU_SYUUTOKU, TYPE_NOURYOKU_SYUUTOKU));
+                    int lx = draws[WNDRET_LEFT] + 48 - draw_ % 20 / 5;
+                    int rx = draws[WNDRET_RIGHT] - 48 + draw_ % 20 / 5;
+                    surface.GameView.AddTouch(g, 1, lx, draws[WNDRET_TOP] + 12, apdat_.resCom_.seb[42], 3, 16, kairo.unity.surface.TouchOption.Create().Margin(20, 20, 40, 40));
+                    surface.GameView.AddTouch(g, 1, rx, draws[WNDRET_TOP] + 12, apdat_.resCom_.seb[42], 1, 18, kairo.unity.surface.TouchOption.Create().Margin(20, 20, 40, 40));
 
                     int[] barRetAry = apdat_.DrawBox(g, draws[WNDRET_LEFT] + 13, draws[WNDRET_TOP] + 34, 216, 152, Graphics.GetColorOfRGB(255, 255, 255));
 
@@ -371,13 +371,13 @@ namespace form
                     {
                         int tw3 = 200;
                         int th = 160;
-                        int[] draws3 = DrawWindow(g, tw3, th, LT("デバッグ用 時間調整"), 8, 32, TYPE_CONFIRM_CONTINUE, WNDFLAG_BOX);
+                        int[] draws3 = DrawWindow(g, tw3, th, LT("デバッグ用 時間調整"), 8, 32, 21, WNDFLAG_BOX);
                         int x = draws3[WNDRET_BOX_LEFT] + 10;
                         int y = GetBoxHeaderY(draws3[WNDRET_BOX_TOP]);
                         if (mode_ == 1)
                         {
                             y = draws3[WNDRET_BOX_TOP] + 20;
-                            g.SetColor(TYPE_FRIEND_INFO, 100, 200);
+                            g.SetColor(60, 100, 200);
                             g.DrawString(LT("经过时间"), 120, y, 2);
                             y += 32;
                             int v = value1_;
@@ -394,7 +394,7 @@ namespace form
                             int[] lessRetAry = main.AppData.FillRect(g, 100, y, 40, 12, (main.AppData.COLOR_AQUA));
                             TextLayout.Draw(g, al, lessRetAry[0] + 1, lessRetAry[1] + 1, lessRetAry[2] - 2, lessRetAry[3] - 2, main.AppData.COLOR_BLACK, 0, 34);
                             y = GetBoxFooterY(draws3[WNDRET_BOX_BOTTOM]);
-                            g.SetColor(TYPE_FRIEND_INFO, 100, 200);
+                            g.SetColor(60, 100, 200);
                             g.DrawString(LT("触摸开始游戏"), 120, y, 2);
                             surface.GameView.AddTouch(2, kairo.unity.surface.TouchOption.Create(2));
                             surface.GameView.AddTouch(g, 1, lessRetAry[0] - 15, lessRetAry[1] + lessRetAry[3] / 2 - 8, apdat_.resCom_.seb[42], 3, 16, kairo.unity.surface.TouchOption.Create(4).Margin(50, 0, 50, 50));
@@ -405,21 +405,21 @@ namespace form
                     else if (type_ == TYPE_KIYAKU)
                     {
                         int div3 = (VIEW_H - 144) / 2 + kairo.unity.graph.Graph.Easing(10, 0, 10, frame_, 0);
-                        int alpha31 = kairo.unity.graph.Graph.Easing(10, 255, 10, frame_, TYPE_RESIDENT_RECYCLE_LIST);
+                        int alpha31 = kairo.unity.graph.Graph.Easing(10, 255, 10, frame_, 80);
                         g.SetRenderMode(1, alpha31, 255 - alpha31);
                         int[] clientRetAry3 = main.AppData.FillRect4(g, (VIEW_W - 228) / 2, div3, 228, 144, Graphics.GetColorOfRGB(210, 133, 209), Graphics.GetColorOfRGB(210, 133, 209), Graphics.GetColorOfRGB(253, 152, 252), Graphics.GetColorOfRGB(253, 152, 252));
                         g.SetColor(main.AppData.COLOR_WHITE);
                         g.DrawString(LT("在开始游戏前……"), clientRetAry3[0] + clientRetAry3[2] / 2, clientRetAry3[1] + 15, 2);
-                        g.DrawString(LT("请阅读并同意用户守则。"), clientRetAry3[0] + clientRetAry3[2] / 2, clientRetAry3[1] + TYPE_HONBU_LEVEL_UP, 2);
-                        int[] resultRetAry3 = main.AppData.FillRect(g, clientRetAry3[0] + (clientRetAry3[2] - 146) / 2, clientRetAry3[1] + TYPE_FRIEND_OWAKARE_LIST, 146, 22, Graphics.GetColorOfRGB(197, 54, 212));
+                        g.DrawString(LT("请阅读并同意用户守则。"), clientRetAry3[0] + clientRetAry3[2] / 2, clientRetAry3[1] + 35, 2);
+                        int[] resultRetAry3 = main.AppData.FillRect(g, clientRetAry3[0] + (clientRetAry3[2] - 146) / 2, clientRetAry3[1] + 58, 146, 22, Graphics.GetColorOfRGB(197, 54, 212));
                         main.AppData.DrawGradation(g, resultRetAry3[0] + 1, resultRetAry3[1] + 1, resultRetAry3[2] - 2, resultRetAry3[3] - 2, Graphics.GetColorOfRGB(245, 199, 248), Graphics.GetColorOfRGB(234, 143, 241));
                         TextLayout.Draw(g, LT("确认"), resultRetAry3[0], resultRetAry3[1], resultRetAry3[2], resultRetAry3[3], main.AppData.COLOR_WHITE, 0, 34);
                         surface.GameView.AddTouch(g, 32, resultRetAry3[0], resultRetAry3[1], resultRetAry3[2], resultRetAry3[3], 131172, kairo.unity.surface.TouchOption.Create().Margin());
                         int rw2 = 105;
                         int rh = 42;
-                        resultRetAry3 = main.AppData.FillRect(g, clientRetAry3[0] + (clientRetAry3[2] - rw2) / 2, clientRetAry3[1] + TYPE_FRIEND_OWAKARE_LIST + 31, rw2, rh, Graphics.GetColorOfRGB(115, 115, 115));
+                        resultRetAry3 = main.AppData.FillRect(g, clientRetAry3[0] + (clientRetAry3[2] - rw2) / 2, clientRetAry3[1] + 58 + 31, rw2, rh, Graphics.GetColorOfRGB(115, 115, 115));
                         main.AppData.DrawGradation(g, resultRetAry3[0] + 1, resultRetAry3[1] + 1, resultRetAry3[2] - 2, resultRetAry3[3] - 2, Graphics.GetColorOfRGB(178, 206, 255), Graphics.GetColorOfRGB(93, 152, 255));
-                        main.AppData.DrawStringBold(g, LT("同意开始游戏"), resultRetAry3[0] + resultRetAry3[2] / 2, resultRetAry3[1] + resultRetAry3[3] / 2, Graphics.GetColorOfRGB(1, TYPE_TAKARABAKO_LIST, 113), main.AppData.COLOR_WHITE, 34);
+                        main.AppData.DrawStringBold(g, LT("同意开始游戏"), resultRetAry3[0] + resultRetAry3[2] / 2, resultRetAry3[1] + resultRetAry3[3] / 2, Graphics.GetColorOfRGB(1, 43, 113), main.AppData.COLOR_WHITE, 34);
                         surface.GameView.AddTouch(g, 32, resultRetAry3[0], resultRetAry3[1], resultRetAry3[2], resultRetAry3[3], 131173, kairo.unity.surface.TouchOption.Create().Margin());
                         g.SetRenderMode();
                         return;
@@ -442,8 +442,8 @@ namespace form
                             TextLayout.Draw(g, title, logTypeAreaRetAry[0], logTypeAreaRetAry[1], logTypeAreaRetAry[2], (logTypeAreaRetAry[3]), main.AppData.COLOR_BLACK, 0, 34);
                         }
                         int[] usingValueAreaRetAry = main.AppData.FillRect3(g, (VIEW_W - 223) / 2, mainWindowRetAry2[1] + mainWindowRetAry2[3] + 18, 223, 18, Graphics.GetColorOfRGB(66, 89, 189), Graphics.GetColorOfRGB(123, 134, 181), Graphics.GetColorOfRGB(222, 231, 255));
-                        surface.GameView.AddTouch(g, 1, TYPE_HONBU_LEVEL_UP - draw_ % 20 / 5, logTypeAreaRetAry[1] + 3, apdat_.resCom_.seb[42], 0, 16);
-                        surface.GameView.AddTouch(g, 1, VIEW_W - TYPE_HONBU_LEVEL_UP + draw_ % 20 / 5, logTypeAreaRetAry[1] + 3, apdat_.resCom_.seb[42], 1, 18);
+                        surface.GameView.AddTouch(g, 1, 35 - draw_ % 20 / 5, logTypeAreaRetAry[1] + 3, apdat_.resCom_.seb[42], 0, 16);
+                        surface.GameView.AddTouch(g, 1, VIEW_W - 35 + draw_ % 20 / 5, logTypeAreaRetAry[1] + 3, apdat_.resCom_.seb[42], 1, 18);
                         int listTop3 = mainWindowRetAry2[1] + 4;
                         int listX6 = mainWindowRetAry2[0] + 4;
                         int maxViewH2 = numMaxViewH_;
@@ -529,8 +529,8 @@ namespace form
                                 g.SetColor(main.AppData.COLOR_BLACK);
                                 g.DrawString(dateTime, x5 + 34, drawY + 4, 4);
                                 g.SetColor(after > before ? main.AppData.COLOR_BLACK : main.AppData.COLOR_RED);
-                                g.DrawString(system.coin.MyCoin.LOGTYPENAMES[type4], x5 + TYPE_NOURYOKU_SYUUTOKU, drawY + 4);
-                                if (frame_ / TYPE_NOURYOKU_SYUUTOKU % 2 == 0)
+                                g.DrawString(system.coin.MyCoin.LOGTYPENAMES[type4], x5 + 40, drawY + 4);
+                                if (frame_ / 40 % 2 == 0)
                                 {
                                     g.DrawString(LT("<0>⇒<1>", before + "\t" + after), x5 + 134, drawY + 4);
                                 }
@@ -598,7 +598,7 @@ namespace form
                                     g.DrawString(dateTimeStr, x5 + 179, drawY + 4, 4);
                                 }
                             }
-                            AddScrollListTouch(g, x5, drawY, TICKET_SHOP_LIST_W, 17, listTop3, maxViewH3, i, 5, 131072, TYPE_NOURYOKU_SYUUTOKU_LIST);
+                            AddScrollListTouch(g, x5, drawY, TICKET_SHOP_LIST_W, 17, listTop3, maxViewH3, i, 5, 131072, 41);
                         }
                         if (numElements_ == 0)
                         {

@@ -119,12 +119,12 @@ int num7 = 0;
 int num8 = i;
 int num9 = (VIEW_W - num5 * num3 + (num5 - num)) / 2 + num7 * num5;
 int num10 = (VIEW_H - 46 - num6 * num4 + (num6 - num2)) / 2 + num8 * num6;
-int num11 = Graph.Easing(1, num, 5, this.frame_, TYPE_RESIDENT_RECYCLE_LIST);
-int num14 = Graph.Easing(1, num2, 5, this.frame_, TYPE_RESIDENT_RECYCLE_LIST);
+int num11 = Graph.Easing(1, num, 5, this.frame_, 80);
+int num14 = Graph.Easing(1, num2, 5, this.frame_, 80);
 if (this.frame2_ > 0 && array[0] != this.selectMenu_)
 {
-num11 = Graph.Easing(num, 0, 5, this.frame2_, TYPE_RESIDENT_RECYCLE_LIST);
-num14 = Graph.Easing(num2, 0, 5, this.frame2_, TYPE_RESIDENT_RECYCLE_LIST);
+num11 = Graph.Easing(num, 0, 5, this.frame2_, 80);
+num14 = Graph.Easing(num2, 0, 5, this.frame2_, 80);
 if (num11 <= 0)
 {
 continue;
@@ -163,7 +163,7 @@ this.apdat_.resCom_.seb[159].DrawFrame(g, (float)(num9 + 30 - 12), (float)(num10
 }
 if (array[0] == 9)
 {
-this.apdat_.resCom_.seb[TYPE_FRIEND_LIST].DrawFrame(g, (float)(num9 + 30 - 12), (float)(num10 + num2 - 4), this.apdat_.resCom_.img, 0, -1);
+this.apdat_.resCom_.seb[57].DrawFrame(g, (float)(num9 + 30 - 12), (float)(num10 + num2 - 4), this.apdat_.resCom_.img, 0, -1);
 }
 if (array[0] == 7)
 {
@@ -219,7 +219,7 @@ character.Draw(g, num9 + 30 - 15, num10 + num2, 0, num20, num21);
 }
 if (array[0] == 1)
 {
-this.apdat_.resCom_.seb[157].DrawFrame(g, (float)(num9 + 4), (float)(num10 + 2), this.apdat_.resCom_.img, TYPE_RESIDENT_BOX_KAKUTYOU, -1);
+this.apdat_.resCom_.seb[157].DrawFrame(g, (float)(num9 + 4), (float)(num10 + 2), this.apdat_.resCom_.img, 27, -1);
 }
 if (array[0] == 2)
 {
@@ -231,8 +231,8 @@ this.apdat_.resGame_.seb[17].DrawFrame(g, (float)(num9 + 30 - 15 + 2), (float)(n
 }
 if (array[0] == 5)
 {
-this.apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT].DrawFrame(g, (float)(num9 + 30 - 15), (float)(num10 + num2), this.apdat_.resCom_.img, 0, -1);
-this.apdat_.resCom_.seb[TYPE_SYUGYOU_RESULT].DrawFrame(g, (float)(num9 + 30 - 15 + TYPE_TICKET_TARINAI), (float)(num10 + num2), this.apdat_.resCom_.img, 1, -1);
+this.apdat_.resCom_.seb[65].DrawFrame(g, (float)(num9 + 30 - 15), (float)(num10 + num2), this.apdat_.resCom_.img, 0, -1);
+this.apdat_.resCom_.seb[65].DrawFrame(g, (float)(num9 + 30 - 15 + 23), (float)(num10 + num2), this.apdat_.resCom_.img, 1, -1);
 }
 g.PopClip();
 }
@@ -274,7 +274,7 @@ if (array[0] == 4 && this.apdat_.ExistNewResident())
 {
 flag2 = true;
 }
-if (array[0] == 0 && !this.apdat_.CheckAlreadyEvent(TYPE_RESIDENT_CELL_LIST))
+if (array[0] == 0 && !this.apdat_.CheckAlreadyEvent(19))
 {
 flag2 = false;
 }
@@ -301,7 +301,7 @@ this.apdat_.resCom_.seb[85].DrawFrame(g, (float)(array2[0] + 2), (float)(array2[
 if (num22 > 0)
 {
 this.apdat_.resInterface_.seb[4].DrawFrame(g, (float)(num9 + num - 16), (float)(num10 + num2 / 2), this.apdat_.resInterface_.img, 0, -1);
-this.apdat_.DrawNumImage(g, TYPE_CONFIRM_CONTINUE, string.Empty, (long)num22, string.Empty, num9 + num - 16, num10 + num2 / 2, 0, 34);
+this.apdat_.DrawNumImage(g, 21, string.Empty, (long)num22, string.Empty, num9 + num - 16, num10 + num2 / 2, 0, 34);
 }
 g.PopClip();
 if (flag && this.frame_ >= 10 && this.selectMenu_ == -1)
@@ -430,7 +430,7 @@ return this.apdat_.DrawCommand(g, str, x, y, w, anchor, active, margin, cursor, 
 
 private void DrawMeter(Graphics g, int x, int y, int value, int max)
 {
-this.DrawMeter(g, x, y, value, max, TYPE_NOURYOKU_SYUUTOKU, false);
+this.DrawMeter(g, x, y, value, max, 40, false);
 }
 
 private void DrawMeter(Graphics g, int x, int y, int value, int max, int scaleNum)
@@ -445,8 +445,8 @@ x -= 28;
 y -= 2;
 g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 g.FillRect((float)(x + 28), (float)(y + 2), (float)(scaleNum * 2 + 3), 8f);
-g.SetColor(Graphics.GetColorOfRGB(TYPE_SYUGYOU_CONFIRM, TYPE_SYUGYOU_CONFIRM, TYPE_SYUGYOU_CONFIRM));
-g.FillRect((float)(x + TYPE_RESIDENT_GOUSEI), (float)(y + 3), (float)(scaleNum * 2 + 1), 6f);
+g.SetColor(Graphics.GetColorOfRGB(64, 64, 64));
+g.FillRect((float)(x + 29), (float)(y + 3), (float)(scaleNum * 2 + 1), 6f);
 int num = max / scaleNum;
 int num2 = value;
 int num3 = x + 30;
@@ -462,7 +462,7 @@ g.FillRect((float)num3, (float)(y + 4), 1f, (float)num4);
 int num5 = AppData.ClampMax(num2 * num4 / num, num4);
 if (num5 > 0)
 {
-g.SetColor(Graphics.GetColorOfRGB(TYPE_SYUGYOU_CONFIRM, 255, 128));
+g.SetColor(Graphics.GetColorOfRGB(64, 255, 128));
 g.FillRect((float)num3, (float)(y + 4 + num4 - num5), 1f, (float)num5);
 }
 num2 -= num;
@@ -927,7 +927,7 @@ num -= (int)(44f * this.pad_.GetScaleRatio() / this.view_.GetScaleRatio() + 10f)
 int num2 = this.y_ + this.menus_.Length * 26;
 if (this.submenuParent_ != null)
 {
-num2 = this.submenuParent_.y_ + this.submenuParent_.menus_.Length * TYPE_STAMINA_KAIHUKU;
+num2 = this.submenuParent_.y_ + this.submenuParent_.menus_.Length * 25;
 }
 if (num < num2)
 {

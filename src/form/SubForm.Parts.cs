@@ -519,7 +519,7 @@ namespace form
 			apdat_.resCom_.seb[170].DrawFrame(g, (float)(x + 4), (float)(y + 2), apdat_.resCom_.img, human.GetElement());
 			main.AppData.DrawString(g, human.GetName(), x + 22, y + 10, main.AppData.COLOR_BLACK, 1, 10);
 			int wx = apdat_.DrawNumImage(g, 12, string.Empty, human.GetLevel(), string.Empty, x + w - 4, y + 10, 0, 4);
-			apdat_.resCom_.seb[TYPE_NOURYOKU_SYUUTOKU].DrawFrame(g, wx - 2, y + 10, apdat_.resCom_.img, 1, -1);
+			apdat_.resCom_.seb[40].DrawFrame(g, wx - 2, y + 10, apdat_.resCom_.img, 1, -1);
 			int colW = (w - 8) / 4;
 			for (int i = 0; i < 4; i++) {
 				int px = x + 4 + colW * i;

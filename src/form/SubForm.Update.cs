@@ -119,15 +119,15 @@ namespace form
 			if (type_ == TYPE_KIYAKU)
 			{
 			}
-			else if (apdat_.bgm_ == 54 && apdat_.resSound_.sound[SubForm.TYPE_NEW_GAME].GetState() == 3)
+			else if (apdat_.bgm_ == 54 && apdat_.resSound_.sound[55].GetState() == 3)
 			{
 				apdat_.PlayBgm(apdat_.bgm_);
 			}
-			else if (apdat_.bgm_ == 6 && apdat_.resSound_.sound[SubForm.TYPE_NEW_GAME].GetState() == 3)
+			else if (apdat_.bgm_ == 6 && apdat_.resSound_.sound[55].GetState() == 3)
 			{
 				apdat_.PlayBgm(apdat_.bgm_);
 			}
-			else if (apdat_.bgm_ == 4 && apdat_.resSound_.sound[SubForm.TYPE_NEW_GAME].GetState() == 3)
+			else if (apdat_.bgm_ == 4 && apdat_.resSound_.sound[55].GetState() == 3)
 			{
 				apdat_.PlayBgm(apdat_.bgm_);
 			}
@@ -255,7 +255,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					result_ = select_;
 					return Pop();
@@ -266,7 +266,7 @@ namespace form
 				textLay_.Frame();
 				apdat_.resCom_.seb[8].Frame();
 
-				if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
+				if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (textLay_.IsEnd())
 					{
@@ -310,14 +310,14 @@ namespace form
 			else if (type_ == 2)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
-				if (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM))
+				if (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64))
 				{
 					frame_ = 17;
 				}
 				if (frame_ >= 17)
 				{
 					apdat_.resCom_.seb[8].Frame();
-					if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
+					if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 					{
 						page_++;
 						if (page_ < eventIds_.Length)
@@ -477,7 +477,7 @@ namespace form
 				{
 					page_ = (page_ + 1 + pagesNum_) % pagesNum_;
 				}
-				if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(SubForm.TYPE_SYUGYOU_CONFIRM)))
+				if (canvas_.CheckKeyPulse(1048576) || (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					page_++;
 					if (page_ >= pagesNum_)

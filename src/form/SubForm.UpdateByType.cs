@@ -214,7 +214,7 @@ namespace form
 					apdat_.AddStamina(apdat_.GetStaminaMax());
 					apdat_.save_.ints[18] = new SecureInt(0);
 					frame2_ = 20;
-					apdat_.PlaySe(TYPE_RESIDENT_CELL_LIST);
+					apdat_.PlaySe(19);
 				}
 				if (frame_ >= list1_[3] && value3_ <= 0 && apdat_.IsPushSoftLabel(3, 1048576))
 				{
@@ -398,7 +398,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					result_ = select_;
 					return Pop();
@@ -428,7 +428,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (select_ == 0)
 					{
@@ -448,7 +448,7 @@ namespace form
 						}
 						else
 						{
-							apdat_.frmStage_.nokoriSecondFrame_ = apdat_.stageMap_.mapData_.second_ * 20 + TYPE_RESIDENT_CELL_LIST;
+							apdat_.frmStage_.nokoriSecondFrame_ = apdat_.stageMap_.mapData_.second_ * 20 + 19;
 						}
 						for (int j = 0; j < apdat_.editResidents_.Length; j++)
 						{
@@ -489,11 +489,11 @@ namespace form
 								continue;
 							}
 							human.RemoveStageItemByItemKouka(20);
-							human.RemoveStageItemByItemKouka(TYPE_TICKET_TARINAI);
+							human.RemoveStageItemByItemKouka(23);
 						}
 						apdat_.stageMap_.ballets_.RemoveAllElements();
 						apdat_.SubMedal(150);
-						apdat_.save_.ints[TYPE_SYUGYOU_CONFIRM] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[TYPE_SYUGYOU_CONFIRM] + 1, int.MaxValue);
+						apdat_.save_.ints[64] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[64] + 1, int.MaxValue);
 						return Pop();
 					}
 					else
@@ -505,7 +505,7 @@ namespace form
 			}
 			else if (type_ == TYPE_CONTINUE)
 			{
-				if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					return Pop();
 				}
@@ -520,7 +520,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (select_ == 0)
 					{
@@ -544,7 +544,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (select_ == 0)
 					{
@@ -555,7 +555,7 @@ namespace form
 						apdat_.SubMedal(100);
 						apdat_.AddStamina(apdat_.GetStaminaMax());
 						apdat_.save_.ints[18] = new SecureInt(0);
-						apdat_.save_.ints[TYPE_SYUGYOU_RESULT] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[TYPE_SYUGYOU_RESULT] + 1, int.MaxValue);
+						apdat_.save_.ints[65] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[65] + 1, int.MaxValue);
 						system.BririlinService.GetInstance().SaveAll();
 						Push(new global::form.SubForm(TYPE_STAMINA_KAIHUKU));
 					}
@@ -608,7 +608,7 @@ namespace form
 			}
 			else if (type_ == TYPE_RESIDENT_BOX_KAKUTYOU)
 			{
-				if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					return Pop();
 				}
@@ -631,7 +631,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (select_ == 0)
 					{
@@ -825,7 +825,7 @@ namespace form
 			}
 			else if (type_ == 16)
 			{
-				if (!apdat_.CheckAlreadyEvent(TYPE_ZISSEKI_GET))
+				if (!apdat_.CheckAlreadyEvent(53))
 				{
 					for (int j = 0; j < apdat_.editResidents_.Length; j++)
 					{
@@ -835,7 +835,7 @@ namespace form
 						}
 						if (apdat_.editResidents_[j].IsZehhutyou())
 						{
-							apdat_.ExecEvent(TYPE_ZISSEKI_GET, null, null);
+							apdat_.ExecEvent(53, null, null);
 							break;
 						}
 					}
@@ -1029,16 +1029,16 @@ namespace form
 			{
 				if (canvas_.CheckKeyPulse(1048576))
 				{
-					apdat_.save_.ints[TYPE_RESIDENT_BOX_KAKUTYOU] = (SecureInt)select_;
+					apdat_.save_.ints[27] = (SecureInt)select_;
 				}
-				if ((int)apdat_.save_.ints[TYPE_RESIDENT_BOX_KAKUTYOU] == 3)
+				if ((int)apdat_.save_.ints[27] == 3)
 				{
 					int expandindex = select2_ / 100;
 					if (canvas_.CheckKeyRepeat(65536))
 					{
 						if (select2_ % 2 == 0)
 						{
-							apdat_.save_.ints[TYPE_RESIDENT_GOUSEI + expandindex] = (SecureInt)(((int)apdat_.save_.ints[TYPE_RESIDENT_GOUSEI + expandindex] - 1 + 3) % 3);
+							apdat_.save_.ints[29 + expandindex] = (SecureInt)(((int)apdat_.save_.ints[29 + expandindex] - 1 + 3) % 3);
 						}
 						else
 						{
@@ -1049,7 +1049,7 @@ namespace form
 					{
 						if (select2_ % 2 == 0)
 						{
-							apdat_.save_.ints[TYPE_RESIDENT_GOUSEI + expandindex] = (SecureInt)(((int)apdat_.save_.ints[TYPE_RESIDENT_GOUSEI + expandindex] - 1 + 3) % 3);
+							apdat_.save_.ints[29 + expandindex] = (SecureInt)(((int)apdat_.save_.ints[29 + expandindex] - 1 + 3) % 3);
 						}
 						else
 						{
@@ -1059,7 +1059,7 @@ namespace form
 				}
 				if (apdat_.IsPushSoftLabel(3))
 				{
-					if (value1_ != (int)apdat_.save_.ints[TYPE_RESIDENT_BOX_KAKUTYOU])
+					if (value1_ != (int)apdat_.save_.ints[27])
 					{
 						java.util.Vector<game.Human> members = apdat_.GetBattleResidentList();
 						for (int k = 0; k < members.Size(); k++)
@@ -1501,9 +1501,9 @@ namespace form
 			}
 			else if (type_ == TYPE_RESIDENT_GOUSEI)
 			{
-				if (!apdat_.CheckAlreadyEvent(TYPE_RESIDENT_CELL_LIST))
+				if (!apdat_.CheckAlreadyEvent(19))
 				{
-					apdat_.ExecEvent(TYPE_RESIDENT_CELL_LIST, null, null);
+					apdat_.ExecEvent(19, null, null);
 				}
 				if (dialog_ != null)
 				{
@@ -1686,7 +1686,7 @@ namespace form
 				if (frame2_ > 0)
 				{
 					frame2_--;
-					if (frame2_ == TYPE_RESIDENT_RECYCLE_LIST)
+					if (frame2_ == 80)
 					{
 						jingle_ = 7;
 					}
@@ -1772,10 +1772,10 @@ namespace form
 				if (frame_ >= value2_ && value3_ > 0)
 				{
 					int f = frame_ - value2_;
-					int befExpValue = Graph.Easing(0, value1_, TYPE_FRIEND_INFO, f - 1, 0);
-					int nowExpValue = Graph.Easing(0, value1_, TYPE_FRIEND_INFO, f, 0);
+					int befExpValue = Graph.Easing(0, value1_, 60, f - 1, 0);
+					int nowExpValue = Graph.Easing(0, value1_, 60, f, 0);
 					expDiff = nowExpValue - befExpValue;
-					if (f > TYPE_FRIEND_INFO && nowExpValue == befExpValue && value3_ > 0)
+					if (f > 60 && nowExpValue == befExpValue && value3_ > 0)
 					{
 						expDiff = value3_;
 					}
@@ -1794,7 +1794,7 @@ namespace form
 				if (human_.GetLevel() != oldLevel)
 				{
 					frame2_ = POWERUP_FRAME;
-					apdat_.PlaySe(TYPE_RESIDENT_CELL_LIST);
+					apdat_.PlaySe(19);
 				}
 				if (frame_ >= value2_ && value3_ == 0 && canvas_.CheckKeyPulse(1048576))
 				{
@@ -2234,7 +2234,7 @@ namespace form
 					}
 					else if (itemData.type_ == 5)
 					{
-						if (itemData.CheckItemKouka(TYPE_RESIDENT_GOUSEI))
+						if (itemData.CheckItemKouka(29))
 						{
 							dialog_ = new global::form.SubForm(TYPE_RESIDENT_LIST_SKILL_RESET);
 							dialog_.value1_ = 0;
@@ -2251,7 +2251,7 @@ namespace form
 						else if (itemData.itemScript_.Length > 0)
 						{
 							itemData.SubStock(1);
-							if (itemData.CheckItemKouka(TYPE_STAMINA_KAIHUKU))
+							if (itemData.CheckItemKouka(25))
 							{
 								apdat_.ExecuteScript(itemData.itemScript_, false, null, null, 0);
 								for (int j = 0; j < apdat_.residents_.Size(); j++)
@@ -2312,7 +2312,7 @@ namespace form
 									apdat_.PlaySe(36);
 								}
 								ary[0]++;
-								if (ary[0] >= TYPE_NEW_RESIDENT)
+								if (ary[0] >= 48)
 								{
 									ary2_.RemoveElementAt(j);
 								}
@@ -2328,7 +2328,7 @@ namespace form
 					{
 						if (frame_ == 1)
 						{
-							apdat_.PlaySe(TYPE_RESIDENT_CELL_LIST);
+							apdat_.PlaySe(19);
 						}
 						if (frame_ >= 30)
 						{
@@ -2513,7 +2513,7 @@ namespace form
 								human.id_
 								});
 							}
-							apdat_.save_.ints[TYPE_FRIEND_BONUS] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[TYPE_FRIEND_BONUS] + 1, int.MaxValue);
+							apdat_.save_.ints[61] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[61] + 1, int.MaxValue);
 						}
 						else if (takarabako.type_ == 1)
 						{
@@ -2528,7 +2528,7 @@ namespace form
 							}
 							else if (takarabako.GetStageItemData().type_ == 3)
 							{
-								apdat_.save_.ints[TYPE_SYUGYOU_RESIDENT_LIST] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[TYPE_SYUGYOU_RESIDENT_LIST] + 1, int.MaxValue);
+								apdat_.save_.ints[63] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[63] + 1, int.MaxValue);
 							}
 						}
 						apdat_.SubMedal(takarabako.GetTicket());
@@ -2580,9 +2580,9 @@ namespace form
 			}
 			else if (type_ == TYPE_ITEM_SHOP)
 			{
-				if (!apdat_.CheckAlreadyEvent(TYPE_RESIDENT_GOUSEI))
+				if (!apdat_.CheckAlreadyEvent(29))
 				{
-					apdat_.ExecEvent(TYPE_RESIDENT_GOUSEI, null, null);
+					apdat_.ExecEvent(29, null, null);
 				}
 				frame_ = (frame_ + 1) % int.MaxValue;
 				apdat_.resCom_.seb[8].Frame();
@@ -2670,18 +2670,18 @@ namespace form
 				apdat_.resCom_.seb[8].Frame();
 				if (canvas_.CheckKeyPulse(1048576) && frame_ >= 10)
 				{
-					if (frame_ < TYPE_FRIEND_INFO)
+					if (frame_ < 60)
 					{
-						frame_ = TYPE_FRIEND_INFO;
+						frame_ = 60;
 					}
 					else
 					{
 						data.StageItemData itemData = apdat_.stageItemData_[value1_];
 						game.Skill skill = new game.Skill(apdat_.attackMotionData_[itemData.skill_]);
 						human_.skill_.AddElement(skill);
-						if (!apdat_.CheckAlreadyEvent(TYPE_STAMINA_KAIHUKU))
+						if (!apdat_.CheckAlreadyEvent(25))
 						{
-							apdat_.ExecEvent(TYPE_STAMINA_KAIHUKU, null, null);
+							apdat_.ExecEvent(25, null, null);
 						}
 						return Pop();
 					}
@@ -2693,9 +2693,9 @@ namespace form
 				apdat_.resCom_.seb[8].Frame();
 				if (canvas_.CheckKeyPulse(1048576) && frame_ >= 10)
 				{
-					if (frame_ < TYPE_FRIEND_INFO)
+					if (frame_ < 60)
 					{
-						frame_ = TYPE_FRIEND_INFO;
+						frame_ = 60;
 					}
 					else
 					{
@@ -2717,9 +2717,9 @@ namespace form
 							game.Nouryoku newNouryoku = new game.Nouryoku(nouryokuData, true);
 							human_.nouryoku_.AddElement(newNouryoku);
 						}
-						if (!apdat_.CheckAlreadyEvent(TYPE_RESIDENT_BOX_KAKUTYOU))
+						if (!apdat_.CheckAlreadyEvent(27))
 						{
-							apdat_.ExecEvent(TYPE_RESIDENT_BOX_KAKUTYOU, null, null);
+							apdat_.ExecEvent(27, null, null);
 						}
 						return Pop();
 					}
@@ -2727,9 +2727,9 @@ namespace form
 			}
 			else if (type_ == 52)
 			{
-				if (!apdat_.CheckAlreadyEvent(TYPE_CONTINUE))
+				if (!apdat_.CheckAlreadyEvent(22))
 				{
-					apdat_.ExecEvent(TYPE_CONTINUE, null, null);
+					apdat_.ExecEvent(22, null, null);
 				}
 				if (canvas_.CheckKeyPulse(1048576))
 				{
@@ -2798,22 +2798,22 @@ namespace form
 			else if (type_ == TYPE_ZISSEKI_GET || type_ == 66 || type_ == TYPE_ZISSEKI_GET_RESEARCH_POINT || type_ == TYPE_GETSUGAKU_LOGIN_BONUS || type_ == TYPE_RESEARCH_POINT_GET)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
-				if (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM))
+				if (Config.DEBUG_CMD && canvas_.CheckKeyState(64))
 				{
 					frame_ = 17;
 				}
 				apdat_.resCom_.seb[8].Frame();
 				if (canvas_.CheckKeyPulse(1048576))
 				{
-					if (frame_ < TYPE_FRIEND_INFO)
+					if (frame_ < 60)
 					{
-						frame_ = TYPE_FRIEND_INFO;
+						frame_ = 60;
 					}
 					else
 					{
-						if (type_ == TYPE_ZISSEKI_GET && !apdat_.CheckAlreadyEvent(TYPE_TICKET_TARINAI))
+						if (type_ == TYPE_ZISSEKI_GET && !apdat_.CheckAlreadyEvent(23))
 						{
-							apdat_.ExecEvent(TYPE_TICKET_TARINAI, null, null);
+							apdat_.ExecEvent(23, null, null);
 						}
 						return Pop();
 					}
@@ -3020,9 +3020,9 @@ namespace form
 					numElements_ = listAry.Size();
 					numMaxElements_ = numElements_;
 				}
-				if (!apdat_.CheckAlreadyEvent(TYPE_TAKARABAKO_LIST))
+				if (!apdat_.CheckAlreadyEvent(43))
 				{
-					apdat_.ExecEvent(TYPE_TAKARABAKO_LIST, null, null);
+					apdat_.ExecEvent(43, null, null);
 				}
 				if (dialog_ != null)
 				{
@@ -3387,7 +3387,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (select_ == 0)
 					{
@@ -3471,7 +3471,7 @@ namespace form
 							game.Syugyou syugyou = (game.Syugyou)ary1_.ElementAt(select_);
 							apdat_.SubMedal(syugyou.GetOpenCost());
 							syugyou.enable_ = true;
-							apdat_.ExecEvent(TYPE_NEW_RESIDENT, null, null);
+							apdat_.ExecEvent(48, null, null);
 							system.BririlinService.GetInstance().SaveAll();
 						}
 					}
