@@ -56,7 +56,7 @@ namespace form
 				// キャラ表示
 				int[] ary5 = main.AppData.FillRect(g, a2[WNDRET_LEFT] + 14, a2[WNDRET_TOP] + 27, 95, 66, Graphics.GetColorOfRGB(52, 56, 147));
 				g.ClipRect(ary5[0] + 1, ary5[1] + 1, ary5[2] - 2, ary5[3] - 2);
-				apdat_.resBG_.seb[8].DrawFrame(g, ary5[0] - POWERUP_FRAME, ary5[1] - 60, apdat_.resBG_.img, 0);
+				apdat_.resBG_.seb[8].DrawFrame(g, ary5[0] - 90, ary5[1] - 60, apdat_.resBG_.img, 0);
 				g.PopClip();
 				tmp_chara.DrawScale(g, ary5[0] + ary5[2] / 2, ary5[1] + ary5[3] - 10, 0, tmp_chara.GetSebWait());
 				if(type_ == TYPE_NEW_RESIDENT && frame_ > 10)

@@ -104,7 +104,7 @@ namespace form {
 				int[] wk = DrawFillWindow(g, mapg.name_, px, 0, 0);
 
 				int topY23 = wk[WNDRET_TOP] + 18;
-				int leftX23 = (VIEW_W - HEYA_LIST_W + 2) / 2;
+				int leftX23 = (VIEW_W - 218 + 2) / 2;
 				int numMaxViewW23 = this.numMaxViewW_;
 				int numMaxViewH23 = this.numMaxViewH_;
 				int sp23 = 3;
@@ -174,7 +174,7 @@ namespace form {
 				g.PopClip();
 				
 				g.SetColor(108, 168, 248);
-				g.DrawRect2(leftX23, topY23 + POWERUP_FRAME + 10, 216, 66);
+				g.DrawRect2(leftX23, topY23 + 90 + 10, 216, 66);
 
 				g.PushFont(10);
 				g.DrawString("难度", wk[WNDRET_LEFT] + wk[WNDRET_WIDTH] / 2, wk[WNDRET_TOP] + 124, 2);
@@ -400,7 +400,7 @@ namespace form {
 					int marginX3 = boxH + 4;
 					int leftX3 = leftX + 0;
 					int topY5 = wk4in[WNDRET_TOP] + 158;
-					main.AppData.DrawStringBold(g, "道具", leftX + 0, wk4in[WNDRET_TOP] + 144, Graphics.GetColorOfRGB(37, 35, 74), Graphics.GetColorOfRGB(MAP_LIST_W, 167, 246), 1, 10);
+					main.AppData.DrawStringBold(g, "道具", leftX + 0, wk4in[WNDRET_TOP] + 144, Graphics.GetColorOfRGB(37, 35, 74), Graphics.GetColorOfRGB(107, 167, 246), 1, 10);
 					for(int i = 0;i < 5;i++) {
 						int px3 = leftX3 + i * marginX3;
 						int py = topY5;
@@ -689,7 +689,7 @@ namespace form {
 					}
 					if(type_ == TYPE_RESIDENT_CELL_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == TYPE_RESIDENT_RECYCLE_LIST) {
 						if(ary2_.Contains(human)) {
-							apdat_.resInterface_.seb[MAP_LIST_STEP_X].DrawFrame(g, px, py, apdat_.resInterface_.img, 0, -1);
+							apdat_.resInterface_.seb[109].DrawFrame(g, px, py, apdat_.resInterface_.img, 0, -1);
 							int num5 = ary2_.IndexOf(human) + 1;
 							apdat_.DrawNumImage(g, 3, String.Empty, (long)num5, String.Empty, px + 35, py - 1, 0, 2);
 						}
@@ -761,7 +761,7 @@ namespace form {
 				}
 				g.PopClip();
 				int x22Y = VIEW_H - 46 + 1;
-				int[] boxPos = this.apdat_.DrawBox(g, 45, x22Y, VIEW_W - POWERUP_FRAME, 44, Graphics.GetColorOfRGB(234, 249, 255));
+				int[] boxPos = this.apdat_.DrawBox(g, 45, x22Y, VIEW_W - 90, 44, Graphics.GetColorOfRGB(234, 249, 255));
 				//---
 				if(select_ >= 0 && select_ < ary3_.Size())
 				{
@@ -870,7 +870,7 @@ namespace form {
 						g.SetRenderMode(0, 255, 0);
 					}
 					if(pur != -1) {
-						apdat_.resInterface_.seb[MAP_LIST_STEP_X].DrawFrame(g, px, py, apdat_.resInterface_.img, 0, -1);
+						apdat_.resInterface_.seb[109].DrawFrame(g, px, py, apdat_.resInterface_.img, 0, -1);
 						apdat_.DrawNumImage(g, 3, String.Empty, (long)(pur + 1), String.Empty, px + 35, py - 1, 0, 2);
 						cost77 += human.GetGouseiPrice();
 						exp77 += human.GetGouseiExp(human_);
@@ -918,7 +918,7 @@ namespace form {
 				}
 				g.PopClip();
 				int x23Y = VIEW_H - 46 + 1;
-				int[] boxPos = this.apdat_.DrawBox(g, 45, x23Y, VIEW_W - POWERUP_FRAME, 44, Graphics.GetColorOfRGB(234, 249, 255));
+				int[] boxPos = this.apdat_.DrawBox(g, 45, x23Y, VIEW_W - 90, 44, Graphics.GetColorOfRGB(234, 249, 255));
 				//---
 				if(select_ >= 0 && select_ < ary3_.Size())
 				{

@@ -109,7 +109,7 @@ namespace form
                 int[] resultRetAry = main.AppData.FillRect(g, 0, clientRetAry2[1] + 100, VIEW_W, h3, main.AppData.COLOR_WHITE);
                 int submenuH = 84;
                 int submenuW = passedResultH + 16;
-                int[] submenuRetAry = main.AppData.DrawRect2(g, clientRetAry2[0] + (clientRetAry2[2] - submenuW) / 2, clientRetAry2[1] + 12, submenuW - 1, submenuH - 1, Graphics.GetColorOfRGB(177, 8, 96), Graphics.GetColorOfRGB(93, MAP_LIST_STEP_X, 149));
+                int[] submenuRetAry = main.AppData.DrawRect2(g, clientRetAry2[0] + (clientRetAry2[2] - submenuW) / 2, clientRetAry2[1] + 12, submenuW - 1, submenuH - 1, Graphics.GetColorOfRGB(177, 8, 96), Graphics.GetColorOfRGB(93, 109, 149));
                 g.ClipRect(submenuRetAry[0] + 2, submenuRetAry[1] + 2, submenuRetAry[2] - 3, submenuRetAry[3] - 3);
                 apdat_.resBG_.seb[8].DrawFrame(g, (float)(submenuRetAry[0] - 20), (float)(submenuRetAry[1] - 41), apdat_.resBG_.img);
                 apdat_.DrawSebScale2(g, submenuRetAry[0] + 44, submenuRetAry[1] + 1 + 80 + 18, apdat_.resCom_.seb[65], 0, 300, null, null);
@@ -342,8 +342,8 @@ namespace form
 
                             int seb = apdat_.characters_[i].GetSebWait();
 
-                            if (lcount == 0) apdat_.characters_[i].Draw(g, barRetAry[0] + barRetAry[2] / 2 - 30, barRetAry[1] + POWERUP_FRAME, 0, seb, draw_ % apdat_.resBody_.seb[seb].GetMaxFrame());
-                            if (lcount == 1) apdat_.characters_[i].Draw(g, barRetAry[0] + barRetAry[2] / 2 + 30, barRetAry[1] + POWERUP_FRAME, 0, seb + 1, draw_ % apdat_.resBody_.seb[seb].GetMaxFrame());
+                            if (lcount == 0) apdat_.characters_[i].Draw(g, barRetAry[0] + barRetAry[2] / 2 - 30, barRetAry[1] + 90, 0, seb, draw_ % apdat_.resBody_.seb[seb].GetMaxFrame());
+                            if (lcount == 1) apdat_.characters_[i].Draw(g, barRetAry[0] + barRetAry[2] / 2 + 30, barRetAry[1] + 90, 0, seb + 1, draw_ % apdat_.resBody_.seb[seb].GetMaxFrame());
                             lcount++;
                         }
 
