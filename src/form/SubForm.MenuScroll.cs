@@ -25,34 +25,34 @@ namespace form
 {
 public partial class SubForm : MyFormBase
 {
-private void ScrollControl(int num, int showMax)
+private void ScrollControl(int count, int showMax)
 {
-if (num <= 0)
+if (count <= 0)
 {
 return;
 }
 if (this.canvas_.CheckKeyRepeat(131072))
 {
-this.select_ = (this.select_ - 1 + num) % num;
+this.select_ = (this.select_ - 1 + count) % count;
 }
 else
 {
 if (this.canvas_.CheckKeyRepeat(524288))
 {
-this.select_ = (this.select_ + 1) % num;
+this.select_ = (this.select_ + 1) % count;
 }
 }
-this.ScrollUpdate(num, showMax);
-}
-
-public void ScrollUpdate(int num, int showMax)
-{
-this.ScrollUpdate(num, showMax, this.select_);
+this.ScrollUpdate(count, showMax);
 }
 
-public void ScrollUpdate(int num, int showMax, int value)
+public void ScrollUpdate(int count, int showMax)
 {
-if (num <= 0)
+this.ScrollUpdate(count, showMax, this.select_);
+}
+
+public void ScrollUpdate(int count, int showMax, int value)
+{
+if (count <= 0)
 {
 return;
 }
@@ -64,25 +64,25 @@ if (value < this.scrollValue_)
 {
 this.scrollValue_ = value;
 }
-while (this.scrollValue_ > 0 && num < this.scrollValue_ + showMax)
+while (this.scrollValue_ > 0 && count < this.scrollValue_ + showMax)
 {
 this.scrollValue_--;
 }
 }
 
-private void DrawScroll(Graphics g, int[] wnd, int num, int showMax, int expand)
+private void DrawScroll(Graphics g, int[] wnd, int count, int showMax, int expand)
 {
-this.apdat_.DrawVerticalScroll(g, wnd[MyFormBase.WNDRET_BOX_RIGHT] + 2, wnd[MyFormBase.WNDRET_BOX_TOP] + 1, 3, wnd[MyFormBase.WNDRET_BOX_BOTTOM] - wnd[MyFormBase.WNDRET_BOX_TOP] - 2 + expand, this.scrollValue_, num - 1, showMax);
+this.apdat_.DrawVerticalScroll(g, wnd[MyFormBase.WNDRET_BOX_RIGHT] + 2, wnd[MyFormBase.WNDRET_BOX_TOP] + 1, 3, wnd[MyFormBase.WNDRET_BOX_BOTTOM] - wnd[MyFormBase.WNDRET_BOX_TOP] - 2 + expand, this.scrollValue_, count - 1, showMax);
 }
 
-private void DrawScroll(Graphics g, int[] wnd, int num, int showMax, int expand, int value)
+private void DrawScroll(Graphics g, int[] wnd, int count, int showMax, int expand, int value)
 {
-this.apdat_.DrawVerticalScroll(g, wnd[MyFormBase.WNDRET_BOX_RIGHT] + 2, wnd[MyFormBase.WNDRET_BOX_TOP] + 1, 3, wnd[MyFormBase.WNDRET_BOX_BOTTOM] - wnd[MyFormBase.WNDRET_BOX_TOP] - 2 + expand, value, num - 1, showMax);
+this.apdat_.DrawVerticalScroll(g, wnd[MyFormBase.WNDRET_BOX_RIGHT] + 2, wnd[MyFormBase.WNDRET_BOX_TOP] + 1, 3, wnd[MyFormBase.WNDRET_BOX_BOTTOM] - wnd[MyFormBase.WNDRET_BOX_TOP] - 2 + expand, value, count - 1, showMax);
 }
 
-private void DrawHorizontalScroll(Graphics g, int[] wnd, int y, int num, int showMax)
+private void DrawHorizontalScroll(Graphics g, int[] wnd, int y, int count, int showMax)
 {
-this.apdat_.DrawHorizontallScroll(g, wnd[MyFormBase.WNDRET_BOX_RIGHT] + 2, wnd[MyFormBase.WNDRET_BOX_TOP] + 1, 3, wnd[MyFormBase.WNDRET_BOX_BOTTOM] - wnd[MyFormBase.WNDRET_BOX_TOP] - 2, this.scrollValue_, num - 1, showMax);
+this.apdat_.DrawHorizontallScroll(g, wnd[MyFormBase.WNDRET_BOX_RIGHT] + 2, wnd[MyFormBase.WNDRET_BOX_TOP] + 1, 3, wnd[MyFormBase.WNDRET_BOX_BOTTOM] - wnd[MyFormBase.WNDRET_BOX_TOP] - 2, this.scrollValue_, count - 1, showMax);
 }
 
 private void AddMenu(int menuId, int state)
@@ -91,95 +91,95 @@ if (this.menus_ == null)
 {
 this.menus_ = new int[0][];
 }
-int[][] array = new int[this.menus_.Length + 1][];
+int[][] menus = new int[this.menus_.Length + 1][];
 if (this.menus_.Length > 0)
 {
-JSystem.Arraycopy(this.menus_, 0, array, 0, this.menus_.Length);
+JSystem.Arraycopy(this.menus_, 0, menus, 0, this.menus_.Length);
 }
-array[array.Length - 1] = new int[]
+menus[menus.Length - 1] = new int[]
 {
 menuId,
 state
 };
-this.menus_ = array;
+this.menus_ = menus;
 }
 
 public void DrawMenu(Graphics g)
 {
-int num = 180;
-int num2 = 32;
-int num3 = 1;
-int num4 = this.menus_.Length;
-int num5 = num + 10;
-int num6 = num2 + 4;
+int boxW = 180;
+int boxH = 32;
+int columns = 1;
+int rows = this.menus_.Length;
+int stepX = boxW + 10;
+int stepY = boxH + 4;
 for (int i = 0; i < this.menus_.Length; i++)
 {
-int[] array = this.menus_[i];
-int num7 = 0;
-int num8 = i;
-int num9 = (VIEW_W - num5 * num3 + (num5 - num)) / 2 + num7 * num5;
-int num10 = (VIEW_H - 46 - num6 * num4 + (num6 - num2)) / 2 + num8 * num6;
-int num11 = Graph.Easing(1, num, 5, this.frame_, 80);
-int num14 = Graph.Easing(1, num2, 5, this.frame_, 80);
-if (this.frame2_ > 0 && array[0] != this.selectMenu_)
+int[] menu = this.menus_[i];
+int col = 0;
+int row = i;
+int x = (VIEW_W - stepX * columns + (stepX - boxW)) / 2 + col * stepX;
+int y = (VIEW_H - 46 - stepY * rows + (stepY - boxH)) / 2 + row * stepY;
+int w = Graph.Easing(1, boxW, 5, this.frame_, 80);
+int h = Graph.Easing(1, boxH, 5, this.frame_, 80);
+if (this.frame2_ > 0 && menu[0] != this.selectMenu_)
 {
-num11 = Graph.Easing(num, 0, 5, this.frame2_, 80);
-num14 = Graph.Easing(num2, 0, 5, this.frame2_, 80);
-if (num11 <= 0)
+w = Graph.Easing(boxW, 0, 5, this.frame2_, 80);
+h = Graph.Easing(boxH, 0, 5, this.frame2_, 80);
+if (w <= 0)
 {
 continue;
 }
 }
-bool flag = true;
-if (array[0] == 0 && !this.apdat_.CheckAlreadyEvent(16))
+bool enabled = true;
+if (menu[0] == 0 && !this.apdat_.CheckAlreadyEvent(16))
 {
-flag = false;
+enabled = false;
 }
-if (array[0] == 1 && !this.apdat_.CheckAlreadyEvent(30))
+if (menu[0] == 1 && !this.apdat_.CheckAlreadyEvent(30))
 {
-flag = false;
+enabled = false;
 }
-if (array[0] == 9 && !this.apdat_.CheckAlreadyEvent(28))
+if (menu[0] == 9 && !this.apdat_.CheckAlreadyEvent(28))
 {
-flag = false;
+enabled = false;
 }
-string text = SubForm.MENU_STR[array[0]];
-if (!flag)
+string label = SubForm.MENU_STR[menu[0]];
+if (!enabled)
 {
-text = "？？？？";
+label = "？？？？";
 }
-int[] array2 = AppData.DrawMenuBox(g, num9, num10, num11, num14, false, !flag);
-if (flag)
+int[] box = AppData.DrawMenuBox(g, x, y, w, h, false, !enabled);
+if (enabled)
 {
-int num15 = (num14 >= num2 - 4) ? (num2 - 4) : num14;
-if (array[0] == 1)
+int clipH = (h >= boxH - 4) ? (boxH - 4) : h;
+if (menu[0] == 1)
 {
-num15 = ((num14 * 5 < num2) ? (num14 + 5) : num2);
+clipH = ((h * 5 < boxH) ? (h + 5) : boxH);
 }
-g.ClipRect((float)(array2[0] + 1), 0f, (float)(array2[2] - 3), (float)(num10 + num15), true);
-if (array[0] == 6)
+g.ClipRect((float)(box[0] + 1), 0f, (float)(box[2] - 3), (float)(y + clipH), true);
+if (menu[0] == 6)
 {
-this.apdat_.resCom_.seb[159].DrawFrame(g, (float)(num9 + 30 - 12), (float)(num10 + num2 - 4), this.apdat_.resCom_.img, 30, -1);
+this.apdat_.resCom_.seb[159].DrawFrame(g, (float)(x + 30 - 12), (float)(y + boxH - 4), this.apdat_.resCom_.img, 30, -1);
 }
-if (array[0] == 9)
+if (menu[0] == 9)
 {
-this.apdat_.resCom_.seb[57].DrawFrame(g, (float)(num9 + 30 - 12), (float)(num10 + num2 - 4), this.apdat_.resCom_.img, 0, -1);
+this.apdat_.resCom_.seb[57].DrawFrame(g, (float)(x + 30 - 12), (float)(y + boxH - 4), this.apdat_.resCom_.img, 0, -1);
 }
-if (array[0] == 7)
+if (menu[0] == 7)
 {
-this.apdat_.DrawSebScale2(g, (float)(num9 + 30 - 27), (float)(num10 - 1), this.apdat_.resInterface_.seb[138], 0, 200, null, null);
+this.apdat_.DrawSebScale2(g, (float)(x + 30 - 27), (float)(y - 1), this.apdat_.resInterface_.seb[138], 0, 200, null, null);
 }
-if (array[0] == 8)
+if (menu[0] == 8)
 {
-this.apdat_.resInterface_.seb[136].DrawFrame(g, (float)(num9 + 30 - 21), (float)(num10 + 5), this.apdat_.resInterface_.img, 0, -1);
+this.apdat_.resInterface_.seb[136].DrawFrame(g, (float)(x + 30 - 21), (float)(y + 5), this.apdat_.resInterface_.img, 0, -1);
 }
-if (array[0] == 10)
+if (menu[0] == 10)
 {
-this.apdat_.resGame_.seb[44].DrawFrame(g, (float)(num9 + 30 - 29), (float)(num10 + 3), this.apdat_.resGame_.img, 4, -1);
+this.apdat_.resGame_.seb[44].DrawFrame(g, (float)(x + 30 - 29), (float)(y + 3), this.apdat_.resGame_.img, 4, -1);
 }
-if (array[0] == 4)
+if (menu[0] == 4)
 {
-int num16 = 0;
+int drawn = 0;
 for (int j = 0; j < this.apdat_.editResidents_.Length; j++)
 {
 if (this.apdat_.editResidents_[j] != null)
@@ -187,10 +187,10 @@ if (this.apdat_.editResidents_[j] != null)
 Human human = this.apdat_.editResidents_[j];
 if (human.GetCharacter().bodySize_ == 1)
 {
-int num17 = num9 + 15 + num16 * 18;
-human.GetCharacter().DrawPanelChara(g, num17, num10 + num2);
-num16++;
-if (num16 >= 2)
+int charaX = x + 15 + drawn * 18;
+human.GetCharacter().DrawPanelChara(g, charaX, y + boxH);
+drawn++;
+if (drawn >= 2)
 {
 break;
 }
@@ -198,129 +198,129 @@ break;
 }
 }
 }
-if (array[0] == 0)
+if (menu[0] == 0)
 {
-int num18 = 300;
-data.Character character = this.apdat_.characters_[num18];
-int num19 = character.GetAttackMotionArray(false)[0][1];
-int num20 = this.apdat_.attackMotionData_[num19].seb_;
-Seb seb = this.apdat_.resBody_.seb[num20];
-int num21 = -1;
+int charaId = 300;
+data.Character character = this.apdat_.characters_[charaId];
+int motionId = character.GetAttackMotionArray(false)[0][1];
+int sebId = this.apdat_.attackMotionData_[motionId].seb_;
+Seb seb = this.apdat_.resBody_.seb[sebId];
+int attackFrame = -1;
 for (int k = 0; k < seb.GetMaxFrame(); k++)
 {
 int[] sprite = seb.GetSprite(k, 5);
 if (sprite[1] != -1)
 {
-num21 = k;
+attackFrame = k;
 break;
 }
 }
-character.Draw(g, num9 + 30 - 15, num10 + num2, 0, num20, num21);
+character.Draw(g, x + 30 - 15, y + boxH, 0, sebId, attackFrame);
 }
-if (array[0] == 1)
+if (menu[0] == 1)
 {
-this.apdat_.resCom_.seb[157].DrawFrame(g, (float)(num9 + 4), (float)(num10 + 2), this.apdat_.resCom_.img, 27, -1);
+this.apdat_.resCom_.seb[157].DrawFrame(g, (float)(x + 4), (float)(y + 2), this.apdat_.resCom_.img, 27, -1);
 }
-if (array[0] == 2)
+if (menu[0] == 2)
 {
-this.apdat_.resInterface_.seb[137].DrawFrame(g, (float)(num9 + 8 + 1), (float)(num10 + 5), this.apdat_.resInterface_.img, 0, -1);
+this.apdat_.resInterface_.seb[137].DrawFrame(g, (float)(x + 8 + 1), (float)(y + 5), this.apdat_.resInterface_.img, 0, -1);
 }
-if (array[0] == 3)
+if (menu[0] == 3)
 {
-this.apdat_.resGame_.seb[17].DrawFrame(g, (float)(num9 + 30 - 15 + 2), (float)(num10 + num2 - 4), this.apdat_.resGame_.img, 0, -1);
+this.apdat_.resGame_.seb[17].DrawFrame(g, (float)(x + 30 - 15 + 2), (float)(y + boxH - 4), this.apdat_.resGame_.img, 0, -1);
 }
-if (array[0] == 5)
+if (menu[0] == 5)
 {
-this.apdat_.resCom_.seb[65].DrawFrame(g, (float)(num9 + 30 - 15), (float)(num10 + num2), this.apdat_.resCom_.img, 0, -1);
-this.apdat_.resCom_.seb[65].DrawFrame(g, (float)(num9 + 30 - 15 + 23), (float)(num10 + num2), this.apdat_.resCom_.img, 1, -1);
+this.apdat_.resCom_.seb[65].DrawFrame(g, (float)(x + 30 - 15), (float)(y + boxH), this.apdat_.resCom_.img, 0, -1);
+this.apdat_.resCom_.seb[65].DrawFrame(g, (float)(x + 30 - 15 + 23), (float)(y + boxH), this.apdat_.resCom_.img, 1, -1);
 }
 g.PopClip();
 }
-g.ClipRect((float)(array2[0] + 1), (float)array2[1], (float)(array2[2] - 3), (float)(array2[3] - 2), true);
-AppData.DrawStringShadow(g, text, (float)(num9 + num / 2), (float)(num10 + num2 / 2), AppData.COLOR_WHITE, AppData.COLOR_BLACK, 34);
-if (!flag)
+g.ClipRect((float)(box[0] + 1), (float)box[1], (float)(box[2] - 3), (float)(box[3] - 2), true);
+AppData.DrawStringShadow(g, label, (float)(x + boxW / 2), (float)(y + boxH / 2), AppData.COLOR_WHITE, AppData.COLOR_BLACK, 34);
+if (!enabled)
 {
-this.apdat_.resCom_.seb[108].DrawFrame(g, (float)(num9 + 30 - 12), (float)(num10 + 10), this.apdat_.resCom_.img, 0, -1);
+this.apdat_.resCom_.seb[108].DrawFrame(g, (float)(x + 30 - 12), (float)(y + 10), this.apdat_.resCom_.img, 0, -1);
 }
-bool flag2 = false;
-int num22 = 0;
-if (array[0] == 4)
+bool isNew = false;
+int count = 0;
+if (menu[0] == 4)
 {
-num22 = this.apdat_.residents_.Size();
+count = this.apdat_.residents_.Size();
 }
-if (array[0] == 5)
+if (menu[0] == 5)
 {
-num22 = this.apdat_.GetResidentFriendList().Size();
+count = this.apdat_.GetResidentFriendList().Size();
 }
-if (array[0] == 2)
+if (menu[0] == 2)
 {
 for (int l = 0; l < this.apdat_.stageItemData_.Length; l++)
 {
 if (this.apdat_.stageItemData_[l] != null)
 {
-num22 += this.apdat_.stageItemData_[l].GetStock();
+count += this.apdat_.stageItemData_[l].GetStock();
 }
 }
 }
-if (array[0] == 11)
+if (menu[0] == 11)
 {
-flag2 = true;
+isNew = true;
 }
-if (array[0] == 3 && this.apdat_.ExistNewResident())
+if (menu[0] == 3 && this.apdat_.ExistNewResident())
 {
-flag2 = true;
+isNew = true;
 }
-if (array[0] == 4 && this.apdat_.ExistNewResident())
+if (menu[0] == 4 && this.apdat_.ExistNewResident())
 {
-flag2 = true;
+isNew = true;
 }
-if (array[0] == 0 && !this.apdat_.CheckAlreadyEvent(19))
+if (menu[0] == 0 && !this.apdat_.CheckAlreadyEvent(19))
 {
-flag2 = false;
+isNew = false;
 }
-if (array[0] == 1 && !this.apdat_.CheckAlreadyEvent(31))
+if (menu[0] == 1 && !this.apdat_.CheckAlreadyEvent(31))
 {
-flag2 = false;
+isNew = false;
 }
-if (array[0] == 9 && !this.apdat_.CheckAlreadyEvent(28))
+if (menu[0] == 9 && !this.apdat_.CheckAlreadyEvent(28))
 {
-flag2 = false;
+isNew = false;
 for (int m = 0; m < this.apdat_.stageItemData_.Length; m++)
 {
 if (this.apdat_.stageItemData_[m] != null && this.apdat_.stageItemData_[m].level_ <= this.apdat_.GetItemShopLevel() && this.apdat_.stageItemData_[m].purchaseNew_)
 {
-flag2 = true;
+isNew = true;
 break;
 }
 }
 }
-if (flag && flag2 && this.update_ / 10 % 2 == 0)
+if (enabled && isNew && this.update_ / 10 % 2 == 0)
 {
-this.apdat_.resCom_.seb[85].DrawFrame(g, (float)(array2[0] + 2), (float)(array2[1] + 2), this.apdat_.resCom_.img, 0, -1);
+this.apdat_.resCom_.seb[85].DrawFrame(g, (float)(box[0] + 2), (float)(box[1] + 2), this.apdat_.resCom_.img, 0, -1);
 }
-if (num22 > 0)
+if (count > 0)
 {
-this.apdat_.resInterface_.seb[4].DrawFrame(g, (float)(num9 + num - 16), (float)(num10 + num2 / 2), this.apdat_.resInterface_.img, 0, -1);
-this.apdat_.DrawNumImage(g, 21, string.Empty, (long)num22, string.Empty, num9 + num - 16, num10 + num2 / 2, 0, 34);
+this.apdat_.resInterface_.seb[4].DrawFrame(g, (float)(x + boxW - 16), (float)(y + boxH / 2), this.apdat_.resInterface_.img, 0, -1);
+this.apdat_.DrawNumImage(g, 21, string.Empty, (long)count, string.Empty, x + boxW - 16, y + boxH / 2, 0, 34);
 }
 g.PopClip();
-if (flag && this.frame_ >= 10 && this.selectMenu_ == -1)
+if (enabled && this.frame_ >= 10 && this.selectMenu_ == -1)
 {
-surface.GameView.AddTouch(g, 32, array2[0], array2[1], array2[2], array2[3], 131072 | i);
+surface.GameView.AddTouch(g, 32, box[0], box[1], box[2], box[3], 131072 | i);
 }
-if (flag && this.frame_ >= 10 && this.selectMenu_ == -1)
+if (enabled && this.frame_ >= 10 && this.selectMenu_ == -1)
 {
-if (array[0] == 0 && this.apdat_.yuudouTextData_[3].state_ == 1)
+if (menu[0] == 0 && this.apdat_.yuudouTextData_[3].state_ == 1)
 {
-this.apdat_.resCom_.seb[1].Draw(g, (float)array2[0], (float)(array2[1] + array2[3] / 2), this.apdat_.resCom_.img, -1);
+this.apdat_.resCom_.seb[1].Draw(g, (float)box[0], (float)(box[1] + box[3] / 2), this.apdat_.resCom_.img, -1);
 }
-if (array[0] == 1 && this.apdat_.yuudouTextData_[6].state_ == 1)
+if (menu[0] == 1 && this.apdat_.yuudouTextData_[6].state_ == 1)
 {
-this.apdat_.resCom_.seb[1].Draw(g, (float)array2[0], (float)(array2[1] + array2[3] / 2), this.apdat_.resCom_.img, -1);
+this.apdat_.resCom_.seb[1].Draw(g, (float)box[0], (float)(box[1] + box[3] / 2), this.apdat_.resCom_.img, -1);
 }
-if (array[0] == 9 && this.apdat_.yuudouTextData_[5].state_ == 1)
+if (menu[0] == 9 && this.apdat_.yuudouTextData_[5].state_ == 1)
 {
-this.apdat_.resCom_.seb[1].Draw(g, (float)array2[0], (float)(array2[1] + array2[3] / 2), this.apdat_.resCom_.img, -1);
+this.apdat_.resCom_.seb[1].Draw(g, (float)box[0], (float)(box[1] + box[3] / 2), this.apdat_.resCom_.img, -1);
 }
 }
 }
@@ -357,8 +357,8 @@ return null;
 
 private void SetEvent(int index)
 {
-int num = this.eventIds_[index];
-if (this.resEvents_[num] == null)
+int eventId = this.eventIds_[index];
+if (this.resEvents_[eventId] == null)
 {
 for (int i = 0; i < this.resEvents_.Length; i++)
 {
@@ -370,10 +370,10 @@ this.resEvents_[i] = null;
 }
 if (kairo.common.cfg.Config.PRINT)
 {
-Log.Info("img" + num + ".inf\tseb" + num + ".inf", null);
+Log.Info("img" + eventId + ".inf\tseb" + eventId + ".inf", null);
 }
-this.resEvents_[num] = new ResourceManager("img" + num + ".inf", "seb" + num + ".inf", null, null, null, null, null);
-this.resEvents_[num].Load(RecordStore.ReadRecord(1, 4), 3);
+this.resEvents_[eventId] = new ResourceManager("img" + eventId + ".inf", "seb" + eventId + ".inf", null, null, null, null, null);
+this.resEvents_[eventId].Load(RecordStore.ReadRecord(1, 4), 3);
 this.frame_ = 0;
 if (this.eventAnim_ != null)
 {
@@ -382,11 +382,11 @@ for (int j = 0; j < this.eventAnim_.Length; j++)
 this.eventAnim_[j] = 0;
 }
 }
-if (num == 0)
+if (eventId == 0)
 {
 this.jingle_ = 7;
 }
-if (num == 1)
+if (eventId == 1)
 {
 this.jingle_ = 5;
 }
@@ -447,32 +447,32 @@ g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 g.FillRect((float)(x + 28), (float)(y + 2), (float)(scaleNum * 2 + 3), 8f);
 g.SetColor(Graphics.GetColorOfRGB(64, 64, 64));
 g.FillRect((float)(x + 29), (float)(y + 3), (float)(scaleNum * 2 + 1), 6f);
-int num = max / scaleNum;
-int num2 = value;
-int num3 = x + 30;
+int scaleValue = max / scaleNum;
+int rest = value;
+int px = x + 30;
 if (rev)
 {
-num3 += (scaleNum - 1) * 2;
+px += (scaleNum - 1) * 2;
 }
 for (int i = 0; i < scaleNum; i++)
 {
-int num4 = 4;
+int barH = 4;
 g.SetColor(Graphics.GetColorOfRGB(32, 32, 32));
-g.FillRect((float)num3, (float)(y + 4), 1f, (float)num4);
-int num5 = AppData.ClampMax(num2 * num4 / num, num4);
-if (num5 > 0)
+g.FillRect((float)px, (float)(y + 4), 1f, (float)barH);
+int fillH = AppData.ClampMax(rest * barH / scaleValue, barH);
+if (fillH > 0)
 {
 g.SetColor(Graphics.GetColorOfRGB(64, 255, 128));
-g.FillRect((float)num3, (float)(y + 4 + num4 - num5), 1f, (float)num5);
+g.FillRect((float)px, (float)(y + 4 + barH - fillH), 1f, (float)fillH);
 }
-num2 -= num;
+rest -= scaleValue;
 if (rev)
 {
-num3 -= 2;
+px -= 2;
 }
 else
 {
-num3 += 2;
+px += 2;
 }
 }
 }
@@ -583,19 +583,19 @@ else
 if (this.type_ == TYPE_RECYCLE_SHOP)
 {
 bool result = true;
-int num = this.page_;
-int num2 = this.page_;
+int oldPage = this.page_;
+int newPage = this.page_;
 if (component.id == 33 && (component.value & -65536) == 1114112)
 {
 if (e.type == 5)
 {
-num2 = (component.value & 65535);
+newPage = (component.value & 65535);
 }
 result = false;
 }
-if (num2 != num)
+if (newPage != oldPage)
 {
-this.page_ = num2;
+this.page_ = newPage;
 this.scrollValue_ = 0;
 this.select_ = -1;
 this.ary1_ = (Vector)this.ary2_.ElementAt(this.page_);
@@ -607,20 +607,20 @@ return result;
 }
 if (this.type_ == 12)
 {
-bool result2 = true;
-int num3 = this.page_;
-int num4 = this.page_;
+bool result = true;
+int oldPage = this.page_;
+int newPage = this.page_;
 if (component.id == 33 && (component.value & -65536) == 1114112)
 {
 if (e.type == 5)
 {
-num4 = (component.value & 65535);
+newPage = (component.value & 65535);
 }
-result2 = false;
+result = false;
 }
-if (num4 != num3)
+if (newPage != oldPage)
 {
-this.page_ = num4;
+this.page_ = newPage;
 this.scrollValue_ = 0;
 this.select_ = -1;
 this.ary1_ = (Vector)((Vector)this.ary2_.ElementAt(this.page_));
@@ -628,24 +628,24 @@ this.touchScroll_ = 0;
 this.numElements_ = this.ary1_.Size();
 this.numMaxElements_ = this.numElements_;
 }
-return result2;
+return result;
 }
 if (this.type_ == 52)
 {
-bool result3 = true;
-int num5 = this.page_;
-int num6 = this.page_;
+bool result = true;
+int oldPage = this.page_;
+int newPage = this.page_;
 if (component.id == 33 && (component.value & -65536) == 1114112)
 {
 if (e.type == 5)
 {
-num6 = (component.value & 65535);
+newPage = (component.value & 65535);
 }
-result3 = false;
+result = false;
 }
-if (num6 != num5)
+if (newPage != oldPage)
 {
-this.page_ = num6;
+this.page_ = newPage;
 this.scrollValue_ = 0;
 this.select_ = -1;
 this.ary1_ = (Vector)this.ary2_.ElementAt(this.page_);
@@ -653,24 +653,24 @@ this.touchScroll_ = 0;
 this.numElements_ = this.ary1_.Size();
 this.numMaxElements_ = this.numElements_;
 }
-return result3;
+return result;
 }
 if (this.type_ == 68)
 {
-bool result4 = true;
-int num7 = this.page_;
-int num8 = this.page_;
+bool result = true;
+int oldPage = this.page_;
+int newPage = this.page_;
 if (component.id == 33 && (component.value & -65536) == 1114112)
 {
 if (e.type == 5)
 {
-num8 = (component.value & 65535);
+newPage = (component.value & 65535);
 }
-result4 = false;
+result = false;
 }
-if (num8 != num7)
+if (newPage != oldPage)
 {
-this.page_ = num8;
+this.page_ = newPage;
 this.scrollValue_ = 0;
 this.select_ = -1;
 this.ary1_ = (Vector)this.ary2_.ElementAt(this.page_);
@@ -678,7 +678,7 @@ this.touchScroll_ = 0;
 this.numElements_ = this.ary1_.Size();
 this.numMaxElements_ = this.numElements_;
 }
-return result4;
+return result;
 }
 if (this.type_ == 17 || this.type_ == 18 || this.type_ == TYPE_RESIDENT_CELL_LIST || this.type_ == TYPE_SYUGYOU_RESIDENT_LIST || this.type_ == 42 || this.type_ == TYPE_ITEM_RESIDENT_LIST || this.type_ == TYPE_RESIDENT_RECYCLE_LIST || this.type_ == 67)
 {
@@ -711,25 +711,25 @@ this.touchBegin_ = JSystem.CurrentTimeMillis();
 if (e.type == 13 && JSystem.CurrentTimeMillis() - this.touchBegin_ > 1000L && (component.value & 65535) == 7)
 {
 this.touchBegin_ = 0L;
-SubForm subForm = new SubForm(10);
-Vector vector = new Vector();
-vector.AddElement(this.human_);
-subForm.ary1_ = vector;
-subForm.human_ = this.human_;
-subForm.page_ = 0;
-base.Push(subForm);
+SubForm info = new SubForm(10);
+Vector humans = new Vector();
+humans.AddElement(this.human_);
+info.ary1_ = humans;
+info.human_ = this.human_;
+info.page_ = 0;
+base.Push(info);
 return false;
 }
 if (e.type == 13 && JSystem.CurrentTimeMillis() - this.touchBegin_ > 1000L && (component.value & 65535) < this.list1_.Length && this.list1_[component.value & 65535] != -1)
 {
 this.touchBegin_ = 0L;
-SubForm subForm2 = new SubForm(10);
-Vector vector2 = new Vector();
-vector2.AddElement(this.apdat_.GetHuman(this.list1_[component.value & 65535]));
-subForm2.ary1_ = vector2;
-subForm2.human_ = this.apdat_.GetHuman(this.list1_[component.value & 65535]);
-subForm2.page_ = 0;
-base.Push(subForm2);
+SubForm info = new SubForm(10);
+Vector humans = new Vector();
+humans.AddElement(this.apdat_.GetHuman(this.list1_[component.value & 65535]));
+info.ary1_ = humans;
+info.human_ = this.apdat_.GetHuman(this.list1_[component.value & 65535]);
+info.page_ = 0;
+base.Push(info);
 return false;
 }
 if (e.type == 10 || e.type == 6)
@@ -753,24 +753,24 @@ if (e.type == 13 && JSystem.CurrentTimeMillis() - this.touchBegin_ > 1000L && th
 this.touchBegin_ = 0L;
 if (this.select_ == 3)
 {
-SubForm subForm3 = new SubForm(TYPE_FRIEND_INFO);
-Vector vector3 = new Vector();
-vector3.AddElement(this.apdat_.editResidents_[this.select_]);
-subForm3.ary1_ = vector3;
-subForm3.human_ = this.apdat_.editResidents_[this.select_];
-subForm3.page_ = this.select_;
-subForm3.value1_ = 2;
-base.Push(subForm3);
+SubForm info = new SubForm(TYPE_FRIEND_INFO);
+Vector humans = new Vector();
+humans.AddElement(this.apdat_.editResidents_[this.select_]);
+info.ary1_ = humans;
+info.human_ = this.apdat_.editResidents_[this.select_];
+info.page_ = this.select_;
+info.value1_ = 2;
+base.Push(info);
 }
 else
 {
-SubForm subForm4 = new SubForm(10);
-Vector vector4 = new Vector();
-vector4.AddElement(this.apdat_.editResidents_[this.select_]);
-subForm4.ary1_ = vector4;
-subForm4.human_ = this.apdat_.editResidents_[this.select_];
-subForm4.page_ = this.select_;
-base.Push(subForm4);
+SubForm info = new SubForm(10);
+Vector humans = new Vector();
+humans.AddElement(this.apdat_.editResidents_[this.select_]);
+info.ary1_ = humans;
+info.human_ = this.apdat_.editResidents_[this.select_];
+info.page_ = this.select_;
+base.Push(info);
 return false;
 }
 }
@@ -801,22 +801,22 @@ if (e.type == 13 && this.touchBegin_ > 0L && JSystem.CurrentTimeMillis() - this.
 this.touchBegin_ = 0L;
 if (this.select_ == 3)
 {
-SubForm subForm5 = new SubForm(TYPE_FRIEND_INFO);
-subForm5.ary1_ = new Vector();
-subForm5.ary1_.AddElement(this.apdat_.editResidents_[this.select_]);
-subForm5.human_ = this.apdat_.editResidents_[this.select_];
-subForm5.page_ = this.select_;
-subForm5.value1_ = 2;
-base.Push(subForm5);
+SubForm info = new SubForm(TYPE_FRIEND_INFO);
+info.ary1_ = new Vector();
+info.ary1_.AddElement(this.apdat_.editResidents_[this.select_]);
+info.human_ = this.apdat_.editResidents_[this.select_];
+info.page_ = this.select_;
+info.value1_ = 2;
+base.Push(info);
 }
 else
 {
-SubForm subForm6 = new SubForm(10);
-subForm6.ary1_ = new Vector();
-subForm6.ary1_.AddElement(this.apdat_.editResidents_[this.select_]);
-subForm6.human_ = this.apdat_.editResidents_[this.select_];
-subForm6.page_ = this.select_;
-base.Push(subForm6);
+SubForm info = new SubForm(10);
+info.ary1_ = new Vector();
+info.ary1_.AddElement(this.apdat_.editResidents_[this.select_]);
+info.human_ = this.apdat_.editResidents_[this.select_];
+info.page_ = this.select_;
+base.Push(info);
 }
 return false;
 }
@@ -835,20 +835,20 @@ else
 {
 if (this.type_ == TYPE_ITEM_SHOP)
 {
-bool result5 = true;
-int num9 = this.page_;
-int num10 = this.page_;
+bool result = true;
+int oldPage = this.page_;
+int newPage = this.page_;
 if (component.id == 33 && (component.value & -65536) == 1114112)
 {
 if (e.type == 5)
 {
-num10 = (component.value & 65535);
+newPage = (component.value & 65535);
 }
-result5 = false;
+result = false;
 }
-if (num10 != num9)
+if (newPage != oldPage)
 {
-this.page_ = num10;
+this.page_ = newPage;
 this.scrollValue_ = 0;
 this.select_ = -1;
 this.ary1_ = (Vector)this.ary2_.ElementAt(this.page_);
@@ -856,33 +856,33 @@ this.touchScroll_ = 0;
 this.numElements_ = this.ary1_.Size();
 this.numMaxElements_ = this.numElements_;
 }
-return result5;
+return result;
 }
 if (this.type_ == 56)
 {
-bool result6 = true;
-int num11 = this.page_;
-int num12 = this.page_;
+bool result = true;
+int oldPage = this.page_;
+int newPage = this.page_;
 if (component.id == 33 && (component.value & -65536) == 1114112)
 {
 if (e.type == 5)
 {
-num12 = (component.value & 65535);
+newPage = (component.value & 65535);
 }
-result6 = false;
+result = false;
 }
-if (num12 != num11)
+if (newPage != oldPage)
 {
-this.page_ = num12;
+this.page_ = newPage;
 this.scrollValue_ = 0;
 this.select_ = -1;
-Vector vector5 = (Vector)this.ary1_.ElementAt(this.page_);
+Vector pageList = (Vector)this.ary1_.ElementAt(this.page_);
 this.touchScroll_ = 0;
-this.numElements_ = vector5.Size();
+this.numElements_ = pageList.Size();
 this.numMaxElements_ = this.numElements_;
-this.ary3_ = vector5;
+this.ary3_ = pageList;
 }
-return result6;
+return result;
 }
 }
 }
@@ -898,11 +898,11 @@ public bool ListNagaoshi()
 if (this.type_ == 17 || this.type_ == 18 || this.type_ == TYPE_RESIDENT_CELL_LIST || this.type_ == TYPE_SYUGYOU_RESIDENT_LIST || this.type_ == 42 || this.type_ == TYPE_ITEM_RESIDENT_LIST || this.type_ == 67)
 {
 this.touchBegin_ = 0L;
-SubForm subForm = new SubForm(10);
-subForm.ary1_ = this.ary3_;
-subForm.human_ = (Human)this.ary3_.ElementAt(this.select_);
-subForm.page_ = this.select_;
-base.Push(subForm);
+SubForm info = new SubForm(10);
+info.ary1_ = this.ary3_;
+info.human_ = (Human)this.ary3_.ElementAt(this.select_);
+info.page_ = this.select_;
+base.Push(info);
 return false;
 }
 return true;
@@ -919,23 +919,23 @@ submenuIndex_ = menuIndex
 
 public void UpdateMenuLayout()
 {
-int num = this.view_.GetGameHeight();
+int screenH = this.view_.GetGameHeight();
 if (this.pad_.GetMode() == 3)
 {
-num -= (int)(44f * this.pad_.GetScaleRatio() / this.view_.GetScaleRatio() + 10f);
+screenH -= (int)(44f * this.pad_.GetScaleRatio() / this.view_.GetScaleRatio() + 10f);
 }
-int num2 = this.y_ + this.menus_.Length * 26;
+int menuBottom = this.y_ + this.menus_.Length * 26;
 if (this.submenuParent_ != null)
 {
-num2 = this.submenuParent_.y_ + this.submenuParent_.menus_.Length * 25;
+menuBottom = this.submenuParent_.y_ + this.submenuParent_.menus_.Length * 25;
 }
-if (num < num2)
+if (screenH < menuBottom)
 {
-this.menuHeight_ = 24;
+this.menuHeight_ = MENUHEIGHT_M;
 }
 else
 {
-this.menuHeight_ = 26;
+this.menuHeight_ = MENUHEIGHT_L;
 }
 if (this.submenuParent_ != null)
 {
