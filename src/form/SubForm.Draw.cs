@@ -19,7 +19,7 @@ namespace form
 			{
 				return;
 			}
-			bool flag = false;
+			bool hidden = false;
 			int formIndex = FormManager.GetInstance().GetFormIndex(this);
 			for (int i = FormManager.GetInstance().GetFormsNum() - 1; i > formIndex; i--)
 			{
@@ -31,11 +31,11 @@ namespace form
 				SubForm subForm = (SubForm)formBase;
 				if (configData_[subForm.type_][3] != -1)
 				{
-					flag = true;
+					hidden = true;
 					break;
 				}
 			}
-			if (flag)
+			if (hidden)
 			{
 				return;
 			}
@@ -49,10 +49,10 @@ namespace form
 				apdat_.DrawSebScale(g, 0, 0, apdat_.resInterface_.seb[30], 0, view_.GetGameWidth(), view_.GetGameHeight());
 			}
 			int dx = this.VIEW_X;
-			int num2 = this.VIEW_Y;
+			int dy = this.VIEW_Y;
 			if (this.feedInFrame_ < 3)
 			{
-				num2 += (3 - this.feedInFrame_) * 2;
+				dy += (3 - this.feedInFrame_) * 2;
 			}
 			if (configData_[this.type_][3] == 1)
 			{
@@ -74,7 +74,7 @@ namespace form
 			{
 				this.apdat_.resInterface_.seb[46].DrawFrame(g, 0f, (float)(this.VIEW_Y - 1), this.apdat_.resInterface_.img, 1, -1);
 			}
-			g.SetOrigin(dx, num2);
+			g.SetOrigin(dx, dy);
 			try
 			{
 				this._draw(g);

@@ -17,7 +17,7 @@ namespace form
 			int x, y;
 			if(type_ == 10 || type_ == TYPE_NEW_RESIDENT || type_ == TYPE_FRIEND_INFO)
 			{
-				int flag = WNDFLAG_FILL_WINDOW;
+				int wndFlag = WNDFLAG_FILL_WINDOW;
 				int page = 0;
 				int pageTotal = 0;
 				string title = null;
@@ -37,7 +37,7 @@ namespace form
 				{
 					title = "";
 				}
-				int[] a2 = DrawWindow6(g, title, flag, page, pageTotal);
+				int[] a2 = DrawWindow6(g, title, wndFlag, page, pageTotal);
 				
 				if(type_ == TYPE_NEW_RESIDENT)
 				{
@@ -265,8 +265,8 @@ namespace form
 				}
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
-				int flag = WNDFLAG_BOX;
-				int[] ary6 = DrawWindow(g, 240, 200, null, 13, 14, 42, 0, flag);
+				int wndFlag = WNDFLAG_BOX;
+				int[] ary6 = DrawWindow(g, 240, 200, null, 13, 14, 42, 0, wndFlag);
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
@@ -298,10 +298,10 @@ namespace form
 				}
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
-				int flag = 0;
+				int wndFlag = 0;
 				int tmp_window_h = 156;
 				if(ary1_.Size() > 5) tmp_window_h += 48;
-				int[] ary11 = DrawWindow(g, 240, tmp_window_h, null, 0, 0, 0, 0, flag);
+				int[] ary11 = DrawWindow(g, 240, tmp_window_h, null, 0, 0, 0, 0, wndFlag);
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
@@ -371,8 +371,8 @@ namespace form
 				}
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
-				int flag = WNDFLAG_BOX;
-				int[] ary10 = DrawWindow(g, 240, 200, null, 13, 14, 42, 0, flag);
+				int wndFlag = WNDFLAG_BOX;
+				int[] ary10 = DrawWindow(g, 240, 200, null, 13, 14, 42, 0, wndFlag);
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
@@ -443,8 +443,8 @@ namespace form
 				}
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
-				int flag = WNDFLAG_BOX;
-				int[] ary10 = DrawWindow(g, 240, 200, null, 13, 14, 42, 0, flag);
+				int wndFlag = WNDFLAG_BOX;
+				int[] ary10 = DrawWindow(g, 240, 200, null, 13, 14, 42, 0, wndFlag);
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
@@ -528,8 +528,8 @@ namespace form
 				}
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
-				int flag = WNDFLAG_BOX;
-				int[] ary10 = DrawWindow(g, 240, 200, null, 13, 14, 13, 0, flag);
+				int wndFlag = WNDFLAG_BOX;
+				int[] ary10 = DrawWindow(g, 240, 200, null, 13, 14, 13, 0, wndFlag);
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				

@@ -250,7 +250,7 @@ namespace form {
 						} else {
 							TextLayout.Draw(g, menutxt[i], wk5[0], wk5[1], wk5[2], wk5[3], AppData.COLOR_BLACK, 0, 34);
 							for(int j = 0;j < 4;j++) {
-								int num = 0;
+								int count = 0;
 								if(i == 1 || i == 3) {
 									for(int k = 0;k < apdat_.humans_.Size();k++) {
 										game.Human human = apdat_.humans_.ElementAt(k);
@@ -258,7 +258,7 @@ namespace form {
 											continue;
 										}
 										if(human.GetElement() == j) {
-											num++;
+											count++;
 										}
 									}
 								}
@@ -269,7 +269,7 @@ namespace form {
 											continue;
 										}
 										if(human.GetElement() == j) {
-											num++;
+											count++;
 										}
 									}
 								}
@@ -286,7 +286,7 @@ namespace form {
 								if(j == 3) {
 									wk2 = wk9;
 								}
-								apdat_.DrawNumImage(g, 20, String.Empty, (long)num, AppData.NUM_NIN, wk2[0] + wk2[2] / 2, wk2[1] + wk2[3] / 2, 0, 34);
+								apdat_.DrawNumImage(g, 20, String.Empty, (long)count, AppData.NUM_NIN, wk2[0] + wk2[2] / 2, wk2[1] + wk2[3] / 2, 0, 34);
 							}
 						}
 					}
@@ -646,10 +646,10 @@ namespace form {
 							}
 						}
 					}
-					int num = 0;
+					int resetCount = 0;
 					if(type_ == TYPE_RESIDENT_LIST_SKILL_RESET) {
-						num = human.skill_.Size() - 1;
-						if(num == 0) {
+						resetCount = human.skill_.Size() - 1;
+						if(resetCount == 0) {
 							gray = true;
 						}
 					}
@@ -658,18 +658,18 @@ namespace form {
 						for(int j = 0;j < human.nouryoku_.Size();j++) {
 							Nouryoku nouryoku = human.nouryoku_.ElementAt(j);
 							data.NouryokuData data1 = nouryoku.GetData();
-							bool flag2 = false;
+							bool innate = false;
 							for(int k = 0;k < kosei.nouryoku_.Length;k++) {
 								if(kosei.nouryoku_[k][1] == data1.id_) {
-									flag2 = true;
+									innate = true;
 									break;
 								}
 							}
-							if(flag2 == false) {
-								num++;
+							if(innate == false) {
+								resetCount++;
 							}
 						}
-						if(num == 0) {
+						if(resetCount == 0) {
 							gray = true;
 						}
 					}
@@ -690,52 +690,52 @@ namespace form {
 					if(type_ == TYPE_RESIDENT_CELL_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == TYPE_RESIDENT_RECYCLE_LIST) {
 						if(ary2_.Contains(human)) {
 							apdat_.resInterface_.seb[109].DrawFrame(g, px, py, apdat_.resInterface_.img, 0, -1);
-							int num5 = ary2_.IndexOf(human) + 1;
-							apdat_.DrawNumImage(g, 3, String.Empty, (long)num5, String.Empty, px + 35, py - 1, 0, 2);
+							int order = ary2_.IndexOf(human) + 1;
+							apdat_.DrawNumImage(g, 3, String.Empty, (long)order, String.Empty, px + 35, py - 1, 0, 2);
 						}
 					}
-					int num1 = 0;
+					int shownValue = 0;
 					if(value1_ == 0) {
-						num1 = human.GetLevel();
+						shownValue = human.GetLevel();
 					} else if(value1_ == 1) {
-						num1 = human.GetLevel();
+						shownValue = human.GetLevel();
 					} else if(value1_ == 2) {
-						num1 = human.GetHpMax();
+						shownValue = human.GetHpMax();
 					} else if(value1_ == 3) {
-						num1 = human.GetMpMax();
+						shownValue = human.GetMpMax();
 					} else if(value1_ == 4) {
-						num1 = human.GetPower();
+						shownValue = human.GetPower();
 					} else if(value1_ == 5) {
-						num1 = human.GetDefence();
+						shownValue = human.GetDefence();
 					} else if(value1_ == 6) {
-						num1 = human.GetChiryoku();
+						shownValue = human.GetChiryoku();
 					} else if(value1_ == 7) {
-						num1 = human.GetSpeed();
+						shownValue = human.GetSpeed();
 					} else if(value1_ == 8) {
-						num1 = human.GetCostMax();
+						shownValue = human.GetCostMax();
 					} else if(value1_ == 9) {
-						num1 = human.GetPrice();
+						shownValue = human.GetPrice();
 					}
 					if(type_ == TYPE_RESIDENT_LIST_SKILL_RESET || type_ == TYPE_RESIDENT_LIST_NOURYOKU_RESET) {
 						if(value1_ == 0) {
-							apdat_.DrawNumImage(g, 21, String.Empty, (long)num, AppData.NUM_KO, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
+							apdat_.DrawNumImage(g, 21, String.Empty, (long)resetCount, AppData.NUM_KO, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
 						} else if(value1_ == 1 || value1_ == 0) {
-							int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)num1, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
+							int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)shownValue, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
 							apdat_.resCom_.seb[40].DrawFrame(g, wx - 2, py + 36 + 2, apdat_.resCom_.img, 1, -1);
 							if(human.GetLevel() >= human.GetLevelMax() && (update_ / 10) % 2 == 0) {
 								apdat_.resCom_.seb[121].DrawFrame(g, wx - 1, py + 36 + 2 + 2, apdat_.resCom_.img, 0, -1);
 							}
 						} else {
-							apdat_.DrawNumImage(g, 12, String.Empty, (long)num1, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
+							apdat_.DrawNumImage(g, 12, String.Empty, (long)shownValue, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
 						}
 					} else if(value1_ == 1 || value1_ == 0) {
-						int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)num1, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
+						int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)shownValue, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
 						apdat_.resCom_.seb[40].DrawFrame(g, wx - 2, py + 36 + 2, apdat_.resCom_.img, 1, -1);
 						if(human.GetLevel() >= human.GetLevelMax() && (update_ / 10) % 2 == 0) {
 							apdat_.resCom_.seb[121].DrawFrame(g, wx - 1, py + 36 + 2 + 2, apdat_.resCom_.img, 0, -1);
 						}
 					} else {
-						apdat_.DrawNumImage(g, 12, String.Empty, (long)num1, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
+						apdat_.DrawNumImage(g, 12, String.Empty, (long)shownValue, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
 					}
 					if(human.favorite_) {
 						apdat_.resCom_.seb[108].DrawFrame(g, px + 42 - 16, py - 2, apdat_.resCom_.img, 0, -1);
@@ -765,8 +765,8 @@ namespace form {
 				//---
 				if(select_ >= 0 && select_ < ary3_.Size())
 				{
-					Human human2 = (Human)ary3_.ElementAt(select_);
-					this.DrawResidentInfo(g, human2, boxPos[0] - 2, boxPos[1] + 2, boxPos[2] - 2, boxPos[3]);
+					Human selected = (Human)ary3_.ElementAt(select_);
+					this.DrawResidentInfo(g, selected, boxPos[0] - 2, boxPos[1] + 2, boxPos[2] - 2, boxPos[3]);
 				}
 				//---
 				int n = apdat_.resInterface_.seb[70].GetBoundingRect()[2];
@@ -777,8 +777,8 @@ namespace form {
 					int price = 0;
 					for (int i = 0; i < this.ary2_.Size(); i++)
 					{
-						Human human2 = (Human)this.ary2_.ElementAt(i);
-						price += human2.GetPrice();
+						Human chosen = (Human)this.ary2_.ElementAt(i);
+						price += chosen.GetPrice();
 					}
 					apdat_.resInterface_.seb[70].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
 					g.PushFont(10);
@@ -796,14 +796,14 @@ namespace form {
 					this.AddCommandButton(g, VIEW_W / 2 + 33, VIEW_H - 46 - 29, "确定", 1, 786434);
 				}
 				if(type_ == TYPE_RESIDENT_RECYCLE_LIST) {
-					int num3 = AppData.RECYCLE_KOUKAN_TERM_VALUE[value3_] - this.ary2_.Size();
+					int remaining = AppData.RECYCLE_KOUKAN_TERM_VALUE[value3_] - this.ary2_.Size();
 					apdat_.resInterface_.seb[70].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
 					string msg = "交换";
-					if(num3 > 0) {
-						msg = StringUtil.Replace("请再选择★3.5以上 <0>个人", java.lang.JString.ValueOf(num3));
+					if(remaining > 0) {
+						msg = StringUtil.Replace("请再选择★3.5以上 <0>个人", java.lang.JString.ValueOf(remaining));
 					}
 					main.AppData.DrawString(g, msg, offset1 + 4, VIEW_H - 46 - 25 + 7, AppData.COLOR_WHITE, 1, 9);
-					this.AddCommandButton(g, VIEW_W / 2 + 33, VIEW_H - 46 - 29, "确定", 1, 786434, null, num3 == 0);
+					this.AddCommandButton(g, VIEW_W / 2 + 33, VIEW_H - 46 - 29, "确定", 1, 786434, null, remaining == 0);
 				}
 			}
 			else if(type_ == 18) {		//<=変更 使用するユニットの選択
@@ -875,36 +875,36 @@ namespace form {
 						cost77 += human.GetGouseiPrice();
 						exp77 += human.GetGouseiExp(human_);
 					}
-					int num1 = 0;
+					int shownValue = 0;
 					if(value1_ == 0) {
-						num1 = human.GetLevel();
+						shownValue = human.GetLevel();
 					} else if(value1_ == 1) {
-						num1 = human.GetLevel();
+						shownValue = human.GetLevel();
 					} else if(value1_ == 2) {
-						num1 = human.GetHpMax();
+						shownValue = human.GetHpMax();
 					} else if(value1_ == 3) {
-						num1 = human.GetMpMax();
+						shownValue = human.GetMpMax();
 					} else if(value1_ == 4) {
-						num1 = human.GetPower();
+						shownValue = human.GetPower();
 					} else if(value1_ == 5) {
-						num1 = human.GetDefence();
+						shownValue = human.GetDefence();
 					} else if(value1_ == 6) {
-						num1 = human.GetChiryoku();
+						shownValue = human.GetChiryoku();
 					} else if(value1_ == 7) {
-						num1 = human.GetSpeed();
+						shownValue = human.GetSpeed();
 					} else if(value1_ == 8) {
-						num1 = human.GetCostMax();
+						shownValue = human.GetCostMax();
 					} else if(value1_ == 9) {
-						num1 = human.GetPrice();
+						shownValue = human.GetPrice();
 					}
 					if(value1_ == 1 || value1_ == 0) {
-						int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)num1, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
+						int wx = apdat_.DrawNumImage(g, 12, String.Empty, (long)shownValue, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
 						apdat_.resCom_.seb[40].DrawFrame(g, wx - 2, py + 36 + 2, apdat_.resCom_.img, 1, -1);
 						if(human.GetLevel() >= human.GetLevelMax() && (update_ / 10) % 2 == 0) {
 							apdat_.resCom_.seb[121].DrawFrame(g, wx - 1, py + 36 + 2 + 2, apdat_.resCom_.img, 0, -1);
 						}
 					} else {
-						apdat_.DrawNumImage(g, 12, String.Empty, (long)num1, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
+						apdat_.DrawNumImage(g, 12, String.Empty, (long)shownValue, String.Empty, px + 42 - 6 + 2, py + 36 + 2, 0, 4);
 					}
 					if(human.favorite_) {
 						apdat_.resCom_.seb[108].DrawFrame(g, px + 42 - 16, py - 2, apdat_.resCom_.img, 0, -1);
@@ -922,8 +922,8 @@ namespace form {
 				//---
 				if(select_ >= 0 && select_ < ary3_.Size())
 				{
-					Human human2 = (Human)ary3_.ElementAt(select_);
-					this.DrawResidentInfo(g, human2, boxPos[0] - 2, boxPos[1] + 2, boxPos[2] - 2, boxPos[3]);
+					Human selected = (Human)ary3_.ElementAt(select_);
+					this.DrawResidentInfo(g, selected, boxPos[0] - 2, boxPos[1] + 2, boxPos[2] - 2, boxPos[3]);
 				}
 				//---
 				int n = apdat_.resInterface_.seb[70].GetBoundingRect()[2];

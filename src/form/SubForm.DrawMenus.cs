@@ -7,10 +7,10 @@ namespace form
     {
         private void _draw(Graphics g)
         {
-            bool flag = false;
+            bool highQuality = false;
             if (apdat_.save_ != null)
             {
-                flag = apdat_.save_.ints[7] != 0;
+                highQuality = apdat_.save_.ints[7] != 0;
             }
             Font font = g.GetFont();
             if (type_ == 1 || type_ == 5 || type_ == 8)

@@ -23,7 +23,7 @@ namespace form
 			{
 				text = StringUtil.Replace(text, "<name>", (string)aPDat.save_.strs[0]);
 			}
-			string[] array = StringUtil.Split(text, "\t");
+			string[] fields = StringUtil.Split(text, "\t");
 			SubForm subForm = new SubForm();
 			subForm.talkArg_ = arg;
 			subForm.type_ = 0;
@@ -31,9 +31,9 @@ namespace form
 			subForm.y_ = 0;
 			subForm.select_ = 0;
 			subForm.human_ = aPDat.GetHuman(humanIndex);
-			subForm.nextIndex_ = JInteger.ParseInt(array[1]);
-			subForm.textAry_ = new string[array.Length - 2];
-			JSystem.Arraycopy(array, 2, subForm.textAry_, 0, array.Length - 2);
+			subForm.nextIndex_ = JInteger.ParseInt(fields[1]);
+			subForm.textAry_ = new string[fields.Length - 2];
+			JSystem.Arraycopy(fields, 2, subForm.textAry_, 0, fields.Length - 2);
 			subForm.textIdx_ = 0;
 			subForm.textLay_ = new TextLayout();
 			subForm.textLay_.SetSize(184, 82);
@@ -44,23 +44,23 @@ namespace form
 			return subForm;
 		}
 
-		public static SubForm MakeEvent(string var_event, string arg)
+		public static SubForm MakeEvent(string eventText, string arg)
 		{
 			AppData aPDat = AppData.GetInstance();
-			var_event = StringUtil.Replace(var_event, arg);
+			eventText = StringUtil.Replace(eventText, arg);
 			if (aPDat.save_ != null)
 			{
-				var_event = StringUtil.Replace(var_event, "<name>", (string)aPDat.save_.strs[0]);
+				eventText = StringUtil.Replace(eventText, "<name>", (string)aPDat.save_.strs[0]);
 			}
-			string[] array = StringUtil.Split(var_event, "\t");
+			string[] scenes = StringUtil.Split(eventText, "\t");
 			SubForm subForm = new SubForm();
-			subForm.eventIds_ = new int[array.Length];
-			subForm.eventTexts_ = new string[array.Length];
-			for (int i = 0; i < array.Length; i++)
+			subForm.eventIds_ = new int[scenes.Length];
+			subForm.eventTexts_ = new string[scenes.Length];
+			for (int i = 0; i < scenes.Length; i++)
 			{
-				string[] array2 = StringUtil.Split(array[i], "&", false, false, false);
-				subForm.eventIds_[i] = JInteger.ParseInt(array2[0]);
-				subForm.eventTexts_[i] = array2[1];
+				string[] pair = StringUtil.Split(scenes[i], "&", false, false, false);
+				subForm.eventIds_[i] = JInteger.ParseInt(pair[0]);
+				subForm.eventTexts_[i] = pair[1];
 			}
 			subForm.type_ = 2;
 			subForm.x_ = 0;

@@ -785,11 +785,11 @@ namespace form
 						{
 							dialog_ = new global::form.SubForm(17);
 							java.util.Vector list = new java.util.Vector();
-							for (int num = 0; num < apdat_.editResidents_.Length; num++)
+							for (int i = 0; i < apdat_.editResidents_.Length; i++)
 							{
-								if (apdat_.editResidents_[num] != null && num != select_)
+								if (apdat_.editResidents_[i] != null && i != select_)
 								{
-									list.AddElement(apdat_.editResidents_[num]);
+									list.AddElement(apdat_.editResidents_[i]);
 								}
 							}
 							dialog_.ary2_ = list;
@@ -1000,11 +1000,11 @@ namespace form
 						{
 							dialog_ = new global::form.SubForm(17);
 							java.util.Vector list = new java.util.Vector();
-							for (int num = 0; num < apdat_.editResidents_.Length; num++)
+							for (int i = 0; i < apdat_.editResidents_.Length; i++)
 							{
-								if (apdat_.editResidents_[num] != null && num != select_)
+								if (apdat_.editResidents_[i] != null && i != select_)
 								{
-									list.AddElement(apdat_.editResidents_[num]);
+									list.AddElement(apdat_.editResidents_[i]);
 								}
 							}
 							dialog_.ary2_ = list;
@@ -1333,9 +1333,9 @@ namespace form
 							else if (type_ == TYPE_RESIDENT_LIST_NOURYOKU_RESET)
 							{
 								data.KoseiData kosei = human.GetKosei();
-								for (int num = 0; num < human.nouryoku_.Size(); num++)
+								for (int i = 0; i < human.nouryoku_.Size(); i++)
 								{
-									game.Nouryoku nouryoku = human.nouryoku_.ElementAt(num);
+									game.Nouryoku nouryoku = human.nouryoku_.ElementAt(i);
 									data.NouryokuData nouryokuData = nouryoku.GetData();
 									bool isKosei = false;
 									for (int j = 0; j < kosei.nouryoku_.Length; j++)
@@ -1435,21 +1435,21 @@ namespace form
 						{
 							return Push(MakeDialog("中意登录的斗士\n无法出售。"));
 						}
-						int num = 0;
+						int chosenCount = 0;
 						int equipIndex = -1;
 						for (int idx = 0; idx < list1_.Length; idx++)
 						{
 							if (list1_[idx] != -1)
 							{
-								num++;
+								chosenCount++;
 							}
 							if (list1_[idx] == human.id_)
 							{
-								num--;
+								chosenCount--;
 								equipIndex = idx;
 							}
 						}
-						if (num >= 4)
+						if (chosenCount >= 4)
 						{
 							return Push(MakeDialog(StringUtil.Replace("最多可以选择\n<0>个。", java.lang.JString.ValueOf(4))));
 						}
@@ -1523,9 +1523,9 @@ namespace form
 					{
 						if (dialog_.result_ != -1)
 						{
-							for (int num = 0; num < list1_.Length; num++)
+							for (int i = 0; i < list1_.Length; i++)
 							{
-								list1_[num] = -1;
+								list1_[i] = -1;
 							}
 							int count = 0;
 							for (int j = 0; j < dialog_.list1_.Length; j++)
@@ -1549,9 +1549,9 @@ namespace form
 						dialog_ = new global::form.SubForm(18);
 						dialog_.text_ = "使用斗士";
 						dialog_.list1_ = new int[4];
-						for (int num = 0; num < dialog_.list1_.Length; num++)
+						for (int i = 0; i < dialog_.list1_.Length; i++)
 						{
-							dialog_.list1_[num] = -1;
+							dialog_.list1_[i] = -1;
 						}
 						for (int j = 0; j < list1_.Length; j++)
 						{
@@ -1564,11 +1564,11 @@ namespace form
 						if (dialog_.list1_[select_] == -1)
 						{
 							dialog_.value2_ = select_;
-							for (int num = 0; num < select_; num++)
+							for (int i = 0; i < select_; i++)
 							{
-								if (dialog_.list1_[num] == -1)
+								if (dialog_.list1_[i] == -1)
 								{
-									dialog_.value2_ = num;
+									dialog_.value2_ = i;
 									break;
 								}
 							}
@@ -1576,11 +1576,11 @@ namespace form
 						dialog_.human_ = this.human_;
 						dialog_.select_ = -1;
 						java.util.Vector list = new java.util.Vector();
-						for (int num = 0; num < apdat_.editResidents_.Length; num++)
+						for (int i = 0; i < apdat_.editResidents_.Length; i++)
 						{
-							if (apdat_.editResidents_[num] != null)
+							if (apdat_.editResidents_[i] != null)
 							{
-								list.AddElement(apdat_.editResidents_[num]);
+								list.AddElement(apdat_.editResidents_[i]);
 							}
 						}
 						dialog_.ary2_ = list;
@@ -1592,13 +1592,13 @@ namespace form
 						dialog_.value2_ = 0;
 						dialog_.text_ = "要强化谁？";
 						dialog_.ary2_ = new java.util.Vector();
-						for (int num = 0; num < list1_.Length; num++)
+						for (int i = 0; i < list1_.Length; i++)
 						{
-							if (list1_[num] == -1)
+							if (list1_[i] == -1)
 							{
 								continue;
 							}
-							dialog_.ary2_.AddElement(apdat_.GetHuman(list1_[num]));
+							dialog_.ary2_.AddElement(apdat_.GetHuman(list1_[i]));
 						}
 						return Push(dialog_);
 					}
@@ -2335,18 +2335,18 @@ namespace form
 							for (int j = 0; j < ary1_.Size(); j++)
 							{
 								data.NouryokuData nouryokuData = (data.NouryokuData)ary1_.ElementAt(j);
-								bool flag = false;
-								for (int num = 0; num < human_.nouryoku_.Size(); num++)
+								bool found = false;
+								for (int k = 0; k < human_.nouryoku_.Size(); k++)
 								{
-									game.Nouryoku nouryoku = (game.Nouryoku)human_.nouryoku_.ElementAt(num);
+									game.Nouryoku nouryoku = (game.Nouryoku)human_.nouryoku_.ElementAt(k);
 									if ((object)nouryoku.GetData() == nouryokuData)
 									{
 										nouryoku.enable_ = true;
-										flag = true;
+										found = true;
 										break;
 									}
 								}
-								if (flag)
+								if (found)
 								{
 									continue;
 								}
@@ -2632,9 +2632,9 @@ namespace form
 					for (int j = 0; j < ary2_.Size(); j++)
 					{
 						java.util.Vector ary = (java.util.Vector)ary2_.ElementAt(j);
-						for (int num = 0; num < ary.Size(); num++)
+						for (int i = 0; i < ary.Size(); i++)
 						{
-							data.StageItemData itemData2 = (data.StageItemData)ary.ElementAt(num);
+							data.StageItemData itemData2 = (data.StageItemData)ary.ElementAt(i);
 							itemData2.purchaseNew_ = false;
 						}
 					}
@@ -2646,9 +2646,9 @@ namespace form
 					for (int j = 0; j < ary2_.Size(); j++)
 					{
 						java.util.Vector ary = (java.util.Vector)ary2_.ElementAt(j);
-						for (int num = 0; num < ary.Size(); num++)
+						for (int i = 0; i < ary.Size(); i++)
 						{
-							data.StageItemData itemData2 = (data.StageItemData)ary.ElementAt(num);
+							data.StageItemData itemData2 = (data.StageItemData)ary.ElementAt(i);
 							itemData2.purchaseNew_ = false;
 						}
 					}
@@ -2701,18 +2701,18 @@ namespace form
 					{
 						data.StageItemData itemData = apdat_.stageItemData_[value1_];
 						data.NouryokuData nouryokuData = apdat_.nouryokuData_[itemData.nouryoku_];
-						bool flag = false;
+						bool found = false;
 						for (int j = 0; j < human_.nouryoku_.Size(); j++)
 						{
 							game.Nouryoku nouryoku = (game.Nouryoku)human_.nouryoku_.ElementAt(j);
 							if ((object)nouryoku.GetData() == nouryokuData)
 							{
 								nouryoku.enable_ = true;
-								flag = true;
+								found = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!found)
 						{
 							game.Nouryoku newNouryoku = new game.Nouryoku(nouryokuData, true);
 							human_.nouryoku_.AddElement(newNouryoku);

@@ -939,15 +939,15 @@ namespace form {
 			{
 				text = StringUtil.Replace(text, "<name>", (string)appData.save_.strs[0]);
 			}
-			string[] array = StringUtil.Split(text, "\t");
-			int num = JInteger.ParseInt(array[0]);
-			if (num == -1)
+			string[] fields = StringUtil.Split(text, "\t");
+			int charaIndex = JInteger.ParseInt(fields[0]);
+			if (charaIndex == -1)
 			{
-				num = (int)appData.save_.ints[5];
+				charaIndex = (int)appData.save_.ints[5];
 			}
-			if (num == -1)
+			if (charaIndex == -1)
 			{
-				num = 0;
+				charaIndex = 0;
 			}
 			SubForm subForm = new SubForm();
 			subForm.talkArg_ = arg;
@@ -955,10 +955,10 @@ namespace form {
 			subForm.x_ = 0;
 			subForm.y_ = 0;
 			subForm.select_ = 0;
-			subForm.humanCharaIndex_ = num;
-			subForm.nextIndex_ = JInteger.ParseInt(array[1]);
-			subForm.textAry_ = new string[array.Length - 2];
-			JSystem.Arraycopy(array, 2, subForm.textAry_, 0, array.Length - 2);
+			subForm.humanCharaIndex_ = charaIndex;
+			subForm.nextIndex_ = JInteger.ParseInt(fields[1]);
+			subForm.textAry_ = new string[fields.Length - 2];
+			JSystem.Arraycopy(fields, 2, subForm.textAry_, 0, fields.Length - 2);
 			subForm.textIdx_ = 0;
 			subForm.textLay_ = new TextLayout();
 			subForm.textLay_.SetSize(184f, 82f);
