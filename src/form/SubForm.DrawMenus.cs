@@ -15,8 +15,7 @@ namespace form
             Font font = g.GetFont();
             if (type_ == 1 || type_ == 5 || type_ == 8)
             {
-                int wndflag_BOX = WNDFLAG_BOX;
-                int[] draws = DrawDialog(g, null, wndflag_BOX);
+                int[] draws = DrawDialog(g, null, WNDFLAG_BOX);
                 TextLayout.Draw(g, text_, (float)(draws[WNDRET_BOX_LEFT] + 3), (float)(draws[WNDRET_BOX_TOP] + 3), (float)(draws[WNDRET_BOX_WIDTH] - 6), (float)(draws[WNDRET_BOX_HEIGHT] - 6), main.AppData.COLOR_BLACK, 4, 34);
                 int w = 80;
                 int btnTop = draws[WNDRET_BOX_BOTTOM] + 6;

@@ -130,9 +130,7 @@ namespace form
 			{
 				apdat_.bgm_ = 6;
 			}
-			int newValue = SubForm.configData_[type_][0];
-			int newValue2 = SubForm.configData_[type_][1];
-			SetSoftLabel(AppData.softLabels_[newValue], AppData.softLabels_[newValue2], null, null);
+			SetSoftLabel(AppData.softLabels_[SubForm.configData_[type_][0]], AppData.softLabels_[SubForm.configData_[type_][1]], null, null);
 			if (type_ == 4)
 			{
 				textLay_ = new TextLayout();

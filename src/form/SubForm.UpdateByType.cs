@@ -869,7 +869,7 @@ namespace form
 					{
 						if (dialog_.result_ != -1)
 						{
-							apdat_.editResidents_[select_] = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+							apdat_.editResidents_[select_] = apdat_.residents_.ElementAt(dialog_.result_);
 						}
 					}
 					else if (dialog_.type_ == TYPE_EDIT_ITEM)
@@ -1512,7 +1512,7 @@ namespace form
 						if (dialog_.result_ != -1)
 						{
 							int index = dialog_.result_;
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(index);
+							game.Human human = apdat_.residents_.ElementAt(index);
 							if (select_ == 7)
 							{
 								this.human_ = human;
@@ -1820,7 +1820,7 @@ namespace form
 					{
 						if (type == 67 && result != -1)
 						{
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(result);
+							game.Human human = apdat_.residents_.ElementAt(result);
 							SubForm sub = new SubForm(TYPE_RESIDENT_GOUSEI);
 							sub.human_ = human;
 							return Push(sub);
@@ -1830,7 +1830,7 @@ namespace form
 					{
 						if (type == 17 && result != -1)
 						{
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(result);
+							game.Human human = apdat_.residents_.ElementAt(result);
 							SubForm sub = new SubForm(TYPE_NOURYOKU_SYUUTOKU);
 							sub.human_ = human;
 							return Push(sub);
@@ -2077,7 +2077,7 @@ namespace form
 						if (dialog_.result_ != -1)
 						{
 							data.StageItemData itemData = (data.StageItemData)ary1_.ElementAt(select_);
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+							game.Human human = apdat_.residents_.ElementAt(dialog_.result_);
 							dialog_ = null;
 							if (itemData.type_ == 2)
 							{
@@ -2107,7 +2107,7 @@ namespace form
 							{
 								for (int j = 0; j < human.nouryoku_.Size(); j++)
 								{
-									game.Nouryoku nouryoku = (game.Nouryoku)human.nouryoku_.ElementAt(j);
+									game.Nouryoku nouryoku = human.nouryoku_.ElementAt(j);
 									if (nouryoku.enable_ && nouryoku.GetData().id_ == itemData.nouryoku_)
 									{
 										return Push(MakeDialog("已经学会了。"));
@@ -2127,7 +2127,7 @@ namespace form
 						{
 							data.StageItemData itemData = (data.StageItemData)ary1_.ElementAt(select_);
 							itemData.SubStock(1);
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+							game.Human human = apdat_.residents_.ElementAt(dialog_.result_);
 							int skillMax = 0;
 							for (int j = human.skill_.Size() - 1; j >= 1; j--)
 							{
@@ -2166,12 +2166,12 @@ namespace form
 						{
 							data.StageItemData itemData = (data.StageItemData)ary1_.ElementAt(select_);
 							itemData.SubStock(1);
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+							game.Human human = apdat_.residents_.ElementAt(dialog_.result_);
 							data.KoseiData kosei = human.GetKosei();
 							int nouryokuMax = 0;
 							for (int j = human.nouryoku_.Size() - 1; j >= 0; j--)
 							{
-								game.Nouryoku nouryoku = (game.Nouryoku)human.nouryoku_.ElementAt(j);
+								game.Nouryoku nouryoku = human.nouryoku_.ElementAt(j);
 								data.NouryokuData nouryokuData = nouryoku.GetData();
 								bool isKosei = false;
 								for (int idx = 0; idx < kosei.nouryoku_.Length; idx++)
@@ -2256,7 +2256,7 @@ namespace form
 								apdat_.ExecuteScript(itemData.itemScript_, false, null, null, 0);
 								for (int j = 0; j < apdat_.residents_.Size(); j++)
 								{
-									game.Human human = (game.Human)apdat_.residents_.ElementAt(j);
+									game.Human human = apdat_.residents_.ElementAt(j);
 									human.KaihukuZehhutyou();
 								}
 							}
@@ -2338,7 +2338,7 @@ namespace form
 								bool found = false;
 								for (int k = 0; k < human_.nouryoku_.Size(); k++)
 								{
-									game.Nouryoku nouryoku = (game.Nouryoku)human_.nouryoku_.ElementAt(k);
+									game.Nouryoku nouryoku = human_.nouryoku_.ElementAt(k);
 									if ((object)nouryoku.GetData() == nouryokuData)
 									{
 										nouryoku.enable_ = true;
@@ -2370,11 +2370,11 @@ namespace form
 				{
 					if (dialog_.type_ == 17 && dialog_.result_ != -1)
 					{
-						human_ = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+						human_ = apdat_.residents_.ElementAt(dialog_.result_);
 					}
 					if (dialog_.type_ == 42 && dialog_.result_ != -1)
 					{
-						human2_ = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+						human2_ = apdat_.residents_.ElementAt(dialog_.result_);
 						dialog_ = new global::form.SubForm(TYPE_NOURYOKU_SYUUTOKU_LIST);
 						dialog_.human_ = human2_;
 						dialog_.human2_ = human_;
@@ -2704,7 +2704,7 @@ namespace form
 						bool found = false;
 						for (int j = 0; j < human_.nouryoku_.Size(); j++)
 						{
-							game.Nouryoku nouryoku = (game.Nouryoku)human_.nouryoku_.ElementAt(j);
+							game.Nouryoku nouryoku = human_.nouryoku_.ElementAt(j);
 							if ((object)nouryoku.GetData() == nouryokuData)
 							{
 								nouryoku.enable_ = true;

@@ -899,8 +899,7 @@ namespace form {
 
 		public static SubForm MakeDialog(string text)
 		{
-			SubForm subForm = MakeDialog(text, string.Empty);
-			return subForm;
+			return MakeDialog(text, string.Empty);
 		}
 
 		public static SubForm MakeDialog(string text, string buttons, int defaultSelect)
