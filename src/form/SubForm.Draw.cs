@@ -44,15 +44,15 @@ namespace form
 				this.VIEW_X = 0;
 				this.VIEW_Y = 0;
 			}
-			if (configData_[this.type_][3] == -1 && this.formMan_.GetTopForm() == this && this.apdat_.save_ != null && (int)this.apdat_.save_.ints[7] != 0)
+			if (configData_[this.type_][3] == -1 && this.formMan_.GetTopForm() == this && this.apdat_.save_ != null && (int)this.apdat_.save_.ints[main.SaveDataManager.SUB_IMAGE_QUALITY] != 0)
 			{
 				apdat_.DrawSebScale(g, 0, 0, apdat_.resInterface_.seb[30], 0, view_.GetGameWidth(), view_.GetGameHeight());
 			}
 			int dx = this.VIEW_X;
 			int dy = this.VIEW_Y;
-			if (this.feedInFrame_ < 3)
+			if (this.feedInFrame_ < FEED_IN_FRAME_END)
 			{
-				dy += (3 - this.feedInFrame_) * 2;
+				dy += (FEED_IN_FRAME_END - this.feedInFrame_) * 2;
 			}
 			if (configData_[this.type_][3] == 1)
 			{

@@ -257,7 +257,7 @@ namespace form
 			else if(type_ == TYPE_TICKET_TARINAI)
 			{
 				// 券が足りない
-				bool tmp_want_mosaiq = feedInFrame_ < 3;
+				bool tmp_want_mosaiq = feedInFrame_ < FEED_IN_FRAME_END;
 				int tmp_want_mosaiq_alpha = 255;
 				if(tmp_want_mosaiq) {
 					tmp_want_mosaiq_alpha = 0+(int)(feedInFrame_ * 85);
@@ -290,7 +290,7 @@ namespace form
 			else if(type_ == 20)
 			{
 				// 斗士売却
-				bool tmp_want_mosaiq = feedInFrame_ < 3;
+				bool tmp_want_mosaiq = feedInFrame_ < FEED_IN_FRAME_END;
 				int tmp_want_mosaiq_alpha = 255;
 				if(tmp_want_mosaiq) {
 					tmp_want_mosaiq_alpha = 0+(int)(feedInFrame_ * 85);
@@ -363,7 +363,7 @@ namespace form
 			  || type_ == 26
 			  )
 			{
-				bool tmp_want_mosaiq = feedInFrame_ < 3;
+				bool tmp_want_mosaiq = feedInFrame_ < FEED_IN_FRAME_END;
 				int tmp_want_mosaiq_alpha = 255;
 				if(tmp_want_mosaiq) {
 					tmp_want_mosaiq_alpha = 0+(int)(feedInFrame_ * 85);
@@ -435,7 +435,7 @@ namespace form
 			  || type_ == TYPE_HONBU_LEVEL_UP
 			  )
 			{
-				bool tmp_want_mosaiq = feedInFrame_ < 3;
+				bool tmp_want_mosaiq = feedInFrame_ < FEED_IN_FRAME_END;
 				int tmp_want_mosaiq_alpha = 255;
 				if(tmp_want_mosaiq) {
 					tmp_want_mosaiq_alpha = 0+(int)(feedInFrame_ * 85);
@@ -520,7 +520,7 @@ namespace form
 			}
 			else if(type_ == 28)
 			{
-				bool tmp_want_mosaiq = feedInFrame_ < 3;
+				bool tmp_want_mosaiq = feedInFrame_ < FEED_IN_FRAME_END;
 				int tmp_want_mosaiq_alpha = 255;
 				if(tmp_want_mosaiq) {
 					tmp_want_mosaiq_alpha = 0+(int)(feedInFrame_ * 85);

@@ -10,7 +10,7 @@ namespace form
             bool highQuality = false;
             if (apdat_.save_ != null)
             {
-                highQuality = apdat_.save_.ints[7] != 0;
+                highQuality = apdat_.save_.ints[main.SaveDataManager.SUB_IMAGE_QUALITY] != 0;
             }
             Font font = g.GetFont();
             if (type_ == 1 || type_ == 5 || type_ == 8)

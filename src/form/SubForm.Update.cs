@@ -233,7 +233,7 @@ namespace form
 		private bool Update1()
 		{
 
-			if (feedInFrame_ < 3)
+			if (feedInFrame_ < FEED_IN_FRAME_END)
 			{
 				feedInFrame_ = (feedInFrame_ + 1) % int.MaxValue;
 				return true;
