@@ -249,8 +249,8 @@ namespace form
 					}
 					else if(value1_ == 3)
 					{
-						bool tmp1__2 = apdat_.friends_.Contains(human_);
-						AddCommandButton(g, VIEW_X + (VIEW_W - 120) / 2, VIEW_H - 46 + 8, tmp1__2 ? "好友已登录" : "登录好友", 0, 134072, null, !tmp1__2);
+						bool registered = apdat_.friends_.Contains(human_);
+						AddCommandButton(g, VIEW_X + (VIEW_W - 120) / 2, VIEW_H - 46 + 8, registered ? "好友已登录" : "登录好友", 0, 134072, null, !registered);
 					}
 				}
 			}

@@ -43,8 +43,8 @@ namespace form {
 					if(apdat_.IsMapGroupNew(i) && (update_ / 10) % 2 == 0) {
 						apdat_.resCom_.seb[85].DrawFrame(g, btnLeft - 1, btnY + 1, apdat_.resCom_.img, 0, -1);
 					}
-					java.util.Vector cou = (java.util.Vector)(java.util.Vector<data.MapGroupData>)ary2_.ElementAt(i);
-					apdat_.DrawNumImage(g, 8, String.Empty, cou.Size(), String.Empty, btnLeft + 58 - 1, btnY + 1, 0, 4);
+					java.util.Vector groups = (java.util.Vector)(java.util.Vector<data.MapGroupData>)ary2_.ElementAt(i);
+					apdat_.DrawNumImage(g, 8, String.Empty, groups.Size(), String.Empty, btnLeft + 58 - 1, btnY + 1, 0, 4);
 					surface.GameView.AddTouch(g, 33, btnLeft, btnY, 58,  28, 1114112 | i, TouchOption.Create().Margin(10, 10, 20, 10));
 				}
 				apdat_.resInterface_.seb[45].DrawFrame(g, 0, topY21 - 5 - 4, apdat_.resInterface_.img, 2, -1);
@@ -808,8 +808,8 @@ namespace form {
 			}
 			else if(type_ == 18) {		//<=変更 使用するユニットの選択
 				this.DrawFullScreenTitle(g, "使用斗士");
-				int cost77 = 0;
-				int exp77 = 0;
+				int cost = 0;
+				int exp = 0;
 				int topY2 = 34;
 				int leftX2 = (VIEW_W - (54 * numMaxViewW_ - 12)) / 2;
 				int numMaxViewW2 = this.numMaxViewW_;
@@ -872,8 +872,8 @@ namespace form {
 					if(pur != -1) {
 						apdat_.resInterface_.seb[109].DrawFrame(g, px, py, apdat_.resInterface_.img, 0, -1);
 						apdat_.DrawNumImage(g, 3, String.Empty, (long)(pur + 1), String.Empty, px + 35, py - 1, 0, 2);
-						cost77 += human.GetGouseiPrice();
-						exp77 += human.GetGouseiExp(human_);
+						cost += human.GetGouseiPrice();
+						exp += human.GetGouseiExp(human_);
 					}
 					int shownValue = 0;
 					if(value1_ == 0) {
@@ -932,12 +932,12 @@ namespace form {
 				int offset2 = VIEW_H - 46 - 29 + 3;
 				apdat_.resInterface_.seb[70].DrawFrame(g, offset1, offset2, apdat_.resInterface_.img, 0, -1);
 				apdat_.resCom_.seb[86].DrawFrame(g, offset1 + 9, offset2 + 9, apdat_.resCom_.img, 0, -1);
-				apdat_.DrawNumImage(g, 21, String.Empty, (long)exp77, String.Empty, offset1 + 9 + 19, offset2 + n2 / 2, 0, 33);
+				apdat_.DrawNumImage(g, 21, String.Empty, (long)exp, String.Empty, offset1 + 9 + 19, offset2 + n2 / 2, 0, 33);
 				int c2 = 21;
-				if(apdat_.GetMoney() < cost77) {
+				if(apdat_.GetMoney() < cost) {
 					c2 = 22;
 				}
-				apdat_.DrawNumMoneyImage(g, c2, String.Empty, cost77, String.Empty, offset1 + 144, offset2 + n2 / 2, 0, 36);
+				apdat_.DrawNumMoneyImage(g, c2, String.Empty, cost, String.Empty, offset1 + 144, offset2 + n2 / 2, 0, 36);
 				this.AddCommandButton(g, VIEW_W / 2 + 37, VIEW_H - 46 - 29, "OK", 1, 786434);
 			} else {
 				_draw4(g);

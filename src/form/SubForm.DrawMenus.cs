@@ -46,8 +46,8 @@ namespace form
                 apdat_.resInterface_.seb[70].DrawFrame(g, (float)btnLeft, (float)btnTop, apdat_.resInterface_.img, 1);
                 g.SetColor(main.AppData.COLOR_WHITE);
                 g.PushFont(10);
-                string lightweight = StringUtil.Replace(LT("好友ID  <0>"), main.AppData.CommaSeparate(java.lang.JLong.ParseLong(system.friend.MyFriend.GetInstance().GetFriendID())));
-                g.DrawString(lightweight, (float)(btnLeft + w / 2), (float)(btnTop + h2 / 2), 34);
+                string friendIdText = StringUtil.Replace(LT("好友ID  <0>"), main.AppData.CommaSeparate(java.lang.JLong.ParseLong(system.friend.MyFriend.GetInstance().GetFriendID())));
+                g.DrawString(friendIdText, (float)(btnLeft + w / 2), (float)(btnTop + h2 / 2), 34);
                 g.PopFont();
                 g.ClipRect(0, 0, VIEW_W, btnTop + h2 - 2);
                 apdat_.editResidents_[0].GetCharacter().DrawPanelChara(g, btnLeft + 12, btnTop + h2 + 4);

@@ -693,18 +693,18 @@ namespace form
 						if (select2_ == 1000)
 						{
 							select2_ = -1;
-							int itemCount = 0;
-							int flowerCount = 0;
+							int mpItemCount = 0;
+							int hpItemCount = 0;
 							for (int j = 0; j < apdat_.editStageItem_.Size(); j++)
 							{
 								data.StageItemData itemData = (data.StageItemData)apdat_.editStageItem_.ElementAt(j);
 								if (itemData.CheckItemKouka(5))
 								{
-									itemCount++;
+									mpItemCount++;
 								}
 								if (itemData.CheckItemKouka(4))
 								{
-									flowerCount++;
+									hpItemCount++;
 								}
 							}
 							for (int idx = apdat_.stageItemData_.Length - 1; idx >= 0; idx--)
@@ -722,13 +722,13 @@ namespace form
 								{
 									continue;
 								}
-								while (stageItemData.GetStock() > 0 && itemCount < 2 && apdat_.editStageItem_.Size() < 5)
+								while (stageItemData.GetStock() > 0 && mpItemCount < 2 && apdat_.editStageItem_.Size() < 5)
 								{
 									apdat_.editStageItem_.AddElement(stageItemData);
 									stageItemData.SubStock(1);
-									itemCount++;
+									mpItemCount++;
 								}
-								if (itemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
+								if (mpItemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
 								{
 									break;
 								}
@@ -748,13 +748,13 @@ namespace form
 								{
 									continue;
 								}
-								while (stageItemData.GetStock() > 0 && flowerCount < 2 && apdat_.editStageItem_.Size() < 5)
+								while (stageItemData.GetStock() > 0 && hpItemCount < 2 && apdat_.editStageItem_.Size() < 5)
 								{
 									apdat_.editStageItem_.AddElement(stageItemData);
 									stageItemData.SubStock(1);
-									flowerCount++;
+									hpItemCount++;
 								}
-								if (flowerCount >= 2 && apdat_.editStageItem_.Size() >= 5)
+								if (hpItemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
 								{
 									break;
 								}
@@ -903,18 +903,18 @@ namespace form
 						if (select2_ == 1000)
 						{
 							select2_ = -1;
-							int itemCount = 0;
-							int flowerCount = 0;
+							int mpItemCount = 0;
+							int hpItemCount = 0;
 							for (int j = 0; j < apdat_.editStageItem_.Size(); j++)
 							{
 								data.StageItemData itemData = (data.StageItemData)apdat_.editStageItem_.ElementAt(j);
 								if (itemData.CheckItemKouka(5))
 								{
-									itemCount++;
+									mpItemCount++;
 								}
 								if (itemData.CheckItemKouka(4))
 								{
-									flowerCount++;
+									hpItemCount++;
 								}
 							}
 							for (int i = apdat_.stageItemData_.Length - 1; i >= 0; i--)
@@ -932,13 +932,13 @@ namespace form
 								{
 									continue;
 								}
-								while (stageItemData.GetStock() > 0 && itemCount < 2 && apdat_.editStageItem_.Size() < 5)
+								while (stageItemData.GetStock() > 0 && mpItemCount < 2 && apdat_.editStageItem_.Size() < 5)
 								{
 									apdat_.editStageItem_.AddElement(stageItemData);
 									stageItemData.SubStock(1);
-									itemCount++;
+									mpItemCount++;
 								}
-								if (itemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
+								if (mpItemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
 								{
 									break;
 								}
@@ -958,13 +958,13 @@ namespace form
 								{
 									continue;
 								}
-								while (stageItemData.GetStock() > 0 && flowerCount < 2 && apdat_.editStageItem_.Size() < 5)
+								while (stageItemData.GetStock() > 0 && hpItemCount < 2 && apdat_.editStageItem_.Size() < 5)
 								{
 									apdat_.editStageItem_.AddElement(stageItemData);
 									stageItemData.SubStock(1);
-									flowerCount++;
+									hpItemCount++;
 								}
-								if (flowerCount >= 2 && apdat_.editStageItem_.Size() >= 5)
+								if (hpItemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
 								{
 									break;
 								}
