@@ -488,8 +488,8 @@ namespace form
 							{
 								continue;
 							}
-							human.RemoveStageItemByItemKouka(20);
-							human.RemoveStageItemByItemKouka(23);
+							human.RemoveStageItemByItemKouka(data.StageItemData.KOUKATYPE_PIYOPIYO);
+							human.RemoveStageItemByItemKouka(data.StageItemData.KOUKATYPE_DOKU);
 						}
 						apdat_.stageMap_.ballets_.RemoveAllElements();
 						apdat_.SubMedal(150);
@@ -698,11 +698,11 @@ namespace form
 							for (int j = 0; j < apdat_.editStageItem_.Size(); j++)
 							{
 								data.StageItemData itemData = (data.StageItemData)apdat_.editStageItem_.ElementAt(j);
-								if (itemData.CheckItemKouka(5))
+								if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_MP_KOTEI))
 								{
 									mpItemCount++;
 								}
-								if (itemData.CheckItemKouka(4))
+								if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_HP_KOTEI))
 								{
 									hpItemCount++;
 								}
@@ -714,7 +714,7 @@ namespace form
 								{
 									continue;
 								}
-								if (!stageItemData.CheckItemKouka(5))
+								if (!stageItemData.CheckItemKouka(data.StageItemData.KOUKATYPE_MP_KOTEI))
 								{
 									continue;
 								}
@@ -740,7 +740,7 @@ namespace form
 								{
 									continue;
 								}
-								if (!stageItemData.CheckItemKouka(4))
+								if (!stageItemData.CheckItemKouka(data.StageItemData.KOUKATYPE_HP_KOTEI))
 								{
 									continue;
 								}
@@ -908,11 +908,11 @@ namespace form
 							for (int j = 0; j < apdat_.editStageItem_.Size(); j++)
 							{
 								data.StageItemData itemData = (data.StageItemData)apdat_.editStageItem_.ElementAt(j);
-								if (itemData.CheckItemKouka(5))
+								if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_MP_KOTEI))
 								{
 									mpItemCount++;
 								}
-								if (itemData.CheckItemKouka(4))
+								if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_HP_KOTEI))
 								{
 									hpItemCount++;
 								}
@@ -924,7 +924,7 @@ namespace form
 								{
 									continue;
 								}
-								if (!stageItemData.CheckItemKouka(5))
+								if (!stageItemData.CheckItemKouka(data.StageItemData.KOUKATYPE_MP_KOTEI))
 								{
 									continue;
 								}
@@ -950,7 +950,7 @@ namespace form
 								{
 									continue;
 								}
-								if (!stageItemData.CheckItemKouka(4))
+								if (!stageItemData.CheckItemKouka(data.StageItemData.KOUKATYPE_HP_KOTEI))
 								{
 									continue;
 								}
@@ -2234,14 +2234,14 @@ namespace form
 					}
 					else if (itemData.type_ == 5)
 					{
-						if (itemData.CheckItemKouka(29))
+						if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_SKILL_RESET))
 						{
 							dialog_ = new global::form.SubForm(TYPE_RESIDENT_LIST_SKILL_RESET);
 							dialog_.value1_ = 0;
 							dialog_.value2_ = 2;
 							return Push(dialog_);
 						}
-						else if (itemData.CheckItemKouka(30))
+						else if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_NOURYOKU_RESET))
 						{
 							dialog_ = new global::form.SubForm(TYPE_RESIDENT_LIST_NOURYOKU_RESET);
 							dialog_.value1_ = 0;
@@ -2251,7 +2251,7 @@ namespace form
 						else if (itemData.itemScript_.Length > 0)
 						{
 							itemData.SubStock(1);
-							if (itemData.CheckItemKouka(25))
+							if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_ZEHHUTYOU_KAIHUKU))
 							{
 								apdat_.ExecuteScript(itemData.itemScript_, false, null, null, 0);
 								for (int j = 0; j < apdat_.residents_.Size(); j++)
