@@ -214,7 +214,7 @@ namespace form
 					apdat_.AddStamina(apdat_.GetStaminaMax());
 					apdat_.save_.ints[18] = new SecureInt(0);
 					frame2_ = 20;
-					apdat_.PlaySe(TYPE_RESIDENT_CELL_LIST);
+					apdat_.PlaySe(19);
 				}
 				if (frame_ >= list1_[3] && value3_ <= 0 && apdat_.IsPushSoftLabel(3, 1048576))
 				{
@@ -398,7 +398,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					result_ = select_;
 					return Pop();
@@ -428,7 +428,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (select_ == 0)
 					{
@@ -448,7 +448,7 @@ namespace form
 						}
 						else
 						{
-							apdat_.frmStage_.nokoriSecondFrame_ = apdat_.stageMap_.mapData_.second_ * 20 + TYPE_RESIDENT_CELL_LIST;
+							apdat_.frmStage_.nokoriSecondFrame_ = apdat_.stageMap_.mapData_.second_ * 20 + 19;
 						}
 						for (int j = 0; j < apdat_.editResidents_.Length; j++)
 						{
@@ -488,12 +488,12 @@ namespace form
 							{
 								continue;
 							}
-							human.RemoveStageItemByItemKouka(20);
-							human.RemoveStageItemByItemKouka(TYPE_TICKET_TARINAI);
+							human.RemoveStageItemByItemKouka(data.StageItemData.KOUKATYPE_PIYOPIYO);
+							human.RemoveStageItemByItemKouka(data.StageItemData.KOUKATYPE_DOKU);
 						}
 						apdat_.stageMap_.ballets_.RemoveAllElements();
 						apdat_.SubMedal(150);
-						apdat_.save_.ints[TYPE_SYUGYOU_CONFIRM] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[TYPE_SYUGYOU_CONFIRM] + 1, int.MaxValue);
+						apdat_.save_.ints[64] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[64] + 1, int.MaxValue);
 						return Pop();
 					}
 					else
@@ -505,7 +505,7 @@ namespace form
 			}
 			else if (type_ == TYPE_CONTINUE)
 			{
-				if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					return Pop();
 				}
@@ -520,7 +520,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (select_ == 0)
 					{
@@ -544,7 +544,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (select_ == 0)
 					{
@@ -555,7 +555,7 @@ namespace form
 						apdat_.SubMedal(100);
 						apdat_.AddStamina(apdat_.GetStaminaMax());
 						apdat_.save_.ints[18] = new SecureInt(0);
-						apdat_.save_.ints[TYPE_SYUGYOU_RESULT] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[TYPE_SYUGYOU_RESULT] + 1, int.MaxValue);
+						apdat_.save_.ints[65] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[65] + 1, int.MaxValue);
 						system.BririlinService.GetInstance().SaveAll();
 						Push(new global::form.SubForm(TYPE_STAMINA_KAIHUKU));
 					}
@@ -608,7 +608,7 @@ namespace form
 			}
 			else if (type_ == TYPE_RESIDENT_BOX_KAKUTYOU)
 			{
-				if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					return Pop();
 				}
@@ -631,7 +631,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (select_ == 0)
 					{
@@ -693,18 +693,18 @@ namespace form
 						if (select2_ == 1000)
 						{
 							select2_ = -1;
-							int itemCount = 0;
-							int flowerCount = 0;
+							int mpItemCount = 0;
+							int hpItemCount = 0;
 							for (int j = 0; j < apdat_.editStageItem_.Size(); j++)
 							{
 								data.StageItemData itemData = (data.StageItemData)apdat_.editStageItem_.ElementAt(j);
-								if (itemData.CheckItemKouka(5))
+								if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_MP_KOTEI))
 								{
-									itemCount++;
+									mpItemCount++;
 								}
-								if (itemData.CheckItemKouka(4))
+								if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_HP_KOTEI))
 								{
-									flowerCount++;
+									hpItemCount++;
 								}
 							}
 							for (int idx = apdat_.stageItemData_.Length - 1; idx >= 0; idx--)
@@ -714,7 +714,7 @@ namespace form
 								{
 									continue;
 								}
-								if (!stageItemData.CheckItemKouka(5))
+								if (!stageItemData.CheckItemKouka(data.StageItemData.KOUKATYPE_MP_KOTEI))
 								{
 									continue;
 								}
@@ -722,13 +722,13 @@ namespace form
 								{
 									continue;
 								}
-								while (stageItemData.GetStock() > 0 && itemCount < 2 && apdat_.editStageItem_.Size() < 5)
+								while (stageItemData.GetStock() > 0 && mpItemCount < 2 && apdat_.editStageItem_.Size() < 5)
 								{
 									apdat_.editStageItem_.AddElement(stageItemData);
 									stageItemData.SubStock(1);
-									itemCount++;
+									mpItemCount++;
 								}
-								if (itemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
+								if (mpItemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
 								{
 									break;
 								}
@@ -740,7 +740,7 @@ namespace form
 								{
 									continue;
 								}
-								if (!stageItemData.CheckItemKouka(4))
+								if (!stageItemData.CheckItemKouka(data.StageItemData.KOUKATYPE_HP_KOTEI))
 								{
 									continue;
 								}
@@ -748,13 +748,13 @@ namespace form
 								{
 									continue;
 								}
-								while (stageItemData.GetStock() > 0 && flowerCount < 2 && apdat_.editStageItem_.Size() < 5)
+								while (stageItemData.GetStock() > 0 && hpItemCount < 2 && apdat_.editStageItem_.Size() < 5)
 								{
 									apdat_.editStageItem_.AddElement(stageItemData);
 									stageItemData.SubStock(1);
-									flowerCount++;
+									hpItemCount++;
 								}
-								if (flowerCount >= 2 && apdat_.editStageItem_.Size() >= 5)
+								if (hpItemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
 								{
 									break;
 								}
@@ -785,11 +785,11 @@ namespace form
 						{
 							dialog_ = new global::form.SubForm(17);
 							java.util.Vector list = new java.util.Vector();
-							for (int num = 0; num < apdat_.editResidents_.Length; num++)
+							for (int i = 0; i < apdat_.editResidents_.Length; i++)
 							{
-								if (apdat_.editResidents_[num] != null && num != select_)
+								if (apdat_.editResidents_[i] != null && i != select_)
 								{
-									list.AddElement(apdat_.editResidents_[num]);
+									list.AddElement(apdat_.editResidents_[i]);
 								}
 							}
 							dialog_.ary2_ = list;
@@ -825,7 +825,7 @@ namespace form
 			}
 			else if (type_ == 16)
 			{
-				if (!apdat_.CheckAlreadyEvent(TYPE_ZISSEKI_GET))
+				if (!apdat_.CheckAlreadyEvent(53))
 				{
 					for (int j = 0; j < apdat_.editResidents_.Length; j++)
 					{
@@ -835,7 +835,7 @@ namespace form
 						}
 						if (apdat_.editResidents_[j].IsZehhutyou())
 						{
-							apdat_.ExecEvent(TYPE_ZISSEKI_GET, null, null);
+							apdat_.ExecEvent(53, null, null);
 							break;
 						}
 					}
@@ -869,7 +869,7 @@ namespace form
 					{
 						if (dialog_.result_ != -1)
 						{
-							apdat_.editResidents_[select_] = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+							apdat_.editResidents_[select_] = apdat_.residents_.ElementAt(dialog_.result_);
 						}
 					}
 					else if (dialog_.type_ == TYPE_EDIT_ITEM)
@@ -903,18 +903,18 @@ namespace form
 						if (select2_ == 1000)
 						{
 							select2_ = -1;
-							int itemCount = 0;
-							int flowerCount = 0;
+							int mpItemCount = 0;
+							int hpItemCount = 0;
 							for (int j = 0; j < apdat_.editStageItem_.Size(); j++)
 							{
 								data.StageItemData itemData = (data.StageItemData)apdat_.editStageItem_.ElementAt(j);
-								if (itemData.CheckItemKouka(5))
+								if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_MP_KOTEI))
 								{
-									itemCount++;
+									mpItemCount++;
 								}
-								if (itemData.CheckItemKouka(4))
+								if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_HP_KOTEI))
 								{
-									flowerCount++;
+									hpItemCount++;
 								}
 							}
 							for (int i = apdat_.stageItemData_.Length - 1; i >= 0; i--)
@@ -924,7 +924,7 @@ namespace form
 								{
 									continue;
 								}
-								if (!stageItemData.CheckItemKouka(5))
+								if (!stageItemData.CheckItemKouka(data.StageItemData.KOUKATYPE_MP_KOTEI))
 								{
 									continue;
 								}
@@ -932,13 +932,13 @@ namespace form
 								{
 									continue;
 								}
-								while (stageItemData.GetStock() > 0 && itemCount < 2 && apdat_.editStageItem_.Size() < 5)
+								while (stageItemData.GetStock() > 0 && mpItemCount < 2 && apdat_.editStageItem_.Size() < 5)
 								{
 									apdat_.editStageItem_.AddElement(stageItemData);
 									stageItemData.SubStock(1);
-									itemCount++;
+									mpItemCount++;
 								}
-								if (itemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
+								if (mpItemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
 								{
 									break;
 								}
@@ -950,7 +950,7 @@ namespace form
 								{
 									continue;
 								}
-								if (!stageItemData.CheckItemKouka(4))
+								if (!stageItemData.CheckItemKouka(data.StageItemData.KOUKATYPE_HP_KOTEI))
 								{
 									continue;
 								}
@@ -958,13 +958,13 @@ namespace form
 								{
 									continue;
 								}
-								while (stageItemData.GetStock() > 0 && flowerCount < 2 && apdat_.editStageItem_.Size() < 5)
+								while (stageItemData.GetStock() > 0 && hpItemCount < 2 && apdat_.editStageItem_.Size() < 5)
 								{
 									apdat_.editStageItem_.AddElement(stageItemData);
 									stageItemData.SubStock(1);
-									flowerCount++;
+									hpItemCount++;
 								}
-								if (flowerCount >= 2 && apdat_.editStageItem_.Size() >= 5)
+								if (hpItemCount >= 2 && apdat_.editStageItem_.Size() >= 5)
 								{
 									break;
 								}
@@ -1000,11 +1000,11 @@ namespace form
 						{
 							dialog_ = new global::form.SubForm(17);
 							java.util.Vector list = new java.util.Vector();
-							for (int num = 0; num < apdat_.editResidents_.Length; num++)
+							for (int i = 0; i < apdat_.editResidents_.Length; i++)
 							{
-								if (apdat_.editResidents_[num] != null && num != select_)
+								if (apdat_.editResidents_[i] != null && i != select_)
 								{
-									list.AddElement(apdat_.editResidents_[num]);
+									list.AddElement(apdat_.editResidents_[i]);
 								}
 							}
 							dialog_.ary2_ = list;
@@ -1029,16 +1029,16 @@ namespace form
 			{
 				if (canvas_.CheckKeyPulse(1048576))
 				{
-					apdat_.save_.ints[TYPE_RESIDENT_BOX_KAKUTYOU] = (SecureInt)select_;
+					apdat_.save_.ints[27] = (SecureInt)select_;
 				}
-				if ((int)apdat_.save_.ints[TYPE_RESIDENT_BOX_KAKUTYOU] == 3)
+				if ((int)apdat_.save_.ints[27] == 3)
 				{
 					int expandindex = select2_ / 100;
 					if (canvas_.CheckKeyRepeat(65536))
 					{
 						if (select2_ % 2 == 0)
 						{
-							apdat_.save_.ints[TYPE_RESIDENT_GOUSEI + expandindex] = (SecureInt)(((int)apdat_.save_.ints[TYPE_RESIDENT_GOUSEI + expandindex] - 1 + 3) % 3);
+							apdat_.save_.ints[29 + expandindex] = (SecureInt)(((int)apdat_.save_.ints[29 + expandindex] - 1 + 3) % 3);
 						}
 						else
 						{
@@ -1049,7 +1049,7 @@ namespace form
 					{
 						if (select2_ % 2 == 0)
 						{
-							apdat_.save_.ints[TYPE_RESIDENT_GOUSEI + expandindex] = (SecureInt)(((int)apdat_.save_.ints[TYPE_RESIDENT_GOUSEI + expandindex] - 1 + 3) % 3);
+							apdat_.save_.ints[29 + expandindex] = (SecureInt)(((int)apdat_.save_.ints[29 + expandindex] - 1 + 3) % 3);
 						}
 						else
 						{
@@ -1059,7 +1059,7 @@ namespace form
 				}
 				if (apdat_.IsPushSoftLabel(3))
 				{
-					if (value1_ != (int)apdat_.save_.ints[TYPE_RESIDENT_BOX_KAKUTYOU])
+					if (value1_ != (int)apdat_.save_.ints[27])
 					{
 						java.util.Vector<game.Human> members = apdat_.GetBattleResidentList();
 						for (int k = 0; k < members.Size(); k++)
@@ -1333,9 +1333,9 @@ namespace form
 							else if (type_ == TYPE_RESIDENT_LIST_NOURYOKU_RESET)
 							{
 								data.KoseiData kosei = human.GetKosei();
-								for (int num = 0; num < human.nouryoku_.Size(); num++)
+								for (int i = 0; i < human.nouryoku_.Size(); i++)
 								{
-									game.Nouryoku nouryoku = human.nouryoku_.ElementAt(num);
+									game.Nouryoku nouryoku = human.nouryoku_.ElementAt(i);
 									data.NouryokuData nouryokuData = nouryoku.GetData();
 									bool isKosei = false;
 									for (int j = 0; j < kosei.nouryoku_.Length; j++)
@@ -1435,21 +1435,21 @@ namespace form
 						{
 							return Push(MakeDialog("中意登录的斗士\n无法出售。"));
 						}
-						int num = 0;
+						int chosenCount = 0;
 						int equipIndex = -1;
 						for (int idx = 0; idx < list1_.Length; idx++)
 						{
 							if (list1_[idx] != -1)
 							{
-								num++;
+								chosenCount++;
 							}
 							if (list1_[idx] == human.id_)
 							{
-								num--;
+								chosenCount--;
 								equipIndex = idx;
 							}
 						}
-						if (num >= 4)
+						if (chosenCount >= 4)
 						{
 							return Push(MakeDialog(StringUtil.Replace("最多可以选择\n<0>个。", java.lang.JString.ValueOf(4))));
 						}
@@ -1501,9 +1501,9 @@ namespace form
 			}
 			else if (type_ == TYPE_RESIDENT_GOUSEI)
 			{
-				if (!apdat_.CheckAlreadyEvent(TYPE_RESIDENT_CELL_LIST))
+				if (!apdat_.CheckAlreadyEvent(19))
 				{
-					apdat_.ExecEvent(TYPE_RESIDENT_CELL_LIST, null, null);
+					apdat_.ExecEvent(19, null, null);
 				}
 				if (dialog_ != null)
 				{
@@ -1512,7 +1512,7 @@ namespace form
 						if (dialog_.result_ != -1)
 						{
 							int index = dialog_.result_;
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(index);
+							game.Human human = apdat_.residents_.ElementAt(index);
 							if (select_ == 7)
 							{
 								this.human_ = human;
@@ -1523,9 +1523,9 @@ namespace form
 					{
 						if (dialog_.result_ != -1)
 						{
-							for (int num = 0; num < list1_.Length; num++)
+							for (int i = 0; i < list1_.Length; i++)
 							{
-								list1_[num] = -1;
+								list1_[i] = -1;
 							}
 							int count = 0;
 							for (int j = 0; j < dialog_.list1_.Length; j++)
@@ -1549,9 +1549,9 @@ namespace form
 						dialog_ = new global::form.SubForm(18);
 						dialog_.text_ = "使用斗士";
 						dialog_.list1_ = new int[4];
-						for (int num = 0; num < dialog_.list1_.Length; num++)
+						for (int i = 0; i < dialog_.list1_.Length; i++)
 						{
-							dialog_.list1_[num] = -1;
+							dialog_.list1_[i] = -1;
 						}
 						for (int j = 0; j < list1_.Length; j++)
 						{
@@ -1564,11 +1564,11 @@ namespace form
 						if (dialog_.list1_[select_] == -1)
 						{
 							dialog_.value2_ = select_;
-							for (int num = 0; num < select_; num++)
+							for (int i = 0; i < select_; i++)
 							{
-								if (dialog_.list1_[num] == -1)
+								if (dialog_.list1_[i] == -1)
 								{
-									dialog_.value2_ = num;
+									dialog_.value2_ = i;
 									break;
 								}
 							}
@@ -1576,11 +1576,11 @@ namespace form
 						dialog_.human_ = this.human_;
 						dialog_.select_ = -1;
 						java.util.Vector list = new java.util.Vector();
-						for (int num = 0; num < apdat_.editResidents_.Length; num++)
+						for (int i = 0; i < apdat_.editResidents_.Length; i++)
 						{
-							if (apdat_.editResidents_[num] != null)
+							if (apdat_.editResidents_[i] != null)
 							{
-								list.AddElement(apdat_.editResidents_[num]);
+								list.AddElement(apdat_.editResidents_[i]);
 							}
 						}
 						dialog_.ary2_ = list;
@@ -1592,13 +1592,13 @@ namespace form
 						dialog_.value2_ = 0;
 						dialog_.text_ = "要强化谁？";
 						dialog_.ary2_ = new java.util.Vector();
-						for (int num = 0; num < list1_.Length; num++)
+						for (int i = 0; i < list1_.Length; i++)
 						{
-							if (list1_[num] == -1)
+							if (list1_[i] == -1)
 							{
 								continue;
 							}
-							dialog_.ary2_.AddElement(apdat_.GetHuman(list1_[num]));
+							dialog_.ary2_.AddElement(apdat_.GetHuman(list1_[i]));
 						}
 						return Push(dialog_);
 					}
@@ -1686,7 +1686,7 @@ namespace form
 				if (frame2_ > 0)
 				{
 					frame2_--;
-					if (frame2_ == TYPE_RESIDENT_RECYCLE_LIST)
+					if (frame2_ == 80)
 					{
 						jingle_ = 7;
 					}
@@ -1772,10 +1772,10 @@ namespace form
 				if (frame_ >= value2_ && value3_ > 0)
 				{
 					int f = frame_ - value2_;
-					int befExpValue = Graph.Easing(0, value1_, TYPE_FRIEND_INFO, f - 1, 0);
-					int nowExpValue = Graph.Easing(0, value1_, TYPE_FRIEND_INFO, f, 0);
+					int befExpValue = Graph.Easing(0, value1_, 60, f - 1, 0);
+					int nowExpValue = Graph.Easing(0, value1_, 60, f, 0);
 					expDiff = nowExpValue - befExpValue;
-					if (f > TYPE_FRIEND_INFO && nowExpValue == befExpValue && value3_ > 0)
+					if (f > 60 && nowExpValue == befExpValue && value3_ > 0)
 					{
 						expDiff = value3_;
 					}
@@ -1794,7 +1794,7 @@ namespace form
 				if (human_.GetLevel() != oldLevel)
 				{
 					frame2_ = POWERUP_FRAME;
-					apdat_.PlaySe(TYPE_RESIDENT_CELL_LIST);
+					apdat_.PlaySe(19);
 				}
 				if (frame_ >= value2_ && value3_ == 0 && canvas_.CheckKeyPulse(1048576))
 				{
@@ -1820,7 +1820,7 @@ namespace form
 					{
 						if (type == 67 && result != -1)
 						{
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(result);
+							game.Human human = apdat_.residents_.ElementAt(result);
 							SubForm sub = new SubForm(TYPE_RESIDENT_GOUSEI);
 							sub.human_ = human;
 							return Push(sub);
@@ -1830,7 +1830,7 @@ namespace form
 					{
 						if (type == 17 && result != -1)
 						{
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(result);
+							game.Human human = apdat_.residents_.ElementAt(result);
 							SubForm sub = new SubForm(TYPE_NOURYOKU_SYUUTOKU);
 							sub.human_ = human;
 							return Push(sub);
@@ -2077,7 +2077,7 @@ namespace form
 						if (dialog_.result_ != -1)
 						{
 							data.StageItemData itemData = (data.StageItemData)ary1_.ElementAt(select_);
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+							game.Human human = apdat_.residents_.ElementAt(dialog_.result_);
 							dialog_ = null;
 							if (itemData.type_ == 2)
 							{
@@ -2107,7 +2107,7 @@ namespace form
 							{
 								for (int j = 0; j < human.nouryoku_.Size(); j++)
 								{
-									game.Nouryoku nouryoku = (game.Nouryoku)human.nouryoku_.ElementAt(j);
+									game.Nouryoku nouryoku = human.nouryoku_.ElementAt(j);
 									if (nouryoku.enable_ && nouryoku.GetData().id_ == itemData.nouryoku_)
 									{
 										return Push(MakeDialog("已经学会了。"));
@@ -2127,7 +2127,7 @@ namespace form
 						{
 							data.StageItemData itemData = (data.StageItemData)ary1_.ElementAt(select_);
 							itemData.SubStock(1);
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+							game.Human human = apdat_.residents_.ElementAt(dialog_.result_);
 							int skillMax = 0;
 							for (int j = human.skill_.Size() - 1; j >= 1; j--)
 							{
@@ -2166,12 +2166,12 @@ namespace form
 						{
 							data.StageItemData itemData = (data.StageItemData)ary1_.ElementAt(select_);
 							itemData.SubStock(1);
-							game.Human human = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+							game.Human human = apdat_.residents_.ElementAt(dialog_.result_);
 							data.KoseiData kosei = human.GetKosei();
 							int nouryokuMax = 0;
 							for (int j = human.nouryoku_.Size() - 1; j >= 0; j--)
 							{
-								game.Nouryoku nouryoku = (game.Nouryoku)human.nouryoku_.ElementAt(j);
+								game.Nouryoku nouryoku = human.nouryoku_.ElementAt(j);
 								data.NouryokuData nouryokuData = nouryoku.GetData();
 								bool isKosei = false;
 								for (int idx = 0; idx < kosei.nouryoku_.Length; idx++)
@@ -2234,14 +2234,14 @@ namespace form
 					}
 					else if (itemData.type_ == 5)
 					{
-						if (itemData.CheckItemKouka(TYPE_RESIDENT_GOUSEI))
+						if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_SKILL_RESET))
 						{
 							dialog_ = new global::form.SubForm(TYPE_RESIDENT_LIST_SKILL_RESET);
 							dialog_.value1_ = 0;
 							dialog_.value2_ = 2;
 							return Push(dialog_);
 						}
-						else if (itemData.CheckItemKouka(30))
+						else if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_NOURYOKU_RESET))
 						{
 							dialog_ = new global::form.SubForm(TYPE_RESIDENT_LIST_NOURYOKU_RESET);
 							dialog_.value1_ = 0;
@@ -2251,12 +2251,12 @@ namespace form
 						else if (itemData.itemScript_.Length > 0)
 						{
 							itemData.SubStock(1);
-							if (itemData.CheckItemKouka(TYPE_STAMINA_KAIHUKU))
+							if (itemData.CheckItemKouka(data.StageItemData.KOUKATYPE_ZEHHUTYOU_KAIHUKU))
 							{
 								apdat_.ExecuteScript(itemData.itemScript_, false, null, null, 0);
 								for (int j = 0; j < apdat_.residents_.Size(); j++)
 								{
-									game.Human human = (game.Human)apdat_.residents_.ElementAt(j);
+									game.Human human = apdat_.residents_.ElementAt(j);
 									human.KaihukuZehhutyou();
 								}
 							}
@@ -2312,7 +2312,7 @@ namespace form
 									apdat_.PlaySe(36);
 								}
 								ary[0]++;
-								if (ary[0] >= TYPE_NEW_RESIDENT)
+								if (ary[0] >= 48)
 								{
 									ary2_.RemoveElementAt(j);
 								}
@@ -2328,25 +2328,25 @@ namespace form
 					{
 						if (frame_ == 1)
 						{
-							apdat_.PlaySe(TYPE_RESIDENT_CELL_LIST);
+							apdat_.PlaySe(19);
 						}
 						if (frame_ >= 30)
 						{
 							for (int j = 0; j < ary1_.Size(); j++)
 							{
 								data.NouryokuData nouryokuData = (data.NouryokuData)ary1_.ElementAt(j);
-								bool flag = false;
-								for (int num = 0; num < human_.nouryoku_.Size(); num++)
+								bool found = false;
+								for (int k = 0; k < human_.nouryoku_.Size(); k++)
 								{
-									game.Nouryoku nouryoku = (game.Nouryoku)human_.nouryoku_.ElementAt(num);
+									game.Nouryoku nouryoku = human_.nouryoku_.ElementAt(k);
 									if ((object)nouryoku.GetData() == nouryokuData)
 									{
 										nouryoku.enable_ = true;
-										flag = true;
+										found = true;
 										break;
 									}
 								}
-								if (flag)
+								if (found)
 								{
 									continue;
 								}
@@ -2370,11 +2370,11 @@ namespace form
 				{
 					if (dialog_.type_ == 17 && dialog_.result_ != -1)
 					{
-						human_ = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+						human_ = apdat_.residents_.ElementAt(dialog_.result_);
 					}
 					if (dialog_.type_ == 42 && dialog_.result_ != -1)
 					{
-						human2_ = (game.Human)apdat_.residents_.ElementAt(dialog_.result_);
+						human2_ = apdat_.residents_.ElementAt(dialog_.result_);
 						dialog_ = new global::form.SubForm(TYPE_NOURYOKU_SYUUTOKU_LIST);
 						dialog_.human_ = human2_;
 						dialog_.human2_ = human_;
@@ -2513,7 +2513,7 @@ namespace form
 								human.id_
 								});
 							}
-							apdat_.save_.ints[TYPE_FRIEND_BONUS] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[TYPE_FRIEND_BONUS] + 1, int.MaxValue);
+							apdat_.save_.ints[61] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[61] + 1, int.MaxValue);
 						}
 						else if (takarabako.type_ == 1)
 						{
@@ -2528,7 +2528,7 @@ namespace form
 							}
 							else if (takarabako.GetStageItemData().type_ == 3)
 							{
-								apdat_.save_.ints[TYPE_SYUGYOU_RESIDENT_LIST] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[TYPE_SYUGYOU_RESIDENT_LIST] + 1, int.MaxValue);
+								apdat_.save_.ints[63] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[63] + 1, int.MaxValue);
 							}
 						}
 						apdat_.SubMedal(takarabako.GetTicket());
@@ -2580,9 +2580,9 @@ namespace form
 			}
 			else if (type_ == TYPE_ITEM_SHOP)
 			{
-				if (!apdat_.CheckAlreadyEvent(TYPE_RESIDENT_GOUSEI))
+				if (!apdat_.CheckAlreadyEvent(29))
 				{
-					apdat_.ExecEvent(TYPE_RESIDENT_GOUSEI, null, null);
+					apdat_.ExecEvent(29, null, null);
 				}
 				frame_ = (frame_ + 1) % int.MaxValue;
 				apdat_.resCom_.seb[8].Frame();
@@ -2632,9 +2632,9 @@ namespace form
 					for (int j = 0; j < ary2_.Size(); j++)
 					{
 						java.util.Vector ary = (java.util.Vector)ary2_.ElementAt(j);
-						for (int num = 0; num < ary.Size(); num++)
+						for (int i = 0; i < ary.Size(); i++)
 						{
-							data.StageItemData itemData2 = (data.StageItemData)ary.ElementAt(num);
+							data.StageItemData itemData2 = (data.StageItemData)ary.ElementAt(i);
 							itemData2.purchaseNew_ = false;
 						}
 					}
@@ -2646,9 +2646,9 @@ namespace form
 					for (int j = 0; j < ary2_.Size(); j++)
 					{
 						java.util.Vector ary = (java.util.Vector)ary2_.ElementAt(j);
-						for (int num = 0; num < ary.Size(); num++)
+						for (int i = 0; i < ary.Size(); i++)
 						{
-							data.StageItemData itemData2 = (data.StageItemData)ary.ElementAt(num);
+							data.StageItemData itemData2 = (data.StageItemData)ary.ElementAt(i);
 							itemData2.purchaseNew_ = false;
 						}
 					}
@@ -2670,18 +2670,18 @@ namespace form
 				apdat_.resCom_.seb[8].Frame();
 				if (canvas_.CheckKeyPulse(1048576) && frame_ >= 10)
 				{
-					if (frame_ < TYPE_FRIEND_INFO)
+					if (frame_ < 60)
 					{
-						frame_ = TYPE_FRIEND_INFO;
+						frame_ = 60;
 					}
 					else
 					{
 						data.StageItemData itemData = apdat_.stageItemData_[value1_];
 						game.Skill skill = new game.Skill(apdat_.attackMotionData_[itemData.skill_]);
 						human_.skill_.AddElement(skill);
-						if (!apdat_.CheckAlreadyEvent(TYPE_STAMINA_KAIHUKU))
+						if (!apdat_.CheckAlreadyEvent(25))
 						{
-							apdat_.ExecEvent(TYPE_STAMINA_KAIHUKU, null, null);
+							apdat_.ExecEvent(25, null, null);
 						}
 						return Pop();
 					}
@@ -2693,33 +2693,33 @@ namespace form
 				apdat_.resCom_.seb[8].Frame();
 				if (canvas_.CheckKeyPulse(1048576) && frame_ >= 10)
 				{
-					if (frame_ < TYPE_FRIEND_INFO)
+					if (frame_ < 60)
 					{
-						frame_ = TYPE_FRIEND_INFO;
+						frame_ = 60;
 					}
 					else
 					{
 						data.StageItemData itemData = apdat_.stageItemData_[value1_];
 						data.NouryokuData nouryokuData = apdat_.nouryokuData_[itemData.nouryoku_];
-						bool flag = false;
+						bool found = false;
 						for (int j = 0; j < human_.nouryoku_.Size(); j++)
 						{
-							game.Nouryoku nouryoku = (game.Nouryoku)human_.nouryoku_.ElementAt(j);
+							game.Nouryoku nouryoku = human_.nouryoku_.ElementAt(j);
 							if ((object)nouryoku.GetData() == nouryokuData)
 							{
 								nouryoku.enable_ = true;
-								flag = true;
+								found = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!found)
 						{
 							game.Nouryoku newNouryoku = new game.Nouryoku(nouryokuData, true);
 							human_.nouryoku_.AddElement(newNouryoku);
 						}
-						if (!apdat_.CheckAlreadyEvent(TYPE_RESIDENT_BOX_KAKUTYOU))
+						if (!apdat_.CheckAlreadyEvent(27))
 						{
-							apdat_.ExecEvent(TYPE_RESIDENT_BOX_KAKUTYOU, null, null);
+							apdat_.ExecEvent(27, null, null);
 						}
 						return Pop();
 					}
@@ -2727,9 +2727,9 @@ namespace form
 			}
 			else if (type_ == 52)
 			{
-				if (!apdat_.CheckAlreadyEvent(TYPE_CONTINUE))
+				if (!apdat_.CheckAlreadyEvent(22))
 				{
-					apdat_.ExecEvent(TYPE_CONTINUE, null, null);
+					apdat_.ExecEvent(22, null, null);
 				}
 				if (canvas_.CheckKeyPulse(1048576))
 				{
@@ -2798,22 +2798,22 @@ namespace form
 			else if (type_ == TYPE_ZISSEKI_GET || type_ == 66 || type_ == TYPE_ZISSEKI_GET_RESEARCH_POINT || type_ == TYPE_GETSUGAKU_LOGIN_BONUS || type_ == TYPE_RESEARCH_POINT_GET)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
-				if (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM))
+				if (Config.DEBUG_CMD && canvas_.CheckKeyState(64))
 				{
 					frame_ = 17;
 				}
 				apdat_.resCom_.seb[8].Frame();
 				if (canvas_.CheckKeyPulse(1048576))
 				{
-					if (frame_ < TYPE_FRIEND_INFO)
+					if (frame_ < 60)
 					{
-						frame_ = TYPE_FRIEND_INFO;
+						frame_ = 60;
 					}
 					else
 					{
-						if (type_ == TYPE_ZISSEKI_GET && !apdat_.CheckAlreadyEvent(TYPE_TICKET_TARINAI))
+						if (type_ == TYPE_ZISSEKI_GET && !apdat_.CheckAlreadyEvent(23))
 						{
-							apdat_.ExecEvent(TYPE_TICKET_TARINAI, null, null);
+							apdat_.ExecEvent(23, null, null);
 						}
 						return Pop();
 					}
@@ -3020,9 +3020,9 @@ namespace form
 					numElements_ = listAry.Size();
 					numMaxElements_ = numElements_;
 				}
-				if (!apdat_.CheckAlreadyEvent(TYPE_TAKARABAKO_LIST))
+				if (!apdat_.CheckAlreadyEvent(43))
 				{
-					apdat_.ExecEvent(TYPE_TAKARABAKO_LIST, null, null);
+					apdat_.ExecEvent(43, null, null);
 				}
 				if (dialog_ != null)
 				{
@@ -3387,7 +3387,7 @@ namespace form
 				{
 					select_ = (select_ - 1 + selectButtons_.Length) % selectButtons_.Length;
 				}
-				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_SYUGYOU_CONFIRM)))
+				else if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
 				{
 					if (select_ == 0)
 					{
@@ -3471,7 +3471,7 @@ namespace form
 							game.Syugyou syugyou = (game.Syugyou)ary1_.ElementAt(select_);
 							apdat_.SubMedal(syugyou.GetOpenCost());
 							syugyou.enable_ = true;
-							apdat_.ExecEvent(TYPE_NEW_RESIDENT, null, null);
+							apdat_.ExecEvent(48, null, null);
 							system.BririlinService.GetInstance().SaveAll();
 						}
 					}
