@@ -170,7 +170,7 @@ namespace form
         ChangeState(STATE_FEED_IN);
         // マップ情報再構築
         apdat_.stageMap_ = new game.StageMap();
-        if (apdat_.save_.bins[WALK_START_OFFSET_X] == null || apdat_.save_.bins[WALK_START_OFFSET_X].Length == 0)
+        if (apdat_.save_.bins[AppData.SAVEB_BATTLE] == null || apdat_.save_.bins[AppData.SAVEB_BATTLE].Length == 0)
         {
           // [NEW]
           apdat_.battleHumans_.RemoveAllElements();
@@ -296,10 +296,10 @@ namespace form
           {
             // ステージ情報の再設定
             apdat_.stageMap_ = new game.StageMap();
-            bais = new ByteArrayInputStream(apdat_.save_.bins[WALK_START_OFFSET_X]);
+            bais = new ByteArrayInputStream(apdat_.save_.bins[AppData.SAVEB_BATTLE]);
             apdat_.stageMap_.Deserialize(bais);
             bais.Close();
-            apdat_.save_.bins[WALK_START_OFFSET_X] = null;
+            apdat_.save_.bins[AppData.SAVEB_BATTLE] = null;
             apdat_.stageMap_.DeserializeFinal();
           }
           finally
@@ -1511,7 +1511,7 @@ namespace form
        apdat_.stageMap_.Dispose();
        apdat_.stageMap_ = null;
       // ロード情報もリアルタイムに削除してOK
-       apdat_.save_.bins[WALK_START_OFFSET_X] = null;
+       apdat_.save_.bins[AppData.SAVEB_BATTLE] = null;
       // フィールド上のキャラを削除
        for (int i = apdat_.battleHumans_.Size() - 1; i >= 0; i --) {
          Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
