@@ -185,7 +185,7 @@ namespace form
           }
           else
           {
-            nokoriSecondFrame_ = apdat_.stageMap_.mapData_.second_ * SCALE_MAX_ZENTAI + SCALE_MAX_ZENTAI - 1;
+            nokoriSecondFrame_ = apdat_.stageMap_.mapData_.second_ * 20 + 20 - 1;
           }
           // 駐屯兵の配置
           if (apdat_.stageMap_.mapData_.Check(4))
@@ -480,7 +480,7 @@ namespace form
          int colorType = 3;
          if (state_ == STATE_FEED_IN)
          {
-           int t2 = frame_ - SCALE_MAX_ZENTAI;
+           int t2 = frame_ - 20;
            if (t2 < 0)
            {
              t2 = 0;
@@ -515,7 +515,7 @@ namespace form
        int colorType2 = 1;
        if (state_ == STATE_FEED_IN)
        {
-         int t2 = frame_ - SCALE_MAX_ZENTAI;
+         int t2 = frame_ - 20;
          if (t2 < 0)
          {
            t2 = 0;
@@ -547,11 +547,11 @@ namespace form
        if (nokoriSecondFrame_ != -1)
        {
          int framNo = 7;
-         if (nokoriSecondFrame_ / SCALE_MAX_ZENTAI <= 30)
+         if (nokoriSecondFrame_ / 20 <= 30)
          {
            framNo = 6;
          }
-         apdat_.DrawNumImage(g, framNo, StringUtil.FormatString(JString.ValueOf(nokoriSecondFrame_ / SCALE_MAX_ZENTAI), 3, '0'), hpX + 108, hpY + 11);
+         apdat_.DrawNumImage(g, framNo, StringUtil.FormatString(JString.ValueOf(nokoriSecondFrame_ / 20), 3, '0'), hpX + 108, hpY + 11);
        }
      }
 
@@ -819,10 +819,10 @@ namespace form
        }
        if (Config.DEBUG_FAST && canvas_.CheckKeyState(16))
        {
-         frames = 1 * SCALE_MAX_ZENTAI;
+         frames = 1 * 20;
          if (canvas_.CheckKeyState(32))
          {
-           frames *= SCALE_MAX_ZENTAI;
+           frames *= 20;
          }
        }
        if (Config.DEBUG_FAST && canvas_.CheckKeyState(32))
@@ -833,7 +833,7 @@ namespace form
            frames *= 2;
          }
        }
-       if (Config.DEBUG_FAST && canvas_.CheckKeyState(128) && update_ % SCALE_MAX_ZENTAI != 0)
+       if (Config.DEBUG_FAST && canvas_.CheckKeyState(128) && update_ % 20 != 0)
        {
          return true;
        }
@@ -1127,9 +1127,9 @@ namespace form
        apdat_.ClearZSortObjects(2);
        if (apdat_.stageMap_.comboFever_) {
          int _step = (int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_STEP];
-         int _rate = Graph.Easing(0, 255, SCALE_MAX_ZENTAI, StageMap.COMBO_MAX[_step] - (int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM], 0);
-         if ((int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM] < SCALE_MAX_ZENTAI) {
-           _rate = Graph.Easing(0, 255, SCALE_MAX_ZENTAI, (int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM], 0);
+         int _rate = Graph.Easing(0, 255, 20, StageMap.COMBO_MAX[_step] - (int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM], 0);
+         if ((int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM] < 20) {
+           _rate = Graph.Easing(0, 255, 20, (int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM], 0);
          }
          apdat_.InsertGameObject(0, 2, 0, -9, 129, 0, camX_, 147, 0, -1, _rate);
          int camcome_w = apdat_.resGame_.seb[130].GetBoundingRect()[2];
@@ -1414,9 +1414,9 @@ namespace form
          g.FillRect(VIEW_X, VIEW_Y, VIEW_W, 180 + 6);
          g.SetRenderMode(Graphics.TRANS_NONE, 255, 0);
        }
-       if (state_ == STATE_FEED_IN && frame_ >= SCALE_MAX_ZENTAI)
+       if (state_ == STATE_FEED_IN && frame_ >= 20)
        {
-         int cgframe = frame_ - SCALE_MAX_ZENTAI;
+         int cgframe = frame_ - 20;
          int[][] quakeEffects = apdat_.resGame_.seb[20].GetSprites(0);
          for (int i = 0; i < quakeEffects.Length; i ++) {
            if (cgframe >= i * 6) {
@@ -1426,7 +1426,7 @@ namespace form
              int op = 255 / opMax * aged;
              if (op > 255) op = 255;
              int qDrawX = VIEW_X + 32;
-             int qDrawY = VIEW_Y + 93 - SCALE_MAX_ZENTAI;
+             int qDrawY = VIEW_Y + 93 - 20;
              int wScale = quake[4];
              int hScale = quake[5];
              if (aged < opMax) {
@@ -1437,7 +1437,7 @@ namespace form
              }
              g.SetRenderMode(Graphics.BLEND_ADD, op, 255 - op);
              apdat_.DrawSebScale(g, qDrawX, qDrawY, wScale, hScale, apdat_.resGame_.seb[20], 0, i, quake[2], quake[3], quake[4], quake[5]);
-             apdat_.resGame_.seb[20].DrawFrame(g, VIEW_X + 32, VIEW_Y + 93 - SCALE_MAX_ZENTAI, apdat_.resGame_.img, 0, i);
+             apdat_.resGame_.seb[20].DrawFrame(g, VIEW_X + 32, VIEW_Y + 93 - 20, apdat_.resGame_.img, 0, i);
              g.SetRenderMode(Graphics.TRANS_NONE, 255, 0);
            }
          }
@@ -1449,7 +1449,7 @@ namespace form
          for (int i = quakeEffects.Length - 1; i >= 0; i --) {
            int[] quake = quakeEffects[i];
            int qDrawX = VIEW_X + Graph.Easing(quake[6], 0, 40, cgframe, 50) * (quake[6] < 0 ? 1 : -1);
-           int qDrawY = VIEW_Y + 93 - SCALE_MAX_ZENTAI;
+           int qDrawY = VIEW_Y + 93 - 20;
            int _op = Graph.Easing(5, 255, 40, cgframe, -80);
            g.SetRenderMode(Graphics.BLEND_ADD, _op, 255 - _op);
            apdat_.resGame_.seb[18].DrawFrame(g, qDrawX, qDrawY, apdat_.resGame_.img, 0, i);
@@ -1468,7 +1468,7 @@ namespace form
              int op = 255 / opMax * aged;
              if (op > 255) op = 255;
              int qDrawX = VIEW_X + 34 + Graph.Easing(80, 0, opMax, aged, 100);
-             int qDrawY = VIEW_Y + 93 - SCALE_MAX_ZENTAI;
+             int qDrawY = VIEW_Y + 93 - 20;
              if (aged >= opMax && aged < opMax + 10) {
                int date = 19 * (10 - (aged - opMax));
                if (date > 192) date = 192;
@@ -1819,10 +1819,10 @@ namespace form
           }
           else {
             frameSkipCount_ = 0;
-            if (aveFps_ < SCALE_MAX_ZENTAI - 2) {
+            if (aveFps_ < 20 - 2) {
               frameSkipList_ = new int[aveFps_];
               for (int i = 0; i < frameSkipList_.Length; i ++) {
-                if (i < (SCALE_MAX_ZENTAI - aveFps_) / 2) {
+                if (i < (20 - aveFps_) / 2) {
                   frameSkipList_[i] = 2;
                 }
                 else {
