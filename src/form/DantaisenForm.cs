@@ -504,7 +504,7 @@ namespace form
          g.PopImageClip();
        }
         // 味方数
-       int residentRight = RESIDENT_LINE_X + 3;
+       int residentRight = 18 + 3;
        int residentHP2 = Graph.Easing(apdat_.stageMap_.residentOldHp_,residentHP,25,25 - apdat_.stageMap_.residentHpFrame_,50);
        int dataResidentW = gaugeWidth * residentHP * 100 / residentMaxHP / 100;
        int dataResidentW2 = gaugeWidth * apdat_.stageMap_.residentOldHp_ * 100 / residentMaxHP / 100;
@@ -541,9 +541,9 @@ namespace form
          g.PopImageClip();
        }
        apdat_.resCom_.seb[126].DrawFrame(g, hpX + 3, hpY + 27, apdat_.resCom_.img, 0);
-       AppData.DrawStringBold(g, "COST", hpX + 3 + 1 + WALK_START_OFFSET_X, hpY + 27 + 1, AppData.COLOR_WHITE, AppData.COLOR_BLUE, 1, 10);
-       AppData.DrawFillGaugeBar(g, hpX + 3 + 1 + WALK_START_OFFSET_X + RESIDENT_LINE_X, hpY + 27 + 1, 70, 10, apdat_.stageMap_.cost_, apdat_.GetCostMax(), AppData.COLOR_WHITE, AppData.COLOR_BLUE, AppData.COLOR_BLACK);
-       apdat_.DrawNumImage(g, 20, "", apdat_.stageMap_.cost_, "", hpX + 3 + 1 + WALK_START_OFFSET_X + RESIDENT_LINE_X + 70 + 2, hpY + 27 + 1, AppData.NUMTYPE_RIGHT, 1);
+       AppData.DrawStringBold(g, "COST", hpX + 3 + 1 + 12, hpY + 27 + 1, AppData.COLOR_WHITE, AppData.COLOR_BLUE, 1, 10);
+       AppData.DrawFillGaugeBar(g, hpX + 3 + 1 + 12 + 18, hpY + 27 + 1, 70, 10, apdat_.stageMap_.cost_, apdat_.GetCostMax(), AppData.COLOR_WHITE, AppData.COLOR_BLUE, AppData.COLOR_BLACK);
+       apdat_.DrawNumImage(g, 20, "", apdat_.stageMap_.cost_, "", hpX + 3 + 1 + 12 + 18 + 70 + 2, hpY + 27 + 1, AppData.NUMTYPE_RIGHT, 1);
        if (nokoriSecondFrame_ != -1)
        {
          int framNo = 7;
@@ -589,7 +589,7 @@ namespace form
          if (human != null)
          {
           // 行動単位のイメージ定形キャラクタ
-           int cx = rect[0] + WALK_START_OFFSET_X;
+           int cx = rect[0] + 12;
            int cy = rect[1] + 17;
            Character ch = human.GetCharacter();
            ch.DrawBustup(g, cx, cy);
@@ -610,11 +610,11 @@ namespace form
              numCol = 33;
            }
            apdat_.resCom_.seb[161].DrawFrame(
-           g, x + 30, _y + RESIDENT_LINE_X, apdat_.resCom_.img, 2);
+           g, x + 30, _y + 18, apdat_.resCom_.img, 2);
            apdat_.DrawNumImage(
            g, numCol
            , "", human.GetCharacter().GetStarHyouzi(), ""
-           , x + 30 + 10, _y + RESIDENT_LINE_X, AppData.NUMTYPE_RIGHT, 1);
+           , x + 30 + 10, _y + 18, AppData.NUMTYPE_RIGHT, 1);
          }
         // 待機中の単位
          apdat_.resCom_.seb[29].DrawFrame(
@@ -693,12 +693,12 @@ namespace form
        if (sakusen_y + height + 4 + panelRect[5] > view_.GetGameHeight())
        {
          apdat_.resInterface_.seb[139].DrawFrame(g,VIEW_W - panelRect[4], VIEW_Y + BG_HEIGHT  - panelRect[5] - 2, apdat_.resInterface_.img, 0);
-         GameView.AddTouch(g, 55, VIEW_W - panelRect[4],VIEW_Y + BG_HEIGHT - panelRect[5] - 2,panelRect[4],panelRect[5],RESIDENT_LINE_X, TouchOption.Create(8).Margin(10,10,10,0));
+         GameView.AddTouch(g, 55, VIEW_W - panelRect[4],VIEW_Y + BG_HEIGHT - panelRect[5] - 2,panelRect[4],panelRect[5],18, TouchOption.Create(8).Margin(10,10,10,0));
        }
        else
        {
          apdat_.resInterface_.seb[139].DrawFrame(g,(VIEW_W - panelRect[4]) / 2, sakusen_y + height + 4, apdat_.resInterface_.img, 0);
-         GameView.AddTouch(g, 55, (VIEW_W - panelRect[4]) / 2, sakusen_y + height + 4,panelRect[4],panelRect[5],RESIDENT_LINE_X, TouchOption.Create(8).Margin(10,10,4,10));
+         GameView.AddTouch(g, 55, (VIEW_W - panelRect[4]) / 2, sakusen_y + height + 4,panelRect[4],panelRect[5],18, TouchOption.Create(8).Margin(10,10,4,10));
        }
        if (GameView.GetInstance().CheckTouch(55))
        {
@@ -1174,7 +1174,7 @@ namespace form
            int opacity = 255;
            // 色調
            int colorType = 0;
-           apdat_.InsertGameObject(3, RESIDENT_LINE_X, info[1], info[2], info[3], info[4], info[5], info[6], colorType, -1, opacity);
+           apdat_.InsertGameObject(3, 18, info[1], info[2], info[3], info[4], info[5], info[6], colorType, -1, opacity);
            apdat_.InsertGameObject(0, info[0], info[1], info[2], info[3], info[4], info[5], info[6], 0, -1, 255);
            // HPマーク
            if (human0.GetHp() > 0 && human0.type_ == Human.TYPE_ENEMY) {
