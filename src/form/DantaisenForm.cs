@@ -1417,26 +1417,26 @@ namespace form
        if (state_ == STATE_FEED_IN && frame_ >= 20)
        {
          int cgframe = frame_ - 20;
-         int[][] quakeEffects = apdat_.resGame_.seb[20].GetSprites(0);
-         for (int i = 0; i < quakeEffects.Length; i ++) {
+         int[][] sprites = apdat_.resGame_.seb[20].GetSprites(0);
+         for (int i = 0; i < sprites.Length; i ++) {
            if (cgframe >= i * 6) {
-             int[] quake = quakeEffects[i];
+             int[] sprite = sprites[i];
              int aged = cgframe - i * 6;
              int opMax = 10;
              int op = 255 / opMax * aged;
              if (op > 255) op = 255;
              int qDrawX = VIEW_X + 32;
              int qDrawY = VIEW_Y + 93 - 20;
-             int wScale = quake[4];
-             int hScale = quake[5];
+             int wScale = sprite[4];
+             int hScale = sprite[5];
              if (aged < opMax) {
                wScale = wScale * (100 + ((opMax - aged) * 8)) / 100;
                hScale = hScale * (100 + ((opMax - aged) * 8)) / 100;
-               qDrawX -= (wScale - quake[4]) / 2;
-               qDrawY -= (hScale - quake[5]) / 2;
+               qDrawX -= (wScale - sprite[4]) / 2;
+               qDrawY -= (hScale - sprite[5]) / 2;
              }
              g.SetRenderMode(Graphics.BLEND_ADD, op, 255 - op);
-             apdat_.DrawSebScale(g, qDrawX, qDrawY, wScale, hScale, apdat_.resGame_.seb[20], 0, i, quake[2], quake[3], quake[4], quake[5]);
+             apdat_.DrawSebScale(g, qDrawX, qDrawY, wScale, hScale, apdat_.resGame_.seb[20], 0, i, sprite[2], sprite[3], sprite[4], sprite[5]);
              apdat_.resGame_.seb[20].DrawFrame(g, VIEW_X + 32, VIEW_Y + 93 - 20, apdat_.resGame_.img, 0, i);
              g.SetRenderMode(Graphics.TRANS_NONE, 255, 0);
            }
@@ -1445,10 +1445,10 @@ namespace form
        if (IsLose() && formMan_.GetTopForm() == this && clearMap_ == false && finishStageWait_ < STAGE_WAIT_FRAME - 40)
        {
          int cgframe = STAGE_WAIT_FRAME - 40 - finishStageWait_;
-         int[][] quakeEffects = apdat_.resGame_.seb[18].GetSprites(0);
-         for (int i = quakeEffects.Length - 1; i >= 0; i --) {
-           int[] quake = quakeEffects[i];
-           int qDrawX = VIEW_X + Graph.Easing(quake[6], 0, 40, cgframe, 50) * (quake[6] < 0 ? 1 : -1);
+         int[][] sprites = apdat_.resGame_.seb[18].GetSprites(0);
+         for (int i = sprites.Length - 1; i >= 0; i --) {
+           int[] sprite = sprites[i];
+           int qDrawX = VIEW_X + Graph.Easing(sprite[6], 0, 40, cgframe, 50) * (sprite[6] < 0 ? 1 : -1);
            int qDrawY = VIEW_Y + 93 - 20;
            int _op = Graph.Easing(5, 255, 40, cgframe, -80);
            g.SetRenderMode(Graphics.BLEND_ADD, _op, 255 - _op);
@@ -1459,10 +1459,10 @@ namespace form
        if (state_ == STATE_MAIN && formMan_.GetTopForm() == this && clearMap_ == true && nextStageWait_ > 10 && !IsLose())
        {
          int cgframe = nextStageWait_ - 10;
-         int[][] quakeEffects = apdat_.resGame_.seb[19].GetSprites(0);
-         for (int i = 0; i < quakeEffects.Length; i ++) {
+         int[][] sprites = apdat_.resGame_.seb[19].GetSprites(0);
+         for (int i = 0; i < sprites.Length; i ++) {
            if (cgframe >= i * 4) {
-             int[] quake = quakeEffects[i];
+             int[] sprite = sprites[i];
              int aged = cgframe - i * 4;
              int opMax = 8;
              int op = 255 / opMax * aged;
@@ -1470,18 +1470,18 @@ namespace form
              int qDrawX = VIEW_X + 34 + Graph.Easing(80, 0, opMax, aged, 100);
              int qDrawY = VIEW_Y + 93 - 20;
              if (aged >= opMax && aged < opMax + 10) {
-               int date = 19 * (10 - (aged - opMax));
-               if (date > 192) date = 192;
-               int wScale = quake[4];
-               int hScale = quake[5];
+               int flash = 19 * (10 - (aged - opMax));
+               if (flash > 192) flash = 192;
+               int wScale = sprite[4];
+               int hScale = sprite[5];
                int qDrawX2 = qDrawX;
                int qDrawY2 = qDrawY;
                wScale = wScale * (100 + ((aged - opMax) * 10)) / 100;
                hScale = hScale * (100 + ((aged - opMax) * 10)) / 100;
-               qDrawX2 -= (wScale - quake[4]) / 2;
-               qDrawY2 -= (hScale - quake[5]) / 2;
-               g.SetRenderMode(Graphics.BLEND_ADD, date, 255 - date);
-               apdat_.DrawSebScale(g, qDrawX2, qDrawY2, wScale, hScale, apdat_.resGame_.seb[19], 0, i, quake[2], quake[3], quake[4], quake[5]);
+               qDrawX2 -= (wScale - sprite[4]) / 2;
+               qDrawY2 -= (hScale - sprite[5]) / 2;
+               g.SetRenderMode(Graphics.BLEND_ADD, flash, 255 - flash);
+               apdat_.DrawSebScale(g, qDrawX2, qDrawY2, wScale, hScale, apdat_.resGame_.seb[19], 0, i, sprite[2], sprite[3], sprite[4], sprite[5]);
                g.SetRenderMode(Graphics.TRANS_NONE, 255, 0);
              }
              g.SetRenderMode(Graphics.BLEND_ADD, op, 255 - op);
@@ -1906,25 +1906,25 @@ namespace form
       // 駐屯コストの自動増加
       if (apdat_.stageMap_.cost_ != apdat_.GetCostMax())
       {
-        int denkiHaTuku = 0;
-        int kaifuku = 0;
-        int denkiHaTuku2 = 0;
+        int costBonus = 0;
+        int heyaCount = 0;
+        int costBonusFirst10 = 0;
         for (int floorIndex = 0; floorIndex < apdat_.gakkou_.floor_.Length; floorIndex ++) {
            GakkouFloor floor = apdat_.gakkou_.floor_[floorIndex];
            for (int heyaIndex = 0; heyaIndex < floor.heya_.Length; heyaIndex ++) {
              GakkouFloor.Heya heya = floor.heya_[heyaIndex];
              if (!heya.enable_) continue;
-             denkiHaTuku += heya.data_.bonusDantaisenCost_ * heya.data_.level_;
-             if (kaifuku < 10) denkiHaTuku2 += heya.data_.bonusDantaisenCost_ * heya.data_.level_;
-             kaifuku ++;
+             costBonus += heya.data_.bonusDantaisenCost_ * heya.data_.level_;
+             if (heyaCount < 10) costBonusFirst10 += heya.data_.bonusDantaisenCost_ * heya.data_.level_;
+             heyaCount ++;
            }
         }
         // 10部屋を超えた分は半減
-        if (kaifuku > 10) {
-          denkiHaTuku = denkiHaTuku2 + (denkiHaTuku - denkiHaTuku2) / 2;
+        if (heyaCount > 10) {
+          costBonus = costBonusFirst10 + (costBonus - costBonusFirst10) / 2;
         }
         // 減算させる
-        int costFrame = 40 - denkiHaTuku;
+        int costFrame = 40 - costBonus;
         apdat_.stageMap_.costFrame_ = (apdat_.stageMap_.costFrame_ + 1) % costFrame;
         if (apdat_.stageMap_.costFrame_ == 0)
         {
@@ -2108,30 +2108,30 @@ namespace form
         // 弾き飛ばされる
         if (apdat_.stageMap_.queueResident_.Size() > apdat_.stageMap_.queueEnemy_.Size())
         {
-          float whoo = 0.5f;
+          float knockback = 0.5f;
           for (int i = 0; i < apdat_.stageMap_.queueResident_.Size(); i ++) {
             Human human = (Human)apdat_.stageMap_.queueResident_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
-            human.x_ += whoo;
+            human.x_ += knockback;
           }
           for (int i = 0; i < apdat_.stageMap_.queueEnemy_.Size(); i ++) {
             Human human = (Human)apdat_.stageMap_.queueEnemy_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
-            human.x_ += whoo;
+            human.x_ += knockback;
           }
         }
         else if (apdat_.stageMap_.queueEnemy_.Size() > apdat_.stageMap_.queueResident_.Size())
         {
-          float whoo = 0.5f;
+          float knockback = 0.5f;
           for (int i = 0; i < apdat_.stageMap_.queueResident_.Size(); i ++) {
             Human human = (Human)apdat_.stageMap_.queueResident_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
-            human.x_ -= whoo;
+            human.x_ -= knockback;
           }
           for (int i = 0; i < apdat_.stageMap_.queueEnemy_.Size(); i ++) {
             Human human = (Human)apdat_.stageMap_.queueEnemy_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
-            human.x_ -= whoo;
+            human.x_ -= knockback;
           }
         }
         // 先頭キャラクタが該当する
