@@ -188,7 +188,7 @@ public partial class StageForm : MyFormBase {
 		
 		canvas_.DecideKeyState();
 
-		scale_ = DLGID_TESTLIMIT;
+		scale_ = 100;
 		pinchScaleValue_ = 120;
 
 		ChangeState(STATE_FEED_IN);
@@ -408,7 +408,7 @@ public partial class StageForm : MyFormBase {
 				offscreen.RenderStatics();
 			}
 			
-			errLine_=DLGID_TESTLIMIT;
+			errLine_=100;
 			meshMan.SetDepthLayer(0);
 			
 			MakeZSortMain(g);
@@ -467,7 +467,7 @@ public partial class StageForm : MyFormBase {
 			game.Human human = apdat_.battleHumans_.ElementAt(i);
 			human.draw_ = false;
 
-			int humanX = (int)human.x_-PINCH_SACLE_PADDING;
+			int humanX = (int)human.x_-40;
 			int humanY = (int)human.y_ - (int)human.z_ - 80;
 
 			int humanW = 80;
@@ -501,7 +501,7 @@ public partial class StageForm : MyFormBase {
 			}
 			apdat_.InsertGameObject(0, 2, 0, -9, 129, 0, camX_, 90, 0, -1, frame);
 			int w = apdat_.resGame_.seb[130].GetBoundingRect()[2];
-			int x = frame_ * PINCH_SACLE_PADDING % w;
+			int x = frame_ * 40 % w;
 			apdat_.InsertGameObject(0, 2, 0, -8, 130, 0, camX_ - x, 90, 0, -1, frame);
 		}
 
@@ -2060,7 +2060,7 @@ public partial class StageForm : MyFormBase {
 						g.SetRenderMode(0, 128, 127);
 					}
 				}
-				apdat_.resGame_.seb[127].DrawFrame(g, x+82, y+CHANGE_BG_FRAME+10+4, apdat_.resGame_.img, 1, -1);
+				apdat_.resGame_.seb[127].DrawFrame(g, x+82, y+30+10+4, apdat_.resGame_.img, 1, -1);
 				if(state_ != STATE_MAIN || IsStageFinish()){
 					if((int)apdat_.save_.ints[7]!=0){
 						g.SetRenderMode(0, 255, 0);
@@ -2106,7 +2106,7 @@ public partial class StageForm : MyFormBase {
 		int iw = 10;
 		int ih = 16;
 		int px = x + 4;
-		int py = y + 26 + 17 + CHANGE_BG_FRAME + 2;
+		int py = y + 26 + 17 + 30 + 2;
 		if(chiryoku){
 			apdat_.resGame_.seb[76].DrawFrame(g, px, py, apdat_.resGame_.img, 0, -1);
 			apdat_.resCom_.seb[123].DrawFrame(g, px + ih/2, py - 5 - update_/10 % 2, apdat_.resCom_.img, 2, -1);
