@@ -197,7 +197,7 @@ public partial class StageForm : MyFormBase {
 		syouhiItemsFrame_ = new int[5];
 
 		// バトルフィールド構成データが無い場合は、表示エリアの状態にセットする
-		if(apdat_.save_.bins[12]==null || apdat_.save_.bins[12].Length==0){
+		if(apdat_.save_.bins[main.AppData.SAVEB_BATTLE]==null || apdat_.save_.bins[main.AppData.SAVEB_BATTLE].Length==0){
 			apdat_.battleHumans_.RemoveAllElements();
 			for(int i=0;i<apdat_.editResidents_.Length;i++) {
 				if(apdat_.editResidents_[i]==null){
@@ -300,10 +300,10 @@ public partial class StageForm : MyFormBase {
 			java.io.ByteArrayInputStream biStr = null;
 			try{
 				apdat_.stageMap_ = new game.StageMap();
-				biStr = new java.io.ByteArrayInputStream(apdat_.save_.bins[12]);
+				biStr = new java.io.ByteArrayInputStream(apdat_.save_.bins[main.AppData.SAVEB_BATTLE]);
 				apdat_.stageMap_.Deserialize(biStr);
 				biStr.Close();
-				apdat_.save_.bins[12] = null;
+				apdat_.save_.bins[main.AppData.SAVEB_BATTLE] = null;
 
 				apdat_.stageMap_.DeserializeFinal();
 			}finally{
@@ -2604,7 +2604,7 @@ public partial class StageForm : MyFormBase {
 		apdat_.stageMap_.Dispose();
 		apdat_.stageMap_ = null;
 		
-		apdat_.save_.bins[12] = null;
+		apdat_.save_.bins[main.AppData.SAVEB_BATTLE] = null;
 		
 		kairo.unity.util.Log.Info("@@ 资源"+kairo.common.cfg.Config.createImageArea_, null);
 		for(int i=0;i<apdat_.editResidents_.Length;i++) {
