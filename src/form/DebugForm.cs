@@ -137,8 +137,8 @@ namespace form
 					if(canvas_.CheckKeyRepeat(262144))	apdat_.AddStamina(10);
 				}
 				if(this.select_ == i++ && canvas_.CheckKeyPulse(1048576)) {
-					apdat_.save_.ints[57] = (SecureInt)5;
-					apdat_.save_.ints[28] = (SecureInt)StageMap.COMBO_MAX[5];
+					apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_STEP] = (SecureInt)5;
+					apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM] = (SecureInt)StageMap.COMBO_MAX[5];
 					this.text_ = "连击槽MAX";
 					wait_	   = 20;
 				}

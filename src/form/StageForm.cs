@@ -494,10 +494,10 @@ public partial class StageForm : MyFormBase {
 		
 		//コンボフィーバーのフレーム処理を更新
 		if(apdat_.stageMap_.comboFever_){
-			int comboLevel = (int)apdat_.save_.ints[57];
-			int frame = kairo.unity.graph.Graph.Easing(0, 255, 20, game.StageMap.COMBO_MAX[comboLevel] - (int)apdat_.save_.ints[28], 0);
-			if((int)apdat_.save_.ints[28] < 20){
-				frame = kairo.unity.graph.Graph.Easing(0, 255, 20, (int)apdat_.save_.ints[28], 0);
+			int comboLevel = (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP];
+			int frame = kairo.unity.graph.Graph.Easing(0, 255, 20, game.StageMap.COMBO_MAX[comboLevel] - (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM], 0);
+			if((int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] < 20){
+				frame = kairo.unity.graph.Graph.Easing(0, 255, 20, (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM], 0);
 			}
 			apdat_.InsertGameObject(0, 2, 0, -9, 129, 0, camX_, 90, 0, -1, frame);
 			int w = apdat_.resGame_.seb[130].GetBoundingRect()[2];
@@ -1016,11 +1016,11 @@ public partial class StageForm : MyFormBase {
 					nokoriSecondFrame_--;
 				}
 
-				if(apdat_.stageMap_.comboFever_ && (int)apdat_.save_.ints[28] > 0){
-					apdat_.save_.ints[28]--;
-					if((int)apdat_.save_.ints[28]==0){
+				if(apdat_.stageMap_.comboFever_ && (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] > 0){
+					apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM]--;
+					if((int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM]==0){
 						apdat_.stageMap_.comboFever_ = false;
-						apdat_.save_.ints[57] = (kairo.unity.util.SecureInt)0;
+						apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP] = (kairo.unity.util.SecureInt)0;
 					}
 				}
 
@@ -1041,7 +1041,7 @@ public partial class StageForm : MyFormBase {
 					apdat_.ExecEvent(38, (string)null, (int[])null);
 					apdat_.ExecEvent(33, (string)null, (int[])null);
 				}
-				if(!apdat_.CheckAlreadyEvent(36) && (int)apdat_.save_.ints[57] >= 1){
+				if(!apdat_.CheckAlreadyEvent(36) && (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP] >= 1){
 					apdat_.ExecEvent(36, (string)null, (int[])null);
 				}
 				if(!apdat_.CheckAlreadyEvent(37)){
@@ -1489,8 +1489,8 @@ public partial class StageForm : MyFormBase {
 							return Push(dialog_);
 						}
 						if(select_==1100){
-							if((int)apdat_.save_.ints[57] >= 1){
-								apdat_.save_.ints[28] = (kairo.unity.util.SecureInt)game.StageMap.COMBO_MAX[(int)apdat_.save_.ints[57]];
+							if((int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP] >= 1){
+								apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] = (kairo.unity.util.SecureInt)game.StageMap.COMBO_MAX[(int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP]];
 								apdat_.stageMap_.comboFever_ = true;
 								for(int i=0;i<apdat_.editResidents_.Length;i++){
 									if(apdat_.editResidents_[i]==null){
@@ -1858,7 +1858,7 @@ public partial class StageForm : MyFormBase {
 		surface.GameView.AddTouch(g, 54, VIEW_W - 30, VIEW_Y + 67, 30, 30, 0x20000 | 1000, kairo.unity.surface.TouchOption.Create(8).Margin(0, 0, 0, 0));
 
 		if(!apdat_.stageMap_.comboFever_){
-			if((int)apdat_.save_.ints[57] >= 1 && state_==STATE_MAIN && !IsStageFinish()){
+			if((int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP] >= 1 && state_==STATE_MAIN && !IsStageFinish()){
 				surface.GameView.AddTouch(g, 2, 0, VIEW_Y + 30 + 10, 120, 28, 0x20000 | 1100, kairo.unity.surface.TouchOption.Create(8).Margin(0, 0, 0, 0));
 			}
 		}
@@ -2047,11 +2047,11 @@ public partial class StageForm : MyFormBase {
 			apdat_.resGame_.seb[33].GetBoundingRect()[2]
 		, y+26+3);
 		
-		int comboKouka = (int)apdat_.save_.ints[57];
+		int comboKouka = (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP];
 		if(apdat_.stageMap_.comboFever_){
-			DrawFeverGauge1(g, x, y+26+11, (int)apdat_.save_.ints[28], game.StageMap.COMBO_MAX[comboKouka], comboKouka);
+			DrawFeverGauge1(g, x, y+26+11, (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM], game.StageMap.COMBO_MAX[comboKouka], comboKouka);
 		}else{
-			DrawFeverGauge0(g, x, y+26+11, (int)apdat_.save_.ints[28], game.StageMap.COMBO_MAX[comboKouka], comboKouka);
+			DrawFeverGauge0(g, x, y+26+11, (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM], game.StageMap.COMBO_MAX[comboKouka], comboKouka);
 
 			//フィーバー操作ボタン
 			if(comboKouka>0){
