@@ -259,7 +259,7 @@ namespace form
 				int plus = 0;
 				if (heya.dir_ != 3 && heyaData.type_ != 4) {
 					seb++;
-					plus = FEED_IN_OUT_FRAME;
+					plus = 60;
 				}
 				
 				int col = 0;
@@ -273,8 +273,8 @@ namespace form
 				apdat_.resGakkou_.seb[seb].DrawFrame(g, left + plus, top, apdat_.resGakkou_.img, col, -1);
 
 				if (heyaData.size_ > 1) {
-					apdat_.resCom_.seb[175].DrawFrame(g, left + FEED_IN_OUT_FRAME - 14, top + sprite[5] - 9, apdat_.resCom_.img, 0, -1);
-					apdat_.DrawNumImage(g, 4, string.Empty, heyaData.size_, string.Empty, left + FEED_IN_OUT_FRAME - 14, top + sprite[5] - 10, 0, 4);
+					apdat_.resCom_.seb[175].DrawFrame(g, left + 60 - 14, top + sprite[5] - 9, apdat_.resCom_.img, 0, -1);
+					apdat_.DrawNumImage(g, 4, string.Empty, heyaData.size_, string.Empty, left + 60 - 14, top + sprite[5] - 10, 0, 4);
 				}
 				
 
@@ -298,7 +298,7 @@ namespace form
 				}
 
 				if(heyaData.type_ == 6 && !apdat_.CheckAlreadyEvent(47)){
-					apdat_.resCom_.seb[0].Draw(g, left + FEED_IN_OUT_FRAME, top + 15, apdat_.resCom_.img, -1);
+					apdat_.resCom_.seb[0].Draw(g, left + 60, top + 15, apdat_.resCom_.img, -1);
 				}
 
 				if (heyaData.levelInit_ == -1) continue;
@@ -861,7 +861,7 @@ namespace form
 					g.ClipRect(0, -apdat_.gakkou_.GetViewY(), VIEW_W, h, true);
 					
 					if (heya.data_.type_ == 9 && !heya.enable_) {
-						int rx = heyaLeft_ + heyaWidth_/2 - FEED_IN_OUT_FRAME - apdat_.gakkou_.GetViewX();
+						int rx = heyaLeft_ + heyaWidth_/2 - 60 - apdat_.gakkou_.GetViewX();
 						int ry = heyaTop_ + heyaHeight_ + 5 - camY_;
 						if (ry > h) {
 							ry = heyaTop_ - 30 - 5 - camY_;
@@ -879,7 +879,7 @@ namespace form
 						apdat_.DrawNumResearchPointImage(g, numCol, string.Empty, apdat_.gakkou_.GetHeyaPrice(heya.data_.id_), string.Empty, rx+8, ry+10, 0, 1);
 					}
 					else if (heya.data_.type_ == 6 && !heya.enable_) {
-						int rx = heyaLeft_ + heyaWidth_/2 - FEED_IN_OUT_FRAME - apdat_.gakkou_.GetViewX();
+						int rx = heyaLeft_ + heyaWidth_/2 - 60 - apdat_.gakkou_.GetViewX();
 						int ry = heyaTop_ + heyaHeight_ + 5 - camY_;
 						if (ry > h) {
 							ry = heyaTop_ - 30 - 5 - camY_;
@@ -897,7 +897,7 @@ namespace form
 						apdat_.DrawNumResearchPointImage(g, numCol, string.Empty, apdat_.gakkou_.GetHeyaPrice(heya.data_.id_), string.Empty, rx+8, ry+10, 0, 1);
 					}
 					else if (!heya.enable_) {
-						int rx = heyaLeft_ + heyaWidth_/2 - FEED_IN_OUT_FRAME - apdat_.gakkou_.GetViewX();
+						int rx = heyaLeft_ + heyaWidth_/2 - 60 - apdat_.gakkou_.GetViewX();
 						int ry = heyaTop_ + heyaHeight_ + 5 - camY_;
 						if (ry > h) {
 							ry = heyaTop_ - 30 - 5 - camY_;
@@ -925,13 +925,13 @@ namespace form
 								addY = heyaTop_ - 30 - 5 - camY_;
 							}
 							if (heya.data_.Check(2)) {
-								int addX = heyaLeft_ + heyaWidth_/2 - apdat_.gakkou_.GetViewX() - (count - 1) * FEED_IN_OUT_FRAME / 2;
+								int addX = heyaLeft_ + heyaWidth_/2 - apdat_.gakkou_.GetViewX() - (count - 1) * 60 / 2;
 								AddCommandButtonSmallCenter(g, addX, addY, "变更", 0xC0000 | 100, true, 0);
-								addX += FEED_IN_OUT_FRAME;
+								addX += 60;
 							}
 							
 							if (heya.data_.level_ < heya.data_.levelMax_) {
-								int addX = heyaLeft_ + heyaWidth_/2 - FEED_IN_OUT_FRAME - apdat_.gakkou_.GetViewX();
+								int addX = heyaLeft_ + heyaWidth_/2 - 60 - apdat_.gakkou_.GetViewX();
 								int[] rect = AddCommandButton(g, addX, addY, null, 0, 0xC0000 | 200, TouchOption.Create().Margin(0, 0, 0, 0), true);
 								int numCol = 21;
 								if (apdat_.GetResearchPoint() < apdat_.gakkou_.GetHeyaPrice(heya.data_.id_)) {
@@ -1140,7 +1140,7 @@ namespace form
 							
 							int x = sprite[6];
 							int y = sprite[7];
-							int width = FEED_IN_OUT_FRAME;
+							int width = 60;
 							int height = sprite[5];
 							if (kairo.unity.math.KairoMath.CheckHitPointRect(tx, ty, x, y, width, height)) {
 								if (heyaData.type_ == 9 && heya.enable_) {
