@@ -504,9 +504,9 @@ namespace form
 			// デバッグ
 			if (Config.DEBUG_FAST) {
 				if (canvas_.CheckKeyState(16)) {
-					frameCount = SCALE_MAX_ZENTAI;
+					frameCount = 20;
 					if (canvas_.CheckKeyState(32)) {
-						frameCount *= SCALE_MAX_ZENTAI;
+						frameCount *= 20;
 					}
 				}
 			}
@@ -519,7 +519,7 @@ namespace form
 				}
 			}
 			if (Config.DEBUG_FAST) {
-				if (canvas_.CheckKeyState(128) && update_ % SCALE_MAX_ZENTAI != 0) {
+				if (canvas_.CheckKeyState(128) && update_ % 20 != 0) {
 					return true;
 				}
 			}
@@ -634,7 +634,7 @@ namespace form
 				
 				if (frameCount == 0) {
 					if (canvas_.CheckKeyPulse(1048576)) {
-						if (select2_ == DLGID_TESTLIMIT) {
+						if (select2_ == 100) {
 							select2_ = 0;
 							
 							GakkouFloor.Heya heya = apdat_.gakkou_.floor_[page_].heya_[select_];
