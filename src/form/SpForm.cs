@@ -82,40 +82,40 @@ namespace form
 				}
 				if (Http.GetErrorUrl() != null)
 				{
-					string text = Http.GetErrorUrl();
-					int num = text.LastIndexOf('/');
-					if (num != -1)
+					string errorName = Http.GetErrorUrl();
+					int index = errorName.LastIndexOf('/');
+					if (index != -1)
 					{
-						text = StringEx.SubstringJ(text, num + 1);
+						errorName = StringEx.SubstringJ(errorName, index + 1);
 					}
-					num = text.LastIndexOf('.');
-					if (num != -1)
+					index = errorName.LastIndexOf('.');
+					if (index != -1)
 					{
-						text = StringEx.SubstringJ(text, 0, num);
+						errorName = StringEx.SubstringJ(errorName, 0, index);
 					}
-					text_ += text + "," + Http.GetErrorCode() + "\n";
+					text_ += errorName + "," + Http.GetErrorCode() + "\n";
 				}
-				string text2 = string.Empty + th;
-				string text3 = th.GetType().Name;
-				int num2 = text3.LastIndexOf('.');
-				if (num2 != -1)
+				string message = string.Empty + th;
+				string typeName = th.GetType().Name;
+				int typeIndex = typeName.LastIndexOf('.');
+				if (typeIndex != -1)
 				{
-					text3 = StringEx.SubstringJ(text3, num2 + 1);
+					typeName = StringEx.SubstringJ(typeName, typeIndex + 1);
 				}
-				num2 = text2.IndexOf(text3);
-				if (num2 != -1)
+				typeIndex = message.IndexOf(typeName);
+				if (typeIndex != -1)
 				{
-					text2 = StringEx.SubstringJ(text2, num2);
+					message = StringEx.SubstringJ(message, typeIndex);
 				}
 				if (th is ConnectionException)
 				{
-					text2 = text2 + "," + ((ConnectionException)th).GetStatus();
+					message = message + "," + ((ConnectionException)th).GetStatus();
 				}
 				if (th is UIException)
 				{
-					text2 = text2 + "," + ((UIException)th).GetStatus();
+					message = message + "," + ((UIException)th).GetStatus();
 				}
-				text_ += text2;
+				text_ += message;
 			}
 		}
 
@@ -150,49 +150,49 @@ namespace form
 				AddCommand(-3, "显示错误内容");
 			}
 			AddCommand(-4, BririlinText.LT("接收存档"));
-			JCalendar instance = JCalendar.GetInstance();
-			instance.SetTime(new JDate(JSystem.CurrentTimeMillis()));
-			string text = string.Empty + instance.Get(1);
-			string text2 = string.Empty + (instance.Get(2) + 1);
-			if (text2.Length == 1)
+			JCalendar calendar = JCalendar.GetInstance();
+			calendar.SetTime(new JDate(JSystem.CurrentTimeMillis()));
+			string year = string.Empty + calendar.Get(1);
+			string month = string.Empty + (calendar.Get(2) + 1);
+			if (month.Length == 1)
 			{
-				text2 = "0" + text2;
+				month = "0" + month;
 			}
-			string text3 = string.Empty + instance.Get(5);
-			if (text3.Length == 1)
+			string day = string.Empty + calendar.Get(5);
+			if (day.Length == 1)
 			{
-				text3 = "0" + text3;
+				day = "0" + day;
 			}
-			string text4 = string.Empty + instance.Get(11);
-			if (text4.Length == 1)
+			string hour = string.Empty + calendar.Get(11);
+			if (hour.Length == 1)
 			{
-				text4 = "0" + text4;
+				hour = "0" + hour;
 			}
-			string text5 = string.Empty + instance.Get(12);
-			if (text5.Length == 1)
+			string minute = string.Empty + calendar.Get(12);
+			if (minute.Length == 1)
 			{
-				text5 = "0" + text5;
+				minute = "0" + minute;
 			}
-			string text6 = string.Empty + instance.Get(13);
-			if (text6.Length == 1)
+			string second = string.Empty + calendar.Get(13);
+			if (second.Length == 1)
 			{
-				text6 = "0" + text6;
+				second = "0" + second;
 			}
-			date_ = string.Empty + text + "." + text2 + "." + text3 + "_" + text4 + "." + text5 + "." + text6 + string.Empty;
+			date_ = string.Empty + year + "." + month + "." + day + "_" + hour + "." + minute + "." + second + string.Empty;
 			return true;
 		}
 
 		internal void AddCommand(int id, string str)
 		{
 			RecordStore recordStore = null;
-			int num = 0;
+			int size = 0;
 			if (id >= 0)
 			{
-				int num2 = id % 10;
-				string text = (string)apdat_.sysSave_.strs[2 + num2];
-				string text2 = (string)apdat_.sysSave_.strs[3 + num2];
-				int num3 = (int)apdat_.sysSave_.ints[6 + num2];
-				if (num3 == -1)
+				int slot = id % 10;
+				string saveName = (string)apdat_.sysSave_.strs[2 + slot];
+				string saveMoney = (string)apdat_.sysSave_.strs[3 + slot];
+				int saveDate = (int)apdat_.sysSave_.ints[6 + slot];
+				if (saveDate == -1)
 				{
 					commands_.AddElement(new string[2]
 					{
@@ -206,7 +206,7 @@ namespace form
 					try
 					{
 						recordStore = RecordStore.OpenRecordStore(0);
-						num = recordStore.GetRecordSize(1 + num2);
+						size = recordStore.GetRecordSize(1 + slot);
 					}
 					catch (System.Exception)
 					{
@@ -229,10 +229,10 @@ namespace form
 				{
 					JString.ValueOf(id),
 					str,
-					JString.ValueOf(num),
-					text,
-					JString.ValueOf(num3),
-					text2
+					JString.ValueOf(size),
+					saveName,
+					JString.ValueOf(saveDate),
+					saveMoney
 				});
 			}
 			else if (id == -1)
@@ -241,7 +241,7 @@ namespace form
 				{
 					if (Config.APPLI_TYPE == 0)
 					{
-						num = ScratchPad.GetSPSize(0);
+						size = ScratchPad.GetSPSize(0);
 					}
 					else
 					{
@@ -249,7 +249,7 @@ namespace form
 						int numRecords = recordStore.GetNumRecords();
 						for (int i = 0; i < numRecords; i++)
 						{
-							num += recordStore.GetRecordSize(i);
+							size += recordStore.GetRecordSize(i);
 						}
 					}
 				}
@@ -273,14 +273,14 @@ namespace form
 				{
 					JString.ValueOf(id),
 					str,
-					JString.ValueOf(num)
+					JString.ValueOf(size)
 				});
 			}
 			else if (id == -2)
 			{
 				try
 				{
-					num = ScratchPad.GetSPSize(0) + ScratchPad.GetSPSize(1);
+					size = ScratchPad.GetSPSize(0) + ScratchPad.GetSPSize(1);
 				}
 				catch (System.Exception)
 				{
@@ -289,7 +289,7 @@ namespace form
 				{
 					JString.ValueOf(id),
 					str,
-					JString.ValueOf(num)
+					JString.ValueOf(size)
 				});
 			}
 			else
@@ -310,12 +310,12 @@ namespace form
 			{
 				if (state_ == 0 && dialog_.result_ == 0)
 				{
-					string[] array = (string[])commands_.ElementAt(select_);
-					int num = JInteger.ParseInt(array[0]);
+					string[] command = (string[])commands_.ElementAt(select_);
+					int commandId = JInteger.ParseInt(command[0]);
 					send_ = select_;
 					task_ = null;
 					taskMax_ = 0;
-					if (num == -4)
+					if (commandId == -4)
 					{
 						ChangeState(2);
 					}
@@ -358,42 +358,42 @@ namespace form
 				}
 				else if (canvas_.CheckKeyPulse(1048576))
 				{
-					string[] array2 = (string[])commands_.ElementAt(select_);
-					if (array2.Length > 2)
+					string[] command = (string[])commands_.ElementAt(select_);
+					if (command.Length > 2)
 					{
-						int num2 = JInteger.ParseInt(array2[0]);
-						if (num2 == -3)
+						int commandId = JInteger.ParseInt(command[0]);
+						if (commandId == -3)
 						{
 							canvas_.ImeOnBlock(text_, 0, 1);
 						}
 						else
 						{
-							if (num2 == -4)
+							if (commandId == -4)
 							{
-								string text2 = null;
+								string recvId = null;
 								canvas_.UpdateSoftLabel();
 								if (Config.DEBUG)
 								{
 									Dialog dialog = new Dialog(3, MyFormBase.LT("※デバッグ※"));
 									dialog.SetText(MyFormBase.LT("要下载'save.bin'吗？"));
-									int num3 = dialog.Show();
-									if (num3 == 4)
+									int answer = dialog.Show();
+									if (answer == 4)
 									{
-										text2 = string.Empty;
+										recvId = string.Empty;
 									}
-									if (text2 != null)
+									if (recvId != null)
 									{
 										send_ = select_;
 										task_ = null;
 										taskMax_ = 0;
-										recvDataId_ = text2;
+										recvDataId_ = recvId;
 										ChangeState(2);
 										th_ = new JThread(this);
 										th_.Start();
 										return true;
 									}
 								}
-								if (text2 == null)
+								if (recvId == null)
 								{
 									new InputPanel(BririlinText.LT("请输入接收码"), recvDataId_, 12, 0, BririlinText.LT("接收码")).Show(canvas_, delegate(string recvcode)
 									{
@@ -420,24 +420,24 @@ namespace form
 							}
 							else
 							{
-								if (num2 == -1)
+								if (commandId == -1)
 								{
 									ShowDialog("发送所有的数据", "是\t否");
 								}
-								else if (num2 == -2)
+								else if (commandId == -2)
 								{
 									ShowDialog("整个一起发送", "是\t否");
 								}
 								else
 								{
-									int num4 = num2 % 10 + 1;
-									if (num2 / 10 == 1)
+									int slotNo = commandId % 10 + 1;
+									if (commandId / 10 == 1)
 									{
-										ShowDialog(BririlinText.LT("发送中断数据<0>", JString.ValueOf(num4)), "是\t否");
+										ShowDialog(BririlinText.LT("发送中断数据<0>", JString.ValueOf(slotNo)), "是\t否");
 									}
 									else
 									{
-										ShowDialog(BririlinText.LT("发送存档<0>", JString.ValueOf(num4)), "是\t否");
+										ShowDialog(BririlinText.LT("发送存档<0>", JString.ValueOf(slotNo)), "是\t否");
 									}
 								}
 								return true;
@@ -468,9 +468,9 @@ namespace form
 						catch (System.Exception)
 						{
 						}
-						Dialog dialog7 = new Dialog(0, "结束");
-						dialog7.SetText("发送存档完毕，\n非常感谢您的协力。\n今后还请继续关照星海公园。");
-						dialog7.Show();
+						Dialog sentDialog = new Dialog(0, "结束");
+						sentDialog.SetText("发送存档完毕，\n非常感谢您的协力。\n今后还请继续关照星海公园。");
+						sentDialog.Show();
 						return Pop();
 					}
 					ShowDialog("发生了错误，\n要重新尝试吗？", "是\t否");
@@ -492,16 +492,16 @@ namespace form
 								byteArrayInputStream.Skip(4L);
 								StreamUtil.ReadByte(byteArrayInputStream);
 								StreamUtil.ReadByte(byteArrayInputStream);
-								int num5 = StreamUtil.ReadByte(byteArrayInputStream);
-								byte[] array3;
-								if (num5 >= 0)
+								int sendId = StreamUtil.ReadByte(byteArrayInputStream);
+								byte[] record;
+								if (sendId >= 0)
 								{
-									array3 = StreamUtil.Read(byteArrayInputStream, true);
-									RecordStore.WriteRecord(0, 1, array3);
+									record = StreamUtil.Read(byteArrayInputStream, true);
+									RecordStore.WriteRecord(0, 1, record);
 									try
 									{
 										SecureProperty secureProperty = new SecureProperty(AppData.defSaveP_, AppData.defSaveI_, AppData.defSaveL_, AppData.defSaveS_, AppData.defSaveB_);
-										secureProperty.Load(array3);
+										secureProperty.Load(record);
 										apdat_.sysSave_.ints[6] = 0;
 										apdat_.sysSave_.strs[3] = JString.ValueOf((long)secureProperty.lngs[0]);
 										apdat_.sysSave_.strs[2] = secureProperty.strs[0];
@@ -511,39 +511,39 @@ namespace form
 									{
 									}
 								}
-								if (num5 == -1)
+								if (sendId == -1)
 								{
-									Dialog dialog2 = new Dialog(4, MyFormBase.LT("信息"));
-									dialog2.SetText(MyFormBase.LT("系统数据也要覆盖吗？"));
-									int num6 = dialog2.Show();
-									if (num6 == 2)
+									Dialog systemDialog = new Dialog(4, MyFormBase.LT("信息"));
+									systemDialog.SetText(MyFormBase.LT("系统数据也要覆盖吗？"));
+									int answer = systemDialog.Show();
+									if (answer == 2)
 									{
 										ChangeState(0);
 										return true;
 									}
-									bool flag = num6 == 4;
+									bool overwriteSystem = answer == 4;
 									RecordStore recordStore = null;
 									try
 									{
 										recordStore = RecordStore.OpenRecordStore(0);
 										int numRecords = recordStore.GetNumRecords();
-										for (int num7 = 0; num7 < numRecords; num7++)
+										for (int recordId = 0; recordId < numRecords; recordId++)
 										{
 											if (byteArrayInputStream.Available() <= 0)
 											{
 												break;
 											}
-											array3 = StreamUtil.Read(byteArrayInputStream, true);
-											if (num7 == 0)
+											record = StreamUtil.Read(byteArrayInputStream, true);
+											if (recordId == 0)
 											{
-												if (flag)
+												if (overwriteSystem)
 												{
-													recordStore.WriteRecord(num7, array3);
+													recordStore.WriteRecord(recordId, record);
 												}
 											}
 											else
 											{
-												recordStore.WriteRecord(num7, array3);
+												recordStore.WriteRecord(recordId, record);
 											}
 										}
 									}
@@ -554,7 +554,7 @@ namespace form
 											recordStore.CloseRecordStore();
 										}
 										recordStore = null;
-										if (!flag)
+										if (!overwriteSystem)
 										{
 											apdat_.SaveSystem();
 										}
@@ -563,9 +563,9 @@ namespace form
 									{
 										Http.Connect(Config.URL_SP + "&ver=" + 101 + "&delete=" + recvDataId_ + string.Empty, null, true);
 									}
-									Dialog dialog3 = new Dialog(0, MyFormBase.LT("结束"));
-									dialog3.SetText(MyFormBase.LT("接收完毕。") + MyFormBase.LT("\n结束游戏"));
-									dialog3.Show();
+									Dialog quitDialog = new Dialog(0, MyFormBase.LT("结束"));
+									quitDialog.SetText(MyFormBase.LT("接收完毕。") + MyFormBase.LT("\n结束游戏"));
+									quitDialog.Show();
 									formMan_.RemoveAllForms();
 									return true;
 								}
@@ -575,20 +575,20 @@ namespace form
 							{
 								if (recv_.Length == 0)
 								{
-									Dialog dialog4 = new Dialog(0, MyFormBase.LT("失败"));
-									dialog4.SetText(MyFormBase.LT("没有找到文件。"));
-									dialog4.Show();
+									Dialog notFoundDialog = new Dialog(0, MyFormBase.LT("失败"));
+									notFoundDialog.SetText(MyFormBase.LT("没有找到文件。"));
+									notFoundDialog.Show();
 									ChangeState(0);
 									return true;
 								}
 								RecordStore.WriteRecord(0, 1, recv_);
 								try
 								{
-									SecureProperty defSaveReq_ = new SecureProperty(AppData.defSaveP_, AppData.defSaveI_, AppData.defSaveL_, AppData.defSaveS_, AppData.defSaveB_);
-									defSaveReq_.Load(recv_);
+									SecureProperty secureProperty = new SecureProperty(AppData.defSaveP_, AppData.defSaveI_, AppData.defSaveL_, AppData.defSaveS_, AppData.defSaveB_);
+									secureProperty.Load(recv_);
 									apdat_.sysSave_.ints[6] = 0;
-									apdat_.sysSave_.strs[3] = JString.ValueOf((long)defSaveReq_.lngs[0]);
-									apdat_.sysSave_.strs[2] = defSaveReq_.strs[0];
+									apdat_.sysSave_.strs[3] = JString.ValueOf((long)secureProperty.lngs[0]);
+									apdat_.sysSave_.strs[2] = secureProperty.strs[0];
 									apdat_.SaveSystem();
 								}
 								catch (System.Exception)
@@ -604,16 +604,16 @@ namespace form
 							ChangeState(0);
 							return true;
 						}
-						Dialog dialog5 = new Dialog(0, MyFormBase.LT("结束"));
-						dialog5.SetText(MyFormBase.LT("接收完毕。"));
-						dialog5.Show();
+						Dialog doneDialog = new Dialog(0, MyFormBase.LT("结束"));
+						doneDialog.SetText(MyFormBase.LT("接收完毕。"));
+						doneDialog.Show();
 						return Pop();
 					}
 					if (errorCode_ == -200)
 					{
-						Dialog dialog6 = new Dialog(0, MyFormBase.LT("失败"));
-						dialog6.SetText(MyFormBase.LT("不存在指定数据。"));
-						dialog6.Show();
+						Dialog noDataDialog = new Dialog(0, MyFormBase.LT("失败"));
+						noDataDialog.SetText(MyFormBase.LT("不存在指定数据。"));
+						noDataDialog.Show();
 						ChangeState(0);
 						return true;
 					}
@@ -648,63 +648,63 @@ namespace form
 			{
 				return;
 			}
-			int num = 48;
+			int height = 48;
 			for (int i = 0; i < commands_.Size(); i++)
 			{
-				string[] array = (string[])commands_.ElementAt(i);
-				int num2 = JInteger.ParseInt(array[0]);
-				if (num2 >= 0)
+				string[] command = (string[])commands_.ElementAt(i);
+				int commandId = JInteger.ParseInt(command[0]);
+				if (commandId >= 0)
 				{
-					num += 35;
+					height += 35;
 				}
 				else
 				{
-					num += 19;
+					height += 19;
 				}
 			}
-			int[] array2 = null;
+			int[] wnd = null;
 			try
 			{
-				array2 = DrawWindow(g, 220, num, "发送存档", 6, 6, 21, 80, WNDFLAG_BOX);
+				wnd = DrawWindow(g, 220, height, "发送存档", 6, 6, 21, 80, WNDFLAG_BOX);
 			}
 			catch (System.Exception)
 			{
-				array2 = new int[WNDRET_BOX_END];
-				array2[WNDRET_TOP] = 120 - num / 2 + 15;
-				array2[WNDRET_LEFT] = 10;
-				array2[WNDRET_RIGHT] = array2[WNDRET_LEFT] + 220;
-				array2[WNDRET_BOTTOM] = array2[WNDRET_TOP] + num - 15;
-				array2[WNDRET_BOX_LEFT] = array2[WNDRET_LEFT] + 6;
-				array2[WNDRET_BOX_RIGHT] = array2[WNDRET_RIGHT] - 6;
-				array2[WNDRET_BOX_TOP] = array2[WNDRET_TOP] + 6;
-				array2[WNDRET_BOX_BOTTOM] = array2[WNDRET_BOTTOM] - 21;
+				wnd = new int[WNDRET_BOX_END];
+				wnd[WNDRET_TOP] = 120 - height / 2 + 15;
+				wnd[WNDRET_LEFT] = 10;
+				wnd[WNDRET_RIGHT] = wnd[WNDRET_LEFT] + 220;
+				wnd[WNDRET_BOTTOM] = wnd[WNDRET_TOP] + height - 15;
+				wnd[WNDRET_BOX_LEFT] = wnd[WNDRET_LEFT] + 6;
+				wnd[WNDRET_BOX_RIGHT] = wnd[WNDRET_RIGHT] - 6;
+				wnd[WNDRET_BOX_TOP] = wnd[WNDRET_TOP] + 6;
+				wnd[WNDRET_BOX_BOTTOM] = wnd[WNDRET_BOTTOM] - 21;
 			}
-			int x = array2[WNDRET_BOX_LEFT] + 10;
-			int num3 = 0;
-			num3 = array2[WNDRET_BOX_TOP] + 4;
+			int x = wnd[WNDRET_BOX_LEFT] + 10;
+			int y = 0;
+			y = wnd[WNDRET_BOX_TOP] + 4;
 			if (state_ == 0)
 			{
-				int num4 = 24;
+				int lineHeight = 24;
 				for (int j = 0; j < commands_.Size(); j++)
 				{
-					string[] array3 = (string[])commands_.ElementAt(j);
-					bool flag = array3.Length > 2;
-					int num5 = JInteger.ParseInt(array3[0]);
-					string text = array3[1];
-					int num6 = array2[WNDRET_BOX_LEFT] + 10;
-					int num7 = array2[WNDRET_BOX_RIGHT] - array2[WNDRET_BOX_LEFT] - 20;
-					int num8 = 0;
-					if (num5 >= 0)
+					string[] command = (string[])commands_.ElementAt(j);
+					bool enable = command.Length > 2;
+					int commandId = JInteger.ParseInt(command[0]);
+					string label = command[1];
+					int left = wnd[WNDRET_BOX_LEFT] + 10;
+					int width = wnd[WNDRET_BOX_RIGHT] - wnd[WNDRET_BOX_LEFT] - 20;
+					int subHeight = 0;
+					if (commandId >= 0)
 					{
-						num8 += num4;
+						subHeight += lineHeight;
 					}
 					if (select_ == j)
 					{
 						g.SetColor(200, 200, 255);
-						g.FillRect(num6 - 6, num3, num7 + 12, num8 + num4);
+						g.FillRect(left - 6, y, width + 12, subHeight + lineHeight);
 					}
-					GameView.AddTouch(g, 3, num6 - 6, num3, num7 + 12, num4, 131072 | j, TouchOption.Create().Margin(0, 0, 10, num8 + 10));
-					if (flag)
+					GameView.AddTouch(g, 3, left - 6, y, width + 12, lineHeight, 131072 | j, TouchOption.Create().Margin(0, 0, 10, subHeight + 10));
+					if (enable)
 					{
 						g.SetColor(30, 30, 30);
 					}
@@ -712,50 +712,50 @@ namespace form
 					{
 						g.SetColor(128, 128, 128);
 					}
-					if (num5 >= 0)
+					if (commandId >= 0)
 					{
-						g.DrawString(text, x + 20, (float)(num3 + (flag ? 0 : 10) + num4 / 2), 32);
+						g.DrawString(label, x + 20, (float)(y + (enable ? 0 : 10) + lineHeight / 2), 32);
 					}
 					else
 					{
-						g.DrawString(text, x, (float)(num3 + num4 / 2), 32);
+						g.DrawString(label, x, (float)(y + lineHeight / 2), 32);
 					}
-					if (flag && JInteger.ParseInt(array3[2]) != -1)
+					if (enable && JInteger.ParseInt(command[2]) != -1)
 					{
-						g.DrawString((JInteger.ParseInt(array3[2]) + 1023) / 1024 + "k", array2[WNDRET_BOX_RIGHT] - 10, (float)(num3 + num4 / 2), 36);
+						g.DrawString((JInteger.ParseInt(command[2]) + 1023) / 1024 + "k", wnd[WNDRET_BOX_RIGHT] - 10, (float)(y + lineHeight / 2), 36);
 					}
-					if (num5 >= 0)
+					if (commandId >= 0)
 					{
-						int num9 = num6 + 20 + 60;
-						int num10 = array2[WNDRET_BOX_RIGHT] - 10 - 24;
-						g.DrawString(flag ? array3[3] : string.Empty, num9 + (num10 - num9) / 2, num3, 2);
+						int nameLeft = left + 20 + 60;
+						int nameRight = wnd[WNDRET_BOX_RIGHT] - 10 - 24;
+						g.DrawString(enable ? command[3] : string.Empty, nameLeft + (nameRight - nameLeft) / 2, y, 2);
 					}
-					if (num5 >= 0)
+					if (commandId >= 0)
 					{
-						num3 += num4;
+						y += lineHeight;
 						try
 						{
-							apdat_.resCom_.DrawSeb(g, x - 1, num3 - 8, 150, num5 / 10);
+							apdat_.resCom_.DrawSeb(g, x - 1, y - 8, 150, commandId / 10);
 						}
 						catch (System.Exception)
 						{
 						}
-						if (flag)
+						if (enable)
 						{
-							int num12 = JInteger.ParseInt(array3[4]);
-							int num13 = num12 / 10000;
-							int num14 = num12 % 10000 / 100;
-							int num15 = num12 % 100;
+							int date = JInteger.ParseInt(command[4]);
+							int year = date / 10000;
+							int month = date % 10000 / 100;
+							int week = date % 100;
 							g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-							g.DrawString(LF("10,,+2"), MyFormBase.LT("<0>年<1>月<2>周", StringUtil.FormatString(JString.ValueOf(num13 + 1), 2, ' ') + "\t" + StringUtil.FormatString(JString.ValueOf(num14 + 1), 2, ' ', false) + "\t" + JString.ValueOf(num15 + 1)), (float)(x + 24 + 66 - 72), (float)num3);
-							g.DrawString(MyFormBase.YEN(JLong.ParseLong(array3[5])), array2[WNDRET_BOX_RIGHT] - 10, (float)num3, 4);
+							g.DrawString(LF("10,,+2"), MyFormBase.LT("<0>年<1>月<2>周", StringUtil.FormatString(JString.ValueOf(year + 1), 2, ' ') + "\t" + StringUtil.FormatString(JString.ValueOf(month + 1), 2, ' ', false) + "\t" + JString.ValueOf(week + 1)), (float)(x + 24 + 66 - 72), (float)y);
+							g.DrawString(MyFormBase.YEN(JLong.ParseLong(command[5])), wnd[WNDRET_BOX_RIGHT] - 10, (float)y, 4);
 						}
 					}
 					if (select_ == j && Active())
 					{
 						try
 						{
-							apdat_.resCom_.seb[1].Draw(g, num6 - 8, num3 + num4 / 2, apdat_.resCom_.img, -1);
+							apdat_.resCom_.seb[1].Draw(g, left - 8, y + lineHeight / 2, apdat_.resCom_.img, -1);
 						}
 						catch (System.Exception)
 						{
@@ -771,56 +771,56 @@ namespace form
 					if (j < commands_.Size() - 1)
 					{
 						g.SetColor(Graphics.GetColorOfRGB(206, 187, 153));
-						g.DrawLine(array2[WNDRET_BOX_LEFT] + 2, num3 + num4 + 1, array2[WNDRET_BOX_RIGHT] - 3, num3 + num4 + 1, 1f);
-						num3 += 3;
+						g.DrawLine(wnd[WNDRET_BOX_LEFT] + 2, y + lineHeight + 1, wnd[WNDRET_BOX_RIGHT] - 3, y + lineHeight + 1, 1f);
+						y += 3;
 					}
-					num3 += num4;
+					y += lineHeight;
 				}
-				num3 = GetBoxFooterY(array2[WNDRET_BOX_BOTTOM]);
+				y = GetBoxFooterY(wnd[WNDRET_BOX_BOTTOM]);
 				g.SetColor(AppData.COLOR_WHITE);
-				g.DrawString("请选择要发送的内容", 120f, (float)num3, 2);
+				g.DrawString("请选择要发送的内容", 120f, (float)y, 2);
 			}
 			else if (state_ == 1)
 			{
-				num3 = array2[WNDRET_BOX_TOP] + (array2[WNDRET_BOX_BOTTOM] - array2[WNDRET_BOX_TOP] - 28) / 2;
+				y = wnd[WNDRET_BOX_TOP] + (wnd[WNDRET_BOX_BOTTOM] - wnd[WNDRET_BOX_TOP] - 28) / 2;
 				Font font = g.GetFont(null);
 				g.SetColor(30, 30, 30);
-				string text2 = BririlinText.LT("存档发送中");
-				string text3 = string.Empty;
+				string label = BririlinText.LT("存档发送中");
+				string dots = string.Empty;
 				for (int k = 4; k < frame_ % 16; k += 4)
 				{
-					text3 += ".";
+					dots += ".";
 				}
-				int num16 = 0;
+				int percent = 0;
 				if (taskMax_ != 0)
 				{
-					num16 = (taskMax_ - ((task_ == null) ? 0 : task_.Size())) * 100 / taskMax_;
+					percent = (taskMax_ - ((task_ == null) ? 0 : task_.Size())) * 100 / taskMax_;
 				}
-				g.DrawString(text2 + text3, 105f - font.StringWidthF(text2) / 2f, num3);
-				g.DrawString(num16 + "%", 105f + font.StringWidthF(text2) / 2f + 19f, num3);
-				text2 = "请不要按下电源键。";
-				g.DrawString(text2, 120f, num3 + 16, 2);
+				g.DrawString(label + dots, 105f - font.StringWidthF(label) / 2f, y);
+				g.DrawString(percent + "%", 105f + font.StringWidthF(label) / 2f + 19f, y);
+				label = "请不要按下电源键。";
+				g.DrawString(label, 120f, y + 16, 2);
 			}
 			else if (state_ == 2)
 			{
-				num3 = array2[WNDRET_BOX_TOP] + (array2[WNDRET_BOX_BOTTOM] - array2[WNDRET_BOX_TOP] - 28) / 2;
-				Font font2 = g.GetFont(null);
+				y = wnd[WNDRET_BOX_TOP] + (wnd[WNDRET_BOX_BOTTOM] - wnd[WNDRET_BOX_TOP] - 28) / 2;
+				Font font = g.GetFont(null);
 				g.SetColor(30, 30, 30);
-				string text4 = "数据接收中";
-				string text5 = string.Empty;
+				string label = "数据接收中";
+				string dots = string.Empty;
 				for (int l = 4; l < frame_ % 16; l += 4)
 				{
-					text5 += ".";
+					dots += ".";
 				}
-				int num17 = 0;
+				int percent = 0;
 				if (taskMax_ != 0)
 				{
-					num17 = (taskMax_ - ((task_ == null) ? 0 : task_.Size())) * 100 / taskMax_;
+					percent = (taskMax_ - ((task_ == null) ? 0 : task_.Size())) * 100 / taskMax_;
 				}
-				g.DrawString(text4 + text5, 105f - font2.StringWidthF(text4) / 2f, num3);
-				g.DrawString(num17 + "%", 105f + font2.StringWidthF(text4) / 2f + 19f, num3);
-				text4 = "请不要按下电源键。";
-				g.DrawString(text4, 120f, num3 + 16, 2);
+				g.DrawString(label + dots, 105f - font.StringWidthF(label) / 2f, y);
+				g.DrawString(percent + "%", 105f + font.StringWidthF(label) / 2f + 19f, y);
+				label = "请不要按下电源键。";
+				g.DrawString(label, 120f, y + 16, 2);
 			}
 		}
 
@@ -844,12 +844,12 @@ namespace form
 
 		private void SetSoftLabel()
 		{
-			int[] array = softLabels_[(int)state_];
-			if (array != null)
+			int[] labels = softLabels_[(int)state_];
+			if (labels != null)
 			{
-				int num = array[0];
-				int num2 = array[1];
-				SetSoftLabel(AppData.softLabels_[num], AppData.softLabels_[num2], null, null);
+				int labelLeft = labels[0];
+				int labelRight = labels[1];
+				SetSoftLabel(AppData.softLabels_[labelLeft], AppData.softLabels_[labelRight], null, null);
 			}
 		}
 
@@ -860,18 +860,18 @@ namespace form
 				Push(text, buttons);
 				return;
 			}
-			int num = 0;
+			int dialogType = 0;
 			if (buttons.IndexOf('\t') != -1)
 			{
-				num = 3;
+				dialogType = 3;
 			}
-			Dialog dialog = new Dialog(num, "信息");
+			Dialog dialog = new Dialog(dialogType, "信息");
 			dialog.SetText(text);
-			int num2 = dialog.Show();
-			if (num == 3)
+			int answer = dialog.Show();
+			if (dialogType == 3)
 			{
 				dialog_ = new SubForm(1);
-				if (num2 == 4)
+				if (answer == 4)
 				{
 					dialog_.result_ = 0;
 				}
@@ -891,7 +891,7 @@ namespace form
 			catch (System.Threading.ThreadAbortException)
 			{
 			}
-			bool flag = false;
+			bool serverError = false;
 			errorCode_ = -2;
 			errorText_ = null;
 			try
@@ -909,78 +909,78 @@ namespace form
 					}
 					while (task_.Size() > 0)
 					{
-						object[] array = (object[])task_.ElementAt(0);
-						Http.Connect(requireUrl + "&file=" + array[1] + "&index=" + array[2] + "&date=(" + date_ + ")", (byte[])array[0], true);
-						array[0] = null;
+						object[] task = (object[])task_.ElementAt(0);
+						Http.Connect(requireUrl + "&file=" + task[1] + "&index=" + task[2] + "&date=(" + date_ + ")", (byte[])task[0], true);
+						task[0] = null;
 						task_.RemoveElementAt(0);
 					}
 				}
 				else if (state_ == 2)
 				{
-					string text = Config.URL_SP + "&ver=" + 101;
+					string url = Config.URL_SP + "&ver=" + 101;
 					if (recvDataId_.Length == 0)
 					{
-						text += "&load=save.bin";
+						url += "&load=save.bin";
 					}
 					else
 					{
-						text = text + "&load=" + recvDataId_ + ".bin";
+						url = url + "&load=" + recvDataId_ + ".bin";
 					}
-					int num = 51200;
+					int chunkSize = 51200;
 					if (task_ == null)
 					{
-						byte[] array2 = Http.Connect(text + "&size=1", null, false);
-						if (1 < array2.Length && array2[0] == 78 && array2[1] == 71)
+						byte[] reply = Http.Connect(url + "&size=1", null, false);
+						if (1 < reply.Length && reply[0] == 78 && reply[1] == 71)
 						{
-							string[] array3 = StringUtil.Split(JString.New(array2), "\n");
-							if (1 < array3.Length)
+							string[] lines = StringUtil.Split(JString.New(reply), "\n");
+							if (1 < lines.Length)
 							{
-								errorCode_ = JInteger.ParseInt(array3[1]);
+								errorCode_ = JInteger.ParseInt(lines[1]);
 							}
-							if (2 < array3.Length)
+							if (2 < lines.Length)
 							{
-								errorText_ = array3[2];
+								errorText_ = lines[2];
 							}
-							flag = true;
+							serverError = true;
 							throw new System.IO.IOException();
 						}
-						int num2 = JInteger.ParseInt(JString.New(array2));
+						int size = JInteger.ParseInt(JString.New(reply));
 						task_ = new Vector();
-						for (int i = 0; i < num2; i += num)
+						for (int i = 0; i < size; i += chunkSize)
 						{
-							int num3 = num;
-							if (i + num3 > num2)
+							int len = chunkSize;
+							if (i + len > size)
 							{
-								num3 = num2 - i;
+								len = size - i;
 							}
 							task_.Add(new int[2]
 							{
 								i,
-								num3
+								len
 							});
 						}
 						taskMax_ = task_.Size();
-						recv_ = new byte[num2];
+						recv_ = new byte[size];
 					}
 					while (task_.Size() > 0)
 					{
-						int[] array4 = (int[])task_.ElementAt(0);
-						byte[] array5 = Http.Connect(text + "&pos=" + array4[0] + "&len=" + array4[1], null, false);
-						if (1 < array5.Length && array5[0] == 78 && array5[1] == 71)
+						int[] chunk = (int[])task_.ElementAt(0);
+						byte[] reply = Http.Connect(url + "&pos=" + chunk[0] + "&len=" + chunk[1], null, false);
+						if (1 < reply.Length && reply[0] == 78 && reply[1] == 71)
 						{
-							string[] array6 = StringUtil.Split(JString.New(array5), "\n");
-							if (1 < array6.Length)
+							string[] lines = StringUtil.Split(JString.New(reply), "\n");
+							if (1 < lines.Length)
 							{
-								errorCode_ = JInteger.ParseInt(array6[1]);
+								errorCode_ = JInteger.ParseInt(lines[1]);
 							}
-							if (2 < array6.Length)
+							if (2 < lines.Length)
 							{
-								errorText_ = array6[2];
+								errorText_ = lines[2];
 							}
-							flag = true;
+							serverError = true;
 							throw new System.IO.IOException();
 						}
-						JSystem.Arraycopy(array5, 0, recv_, array4[0], array5.Length);
+						JSystem.Arraycopy(reply, 0, recv_, chunk[0], reply.Length);
 						task_.RemoveElementAt(0);
 					}
 					if (recvDataId_.Length > 0)
@@ -993,7 +993,7 @@ namespace form
 			catch (System.Exception exception)
 			{
 				succeed_ = false;
-				if (!flag)
+				if (!serverError)
 				{
 					errorCode_ = Http.GetErrorCode();
 					errorText_ = Http.GetErrorUrl();
@@ -1008,24 +1008,24 @@ namespace form
 
 		internal void MakeSendDataTask()
 		{
-			string[] array = (string[])commands_.ElementAt(send_);
-			int num = JInteger.ParseInt(array[0]);
+			string[] command = (string[])commands_.ElementAt(send_);
+			int commandId = JInteger.ParseInt(command[0]);
 			string text = (string)("dev=" + apdat_.platform_ + "\nver=" + 101 + "\nfriend=" + BririlinService.GetInstance().GetUserId() + " " + MyFriend.GetInstance().GetFriendID() + " " + MyFriend.GetInstance().GetFriendName() + "\nroot=" + BririlinService.GetInstance().CheckRoot() + "\ncheat=" + (BririlinService.GetInstance().GetCheatCount() > 0L) + "\nminute=" + MyFriend.GetInstance().friSave_.ints[1].Get() + "\nerr=" + apdat_.sysSave_.strs[4] + "\n" + addErrorText_ + "\n");
-			if (num == -1)
+			if (commandId == -1)
 			{
 				text += "system";
 			}
-			else if (num == -2)
+			else if (commandId == -2)
 			{
 				text += "all";
 			}
-			else if (num / 10 == 1)
+			else if (commandId / 10 == 1)
 			{
-				text = text + "auto" + (num % 10 + 1);
+				text = text + "auto" + (commandId % 10 + 1);
 			}
 			else
 			{
-				text = text + "save" + (num % 10 + 1);
+				text = text + "save" + (commandId % 10 + 1);
 			}
 			BillingManager instance = BillingManager.GetInstance();
 			Vector purchaseLog = instance.GetPurchaseLog();
@@ -1041,28 +1041,28 @@ namespace form
 			StreamUtil.WriteByte(byteListOutputStream, 101);
 			StreamUtil.WriteByte(byteListOutputStream, 48);
 			StreamUtil.WriteByte(byteListOutputStream, (sbyte)Config.APPLI_TYPE);
-			if (num >= 0)
+			if (commandId >= 0)
 			{
-				int num2 = num % 10;
+				int slot = commandId % 10;
 				try
 				{
-					byte[] array2 = RecordStore.ReadRecord(0, 1 + num2);
-					StreamUtil.WriteByte(byteListOutputStream, (sbyte)num);
-					StreamUtil.Write(byteListOutputStream, array2, true);
+					byte[] record = RecordStore.ReadRecord(0, 1 + slot);
+					StreamUtil.WriteByte(byteListOutputStream, (sbyte)commandId);
+					StreamUtil.Write(byteListOutputStream, record, true);
 				}
 				catch (System.Exception ex)
 				{
 					text = text + "\nfailed-read[" + ex + "]";
-					num = -1;
+					commandId = -1;
 				}
 			}
-			if (num == -1)
+			if (commandId == -1)
 			{
-				StreamUtil.WriteByte(byteListOutputStream, (sbyte)num);
+				StreamUtil.WriteByte(byteListOutputStream, (sbyte)commandId);
 				if (Config.APPLI_TYPE == 0)
 				{
-					byte[] array3 = ScratchPad.ReadByteArray(0, 0, ScratchPad.GetSPSize(0));
-					StreamUtil.Write(byteListOutputStream, array3, true);
+					byte[] data = ScratchPad.ReadByteArray(0, 0, ScratchPad.GetSPSize(0));
+					StreamUtil.Write(byteListOutputStream, data, true);
 				}
 				else
 				{
@@ -1086,17 +1086,17 @@ namespace form
 					}
 				}
 			}
-			if (num == -2)
+			if (commandId == -2)
 			{
-				StreamUtil.WriteByte(byteListOutputStream, (sbyte)num);
-				byte[] array3 = null;
-				array3 = ScratchPad.ReadByteArray(0, 0, ScratchPad.GetSPSize(0));
-				StreamUtil.Write(byteListOutputStream, array3, true);
-				array3 = null;
-				array3 = ScratchPad.ReadByteArray(1, 0, ScratchPad.GetSPSize(1));
-				StreamUtil.Write(byteListOutputStream, array3, true);
+				StreamUtil.WriteByte(byteListOutputStream, (sbyte)commandId);
+				byte[] data = null;
+				data = ScratchPad.ReadByteArray(0, 0, ScratchPad.GetSPSize(0));
+				StreamUtil.Write(byteListOutputStream, data, true);
+				data = null;
+				data = ScratchPad.ReadByteArray(1, 0, ScratchPad.GetSPSize(1));
+				StreamUtil.Write(byteListOutputStream, data, true);
 			}
-			int num3 = 51200;
+			int chunkSize = 51200;
 			task_ = new Vector();
 			task_.Add(new object[3]
 			{
@@ -1107,18 +1107,18 @@ namespace form
 			int k = 0;
 			for (int l = 0; k < byteListOutputStream.Size(); l++)
 			{
-				int num4 = byteListOutputStream.Size() - k;
-				if (num4 > num3)
+				int len = byteListOutputStream.Size() - k;
+				if (len > chunkSize)
 				{
-					num4 = num3;
+					len = chunkSize;
 				}
 				task_.Add(new object[3]
 				{
-					byteListOutputStream.ToByteArray(k, num4),
+					byteListOutputStream.ToByteArray(k, len),
 					"save",
 					JString.ValueOf(l)
 				});
-				k += num3;
+				k += chunkSize;
 			}
 			taskMax_ = task_.Size();
 		}
