@@ -138,7 +138,7 @@ namespace form
 		public override bool Init()
 		{
 			base.Init();
-			ChangeState(0);
+			ChangeState(STATE_MAIN);
 			commands_ = new Vector();
 			AddCommand(-1, "发送所有的数据");
 			if (Config.APPLI_TYPE == 0)
@@ -308,7 +308,7 @@ namespace form
 			base.Update();
 			if (dialog_ != null)
 			{
-				if (state_ == 0 && dialog_.result_ == 0)
+				if (state_ == STATE_MAIN && dialog_.result_ == 0)
 				{
 					string[] command = (string[])commands_.ElementAt(select_);
 					int commandId = JInteger.ParseInt(command[0]);
@@ -317,16 +317,16 @@ namespace form
 					taskMax_ = 0;
 					if (commandId == -4)
 					{
-						ChangeState(2);
+						ChangeState(STATE_RECV);
 					}
 					else
 					{
-						ChangeState(1);
+						ChangeState(STATE_SEND);
 					}
 					th_ = new JThread(this);
 					th_.Start();
 				}
-				else if (state_ == 1 || state_ == 2)
+				else if (state_ == STATE_SEND || state_ == STATE_RECV)
 				{
 					if (dialog_.result_ == 0)
 					{
@@ -340,13 +340,13 @@ namespace form
 							task_.RemoveAllElements();
 						}
 						task_ = null;
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					}
 				}
 				dialog_ = null;
 			}
 			frame_ = (frame_ + 1) % int.MaxValue;
-			if (state_ == 0)
+			if (state_ == STATE_MAIN)
 			{
 				if (canvas_.CheckKeyRepeat(131072))
 				{
@@ -387,7 +387,7 @@ namespace form
 										task_ = null;
 										taskMax_ = 0;
 										recvDataId_ = recvId;
-										ChangeState(2);
+										ChangeState(STATE_RECV);
 										th_ = new JThread(this);
 										th_.Start();
 										return true;
@@ -405,7 +405,7 @@ namespace form
 												task_ = null;
 												taskMax_ = 0;
 												recvDataId_ = recvcode;
-												ChangeState(2);
+												ChangeState(STATE_RECV);
 												th_ = new JThread(this);
 												th_.Start();
 											}
@@ -452,7 +452,7 @@ namespace form
 			}
 			else
 			{
-				if (state_ == 1)
+				if (state_ == STATE_SEND)
 				{
 					if (th_ != null)
 					{
@@ -476,7 +476,7 @@ namespace form
 					ShowDialog("发生了错误，\n要重新尝试吗？", "是\t否");
 					return true;
 				}
-				if (state_ == 2)
+				if (state_ == STATE_RECV)
 				{
 					if (th_ != null)
 					{
@@ -518,7 +518,7 @@ namespace form
 									int answer = systemDialog.Show();
 									if (answer == 2)
 									{
-										ChangeState(0);
+										ChangeState(STATE_MAIN);
 										return true;
 									}
 									bool overwriteSystem = answer == 4;
@@ -578,7 +578,7 @@ namespace form
 									Dialog notFoundDialog = new Dialog(0, MyFormBase.LT("失败"));
 									notFoundDialog.SetText(MyFormBase.LT("没有找到文件。"));
 									notFoundDialog.Show();
-									ChangeState(0);
+									ChangeState(STATE_MAIN);
 									return true;
 								}
 								RecordStore.WriteRecord(0, 1, recv_);
@@ -601,7 +601,7 @@ namespace form
 							Dialog dialogErr = new Dialog(0, MyFormBase.LT("失败"));
 							dialogErr.SetText(MyFormBase.LT("发生了错误。"));
 							dialogErr.Show();
-							ChangeState(0);
+							ChangeState(STATE_MAIN);
 							return true;
 						}
 						Dialog doneDialog = new Dialog(0, MyFormBase.LT("结束"));
@@ -614,7 +614,7 @@ namespace form
 						Dialog noDataDialog = new Dialog(0, MyFormBase.LT("失败"));
 						noDataDialog.SetText(MyFormBase.LT("不存在指定数据。"));
 						noDataDialog.Show();
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 						return true;
 					}
 					ShowDialog(MyFormBase.LT("发生了错误，\n要重新尝试吗？"), MyFormBase.LT("是\t否"));
@@ -682,7 +682,7 @@ namespace form
 			int x = wnd[WNDRET_BOX_LEFT] + 10;
 			int y = 0;
 			y = wnd[WNDRET_BOX_TOP] + 4;
-			if (state_ == 0)
+			if (state_ == STATE_MAIN)
 			{
 				int lineHeight = 24;
 				for (int j = 0; j < commands_.Size(); j++)
@@ -780,7 +780,7 @@ namespace form
 				g.SetColor(AppData.COLOR_WHITE);
 				g.DrawString("请选择要发送的内容", 120f, (float)y, 2);
 			}
-			else if (state_ == 1)
+			else if (state_ == STATE_SEND)
 			{
 				y = wnd[WNDRET_BOX_TOP] + (wnd[WNDRET_BOX_BOTTOM] - wnd[WNDRET_BOX_TOP] - 28) / 2;
 				Font font = g.GetFont(null);
@@ -801,7 +801,7 @@ namespace form
 				label = "请不要按下电源键。";
 				g.DrawString(label, 120f, y + 16, 2);
 			}
-			else if (state_ == 2)
+			else if (state_ == STATE_RECV)
 			{
 				y = wnd[WNDRET_BOX_TOP] + (wnd[WNDRET_BOX_BOTTOM] - wnd[WNDRET_BOX_TOP] - 28) / 2;
 				Font font = g.GetFont(null);
@@ -896,7 +896,7 @@ namespace form
 			errorText_ = null;
 			try
 			{
-				if (state_ == 1)
+				if (state_ == STATE_SEND)
 				{
 					string requireUrl = Config.URL_SP + "&ver=" + 101;
 					if (crashReport_)
@@ -915,7 +915,7 @@ namespace form
 						task_.RemoveElementAt(0);
 					}
 				}
-				else if (state_ == 2)
+				else if (state_ == STATE_RECV)
 				{
 					string url = Config.URL_SP + "&ver=" + 101;
 					if (recvDataId_.Length == 0)
