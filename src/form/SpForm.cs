@@ -412,7 +412,7 @@ namespace form
 										}
 										finally
 										{
-											SetSoftLabel(AppData.softLabels_[softLabels_[(int)state_][0]], AppData.softLabels_[softLabels_[(int)state_][1]], null, null);
+											SetSoftLabel(AppData.softLabels_[softLabels_[state_][0]], AppData.softLabels_[softLabels_[state_][1]], null, null);
 										}
 									});
 									return true;
@@ -628,9 +628,7 @@ namespace form
 		{
 			base.Draw(g);
 			apdat_.resInterface_.seb[46].DrawFrame(g, 0f, 0f, apdat_.resInterface_.img, 2, -1);
-			int num = 0;
-			int num2 = 0;
-			g.SetOrigin(num, num2);
+			g.SetOrigin(0, 0);
 			try
 			{
 				_draw(g);
@@ -844,7 +842,7 @@ namespace form
 
 		private void SetSoftLabel()
 		{
-			int[] labels = softLabels_[(int)state_];
+			int[] labels = softLabels_[state_];
 			if (labels != null)
 			{
 				int labelLeft = labels[0];
@@ -1126,8 +1124,7 @@ namespace form
 		public override int GetTouchValue(int type, int index)
 		{
 			type = (int)(type & 0xFFFF0000u);
-			int num = type;
-			if (num != 131072)
+			if (type != 131072)
 			{
 				return base.GetTouchValue(type, index);
 			}
@@ -1137,8 +1134,7 @@ namespace form
 		public override void SetTouchValue(int type, int value)
 		{
 			type = (int)(type & 0xFFFF0000u);
-			int num = type;
-			if (num != 131072)
+			if (type != 131072)
 			{
 				base.SetTouchValue(type, value);
 			}
