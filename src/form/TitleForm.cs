@@ -588,7 +588,7 @@ namespace form {
 			int y = Graph.Easing(view_.GetGameHeight() / 2 + 128 - 20, view_.GetGameHeight()/2 + 128, 25, titleManp, -100);
 
 			int animId = 4;
-			int koubaki = frame_ % apdat_.resBody_.seb[animId].GetMaxFrame();
+			int animFrame = frame_ % apdat_.resBody_.seb[animId].GetMaxFrame();
 
 			int left = Graph.Easing(80, 60, 25, titleManp, -100);
 			int size = Graph.Easing(800, 200, 25, titleManp, 80);
@@ -596,8 +596,8 @@ namespace form {
 			int opa = Graph.Easing(0, 255, 20, titleFrame_, -100);
 			g.SetRenderMode(PAINT_MODE_ALPHA,opa,255 - opa);
 			
-			humans_[0].GetCharacter().DrawScale(g, view_.GetGameWidth() / 2 - left, y, 0, animId, koubaki, size);
-			humans_[1].GetCharacter().DrawScale(g, view_.GetGameWidth() / 2 + left, y, 0, animId + 1,koubaki, size);
+			humans_[0].GetCharacter().DrawScale(g, view_.GetGameWidth() / 2 - left, y, 0, animId, animFrame, size);
+			humans_[1].GetCharacter().DrawScale(g, view_.GetGameWidth() / 2 + left, y, 0, animId + 1,animFrame, size);
 			g.SetRenderMode(PAINT_MODE_COPY, 255, 0);
 			if (size == 200) {
 				resTitle_.seb[3].DrawFrame(g, view_.GetGameWidth() / 2 - left, y, resTitle_.img, 4, -1);
