@@ -13,11 +13,11 @@ using system;
 namespace form {
 
 	public class MyFormBase : FormBase {
-		const int WINDOW_0 = 0;
-		const int WINDOW_4 = 4;
-		const int WINDOW_6 = 6;
-		const int WINDOW_7 = 7;
-		const int WINDOW_8 = 8;
+		const int FORM_ID_BOOT = 0;
+		const int FORM_ID_SUBFORM = 4;
+		const int FORM_ID_DANTAISEN = 6;
+		const int FORM_ID_STAGE = 7;
+		const int FORM_ID_GAKKOU = 8;
 		public const int WINDOW_TITLE_BAR_HEIGHT = 32;
 		public const int WINDOW_WND_W = 240;
 		public const int WINDOW_WND_H = 200;
@@ -90,7 +90,7 @@ namespace form {
 			this.canvas_.DecideKeyState();
 
 			TouchEffectManager touchEffectManager = TouchEffectManager.GetInstance ();
-			touchEffectManager.RemoveSurface (view_, (GetId () != WINDOW_4) && (GetId () != WINDOW_7)); 
+			touchEffectManager.RemoveSurface (view_, (GetId () != FORM_ID_SUBFORM) && (GetId () != FORM_ID_STAGE)); 
 
 
 
@@ -123,7 +123,7 @@ namespace form {
 		public override bool Finish() {
 
 			TouchEffectManager touchEffectManager = TouchEffectManager.GetInstance ();
-			touchEffectManager.RemoveSurface (view_, !(GetId () == WINDOW_4) ); 
+			touchEffectManager.RemoveSurface (view_, !(GetId () == FORM_ID_SUBFORM) ); 
 
 			
 			return true;
@@ -837,10 +837,10 @@ namespace form {
 			
 			for(int i=formMan_.GetFormsNum() - 1; 0 <= i; i--) {
 				FormBase form = formMan_.GetForm(i);
-				if(form.GetId() == WINDOW_4) {
+				if(form.GetId() == FORM_ID_SUBFORM) {
 					form.Pop();
 				}
-				if(form.GetId() == WINDOW_8) {
+				if(form.GetId() == FORM_ID_GAKKOU) {
 					form.Pop();
 				}
 			}
