@@ -570,7 +570,7 @@ namespace form
          Human human = GetNextHuman((int)apdat_.save_.ints[SaveDataManager.SAKUSEN_COST], (int)apdat_.save_.ints[SaveDataManager.SAKUSEN_LEVEL], element);
          int dantaisenCount = 0;
          for (int i = 0; i < apdat_.stageMap_.elementHumans_[element].Size(); i++) {
-           Human h0 = (Human)apdat_.stageMap_.elementHumans_[element].ElementAt(i);
+           Human h0 = apdat_.stageMap_.elementHumans_[element].ElementAt(i);
            if (h0.type_ != Human.TYPE_RESIDENT) continue;
            if (h0.GetHp() <= 0) continue;
            if (h0.state_ != Human.STATE_SLEEP) continue;
@@ -1514,7 +1514,7 @@ namespace form
        apdat_.save_.bins[AppData.SAVEB_BATTLE] = null;
       // フィールド上のキャラを削除
        for (int i = apdat_.battleHumans_.Size() - 1; i >= 0; i --) {
-         Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
+         Human human0 = apdat_.battleHumans_.ElementAt(i);
          apdat_.RemoveHuman(human0);
        }
        apdat_.battleHumans_.RemoveAllElements();
@@ -1940,7 +1940,7 @@ namespace form
       apdat_.stageMap_.battleEffectFrame_ = (apdat_.stageMap_.battleEffectFrame_ + 1) % int.MaxValue;
       for (int i = 0; i < apdat_.battleHumans_.Size(); i++)
       {
-        Human human = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human human = apdat_.battleHumans_.ElementAt(i);
         if (human.state_ == Human.STATE_WALK)
         {
           float speed = (float)human.GetMoveSpeed() / 3;
@@ -1958,7 +1958,7 @@ namespace form
           // 当たり判定
           for (int j = 0; j < apdat_.battleHumans_.Size(); j ++)
           {
-            Human human2 = (Human)apdat_.battleHumans_.ElementAt(j);
+            Human human2 = apdat_.battleHumans_.ElementAt(j);
             // 違う兵隊は60、同じ兵隊は4
             if (human.type_ != human2.type_ ) 
             {
@@ -2079,7 +2079,7 @@ namespace form
         float speed = (float)residentFirst.GetMoveSpeed() / 3;
         for (int i = 0; i < apdat_.stageMap_.queueResident_.Size(); i++)
         {
-          Human humanMember = (Human)apdat_.stageMap_.queueResident_.ElementAt(i);
+          Human humanMember = apdat_.stageMap_.queueResident_.ElementAt(i);
           if (humanMember.GetHp() <= 0) continue;
           humanMember.x_ = humanMember.x_ + speed;
         }
@@ -2090,7 +2090,7 @@ namespace form
         float speed = (float)enemyFirst.GetMoveSpeed() / 3;
         for (int i = 0; i < apdat_.stageMap_.queueEnemy_.Size(); i++)
         {
-          Human humanMember = (Human)apdat_.stageMap_.queueEnemy_.ElementAt(i);
+          Human humanMember = apdat_.stageMap_.queueEnemy_.ElementAt(i);
           if (humanMember.GetHp() <= 0) continue;
           humanMember.x_ = humanMember.x_ - speed;
         }
@@ -2110,12 +2110,12 @@ namespace form
         {
           float knockback = 0.5f;
           for (int i = 0; i < apdat_.stageMap_.queueResident_.Size(); i ++) {
-            Human human = (Human)apdat_.stageMap_.queueResident_.ElementAt(i);
+            Human human = apdat_.stageMap_.queueResident_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
             human.x_ += knockback;
           }
           for (int i = 0; i < apdat_.stageMap_.queueEnemy_.Size(); i ++) {
-            Human human = (Human)apdat_.stageMap_.queueEnemy_.ElementAt(i);
+            Human human = apdat_.stageMap_.queueEnemy_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
             human.x_ += knockback;
           }
@@ -2124,12 +2124,12 @@ namespace form
         {
           float knockback = 0.5f;
           for (int i = 0; i < apdat_.stageMap_.queueResident_.Size(); i ++) {
-            Human human = (Human)apdat_.stageMap_.queueResident_.ElementAt(i);
+            Human human = apdat_.stageMap_.queueResident_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
             human.x_ -= knockback;
           }
           for (int i = 0; i < apdat_.stageMap_.queueEnemy_.Size(); i ++) {
-            Human human = (Human)apdat_.stageMap_.queueEnemy_.ElementAt(i);
+            Human human = apdat_.stageMap_.queueEnemy_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
             human.x_ -= knockback;
           }
@@ -2230,7 +2230,7 @@ namespace form
       }
       // 敵が味方の防衛線を越えたか
       for (int i = 0; i < apdat_.battleHumans_.Size(); i ++) {
-        Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human human0 = apdat_.battleHumans_.ElementAt(i);
         if (human0.type_ == Human.TYPE_RESIDENT) continue;
         if (human0.GetHp() <= 0) continue;
         if (human0.x_ - RESIDENT_LINE_X - WALK_START_OFFSET_X < RESIDENT_LINE_X) {
@@ -2239,7 +2239,7 @@ namespace form
       }
       // 味方が全滅
       for (int i = 0; i < apdat_.battleHumans_.Size(); i ++) {
-        Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human human0 = apdat_.battleHumans_.ElementAt(i);
         if (human0.type_ == Human.TYPE_ENEMY) continue;
         if (human0.GetHp() > 0) return false;
         if (human0.state_ != Human.STATE_BREAK) return false;
@@ -2251,7 +2251,7 @@ namespace form
     {
       // 味方が敵の防衛線を越えたか
       for (int i = 0; i < apdat_.battleHumans_.Size(); i ++) {
-        Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human human0 = apdat_.battleHumans_.ElementAt(i);
         if (human0.type_ == Human.TYPE_ENEMY) continue;
         if (human0.GetHp() <= 0) continue;
         if (human0.x_ + RESIDENT_LINE_X + WALK_START_OFFSET_X > ENEMY_LINE_X) {
@@ -2260,7 +2260,7 @@ namespace form
       }
       // 敵が全滅
       for (int i = 0; i < apdat_.battleHumans_.Size(); i ++) {
-        Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human human0 = apdat_.battleHumans_.ElementAt(i);
         if (human0.type_ == Human.TYPE_RESIDENT) continue;
         if (human0.GetHp() > 0) return false;
         if (human0.state_ != Human.STATE_BREAK) return false;
@@ -2273,7 +2273,7 @@ namespace form
       Human _resident = null;
 
       for (int i = 0; i < apdat_.battleHumans_.Size(); i ++) {
-        Human dest0 = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human dest0 = apdat_.battleHumans_.ElementAt(i);
         if (dest0.GetElement() != element) continue;
         if (dest0.type_ == Human.TYPE_ENEMY) continue;
         if (dest0.GetHp() <= 0) continue;
