@@ -1214,7 +1214,7 @@ namespace form
        if (exX != int.MaxValue)
        {
          // 爆発
-         int EXPLOSION_FRAME = apdat_.stageMap_.battleEffectFrame_ / 16 % apdat_.resGame_.seb[112].GetMaxFrame();
+         int explosionFrame = apdat_.stageMap_.battleEffectFrame_ / 16 % apdat_.resGame_.seb[112].GetMaxFrame();
          // 攻撃
          Human attacker = residentFirst;
          if (attacker != null) {
@@ -1229,7 +1229,7 @@ namespace form
              int offsetY0 = 10;
              int offsetZ0 = -20;
              int offsetClip0 = 0;
-             if (EXPLOSION_FRAME % 2 != 0)
+             if (explosionFrame % 2 != 0)
              {
                offsetY0 = 4;
                offsetZ0 = -10;
@@ -1256,7 +1256,7 @@ namespace form
              int offsetY0 = -10;
              int offsetZ0 = -20;
              int offsetClip0 = 5;
-             if (EXPLOSION_FRAME % 2 == 0)
+             if (explosionFrame % 2 == 0)
              {
                offsetY0 -= 4;
                offsetZ0 = -10;
@@ -1272,7 +1272,7 @@ namespace form
            }
          }
          // 爆発効果
-         apdat_.InsertGameObject(0, 200, 0, 123, 112, EXPLOSION_FRAME, exX, exY + 20 + 16, 0);
+         apdat_.InsertGameObject(0, 200, 0, 123, 112, explosionFrame, exX, exY + 20 + 16, 0);
        }
        // バレットの描画
        for (int i = 0; i < apdat_.stageMap_.ballets_.Size(); i++)
