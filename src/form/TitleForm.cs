@@ -131,8 +131,8 @@ namespace form {
 		FriendForm friendForm_;
 
 		int titleFrame_;
-		int POUND_PRESS_CNT;
-		bool STAR = false;
+		int poundPressCnt_;
+		bool star_ = false;
 		int selectSave_;
 		int currentSave_;
 		public int frame_;
@@ -199,8 +199,8 @@ namespace form {
 			apdat_.resSound_.sound[55].SetLoop(0);
 			apdat_.PlayBgm(55);
 
-			POUND_PRESS_CNT = 0;
-			STAR = false;
+			poundPressCnt_ = 0;
+			star_ = false;
 					
 			if( Config.PRINT )Log.Info("total:"+ java.lang.JRuntime.GetRuntime().TotalMemory());
 			if( Config.PRINT )Log.Info("free:"+ java.lang.JRuntime.GetRuntime().FreeMemory());
@@ -380,16 +380,16 @@ namespace form {
 				}
 			}
 
-			int _poundPressCnt = POUND_PRESS_CNT;
+			int _poundPressCnt = poundPressCnt_;
 			{
 				if (canvas_.CheckKeyState(KEY_POUND) ) {
-					POUND_PRESS_CNT++;
-					if( POUND_PRESS_CNT > 80 ){
+					poundPressCnt_++;
+					if( poundPressCnt_ > 80 ){
 						return Push(new SpForm());
 					}
 				}
 				else {
-					POUND_PRESS_CNT = 0;
+					poundPressCnt_ = 0;
 				}
 			}
 
@@ -416,7 +416,7 @@ namespace form {
 					}
 				}
 			} else if (state_ == STATE_MENU) {
-				if (Config.DEBUG_CMD_DEV && POUND_PRESS_CNT == 0 && _poundPressCnt > 0 && _poundPressCnt < 20 && !Config.PTW) {
+				if (Config.DEBUG_CMD_DEV && poundPressCnt_ == 0 && _poundPressCnt > 0 && _poundPressCnt < 20 && !Config.PTW) {
 					// チュートリアルとシステムデータを初期化して再起動
 					apdat_.sysSave_.ints[SYS_INT_TUTORIAL] = BitUtil.Off((int)apdat_.sysSave_.ints[SYS_INT_TUTORIAL], FLAG_TUTORIAL_COMPLETE);
 					apdat_.sysSave_.ints[SYS_INT_TUTORIAL_STEP] = 0;
@@ -727,7 +727,7 @@ namespace form {
 				g.DrawStringBold(BUILD_DATE, view_.GetGameWidth() -2 , 39, Graphics.GetColorOfRGB(255, 255, 255), ANCHOR_RIGHT);
 			}
 
-			if (STAR) {
+			if (star_) {
 				g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
 				g.DrawString("☆", 2, 16);
 			}
