@@ -170,7 +170,7 @@ namespace form
         ChangeState(STATE_FEED_IN);
         // マップ情報再構築
         apdat_.stageMap_ = new game.StageMap();
-        if (apdat_.save_.bins[WALK_START_OFFSET_X] == null || apdat_.save_.bins[WALK_START_OFFSET_X].Length == 0)
+        if (apdat_.save_.bins[AppData.SAVEB_BATTLE] == null || apdat_.save_.bins[AppData.SAVEB_BATTLE].Length == 0)
         {
           // [NEW]
           apdat_.battleHumans_.RemoveAllElements();
@@ -185,7 +185,7 @@ namespace form
           }
           else
           {
-            nokoriSecondFrame_ = apdat_.stageMap_.mapData_.second_ * SCALE_MAX_ZENTAI + SCALE_MAX_ZENTAI - 1;
+            nokoriSecondFrame_ = apdat_.stageMap_.mapData_.second_ * 20 + 20 - 1;
           }
           // 駐屯兵の配置
           if (apdat_.stageMap_.mapData_.Check(4))
@@ -296,10 +296,10 @@ namespace form
           {
             // ステージ情報の再設定
             apdat_.stageMap_ = new game.StageMap();
-            bais = new ByteArrayInputStream(apdat_.save_.bins[WALK_START_OFFSET_X]);
+            bais = new ByteArrayInputStream(apdat_.save_.bins[AppData.SAVEB_BATTLE]);
             apdat_.stageMap_.Deserialize(bais);
             bais.Close();
-            apdat_.save_.bins[WALK_START_OFFSET_X] = null;
+            apdat_.save_.bins[AppData.SAVEB_BATTLE] = null;
             apdat_.stageMap_.DeserializeFinal();
           }
           finally
@@ -480,7 +480,7 @@ namespace form
          int colorType = 3;
          if (state_ == STATE_FEED_IN)
          {
-           int t2 = frame_ - SCALE_MAX_ZENTAI;
+           int t2 = frame_ - 20;
            if (t2 < 0)
            {
              t2 = 0;
@@ -504,7 +504,7 @@ namespace form
          g.PopImageClip();
        }
         // 味方数
-       int residentRight = RESIDENT_LINE_X + 3;
+       int residentRight = 18 + 3;
        int residentHP2 = Graph.Easing(apdat_.stageMap_.residentOldHp_,residentHP,25,25 - apdat_.stageMap_.residentHpFrame_,50);
        int dataResidentW = gaugeWidth * residentHP * 100 / residentMaxHP / 100;
        int dataResidentW2 = gaugeWidth * apdat_.stageMap_.residentOldHp_ * 100 / residentMaxHP / 100;
@@ -515,7 +515,7 @@ namespace form
        int colorType2 = 1;
        if (state_ == STATE_FEED_IN)
        {
-         int t2 = frame_ - SCALE_MAX_ZENTAI;
+         int t2 = frame_ - 20;
          if (t2 < 0)
          {
            t2 = 0;
@@ -541,17 +541,17 @@ namespace form
          g.PopImageClip();
        }
        apdat_.resCom_.seb[126].DrawFrame(g, hpX + 3, hpY + 27, apdat_.resCom_.img, 0);
-       AppData.DrawStringBold(g, "COST", hpX + 3 + 1 + WALK_START_OFFSET_X, hpY + 27 + 1, AppData.COLOR_WHITE, AppData.COLOR_BLUE, 1, 10);
-       AppData.DrawFillGaugeBar(g, hpX + 3 + 1 + WALK_START_OFFSET_X + RESIDENT_LINE_X, hpY + 27 + 1, 70, 10, apdat_.stageMap_.cost_, apdat_.GetCostMax(), AppData.COLOR_WHITE, AppData.COLOR_BLUE, AppData.COLOR_BLACK);
-       apdat_.DrawNumImage(g, 20, "", apdat_.stageMap_.cost_, "", hpX + 3 + 1 + WALK_START_OFFSET_X + RESIDENT_LINE_X + 70 + 2, hpY + 27 + 1, AppData.NUMTYPE_RIGHT, 1);
+       AppData.DrawStringBold(g, "COST", hpX + 3 + 1 + 12, hpY + 27 + 1, AppData.COLOR_WHITE, AppData.COLOR_BLUE, 1, 10);
+       AppData.DrawFillGaugeBar(g, hpX + 3 + 1 + 12 + 18, hpY + 27 + 1, 70, 10, apdat_.stageMap_.cost_, apdat_.GetCostMax(), AppData.COLOR_WHITE, AppData.COLOR_BLUE, AppData.COLOR_BLACK);
+       apdat_.DrawNumImage(g, 20, "", apdat_.stageMap_.cost_, "", hpX + 3 + 1 + 12 + 18 + 70 + 2, hpY + 27 + 1, AppData.NUMTYPE_RIGHT, 1);
        if (nokoriSecondFrame_ != -1)
        {
          int framNo = 7;
-         if (nokoriSecondFrame_ / SCALE_MAX_ZENTAI <= 30)
+         if (nokoriSecondFrame_ / 20 <= 30)
          {
            framNo = 6;
          }
-         apdat_.DrawNumImage(g, framNo, StringUtil.FormatString(JString.ValueOf(nokoriSecondFrame_ / SCALE_MAX_ZENTAI), 3, '0'), hpX + 108, hpY + 11);
+         apdat_.DrawNumImage(g, framNo, StringUtil.FormatString(JString.ValueOf(nokoriSecondFrame_ / 20), 3, '0'), hpX + 108, hpY + 11);
        }
      }
 
@@ -570,7 +570,7 @@ namespace form
          Human human = GetNextHuman((int)apdat_.save_.ints[SaveDataManager.SAKUSEN_COST], (int)apdat_.save_.ints[SaveDataManager.SAKUSEN_LEVEL], element);
          int dantaisenCount = 0;
          for (int i = 0; i < apdat_.stageMap_.elementHumans_[element].Size(); i++) {
-           Human h0 = (Human)apdat_.stageMap_.elementHumans_[element].ElementAt(i);
+           Human h0 = apdat_.stageMap_.elementHumans_[element].ElementAt(i);
            if (h0.type_ != Human.TYPE_RESIDENT) continue;
            if (h0.GetHp() <= 0) continue;
            if (h0.state_ != Human.STATE_SLEEP) continue;
@@ -589,7 +589,7 @@ namespace form
          if (human != null)
          {
           // 行動単位のイメージ定形キャラクタ
-           int cx = rect[0] + WALK_START_OFFSET_X;
+           int cx = rect[0] + 12;
            int cy = rect[1] + 17;
            Character ch = human.GetCharacter();
            ch.DrawBustup(g, cx, cy);
@@ -610,11 +610,11 @@ namespace form
              numCol = 33;
            }
            apdat_.resCom_.seb[161].DrawFrame(
-           g, x + 30, _y + RESIDENT_LINE_X, apdat_.resCom_.img, 2);
+           g, x + 30, _y + 18, apdat_.resCom_.img, 2);
            apdat_.DrawNumImage(
            g, numCol
            , "", human.GetCharacter().GetStarHyouzi(), ""
-           , x + 30 + 10, _y + RESIDENT_LINE_X, AppData.NUMTYPE_RIGHT, 1);
+           , x + 30 + 10, _y + 18, AppData.NUMTYPE_RIGHT, 1);
          }
         // 待機中の単位
          apdat_.resCom_.seb[29].DrawFrame(
@@ -693,12 +693,12 @@ namespace form
        if (sakusen_y + height + 4 + panelRect[5] > view_.GetGameHeight())
        {
          apdat_.resInterface_.seb[139].DrawFrame(g,VIEW_W - panelRect[4], VIEW_Y + BG_HEIGHT  - panelRect[5] - 2, apdat_.resInterface_.img, 0);
-         GameView.AddTouch(g, 55, VIEW_W - panelRect[4],VIEW_Y + BG_HEIGHT - panelRect[5] - 2,panelRect[4],panelRect[5],RESIDENT_LINE_X, TouchOption.Create(8).Margin(10,10,10,0));
+         GameView.AddTouch(g, 55, VIEW_W - panelRect[4],VIEW_Y + BG_HEIGHT - panelRect[5] - 2,panelRect[4],panelRect[5],18, TouchOption.Create(8).Margin(10,10,10,0));
        }
        else
        {
          apdat_.resInterface_.seb[139].DrawFrame(g,(VIEW_W - panelRect[4]) / 2, sakusen_y + height + 4, apdat_.resInterface_.img, 0);
-         GameView.AddTouch(g, 55, (VIEW_W - panelRect[4]) / 2, sakusen_y + height + 4,panelRect[4],panelRect[5],RESIDENT_LINE_X, TouchOption.Create(8).Margin(10,10,4,10));
+         GameView.AddTouch(g, 55, (VIEW_W - panelRect[4]) / 2, sakusen_y + height + 4,panelRect[4],panelRect[5],18, TouchOption.Create(8).Margin(10,10,4,10));
        }
        if (GameView.GetInstance().CheckTouch(55))
        {
@@ -819,10 +819,10 @@ namespace form
        }
        if (Config.DEBUG_FAST && canvas_.CheckKeyState(16))
        {
-         frames = 1 * SCALE_MAX_ZENTAI;
+         frames = 1 * 20;
          if (canvas_.CheckKeyState(32))
          {
-           frames *= SCALE_MAX_ZENTAI;
+           frames *= 20;
          }
        }
        if (Config.DEBUG_FAST && canvas_.CheckKeyState(32))
@@ -833,7 +833,7 @@ namespace form
            frames *= 2;
          }
        }
-       if (Config.DEBUG_FAST && canvas_.CheckKeyState(128) && update_ % SCALE_MAX_ZENTAI != 0)
+       if (Config.DEBUG_FAST && canvas_.CheckKeyState(128) && update_ % 20 != 0)
        {
          return true;
        }
@@ -1127,9 +1127,9 @@ namespace form
        apdat_.ClearZSortObjects(2);
        if (apdat_.stageMap_.comboFever_) {
          int _step = (int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_STEP];
-         int _rate = Graph.Easing(0, 255, SCALE_MAX_ZENTAI, StageMap.COMBO_MAX[_step] - (int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM], 0);
-         if ((int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM] < SCALE_MAX_ZENTAI) {
-           _rate = Graph.Easing(0, 255, SCALE_MAX_ZENTAI, (int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM], 0);
+         int _rate = Graph.Easing(0, 255, 20, StageMap.COMBO_MAX[_step] - (int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM], 0);
+         if ((int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM] < 20) {
+           _rate = Graph.Easing(0, 255, 20, (int)apdat_.save_.ints[SaveDataManager.BATTLE_COMBO_NUM], 0);
          }
          apdat_.InsertGameObject(0, 2, 0, -9, 129, 0, camX_, 147, 0, -1, _rate);
          int camcome_w = apdat_.resGame_.seb[130].GetBoundingRect()[2];
@@ -1174,7 +1174,7 @@ namespace form
            int opacity = 255;
            // 色調
            int colorType = 0;
-           apdat_.InsertGameObject(3, RESIDENT_LINE_X, info[1], info[2], info[3], info[4], info[5], info[6], colorType, -1, opacity);
+           apdat_.InsertGameObject(3, 18, info[1], info[2], info[3], info[4], info[5], info[6], colorType, -1, opacity);
            apdat_.InsertGameObject(0, info[0], info[1], info[2], info[3], info[4], info[5], info[6], 0, -1, 255);
            // HPマーク
            if (human0.GetHp() > 0 && human0.type_ == Human.TYPE_ENEMY) {
@@ -1214,7 +1214,7 @@ namespace form
        if (exX != int.MaxValue)
        {
          // 爆発
-         int EXPLOSION_FRAME = apdat_.stageMap_.battleEffectFrame_ / 16 % apdat_.resGame_.seb[112].GetMaxFrame();
+         int explosionFrame = apdat_.stageMap_.battleEffectFrame_ / 16 % apdat_.resGame_.seb[112].GetMaxFrame();
          // 攻撃
          Human attacker = residentFirst;
          if (attacker != null) {
@@ -1229,7 +1229,7 @@ namespace form
              int offsetY0 = 10;
              int offsetZ0 = -20;
              int offsetClip0 = 0;
-             if (EXPLOSION_FRAME % 2 != 0)
+             if (explosionFrame % 2 != 0)
              {
                offsetY0 = 4;
                offsetZ0 = -10;
@@ -1256,7 +1256,7 @@ namespace form
              int offsetY0 = -10;
              int offsetZ0 = -20;
              int offsetClip0 = 5;
-             if (EXPLOSION_FRAME % 2 == 0)
+             if (explosionFrame % 2 == 0)
              {
                offsetY0 -= 4;
                offsetZ0 = -10;
@@ -1272,7 +1272,7 @@ namespace form
            }
          }
          // 爆発効果
-         apdat_.InsertGameObject(0, 200, 0, 123, 112, EXPLOSION_FRAME, exX, exY + 20 + 16, 0);
+         apdat_.InsertGameObject(0, 200, 0, 123, 112, explosionFrame, exX, exY + 20 + 16, 0);
        }
        // バレットの描画
        for (int i = 0; i < apdat_.stageMap_.ballets_.Size(); i++)
@@ -1414,30 +1414,30 @@ namespace form
          g.FillRect(VIEW_X, VIEW_Y, VIEW_W, 180 + 6);
          g.SetRenderMode(Graphics.TRANS_NONE, 255, 0);
        }
-       if (state_ == STATE_FEED_IN && frame_ >= SCALE_MAX_ZENTAI)
+       if (state_ == STATE_FEED_IN && frame_ >= 20)
        {
-         int cgframe = frame_ - SCALE_MAX_ZENTAI;
-         int[][] quakeEffects = apdat_.resGame_.seb[20].GetSprites(0);
-         for (int i = 0; i < quakeEffects.Length; i ++) {
+         int cgframe = frame_ - 20;
+         int[][] sprites = apdat_.resGame_.seb[20].GetSprites(0);
+         for (int i = 0; i < sprites.Length; i ++) {
            if (cgframe >= i * 6) {
-             int[] quake = quakeEffects[i];
+             int[] sprite = sprites[i];
              int aged = cgframe - i * 6;
              int opMax = 10;
              int op = 255 / opMax * aged;
              if (op > 255) op = 255;
              int qDrawX = VIEW_X + 32;
-             int qDrawY = VIEW_Y + 93 - SCALE_MAX_ZENTAI;
-             int wScale = quake[4];
-             int hScale = quake[5];
+             int qDrawY = VIEW_Y + 93 - 20;
+             int wScale = sprite[4];
+             int hScale = sprite[5];
              if (aged < opMax) {
                wScale = wScale * (100 + ((opMax - aged) * 8)) / 100;
                hScale = hScale * (100 + ((opMax - aged) * 8)) / 100;
-               qDrawX -= (wScale - quake[4]) / 2;
-               qDrawY -= (hScale - quake[5]) / 2;
+               qDrawX -= (wScale - sprite[4]) / 2;
+               qDrawY -= (hScale - sprite[5]) / 2;
              }
              g.SetRenderMode(Graphics.BLEND_ADD, op, 255 - op);
-             apdat_.DrawSebScale(g, qDrawX, qDrawY, wScale, hScale, apdat_.resGame_.seb[20], 0, i, quake[2], quake[3], quake[4], quake[5]);
-             apdat_.resGame_.seb[20].DrawFrame(g, VIEW_X + 32, VIEW_Y + 93 - SCALE_MAX_ZENTAI, apdat_.resGame_.img, 0, i);
+             apdat_.DrawSebScale(g, qDrawX, qDrawY, wScale, hScale, apdat_.resGame_.seb[20], 0, i, sprite[2], sprite[3], sprite[4], sprite[5]);
+             apdat_.resGame_.seb[20].DrawFrame(g, VIEW_X + 32, VIEW_Y + 93 - 20, apdat_.resGame_.img, 0, i);
              g.SetRenderMode(Graphics.TRANS_NONE, 255, 0);
            }
          }
@@ -1445,11 +1445,11 @@ namespace form
        if (IsLose() && formMan_.GetTopForm() == this && clearMap_ == false && finishStageWait_ < STAGE_WAIT_FRAME - 40)
        {
          int cgframe = STAGE_WAIT_FRAME - 40 - finishStageWait_;
-         int[][] quakeEffects = apdat_.resGame_.seb[18].GetSprites(0);
-         for (int i = quakeEffects.Length - 1; i >= 0; i --) {
-           int[] quake = quakeEffects[i];
-           int qDrawX = VIEW_X + Graph.Easing(quake[6], 0, 40, cgframe, 50) * (quake[6] < 0 ? 1 : -1);
-           int qDrawY = VIEW_Y + 93 - SCALE_MAX_ZENTAI;
+         int[][] sprites = apdat_.resGame_.seb[18].GetSprites(0);
+         for (int i = sprites.Length - 1; i >= 0; i --) {
+           int[] sprite = sprites[i];
+           int qDrawX = VIEW_X + Graph.Easing(sprite[6], 0, 40, cgframe, 50) * (sprite[6] < 0 ? 1 : -1);
+           int qDrawY = VIEW_Y + 93 - 20;
            int _op = Graph.Easing(5, 255, 40, cgframe, -80);
            g.SetRenderMode(Graphics.BLEND_ADD, _op, 255 - _op);
            apdat_.resGame_.seb[18].DrawFrame(g, qDrawX, qDrawY, apdat_.resGame_.img, 0, i);
@@ -1459,29 +1459,29 @@ namespace form
        if (state_ == STATE_MAIN && formMan_.GetTopForm() == this && clearMap_ == true && nextStageWait_ > 10 && !IsLose())
        {
          int cgframe = nextStageWait_ - 10;
-         int[][] quakeEffects = apdat_.resGame_.seb[19].GetSprites(0);
-         for (int i = 0; i < quakeEffects.Length; i ++) {
+         int[][] sprites = apdat_.resGame_.seb[19].GetSprites(0);
+         for (int i = 0; i < sprites.Length; i ++) {
            if (cgframe >= i * 4) {
-             int[] quake = quakeEffects[i];
+             int[] sprite = sprites[i];
              int aged = cgframe - i * 4;
              int opMax = 8;
              int op = 255 / opMax * aged;
              if (op > 255) op = 255;
              int qDrawX = VIEW_X + 34 + Graph.Easing(80, 0, opMax, aged, 100);
-             int qDrawY = VIEW_Y + 93 - SCALE_MAX_ZENTAI;
+             int qDrawY = VIEW_Y + 93 - 20;
              if (aged >= opMax && aged < opMax + 10) {
-               int date = 19 * (10 - (aged - opMax));
-               if (date > 192) date = 192;
-               int wScale = quake[4];
-               int hScale = quake[5];
+               int flash = 19 * (10 - (aged - opMax));
+               if (flash > 192) flash = 192;
+               int wScale = sprite[4];
+               int hScale = sprite[5];
                int qDrawX2 = qDrawX;
                int qDrawY2 = qDrawY;
                wScale = wScale * (100 + ((aged - opMax) * 10)) / 100;
                hScale = hScale * (100 + ((aged - opMax) * 10)) / 100;
-               qDrawX2 -= (wScale - quake[4]) / 2;
-               qDrawY2 -= (hScale - quake[5]) / 2;
-               g.SetRenderMode(Graphics.BLEND_ADD, date, 255 - date);
-               apdat_.DrawSebScale(g, qDrawX2, qDrawY2, wScale, hScale, apdat_.resGame_.seb[19], 0, i, quake[2], quake[3], quake[4], quake[5]);
+               qDrawX2 -= (wScale - sprite[4]) / 2;
+               qDrawY2 -= (hScale - sprite[5]) / 2;
+               g.SetRenderMode(Graphics.BLEND_ADD, flash, 255 - flash);
+               apdat_.DrawSebScale(g, qDrawX2, qDrawY2, wScale, hScale, apdat_.resGame_.seb[19], 0, i, sprite[2], sprite[3], sprite[4], sprite[5]);
                g.SetRenderMode(Graphics.TRANS_NONE, 255, 0);
              }
              g.SetRenderMode(Graphics.BLEND_ADD, op, 255 - op);
@@ -1511,10 +1511,10 @@ namespace form
        apdat_.stageMap_.Dispose();
        apdat_.stageMap_ = null;
       // ロード情報もリアルタイムに削除してOK
-       apdat_.save_.bins[WALK_START_OFFSET_X] = null;
+       apdat_.save_.bins[AppData.SAVEB_BATTLE] = null;
       // フィールド上のキャラを削除
        for (int i = apdat_.battleHumans_.Size() - 1; i >= 0; i --) {
-         Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
+         Human human0 = apdat_.battleHumans_.ElementAt(i);
          apdat_.RemoveHuman(human0);
        }
        apdat_.battleHumans_.RemoveAllElements();
@@ -1819,10 +1819,10 @@ namespace form
           }
           else {
             frameSkipCount_ = 0;
-            if (aveFps_ < SCALE_MAX_ZENTAI - 2) {
+            if (aveFps_ < 20 - 2) {
               frameSkipList_ = new int[aveFps_];
               for (int i = 0; i < frameSkipList_.Length; i ++) {
-                if (i < (SCALE_MAX_ZENTAI - aveFps_) / 2) {
+                if (i < (20 - aveFps_) / 2) {
                   frameSkipList_[i] = 2;
                 }
                 else {
@@ -1906,25 +1906,25 @@ namespace form
       // 駐屯コストの自動増加
       if (apdat_.stageMap_.cost_ != apdat_.GetCostMax())
       {
-        int denkiHaTuku = 0;
-        int kaifuku = 0;
-        int denkiHaTuku2 = 0;
+        int costBonus = 0;
+        int heyaCount = 0;
+        int costBonusFirst10 = 0;
         for (int floorIndex = 0; floorIndex < apdat_.gakkou_.floor_.Length; floorIndex ++) {
            GakkouFloor floor = apdat_.gakkou_.floor_[floorIndex];
            for (int heyaIndex = 0; heyaIndex < floor.heya_.Length; heyaIndex ++) {
              GakkouFloor.Heya heya = floor.heya_[heyaIndex];
              if (!heya.enable_) continue;
-             denkiHaTuku += heya.data_.bonusDantaisenCost_ * heya.data_.level_;
-             if (kaifuku < 10) denkiHaTuku2 += heya.data_.bonusDantaisenCost_ * heya.data_.level_;
-             kaifuku ++;
+             costBonus += heya.data_.bonusDantaisenCost_ * heya.data_.level_;
+             if (heyaCount < 10) costBonusFirst10 += heya.data_.bonusDantaisenCost_ * heya.data_.level_;
+             heyaCount ++;
            }
         }
         // 10部屋を超えた分は半減
-        if (kaifuku > 10) {
-          denkiHaTuku = denkiHaTuku2 + (denkiHaTuku - denkiHaTuku2) / 2;
+        if (heyaCount > 10) {
+          costBonus = costBonusFirst10 + (costBonus - costBonusFirst10) / 2;
         }
         // 減算させる
-        int costFrame = 40 - denkiHaTuku;
+        int costFrame = 40 - costBonus;
         apdat_.stageMap_.costFrame_ = (apdat_.stageMap_.costFrame_ + 1) % costFrame;
         if (apdat_.stageMap_.costFrame_ == 0)
         {
@@ -1940,7 +1940,7 @@ namespace form
       apdat_.stageMap_.battleEffectFrame_ = (apdat_.stageMap_.battleEffectFrame_ + 1) % int.MaxValue;
       for (int i = 0; i < apdat_.battleHumans_.Size(); i++)
       {
-        Human human = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human human = apdat_.battleHumans_.ElementAt(i);
         if (human.state_ == Human.STATE_WALK)
         {
           float speed = (float)human.GetMoveSpeed() / 3;
@@ -1958,7 +1958,7 @@ namespace form
           // 当たり判定
           for (int j = 0; j < apdat_.battleHumans_.Size(); j ++)
           {
-            Human human2 = (Human)apdat_.battleHumans_.ElementAt(j);
+            Human human2 = apdat_.battleHumans_.ElementAt(j);
             // 違う兵隊は60、同じ兵隊は4
             if (human.type_ != human2.type_ ) 
             {
@@ -2079,7 +2079,7 @@ namespace form
         float speed = (float)residentFirst.GetMoveSpeed() / 3;
         for (int i = 0; i < apdat_.stageMap_.queueResident_.Size(); i++)
         {
-          Human humanMember = (Human)apdat_.stageMap_.queueResident_.ElementAt(i);
+          Human humanMember = apdat_.stageMap_.queueResident_.ElementAt(i);
           if (humanMember.GetHp() <= 0) continue;
           humanMember.x_ = humanMember.x_ + speed;
         }
@@ -2090,7 +2090,7 @@ namespace form
         float speed = (float)enemyFirst.GetMoveSpeed() / 3;
         for (int i = 0; i < apdat_.stageMap_.queueEnemy_.Size(); i++)
         {
-          Human humanMember = (Human)apdat_.stageMap_.queueEnemy_.ElementAt(i);
+          Human humanMember = apdat_.stageMap_.queueEnemy_.ElementAt(i);
           if (humanMember.GetHp() <= 0) continue;
           humanMember.x_ = humanMember.x_ - speed;
         }
@@ -2108,30 +2108,30 @@ namespace form
         // 弾き飛ばされる
         if (apdat_.stageMap_.queueResident_.Size() > apdat_.stageMap_.queueEnemy_.Size())
         {
-          float whoo = 0.5f;
+          float knockback = 0.5f;
           for (int i = 0; i < apdat_.stageMap_.queueResident_.Size(); i ++) {
-            Human human = (Human)apdat_.stageMap_.queueResident_.ElementAt(i);
+            Human human = apdat_.stageMap_.queueResident_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
-            human.x_ += whoo;
+            human.x_ += knockback;
           }
           for (int i = 0; i < apdat_.stageMap_.queueEnemy_.Size(); i ++) {
-            Human human = (Human)apdat_.stageMap_.queueEnemy_.ElementAt(i);
+            Human human = apdat_.stageMap_.queueEnemy_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
-            human.x_ += whoo;
+            human.x_ += knockback;
           }
         }
         else if (apdat_.stageMap_.queueEnemy_.Size() > apdat_.stageMap_.queueResident_.Size())
         {
-          float whoo = 0.5f;
+          float knockback = 0.5f;
           for (int i = 0; i < apdat_.stageMap_.queueResident_.Size(); i ++) {
-            Human human = (Human)apdat_.stageMap_.queueResident_.ElementAt(i);
+            Human human = apdat_.stageMap_.queueResident_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
-            human.x_ -= whoo;
+            human.x_ -= knockback;
           }
           for (int i = 0; i < apdat_.stageMap_.queueEnemy_.Size(); i ++) {
-            Human human = (Human)apdat_.stageMap_.queueEnemy_.ElementAt(i);
+            Human human = apdat_.stageMap_.queueEnemy_.ElementAt(i);
             if (human.GetHp() <= 0) continue;
-            human.x_ -= whoo;
+            human.x_ -= knockback;
           }
         }
         // 先頭キャラクタが該当する
@@ -2230,7 +2230,7 @@ namespace form
       }
       // 敵が味方の防衛線を越えたか
       for (int i = 0; i < apdat_.battleHumans_.Size(); i ++) {
-        Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human human0 = apdat_.battleHumans_.ElementAt(i);
         if (human0.type_ == Human.TYPE_RESIDENT) continue;
         if (human0.GetHp() <= 0) continue;
         if (human0.x_ - RESIDENT_LINE_X - WALK_START_OFFSET_X < RESIDENT_LINE_X) {
@@ -2239,7 +2239,7 @@ namespace form
       }
       // 味方が全滅
       for (int i = 0; i < apdat_.battleHumans_.Size(); i ++) {
-        Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human human0 = apdat_.battleHumans_.ElementAt(i);
         if (human0.type_ == Human.TYPE_ENEMY) continue;
         if (human0.GetHp() > 0) return false;
         if (human0.state_ != Human.STATE_BREAK) return false;
@@ -2251,7 +2251,7 @@ namespace form
     {
       // 味方が敵の防衛線を越えたか
       for (int i = 0; i < apdat_.battleHumans_.Size(); i ++) {
-        Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human human0 = apdat_.battleHumans_.ElementAt(i);
         if (human0.type_ == Human.TYPE_ENEMY) continue;
         if (human0.GetHp() <= 0) continue;
         if (human0.x_ + RESIDENT_LINE_X + WALK_START_OFFSET_X > ENEMY_LINE_X) {
@@ -2260,7 +2260,7 @@ namespace form
       }
       // 敵が全滅
       for (int i = 0; i < apdat_.battleHumans_.Size(); i ++) {
-        Human human0 = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human human0 = apdat_.battleHumans_.ElementAt(i);
         if (human0.type_ == Human.TYPE_RESIDENT) continue;
         if (human0.GetHp() > 0) return false;
         if (human0.state_ != Human.STATE_BREAK) return false;
@@ -2273,7 +2273,7 @@ namespace form
       Human _resident = null;
 
       for (int i = 0; i < apdat_.battleHumans_.Size(); i ++) {
-        Human dest0 = (Human)apdat_.battleHumans_.ElementAt(i);
+        Human dest0 = apdat_.battleHumans_.ElementAt(i);
         if (dest0.GetElement() != element) continue;
         if (dest0.type_ == Human.TYPE_ENEMY) continue;
         if (dest0.GetHp() <= 0) continue;

@@ -188,7 +188,7 @@ public partial class StageForm : MyFormBase {
 		
 		canvas_.DecideKeyState();
 
-		scale_ = DLGID_TESTLIMIT;
+		scale_ = 100;
 		pinchScaleValue_ = 120;
 
 		ChangeState(STATE_FEED_IN);
@@ -197,7 +197,7 @@ public partial class StageForm : MyFormBase {
 		syouhiItemsFrame_ = new int[5];
 
 		// バトルフィールド構成データが無い場合は、表示エリアの状態にセットする
-		if(apdat_.save_.bins[12]==null || apdat_.save_.bins[12].Length==0){
+		if(apdat_.save_.bins[main.AppData.SAVEB_BATTLE]==null || apdat_.save_.bins[main.AppData.SAVEB_BATTLE].Length==0){
 			apdat_.battleHumans_.RemoveAllElements();
 			for(int i=0;i<apdat_.editResidents_.Length;i++) {
 				if(apdat_.editResidents_[i]==null){
@@ -300,10 +300,10 @@ public partial class StageForm : MyFormBase {
 			java.io.ByteArrayInputStream biStr = null;
 			try{
 				apdat_.stageMap_ = new game.StageMap();
-				biStr = new java.io.ByteArrayInputStream(apdat_.save_.bins[12]);
+				biStr = new java.io.ByteArrayInputStream(apdat_.save_.bins[main.AppData.SAVEB_BATTLE]);
 				apdat_.stageMap_.Deserialize(biStr);
 				biStr.Close();
-				apdat_.save_.bins[12] = null;
+				apdat_.save_.bins[main.AppData.SAVEB_BATTLE] = null;
 
 				apdat_.stageMap_.DeserializeFinal();
 			}finally{
@@ -408,7 +408,7 @@ public partial class StageForm : MyFormBase {
 				offscreen.RenderStatics();
 			}
 			
-			errLine_=DLGID_TESTLIMIT;
+			errLine_=100;
 			meshMan.SetDepthLayer(0);
 			
 			MakeZSortMain(g);
@@ -467,7 +467,7 @@ public partial class StageForm : MyFormBase {
 			game.Human human = apdat_.battleHumans_.ElementAt(i);
 			human.draw_ = false;
 
-			int humanX = (int)human.x_-PINCH_SACLE_PADDING;
+			int humanX = (int)human.x_-40;
 			int humanY = (int)human.y_ - (int)human.z_ - 80;
 
 			int humanW = 80;
@@ -494,14 +494,14 @@ public partial class StageForm : MyFormBase {
 		
 		//コンボフィーバーのフレーム処理を更新
 		if(apdat_.stageMap_.comboFever_){
-			int comboLevel = (int)apdat_.save_.ints[57];
-			int frame = kairo.unity.graph.Graph.Easing(0, 255, 20, game.StageMap.COMBO_MAX[comboLevel] - (int)apdat_.save_.ints[28], 0);
-			if((int)apdat_.save_.ints[28] < 20){
-				frame = kairo.unity.graph.Graph.Easing(0, 255, 20, (int)apdat_.save_.ints[28], 0);
+			int comboLevel = (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP];
+			int frame = kairo.unity.graph.Graph.Easing(0, 255, 20, game.StageMap.COMBO_MAX[comboLevel] - (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM], 0);
+			if((int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] < 20){
+				frame = kairo.unity.graph.Graph.Easing(0, 255, 20, (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM], 0);
 			}
 			apdat_.InsertGameObject(0, 2, 0, -9, 129, 0, camX_, 90, 0, -1, frame);
 			int w = apdat_.resGame_.seb[130].GetBoundingRect()[2];
-			int x = frame_ * PINCH_SACLE_PADDING % w;
+			int x = frame_ * 40 % w;
 			apdat_.InsertGameObject(0, 2, 0, -8, 130, 0, camX_ - x, 90, 0, -1, frame);
 		}
 
@@ -1016,11 +1016,11 @@ public partial class StageForm : MyFormBase {
 					nokoriSecondFrame_--;
 				}
 
-				if(apdat_.stageMap_.comboFever_ && (int)apdat_.save_.ints[28] > 0){
-					apdat_.save_.ints[28]--;
-					if((int)apdat_.save_.ints[28]==0){
+				if(apdat_.stageMap_.comboFever_ && (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] > 0){
+					apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM]--;
+					if((int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM]==0){
 						apdat_.stageMap_.comboFever_ = false;
-						apdat_.save_.ints[57] = (kairo.unity.util.SecureInt)0;
+						apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP] = (kairo.unity.util.SecureInt)0;
 					}
 				}
 
@@ -1041,7 +1041,7 @@ public partial class StageForm : MyFormBase {
 					apdat_.ExecEvent(38, (string)null, (int[])null);
 					apdat_.ExecEvent(33, (string)null, (int[])null);
 				}
-				if(!apdat_.CheckAlreadyEvent(36) && (int)apdat_.save_.ints[57] >= 1){
+				if(!apdat_.CheckAlreadyEvent(36) && (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP] >= 1){
 					apdat_.ExecEvent(36, (string)null, (int[])null);
 				}
 				if(!apdat_.CheckAlreadyEvent(37)){
@@ -1489,8 +1489,8 @@ public partial class StageForm : MyFormBase {
 							return Push(dialog_);
 						}
 						if(select_==1100){
-							if((int)apdat_.save_.ints[57] >= 1){
-								apdat_.save_.ints[28] = (kairo.unity.util.SecureInt)game.StageMap.COMBO_MAX[(int)apdat_.save_.ints[57]];
+							if((int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP] >= 1){
+								apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] = (kairo.unity.util.SecureInt)game.StageMap.COMBO_MAX[(int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP]];
 								apdat_.stageMap_.comboFever_ = true;
 								for(int i=0;i<apdat_.editResidents_.Length;i++){
 									if(apdat_.editResidents_[i]==null){
@@ -1858,7 +1858,7 @@ public partial class StageForm : MyFormBase {
 		surface.GameView.AddTouch(g, 54, VIEW_W - 30, VIEW_Y + 67, 30, 30, 0x20000 | 1000, kairo.unity.surface.TouchOption.Create(8).Margin(0, 0, 0, 0));
 
 		if(!apdat_.stageMap_.comboFever_){
-			if((int)apdat_.save_.ints[57] >= 1 && state_==STATE_MAIN && !IsStageFinish()){
+			if((int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP] >= 1 && state_==STATE_MAIN && !IsStageFinish()){
 				surface.GameView.AddTouch(g, 2, 0, VIEW_Y + 30 + 10, 120, 28, 0x20000 | 1100, kairo.unity.surface.TouchOption.Create(8).Margin(0, 0, 0, 0));
 			}
 		}
@@ -2047,11 +2047,11 @@ public partial class StageForm : MyFormBase {
 			apdat_.resGame_.seb[33].GetBoundingRect()[2]
 		, y+26+3);
 		
-		int comboKouka = (int)apdat_.save_.ints[57];
+		int comboKouka = (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_STEP];
 		if(apdat_.stageMap_.comboFever_){
-			DrawFeverGauge1(g, x, y+26+11, (int)apdat_.save_.ints[28], game.StageMap.COMBO_MAX[comboKouka], comboKouka);
+			DrawFeverGauge1(g, x, y+26+11, (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM], game.StageMap.COMBO_MAX[comboKouka], comboKouka);
 		}else{
-			DrawFeverGauge0(g, x, y+26+11, (int)apdat_.save_.ints[28], game.StageMap.COMBO_MAX[comboKouka], comboKouka);
+			DrawFeverGauge0(g, x, y+26+11, (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM], game.StageMap.COMBO_MAX[comboKouka], comboKouka);
 
 			//フィーバー操作ボタン
 			if(comboKouka>0){
@@ -2060,7 +2060,7 @@ public partial class StageForm : MyFormBase {
 						g.SetRenderMode(0, 128, 127);
 					}
 				}
-				apdat_.resGame_.seb[127].DrawFrame(g, x+82, y+CHANGE_BG_FRAME+10+4, apdat_.resGame_.img, 1, -1);
+				apdat_.resGame_.seb[127].DrawFrame(g, x+82, y+30+10+4, apdat_.resGame_.img, 1, -1);
 				if(state_ != STATE_MAIN || IsStageFinish()){
 					if((int)apdat_.save_.ints[7]!=0){
 						g.SetRenderMode(0, 255, 0);
@@ -2106,7 +2106,7 @@ public partial class StageForm : MyFormBase {
 		int iw = 10;
 		int ih = 16;
 		int px = x + 4;
-		int py = y + 26 + 17 + CHANGE_BG_FRAME + 2;
+		int py = y + 26 + 17 + 30 + 2;
 		if(chiryoku){
 			apdat_.resGame_.seb[76].DrawFrame(g, px, py, apdat_.resGame_.img, 0, -1);
 			apdat_.resCom_.seb[123].DrawFrame(g, px + ih/2, py - 5 - update_/10 % 2, apdat_.resCom_.img, 2, -1);
@@ -2604,7 +2604,7 @@ public partial class StageForm : MyFormBase {
 		apdat_.stageMap_.Dispose();
 		apdat_.stageMap_ = null;
 		
-		apdat_.save_.bins[12] = null;
+		apdat_.save_.bins[main.AppData.SAVEB_BATTLE] = null;
 		
 		kairo.unity.util.Log.Info("@@ 资源"+kairo.common.cfg.Config.createImageArea_, null);
 		for(int i=0;i<apdat_.editResidents_.Length;i++) {
