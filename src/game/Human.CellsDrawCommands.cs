@@ -633,7 +633,7 @@ public partial class Human {
 		bool	silhouette	= false;
 		// 分身
 		if (IsBunshin()) {
-			g.SetRenderMode(1, FLAG_DASH_HIGH, 127);
+			g.SetRenderMode(1, 128, 127);
 			silhouette	= true;
 		}
 		// 逃げ可能

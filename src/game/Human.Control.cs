@@ -317,7 +317,7 @@ namespace game
 								if (atm.balletType_ == 5 ||
 										atm.balletType_ == 1) {
 
-									apdat_.PlaySe(STATE_WAIT_ATTACK);
+									apdat_.PlaySe(25);
 								}
 								else {
 									apdat_.PlaySe(38);
@@ -508,7 +508,7 @@ namespace game
 
 					data.AttackMotionData amd = GetAttackMotionData(attackId_);
 
-					if (main.AppData.Random4battle(STATE_DEATH, this) == 0 &&
+					if (main.AppData.Random4battle(15, this) == 0 &&
 						frame == 1 &&
 						fukidashiNo_ == -1 &&
 						amd != null && !amd.Check(2)) {
@@ -802,7 +802,7 @@ namespace game
 						}
 					}
 					else if (isEffect) {
-						apdat_.PlaySe(STATE_ESCAPE);
+						apdat_.PlaySe(27);
 					}
 
 					if (target_ == null ||

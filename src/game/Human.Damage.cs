@@ -57,8 +57,8 @@ public partial class Human {
 	public int GetDirect(int x1, int y1, int x2, int y2) {
 		int vx = x2 - x1;
 		int vy = y2 - y1;
-		int dx = vx + vy * STATE_DEATH / 12;
-		int dy = vy - vx * 12 / STATE_DEATH;
+		int dx = vx + vy * 15 / 12;
+		int dy = vy - vx * 12 / 15;
 		float dxa = (dx >= 0) ? dx : -dx;
 		float dya = (dy >= 0) ? dy : -dy;
 
@@ -283,7 +283,7 @@ public partial class Human {
 		}
 
 		// ライフゲージ表示の時間をセット
-		if (hpEffFrame_ > 0 && hpEffFrame_ < STATE_WAIT_ATTACK) {
+		if (hpEffFrame_ > 0 && hpEffFrame_ < 25) {
 			damage_ += damage;
 		} else {
 			damage_ = damage;
@@ -309,13 +309,13 @@ public partial class Human {
 
 		//追加座標計算。
 		int dy = (int)(y_) - GetCharacter().height_ + 16 + (int)(z_);
-		main.AppData.ClampMin(dy, FLAG_TO_GATYA);
+		main.AppData.ClampMin(dy, 64);
 
 		//ダンバー攻撃エフェクトをセット。
 		int ex = (int)(x_) + DAMAGE_POS[_damagePosIndex][0] * VSyure;
 		int ey = dy + DAMAGE_POS[_damagePosIndex][1] * VSyure;
 
-		ey = main.AppData.Clamp(ey, (int)(y_) - GetCharacter().height_ + (int)(z_), FLAG_TO_GATYA);
+		ey = main.AppData.Clamp(ey, (int)(y_) - GetCharacter().height_ + (int)(z_), 64);
 
 		_damagePosIndex++;
 		_damagePosIndex %= DAMAGE_POS.Length;
@@ -351,10 +351,10 @@ public partial class Human {
 			{
 				if (human != null)
 				{
-					if (human.ExistNouryoku(STATE_STAND_UP))
+					if (human.ExistNouryoku(13))
 					{
-						data.StageItemData itemData = apdat_.stageItemData_[human.GetNouryokuByType(STATE_STAND_UP).GetData().item_];
-						apdat_.stageMap_.UseItem(itemData, human, null, null, true, human.GetNouryokuValue(STATE_STAND_UP), false);
+						data.StageItemData itemData = apdat_.stageItemData_[human.GetNouryokuByType(13).GetData().item_];
+						apdat_.stageMap_.UseItem(itemData, human, null, null, true, human.GetNouryokuValue(13), false);
 					}
 					if (human.ExistNouryoku(14))
 					{
@@ -431,17 +431,17 @@ public partial class Human {
 
 				if ((int)(apdat_.save_.ints[57]) < 5) {
 					int befcanCnt = (int)(apdat_.save_.ints[57]);
-					int addcountCombo = (int)apdat_.save_.ints[STATE_DANTAISEN_ATTACK];
-					apdat_.save_.ints[STATE_DANTAISEN_ATTACK] = (SecureInt)main.AppData.ClampMax((int)(apdat_.save_.ints[STATE_DANTAISEN_ATTACK]) + addCombo, StageMap.COMBO_MAX[befcanCnt]);
+					int addcountCombo = (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM];
+					apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] = (SecureInt)main.AppData.ClampMax((int)(apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM]) + addCombo, StageMap.COMBO_MAX[befcanCnt]);
 
-					if ((int)(apdat_.save_.ints[STATE_DANTAISEN_ATTACK]) >= StageMap.COMBO_MAX[befcanCnt]) {
+					if ((int)(apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM]) >= StageMap.COMBO_MAX[befcanCnt]) {
 						befcanCnt++;
 						apdat_.save_.ints[57]++;
 
 						if (befcanCnt < 5) {
 							// 追加分を取得しておく
 							int addot = (addcountCombo + addCombo) - StageMap.COMBO_MAX[befcanCnt - 1];
-							apdat_.save_.ints[STATE_DANTAISEN_ATTACK] = (SecureInt)main.AppData.ClampMax(addot, StageMap.COMBO_MAX[befcanCnt]);
+							apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] = (SecureInt)main.AppData.ClampMax(addot, StageMap.COMBO_MAX[befcanCnt]);
 						}
 					}
 				}
@@ -738,7 +738,7 @@ public partial class Human {
 
 									if (reaDrop == 0) {
 
-										int[] itemKeisuu = new int[]{STATE_DEATH, 12, 8, 4, 1};
+										int[] itemKeisuu = new int[]{15, 12, 8, 4, 1};
 										StageItemData item2 = apdat_.GetRandomRareItemSkill(itemKeisuu, main.AppData.ITEM_STAR, -1);
 
 										if (item2 != null) {
@@ -748,7 +748,7 @@ public partial class Human {
 
 									} else if (reaDrop == 1) {
 
-										int[] itemKeisuu = new int[]{STATE_DEATH, 12, 8, 4, 1};
+										int[] itemKeisuu = new int[]{15, 12, 8, 4, 1};
 										StageItemData item2 = apdat_.GetRandomRareItemNouryoku(itemKeisuu, main.AppData.ITEM_STAR, -1);
 
 										if (item2 != null) {
@@ -758,7 +758,7 @@ public partial class Human {
 
 									} else {
 
-										int[] keisuu2 = new int[]{21, STATE_DEATH, 3, 1};
+										int[] keisuu2 = new int[]{21, 15, 3, 1};
 										Character sachi2 = apdat_.GetRandomRareCharacter(keisuu2, main.AppData.CHARA_STAR, -1);
 
 										if (sachi2 != null) {
@@ -787,12 +787,12 @@ public partial class Human {
 				{
 					if (d[0] == 21)
 					{
-						apdat_.AddEffectTreasureGet((Vector)apdat_.effect_, d[1], (int)(this.x_) - STATE_DEATH, (int)(this.y_) - 30, (int)(this.x_) - STATE_DEATH, (int)(this.y_) - 60);
-						apdat_.AddEffectComAnimation(apdat_.effect_, 59, (int)(this.x_), (int)(this.y_) - 60 + STATE_DEATH, 0x14);
+						apdat_.AddEffectTreasureGet((Vector)apdat_.effect_, d[1], (int)(this.x_) - 15, (int)(this.y_) - 30, (int)(this.x_) - 15, (int)(this.y_) - 60);
+						apdat_.AddEffectComAnimation(apdat_.effect_, 59, (int)(this.x_), (int)(this.y_) - 60 + 15, 0x14);
 						apdat_.stageMap_.AddCommandUseItem(20, d[1]);
 
-						if (apdat_.CheckAlreadyEvent(EFFECT_DAMAGE_FRAME) == false){
-							apdat_.ExecEvent(EFFECT_DAMAGE_FRAME, null, null);
+						if (apdat_.CheckAlreadyEvent(40) == false){
+							apdat_.ExecEvent(40, null, null);
 						}
 					}
 				}
@@ -806,7 +806,7 @@ public partial class Human {
 			}
 
 			if (treasure) {
-				int percent = STATE_DEATH;
+				int percent = 15;
 
 				if (main.AppData.Random4battle(percent) == 0 || chara.Check(512)) {
 					int houbi = main.AppData.Random4battle(3);
@@ -835,7 +835,7 @@ public partial class Human {
 				for (int i = 0; i < script.Length; ++i) {
 					int scrnum = script[i][0];
 					// キャラ
-					if (scrnum == SCR_ELEMNT) {
+					if (scrnum == 18) {
 						AddCommandReward(5, script[i][1], 1);
 					} else if (scrnum == 17) {
 						AddCommandReward(6, script[i][1], 1);
@@ -855,14 +855,14 @@ public partial class Human {
 						StageItemData item = apdat_.GetRandomRareItemSkill(main.AppData.ITEM_KEISUU, main.AppData.ITEM_STAR, viewType);
 						if (item != null)
 							AddCommandReward(6, item.id_, 1);
-					} else if (scrnum == STATE_WAIT_ATTACK) {
+					} else if (scrnum == 25) {
 						int viewType = -1;
 						if(script[i].Length > 1)
 							viewType = script[i][1];
 						StageItemData item = apdat_.GetRandomRareItemNouryoku(main.AppData.ITEM_KEISUU, main.AppData.ITEM_STAR, viewType);
 						if (item != null)
 							AddCommandReward(6, item.id_, 1);
-					} else if (scrnum == STATE_WAIT_SEARCH) {
+					} else if (scrnum == 26) {
 						int viewType = -1;
 						if(script[i].Length > 1)
 							viewType = script[i][1];
@@ -888,7 +888,7 @@ public partial class Human {
 							if (rareCharacter != null)
 								AddCommandReward(5, rareCharacter.id_, 1);
 						}
-					} else if (scrnum == STATE_ESCAPE) {
+					} else if (scrnum == 27) {
 						// アイテム
 						int viewType = -1;
 						if(script[i].Length > 1)

@@ -12,7 +12,7 @@ namespace game
 		public int GetSakusenTatakaikata(){
 			if( apdat_.battleHumans_ == null || apdat_.battleHumans_.Size() == 0 ) return 1;
 			if( type_ == 0 ){ //自分の居場所
-				if( (int)apdat_.save_.ints[STATE_ESCAPE] == 3 ){ //ごうりの場所にいる時
+				if( (int)apdat_.save_.ints[27] == 3 ){ //ごうりの場所にいる時
 					int idx = apdat_.GetBattleResidentIndex(this);
 					if(idx != -1){
 						return (int)apdat_.save_.ints[33 + idx];

@@ -1453,7 +1453,7 @@ namespace game
             }
             if (type_ == 0)
             {
-                if ((int)apdat_.save_.ints[STATE_ESCAPE] == 3)
+                if ((int)apdat_.save_.ints[27] == 3)
                 {
                     int i = apdat_.GetBattleResidentIndex(this);
                     if (i != -1)

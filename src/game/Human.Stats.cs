@@ -550,7 +550,7 @@ namespace game
 				}
 				else if(data.CheckItemKouka(23))
 				{
-					if(item[2]%EFFECT_DAMAGE_FRAME==0)
+					if(item[2]%40==0)
 					{
 						int dmgPer = GetHpMax()*5/100;
 						int dmgLow = 1;

@@ -1017,7 +1017,7 @@ public partial class Human {
 
 		// すこし浮く
 		jumpTopZ_ = 40;
-		jumpTime_ = EFFECT_DAMAGE_FRAME;
+		jumpTime_ = 40;
 
 		jumpFrame_ = 0;
 		jumpVx_ = 0;
