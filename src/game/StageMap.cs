@@ -1111,7 +1111,7 @@ namespace game
         {
             if (rewardAnimFrame_ > 0)
             {
-                int frame = CMB_UP_FRAME - rewardAnimFrame_;
+                int frame = 20 - rewardAnimFrame_;
                 long numTmp = (long)Graph.Easing(rewardAnimMoney_, rewardMoney_, 20, frame, 80);
                 return numTmp;
             }
@@ -1121,7 +1121,7 @@ namespace game
         public void AddRewardMoney(long value)
         {
             rewardAnimMoney_ = rewardMoney_;
-            rewardAnimFrame_ = CMB_UP_FRAME;
+            rewardAnimFrame_ = 20;
             rewardMoney_ += value;
         }
 
@@ -1134,7 +1134,7 @@ namespace game
         {
             if (rewardAnimFrameResearchPoint_ > 0)
             {
-                int frame = CMB_UP_FRAME - rewardAnimFrameResearchPoint_;
+                int frame = 20 - rewardAnimFrameResearchPoint_;
                 long numTmp = (long)Graph.Easing(rewardAnimResearchPoint_, rewardResearchPoint_, 20, frame, 80);
                 return numTmp;
             }
@@ -1144,7 +1144,7 @@ namespace game
         public void AddRewardResearchPoint(long value)
         {
             rewardAnimResearchPoint_ = rewardResearchPoint_;
-            rewardAnimFrameResearchPoint_ = CMB_UP_FRAME;
+            rewardAnimFrameResearchPoint_ = 20;
             rewardResearchPoint_ += value;
         }
 
@@ -1186,7 +1186,7 @@ namespace game
             {
                 int[] history = damageHistoryEnemy_.FirstElement();
                 history[3]++;
-                if (history[3] > CMB_UP_FRAME)
+                if (history[3] > 20)
                 {
                     damageHistoryEnemy_.RemoveElementAt(0);
                 }
@@ -1195,7 +1195,7 @@ namespace game
             {
                 int[] history = damageHistoryResident_.FirstElement();
                 history[3]++;
-                if (history[3] > CMB_UP_FRAME)
+                if (history[3] > 20)
                 {
                     damageHistoryResident_.RemoveElementAt(0);
                 }
@@ -1425,19 +1425,19 @@ namespace game
             for (int i = 0; i < rewards_.Size(); i++)
             {
                 Reward reward = rewards_.ElementAt(i);
-                if (reward.type_ == 0 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME)
+                if (reward.type_ == 0 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR)
                 {
                     num++;
                 }
-                if (reward.type_ == 5 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME)
+                if (reward.type_ == 5 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR)
                 {
                     num++;
                 }
-                if (reward.type_ == 6 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME)
+                if (reward.type_ == 6 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR)
                 {
                     num++;
                 }
-                if (reward.type_ == 7 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME)
+                if (reward.type_ == 7 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR)
                 {
                     num++;
                 }
@@ -1451,11 +1451,11 @@ namespace game
             for (int i = 0; i < rewards_.Size(); i++)
             {
                 Reward reward = rewards_.ElementAt(i);
-                if (reward.type_ == 0 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME && reward.IsRare())
+                if (reward.type_ == 0 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR && reward.IsRare())
                 {
                     num++;
                 }
-                if (reward.type_ == 7 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME && reward.IsRare())
+                if (reward.type_ == 7 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR && reward.IsRare())
                 {
                     num++;
                 }
@@ -2200,22 +2200,22 @@ namespace game
                             {
                                 if (human.stageEnemyIndex_ % 2 == 1)
                                 {
-                                    nouryoku += mapData_.level_ / 2 + SIZE_W;
+                                    nouryoku += mapData_.level_ / 2 + 30;
                                 }
                                 else
                                 {
-                                    nouryoku += mapData_.level_ / 2 + STEP_X;
+                                    nouryoku += mapData_.level_ / 2 + 15;
                                 }
                             }
                             if (item.CheckItemKouka(23))
                             {
                                 if (human.stageEnemyIndex_ % 2 == 0)
                                 {
-                                    nouryoku += mapData_.level_ / 2 + SIZE_W;
+                                    nouryoku += mapData_.level_ / 2 + 30;
                                 }
                                 else
                                 {
-                                    nouryoku += mapData_.level_ / 2 + STEP_X;
+                                    nouryoku += mapData_.level_ / 2 + 15;
                                 }
                             }
                         }
@@ -2544,7 +2544,7 @@ namespace game
                     AddStageResidentsTotalHP(val);
                     if (overwrite_value != -1)
                     {
-                        apdat_.AddEffectNumPlusMinus(apdat_.frmStage_.effect_, val, EFFECT_HP_FRAME_MAX, GameView.GetInstance().GetGameWidth() / 2 - 20, 2, 4, 10);
+                        apdat_.AddEffectNumPlusMinus(apdat_.frmStage_.effect_, val, 25, GameView.GetInstance().GetGameWidth() / 2 - 20, 2, 4, 10);
                     }
                 }
                 apdat_.PlaySe(30);
@@ -2591,7 +2591,7 @@ namespace game
                 AddStageResidentsTotalMP(val);
                 if (overwrite_value != -1)
                 {
-                    apdat_.AddEffectNumPlusMinus(apdat_.frmStage_.effect_, val, EFFECT_HP_FRAME_MAX, 81 + AppData.GetFig(val) * 6, 28, 1, 10);
+                    apdat_.AddEffectNumPlusMinus(apdat_.frmStage_.effect_, val, 25, 81 + AppData.GetFig(val) * 6, 28, 1, 10);
                 }
                 apdat_.PlaySe(30);
             }
@@ -2774,9 +2774,9 @@ namespace game
                 for (int i = 0; i < damageHistoryResident_.Size() && i < damageHistoryResident_.Size() - 3; i++)
                 {
                     int[] v = damageHistoryResident_.ElementAt(i);
-                    if (v[3] < STEP_X)
+                    if (v[3] < 15)
                     {
-                        v[3] = STEP_X;
+                        v[3] = 15;
                     }
                 }
             }
@@ -2800,9 +2800,9 @@ namespace game
                 for (int i = 0; i < damageHistoryEnemy_.Size() && i < damageHistoryEnemy_.Size() - 3; i++)
                 {
                     int[] v = damageHistoryEnemy_.ElementAt(i);
-                    if (v[3] < STEP_X)
+                    if (v[3] < 15)
                     {
-                        v[3] = STEP_X;
+                        v[3] = 15;
                     }
                 }
             }
@@ -2828,9 +2828,9 @@ namespace game
                 }
                 if (i == 0)
                 {
-                    if (history[3] >= STEP_X)
+                    if (history[3] >= 15)
                     {
-                        dy -= (history[3] - STEP_X) * (h / 5);
+                        dy -= (history[3] - 15) * (h / 5);
                         g.ClipRect(0, y, GameView.GetInstance().GetGameWidth(), h * (max + 1), true);
                     }
                 }
@@ -2842,7 +2842,7 @@ namespace game
                 apdat_.DrawNumImage(g, 14 + element, string.Empty, damage, string.Empty, dx + w - 1, dy, 0, 4);
                 if (i == 0)
                 {
-                    if (history[3] >= STEP_X)
+                    if (history[3] >= 15)
                     {
                         g.PopClip();
                     }
@@ -3615,7 +3615,7 @@ namespace game
 
         public int GetAttackInterval(Human human)
         {
-            int defaultInterval = SIZE_W;
+            int defaultInterval = 30;
             Human fastest = null;
             for (int i = 0; i < apdat_.battleHumans_.Size(); i++)
             {
