@@ -510,7 +510,7 @@ namespace game
 										}
 									}else if(rand < 75){
 										if(itemLevel != -1){
-											itemLevel = AppData.Clamp(itemLevel*2 + AppData.Random4battle(2)*-1, 1, DATA_END);
+											itemLevel = AppData.Clamp(itemLevel*2 + AppData.Random4battle(2)*-1, 1, 10);
 										}
 										data.Character dataChar = apdat_.GetRandomRareCharacter(
 											AppData.CHARA_KEISUU, AppData.CHARA_STAR, itemLevel);
