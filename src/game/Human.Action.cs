@@ -312,16 +312,16 @@ namespace game {
 			nseb += (dir_ == 1) ? 0 : 1;
 			Seb seb = apdat_.resBody_.seb[nseb];
 			int frame_num = seb.GetMaxFrame();
-			bool flag = false;
+			bool found = false;
 			
 			for (int j = 0; j < frame_num; j++) {
 				int[] spdat = seb.GetSprite(j, 5);
-				flag = spdat[1] == -4;
-				if (flag) {
+				found = spdat[1] == -4;
+				if (found) {
 					break;
 				}
 			}
-			return flag;
+			return found;
 		}
 		
 		/**
@@ -639,34 +639,34 @@ namespace game {
 				for (int j = 0; j < cellNum - 1; j++) {
 					int cellx = 0;
 					int celly = 0;
-					bool flag = true;
+					bool listed = true;
 					
 					cellx = 1;
-					flag = false;
+					listed = false;
 					
 					for (int k = 0; k < ret.Size(); k++) {
 						int[] get_dat = ret.ElementAt(k);
 						if (get_dat[0] == cx + cellx && get_dat[1] == cy + celly) {
-							flag = true;
+							listed = true;
 						}
 					}
 					
-					if (!flag && apdat_.stageMap_.CheckLot(cx + cellx, cy + celly)) {
+					if (!listed && apdat_.stageMap_.CheckLot(cx + cellx, cy + celly)) {
 						ret.AddElement(new int[] { cx + cellx, cy + celly
 								, lsizes_defalt[i][0] + cellx, lsizes_defalt[i][1] + celly});
 					}
 					
 					cellx = -1;
-					flag = false;
+					listed = false;
 					
 					for (int k = 0; k < ret.Size(); k++) {
 						int[] get_dat = ret.ElementAt(k);
 						if (get_dat[0] == cx + cellx && get_dat[1] == cy + celly) {
-							flag = true;
+							listed = true;
 						}
 					}
 					
-					if (!flag && apdat_.stageMap_.CheckLot(cx + cellx, cy + celly)) {
+					if (!listed && apdat_.stageMap_.CheckLot(cx + cellx, cy + celly)) {
 						ret.AddElement(new int[] { cx + cellx, cy + celly
 								, lsizes_defalt[i][0] + cellx, lsizes_defalt[i][1] + celly});
 					}
@@ -998,7 +998,7 @@ namespace game {
 					Character cdat = reckonTarget.GetCharacter();
 					int[][] tsizes = AppData.BODY_CELL_LOCATION[cdat.bodySize_];
 
-					bool flag = true;
+					bool outsideBody = true;
 					for (int k = 0; k < tsizes.Length; k++) {
 						int rx = reckon_cell[0] + tsizes[k][0];
 						int ry = reckon_cell[1] + tsizes[k][1];
@@ -1008,12 +1008,12 @@ namespace game {
 						}
 						
 						if (rx == cell[0] && ry == cell[1]) {
-							flag = false;
+							outsideBody = false;
 							break;
 						}
 					}
 					
-					if (!flag) {
+					if (!outsideBody) {
 						attack_point_index = (i + 1) % points.Size();
 						break;
 					}

@@ -1289,7 +1289,7 @@ namespace game
                 }
                 else if (human.state_ == 25)
                 {
-                    bool flag = false;
+                    bool inserted = false;
                     for (int j = 0; j < _chk_attack_humans.Size(); j++)
                     {
                         Human attack_human = _chk_attack_humans.ElementAt(j);
@@ -1300,20 +1300,20 @@ namespace game
                                 if (human.GetAttackSkill(human.attackId_) != null)
                                 {
                                     _chk_attack_humans.InsertElementAt(human, j);
-                                    flag = true;
+                                    inserted = true;
                                     break;
                                 }
                                 if (human.attackUniqueId_ < attack_human.attackUniqueId_)
                                 {
                                     _chk_attack_humans.InsertElementAt(human, j);
-                                    flag = true;
+                                    inserted = true;
                                     break;
                                 }
                             }
                             else if (human.attackWait_ < attack_human.attackWait_)
                             {
                                 _chk_attack_humans.InsertElementAt(human, j);
-                                flag = true;
+                                inserted = true;
                                 break;
                             }
                         }
@@ -1323,12 +1323,12 @@ namespace game
                             if (human.GetAttackSkill(human.attackId_) != null)
                             {
                                 _chk_attack_humans.InsertElementAt(human, j);
-                                flag = true;
+                                inserted = true;
                                 break;
                             }
                         }
                     }
-                    if (!flag)
+                    if (!inserted)
                     {
                         _chk_attack_humans.AddElement(human);
                     }
@@ -2083,7 +2083,7 @@ namespace game
                             continue;
                         }
                         //出番チェック
-                        bool flag = true;
+                        bool notInBattle = true;
                         for (int i = 0; i < apdat_.battleHumans_.Size(); i++)
                         {
                             Human res = apdat_.battleHumans_.ElementAt(i);
@@ -2093,11 +2093,11 @@ namespace game
                             }
                             if (r.friend_.friendId_.CompareTo(res.friend_.friendId_) == 0)
                             {
-                                flag = false;
+                                notInBattle = false;
                                 break;
                             }
                         }
-                        if (flag == false)
+                        if (notInBattle == false)
                         {
                             continue;
                         }
@@ -2878,16 +2878,16 @@ namespace game
 
         public bool IsLastEnemyDied()
         {
-            bool flag = false;
+            bool found = false;
             for (int i = 0; i < apdat_.battleHumans_.Size(); i++)
             {
                 Human human = (Human)apdat_.battleHumans_.ElementAt(i);
                 if (BitUtil.Check(human.flag_, 2048))
                 {
-                    flag = true;
+                    found = true;
                 }
             }
-            return flag;
+            return found;
         }
 
         public int[][][] GetRouteMap(int xi1, int yi1, int xi2, int yi2,
@@ -3438,17 +3438,17 @@ namespace game
                         {
                             continue;
                         }
-                        bool flag = false;
+                        bool listed = false;
                         for (int l = 0; l < cells.Size(); l++)
                         {
                             int[] cell2 = cells.ElementAt(l);
                             if (cell2[0] == ox && cell2[1] == oy)
                             {
-                                flag = true;
+                                listed = true;
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!listed)
                         {
                             cells.AddElement(new int[] { ox, oy });
                         }
