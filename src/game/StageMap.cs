@@ -2882,7 +2882,7 @@ namespace game
             for (int i = 0; i < apdat_.battleHumans_.Size(); i++)
             {
                 Human human = (Human)apdat_.battleHumans_.ElementAt(i);
-                if (BitUtil.Check(human.flag_, 2048))
+                if (BitUtil.Check(human.flag_, Human.FLAG_LAST_ENEMY))
                 {
                     found = true;
                 }
