@@ -574,7 +574,7 @@ public partial class Human {
 					lucky = src.GetStageItemValue(0);
 
 				// ドロップ報酬にあったのを入れる
-				int[] num = chara.GetDropRewardIndex4Percent(per, lucky);
+				int[] drop = chara.GetDropRewardIndex4Percent(per, lucky);
 
 				// ドロップに沿って報酬をあげる
 				bool forceNokos = false;
@@ -612,19 +612,19 @@ public partial class Human {
 							continue;
 
 						// かたっぱしから探すので、帰ったら即終了
-						num = chara.dropReward_[j];
+						drop = chara.dropReward_[j];
 						break;
 					}
 				}
 
-				if (num[1] == 0) {
+				if (drop[1] == 0) {
 					// 報酬なし
-				} else if (num[1] == 1) {
+				} else if (drop[1] == 1) {
 					// 金増加
-					moneyNum += num[2];
-				} else if (num[1] == 2 && apdat_.stageMap_.GetRewardNum(0) < apdat_.stageMap_.stageList_.Size()) {
+					moneyNum += drop[2];
+				} else if (drop[1] == 2 && apdat_.stageMap_.GetRewardNum(0) < apdat_.stageMap_.stageList_.Size()) {
 					// トレジャー増加
-					treasureCharacterIndex = num[2];
+					treasureCharacterIndex = drop[2];
 					//トレジャーキャラがダッシュ高速だったら、アイテムにして出す
 					if (treasureCharacterIndex != -1 && apdat_.characters_[treasureCharacterIndex].Check(FLAG_DASH_HIGH)) {
 						treasureCharacterIndex = -1;

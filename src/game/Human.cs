@@ -645,9 +645,9 @@ public partial class Human {
 
 
 		// 技
-		int num = (int)StreamUtil.ReadShort(stream);
+		int count = (int)StreamUtil.ReadShort(stream);
 		skill_ = new Vector<Skill>();
-		for (int i = 0; i < num; i++) {
+		for (int i = 0; i < count; i++) {
 			Skill skill = new Skill();
 			skill.Deserialize(stream);
 			skill_.AddElement(skill);
@@ -657,9 +657,9 @@ public partial class Human {
 		// 能力
 
 		// 能力
-		num = (int)StreamUtil.ReadShort(stream);
+		count = (int)StreamUtil.ReadShort(stream);
 		nouryoku_ = new Vector<Nouryoku>();
-		for (int i = 0; i < num; i++) {
+		for (int i = 0; i < count; i++) {
 			Nouryoku skill = new Nouryoku();
 			skill.Deserialize(stream);
 			nouryoku_.AddElement(skill);
@@ -672,14 +672,14 @@ public partial class Human {
 		script_ = apdat_.DeserializeScripts(stream);
 
 		// パラメータをロード
-		num = StreamUtil.ReadByte(stream);
+		count = StreamUtil.ReadByte(stream);
 		params_ = new Vector<int[]>();
 
-		for (int i = 0; i < num; i++) {
-			int num3 = StreamUtil.ReadByte(stream);
-			int[] param = new int[num3];
+		for (int i = 0; i < count; i++) {
+			int length = StreamUtil.ReadByte(stream);
+			int[] param = new int[length];
 
-			for (int j = 0; j < num3; j++)
+			for (int j = 0; j < length; j++)
 				param[j] = StreamUtil.ReadInt(stream);
 
 			params_.AddElement(param);
@@ -687,14 +687,14 @@ public partial class Human {
 
 
 		// エフェクトをロード
-		num = StreamUtil.ReadByte(stream);
+		count = StreamUtil.ReadByte(stream);
 		effects_ = new Vector<int[]>();
 
-		for (int i = 0; i < num; i++) {
-			int num3 = StreamUtil.ReadByte(stream);
-			int[] param = new int[num3];
+		for (int i = 0; i < count; i++) {
+			int length = StreamUtil.ReadByte(stream);
+			int[] param = new int[length];
 
-			for (int j = 0; j < num3; j++)
+			for (int j = 0; j < length; j++)
 				param[j] = StreamUtil.ReadInt(stream);
 
 			effects_.AddElement(param);
@@ -702,14 +702,14 @@ public partial class Human {
 
 
 		// アイテムの使用状況をロード
-		num = StreamUtil.ReadByte(stream);
+		count = StreamUtil.ReadByte(stream);
 		items_ = new Vector<int[]>();
 
-		for (int i = 0; i < num; i++) {
-			int num3 = StreamUtil.ReadByte(stream);
-			int[] param = new int[num3];
+		for (int i = 0; i < count; i++) {
+			int length = StreamUtil.ReadByte(stream);
+			int[] param = new int[length];
 
-			for (int j = 0; j < num3; j++)
+			for (int j = 0; j < length; j++)
 				param[j] = StreamUtil.ReadInt(stream);
 
 			items_.AddElement(param);
@@ -803,11 +803,11 @@ public partial class Human {
 
 
 		// 除去するやつ
-		num = StreamUtil.ReadByte(stream);
-		deserializeExcludeHumans_ = new int[num];
-		if (num > 0) {
+		count = StreamUtil.ReadByte(stream);
+		deserializeExcludeHumans_ = new int[count];
+		if (count > 0) {
 			excludeAttack_ = new Vector<Human>();
-			for (int i = 0; i < num; i++) {
+			for (int i = 0; i < count; i++) {
 				deserializeExcludeHumans_[i] = StreamUtil.ReadShort(stream);
 			}
 		}
