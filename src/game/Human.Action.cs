@@ -352,30 +352,30 @@ namespace game {
 					continue;
 				}
 				
-				bool nnnp = true;
+				bool outsideTarget = true;
 				for (int j = 0; j < lsizes_target.Length; j++) {
 					// ターゲットのセルと同じセル値KIKENN
 					int ex = tlocation[0] + lsizes_target[j][0];
 					int ey = tlocation[1] + lsizes_target[j][1];
 					
 					if (cx == ex && cy == ey) {
-						nnnp = false;
+						outsideTarget = false;
 						break;
 					}
 				}
 				
-				if (!nnnp) {
+				if (!outsideTarget) {
 					continue;
 				}
 				
 				ret.AddElement(new int[] { cx, cy, xi, yi });
 			}
 			
-			int wahalaItem = GetStageItemValue(22);
-			if (wahalaItem > 0) {
+			int kougekiHaniUp = GetStageItemValue(22);
+			if (kougekiHaniUp > 0) {
 				for (int i = ret.Size(),k = 0; k < i; k++) {
 					int[] atkarr = ret.ElementAt(k);
-					for (int j = 0; j < wahalaItem; j++) {
+					for (int j = 0; j < kougekiHaniUp; j++) {
 						
 						// ハイドアンドシーク用
 						int cx = atkarr[0] - (j + 1);
@@ -585,9 +585,9 @@ namespace game {
 			int cellNum = AppData.ClampMin(mDstance / 30, 1);
 			
 			// ハイドアンドシークの定数値にモーション毎の移動距離の足し算
-			int wahalaItem = GetStageItemValue(22);
-			if (wahalaItem > 0) {
-				cellNum += wahalaItem;
+			int kougekiHaniUp = GetStageItemValue(22);
+			if (kougekiHaniUp > 0) {
+				cellNum += kougekiHaniUp;
 			} 
 			
 			Vector<int[]> ret = new Vector<int[]>();
@@ -612,7 +612,7 @@ namespace game {
 					continue;
 				}
 				
-				bool nnnp = true;
+				bool outsideTarget = true;
 				int[][] lsizes_target = AppData.BODY_CELL_LOCATION[tdat.bodySize_];
 				for (int j = 0; j < lsizes_target.Length; j++) {
 					// ターゲットのセルと同じかどうか
@@ -620,12 +620,12 @@ namespace game {
 					int ey = location[1] + lsizes_target[j][1];
 					
 					if (cx == ex && cy == ey) {
-						nnnp = false;
+						outsideTarget = false;
 						break;
 					}
 				}
 				
-				if (!nnnp) {
+				if (!outsideTarget) {
 					continue;
 				}
 				

@@ -691,7 +691,7 @@ namespace game
             }
             {
                 MapGroupData mapGroup = mapData_.GetMapGroupData();
-                bool speciallictCall = false;
+                bool specialCalled = false;
                 if (mapData_.type_ == MapData.TYPE_DANTAISEN)
                 {
                     stageEnemies_ = new Vector<Vector<Human>>();
@@ -907,7 +907,7 @@ namespace game
 
                             int lotteryNum = 500;
                             bool executeLottery = false;
-                            if (!speciallictCall)
+                            if (!specialCalled)
                             {
                                 apdat_.save_.ints[58] = (SecureInt)(((int)apdat_.save_.ints[58] + 1) % lotteryNum);
                                 if ((int)apdat_.save_.ints[58] == lotteryNum / 2)
@@ -972,7 +972,7 @@ namespace game
                                 {
                                     specialHuman.ChangeState(16);
                                 }
-                                speciallictCall = true;
+                                specialCalled = true;
                             }
 
 
@@ -2231,45 +2231,45 @@ namespace game
                     }
                     else
                     {
-                        int tensyokuType = -1;
+                        int jyoutaiType = -1;
                         if (!act.IsSkill())
                         {
                             act.ClearScript();
                             if (item.CheckItemKouka(20))
                             {
                                 act.ChangeState(11);
-                                tensyokuType = 20;
+                                jyoutaiType = 20;
                             }
                             else if (item.CheckItemKouka(23))
                             {
                                 act.ChangeState(9);
-                                tensyokuType = 23;
+                                jyoutaiType = 23;
                             }
                         }
-                        if (act.ExistStageItem(tensyokuType))
+                        if (act.ExistStageItem(jyoutaiType))
                         {
                             if (item.CheckItemKouka(20))
                             {
-                                int[] tensyou = act.GetStageItem(tensyokuType);
+                                int[] jyoutaiItem = act.GetStageItem(jyoutaiType);
                                 if (frame != -1)
                                 {
-                                    tensyou[2] = frame;
+                                    jyoutaiItem[2] = frame;
                                 }
                                 if (count != -1)
                                 {
-                                    tensyou[3] += count;
+                                    jyoutaiItem[3] += count;
                                 }
                             }
                             else
                             {
-                                int[] tensyou = act.GetStageItem(tensyokuType);
+                                int[] jyoutaiItem = act.GetStageItem(jyoutaiType);
                                 if (frame != -1)
                                 {
-                                    tensyou[2] = frame;
+                                    jyoutaiItem[2] = frame;
                                 }
                                 if (count != -1)
                                 {
-                                    tensyou[3] += count;
+                                    jyoutaiItem[3] += count;
                                 }
                             }
                         }
@@ -3733,16 +3733,16 @@ namespace game
             }
             float damageRandomTotal = damage + damageRandom;
             int random = AppData.Random4battle(20) + 80;
-            int reel = (int)(damageRandomTotal * random / 100f);
+            int finalDamage = (int)(damageRandomTotal * random / 100f);
             if (atk_human != null)
             {
-                reel += atk_human.GetLevel() / 2;
+                finalDamage += atk_human.GetLevel() / 2;
             }
-            if (reel < 1)
+            if (finalDamage < 1)
             {
-                reel = 1;
+                finalDamage = 1;
             }
-            return reel;
+            return finalDamage;
         }
     }
 }
