@@ -510,7 +510,7 @@ public partial class Human {
 					// 最終演出を出してはいけない残りがいるか調査する
 					bool exist = false;
 					for (int i = 0; i < apdat_.battleHumans_.Size(); ++i) {
-						Human h = (Human)apdat_.battleHumans_.ElementAt(i);
+						Human h = apdat_.battleHumans_.ElementAt(i);
 						if (h.type_ != 1)
 							continue;
 						if (BitUtil.Check(h.flag_, FLAG_LAST_ENEMY)) {
@@ -684,7 +684,7 @@ public partial class Human {
 								if (apdat_.frmStage_.syouhiItems_[i])
 									continue;
 
-								StageItemData itemData = (StageItemData)apdat_.editStageItem_.ElementAt(i);
+								StageItemData itemData = apdat_.editStageItem_.ElementAt(i);
 								if (itemData.CheckItemKouka(4) || itemData.CheckItemKouka(2)) {
 									// 報酬を＋する
 									soubiItem++;

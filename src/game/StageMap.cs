@@ -2881,7 +2881,7 @@ namespace game
             bool found = false;
             for (int i = 0; i < apdat_.battleHumans_.Size(); i++)
             {
-                Human human = (Human)apdat_.battleHumans_.ElementAt(i);
+                Human human = apdat_.battleHumans_.ElementAt(i);
                 if (BitUtil.Check(human.flag_, Human.FLAG_LAST_ENEMY))
                 {
                     found = true;

@@ -112,12 +112,12 @@ namespace game
 			
 			StreamUtil.WriteInt(os, residents_.Size());
 			for(int i=0; i<residents_.Size(); i++){
-				Human hu = (Human)residents_.ElementAt(i);
+				Human hu = residents_.ElementAt(i);
 				StreamUtil.WriteInt(os, apdat_.humans_.IndexOf(hu));
 			}
 			StreamUtil.WriteInt(os, enemies_.Size());
 			for(int i=0; i<enemies_.Size(); i++){
-				data.Character ch = (data.Character)enemies_.ElementAt(i);
+				data.Character ch = enemies_.ElementAt(i);
 				StreamUtil.WriteInt(os, ch.id_);
 			}
 			StreamUtil.WriteLong(os, second_);
@@ -139,7 +139,7 @@ namespace game
 			}
 			StreamUtil.WriteInt(os, rewards_.Size());
 			for(int i=0; i<rewards_.Size(); i++){
-				Reward re = (Reward)rewards_.ElementAt(i);
+				Reward re = rewards_.ElementAt(i);
 				re.Serialize(os);
 			}
 			StreamUtil.WriteInt(os, waitAttackFrame_);
@@ -232,7 +232,7 @@ namespace game
 					for(int j=0; j<residentData_.Size(); j++){
 						int[] residentData = (int[])residentData_.ElementAt(j);
 						if(residentData[DATA_STATE] != STATE_DEATH){
-							Human hu = (Human)residents_.ElementAt(j);
+							Human hu = residents_.ElementAt(j);
 							int seb = hu.GetCharacter().GetSebWait();
 							residentData[DATA_STATE] = STATE_WAIT;
 							residentData[DATA_FRAME] = 0;
@@ -243,7 +243,7 @@ namespace game
 					for(int j=0; j<enemyData_.Size(); j++){
 						int[] enemyData = (int[])enemyData_.ElementAt(j);
 						if(enemyData[DATA_STATE] != STATE_DEATH){
-							data.Character chara = (data.Character)enemies_.ElementAt(j);
+							data.Character chara = enemies_.ElementAt(j);
 							int seb = chara.GetSebWait();
 							enemyData[DATA_STATE] = STATE_WAIT;
 							enemyData[DATA_FRAME] = 0;
@@ -258,7 +258,7 @@ namespace game
 					for(int j=0; j<residentData_.Size(); j++){
 						int[] residentData = (int[])residentData_.ElementAt(j);
 						if(residentData[DATA_STATE]!=STATE_DEATH && residentData[DATA_STATE]!=STATE_ATTACK){
-							Human hu = (Human)residents_.ElementAt(j);
+							Human hu = residents_.ElementAt(j);
 							int seb = hu.GetCharacter().GetSebWait();
 							residentData[DATA_STATE] = STATE_WAIT;
 							residentData[DATA_FRAME] = 0;
@@ -269,7 +269,7 @@ namespace game
 					for(int j=0; j<enemyData_.Size(); j++){
 						int[] enemyData = (int[])enemyData_.ElementAt(j);
 						if(enemyData[DATA_STATE]!=STATE_DEATH && enemyData[DATA_STATE]!=STATE_ATTACK){
-							data.Character chara = (data.Character)enemies_.ElementAt(j);
+							data.Character chara = enemies_.ElementAt(j);
 							int seb = chara.GetSebWait();
 							enemyData[DATA_STATE] = STATE_WAIT;
 							enemyData[DATA_FRAME] = 0;
@@ -326,7 +326,7 @@ namespace game
 				int[] n = new int[DATA_END];
 				residentData_.AddElement(n);
 				//ステータス記録部分
-				Human hu = (Human)residents_.ElementAt(i);
+				Human hu = residents_.ElementAt(i);
 				n[DATA_HP]     = hu.GetLevel() * mapgroup_.syugyouHour_ * (BASE_HP/residents_.Size());
 				n[DATA_HP_MAX] = n[DATA_HP];
 				n[DATA_POWER]  = AppData.ClampMax(hu.GetLevel(), mapgroup_.syugyouLevel_+5);
@@ -382,7 +382,7 @@ namespace game
 			//エネミー側
 			for(int i=0; i<enemyData_.Size(); i++){
 				int[] enemyData = (int[])enemyData_.ElementAt(i);
-				data.Character enemyChar = (data.Character)enemies_.ElementAt(i);
+				data.Character enemyChar = enemies_.ElementAt(i);
 				if(enemyData[DATA_STATE] == STATE_ATTACK){
 					//ダメージを与える
 					Seb seb = apdat_.resBody_.seb[enemyData[DATA_SEB]];
@@ -406,7 +406,7 @@ namespace game
 							int[] residentData = (int[])residentData_.ElementAt(index);
 							int resState = residentData[DATA_STATE];
 							if(resState == STATE_WAIT){
-								Human residentChar = (Human)residents_.ElementAt(index);
+								Human residentChar = residents_.ElementAt(index);
 								residentData[DATA_FRAME] = 0;
 								residentData[DATA_SEB]   = residentChar.GetCharacter().GetSebDamage();
 								residentData[DATA_STATE] = STATE_DAMAGE;
@@ -444,7 +444,7 @@ namespace game
 			//人側
 			for(int i=0; i<residentData_.Size(); i++){
 				int[] residentData = (int[])residentData_.ElementAt(i);
-				Human residentChar = (Human)residents_.ElementAt(i);
+				Human residentChar = residents_.ElementAt(i);
 				if(residentData[DATA_STATE] == STATE_ATTACK){
 					//ダメージを与える
 					Seb seb = apdat_.resBody_.seb[residentData[DATA_SEB]];
@@ -468,7 +468,7 @@ namespace game
 							int[] enemyData = (int[])enemyData_.ElementAt(index);
 							int resState = enemyData[DATA_STATE];
 							if(resState == STATE_WAIT){
-								data.Character enemyChar = (data.Character)enemies_.ElementAt(index);
+								data.Character enemyChar = enemies_.ElementAt(index);
 								enemyData[DATA_FRAME] = 0;
 								enemyData[DATA_SEB]   = enemyChar.GetSebDamage();
 								enemyData[DATA_STATE] = STATE_DAMAGE;
@@ -578,7 +578,7 @@ namespace game
 						data[DATA_FRAME] = 0;
 						data[DATA_SEB]   = seb;
 					}else{
-						Human attackChar = (Human)residents_.ElementAt(index);
+						Human attackChar = residents_.ElementAt(index);
 						int[][] attackMotions = attackChar.GetCharacter().GetAttackMotionArray(false);
 						int motion = attackMotions[0][1];
 						int seb = apdat_.attackMotionData_[motion].seb_;
@@ -597,7 +597,7 @@ namespace game
 		{
 			for(int i=0; i<enemyData_.Size(); i++){
 				int[] enemyData = (int[])enemyData_.ElementAt(i);
-				data.Character enemyChar = (data.Character)enemies_.ElementAt(i);
+				data.Character enemyChar = enemies_.ElementAt(i);
 				if(enemyData[DATA_STATE] == STATE_WAIT){
 					int seb = enemyChar.GetSebWait();
 					enemyData[DATA_FRAME] = (enemyData[DATA_FRAME]+1)%apdat_.resBody_.seb[seb].GetMaxFrame();
@@ -637,7 +637,7 @@ namespace game
 		{
 			for(int i=0; i<residentData_.Size(); i++){
 				int[] residentData = (int[])residentData_.ElementAt(i);
-				Human residentChar = (Human)residents_.ElementAt(i);
+				Human residentChar = residents_.ElementAt(i);
 				if(residentData[DATA_STATE] == STATE_WAIT){
 					int seb = residentChar.GetCharacter().GetSebWait();
 					residentData[DATA_FRAME] = (residentData[DATA_FRAME]+1)%apdat_.resBody_.seb[seb].GetMaxFrame();
@@ -693,7 +693,7 @@ namespace game
 			int y = top+h-6;
 			//敵
 			for(int i=enemies_.Size()-1; i>=0; i--){
-				data.Character enemyChar = (data.Character)enemies_.ElementAt(i);
+				data.Character enemyChar = enemies_.ElementAt(i);
 				int[] enemyData = (int[])enemyData_.ElementAt(i);
 				int x = left+w/2+16+i*32;
 				enemyChar.Draw(g, x, y, 0, enemyData[DATA_SEB]+1, enemyData[DATA_FRAME]);
@@ -726,7 +726,7 @@ namespace game
 			}
 			//住民
 			for(int i=residents_.Size()-1; i>=0; i--){
-				Human residentChar = (Human)residents_.ElementAt(i);
+				Human residentChar = residents_.ElementAt(i);
 				int[] residentData = (int[])residentData_.ElementAt(i);
 				int x = left+w/2-i*32-16;
 				residentChar.GetCharacter().Draw(g, x, y, 0, residentData[DATA_SEB], residentData[DATA_FRAME]);
@@ -771,7 +771,7 @@ namespace game
 			//エネミーの体力の残量によってレベルアップ用の経験値を取得する
 			for(int i=0; i<enemyData_.Size(); i++){
 				int[] enemyData = (int[])enemyData_.ElementAt(i);
-				data.Character enemyChar = (data.Character)enemies_.ElementAt(i);
+				data.Character enemyChar = enemies_.ElementAt(i);
 				if(enemyData[DATA_STATE] == STATE_DEATH){
 					int rate = 100;
 					//達成率100%
@@ -828,7 +828,7 @@ namespace game
 					}
 					expFrame_[i] = (expFrame_[i]+1)%int.MaxValue;
 
-					Human hu = (Human)residents_.ElementAt(i);
+					Human hu = residents_.ElementAt(i);
 					int cl = Graph.Easing(0, expOld_[i], 60, expFrame_[i]-1, 0);
 					int cl2 = Graph.Easing(0, expOld_[i], 60, expFrame_[i], 0);
 					int diff = cl2-cl;
