@@ -250,39 +250,39 @@ namespace game
                 apdat_ = AppData.GetInstance();
             }
 
-            StreamUtil.WriteInt(os, (int)mapData_.id_);
-            StreamUtil.WriteInt(os, (int)stageIndex_);
+            StreamUtil.WriteInt(os, mapData_.id_);
+            StreamUtil.WriteInt(os, stageIndex_);
 
-            StreamUtil.WriteInt(os, (int)stageEnemies_.Size());
+            StreamUtil.WriteInt(os, stageEnemies_.Size());
             for (int i = 0; i < stageEnemies_.Size(); i++)
             {
                 Vector<Human> humans = stageEnemies_.ElementAt(i);
-                StreamUtil.WriteInt(os, (int)humans.Size());
+                StreamUtil.WriteInt(os, humans.Size());
                 for (int j = 0; j < humans.Size(); j++)
                 {
                     Human human = humans.ElementAt(j);
                     StreamUtil.WriteInt(os, apdat_.humans_.IndexOf(human));
                 }
             }
-            StreamUtil.WriteInt(os, (int)rewards_.Size());
+            StreamUtil.WriteInt(os, rewards_.Size());
             for (int i = 0; i < rewards_.Size(); i++)
             {
                 Reward reward = rewards_.ElementAt(i);
                 reward.Serialize(os);
             }
-            StreamUtil.WriteLong(os, (long)rewardMoney_);
-            StreamUtil.WriteLong(os, (long)rewardAnimMoney_);
-            StreamUtil.WriteInt(os, (int)rewardAnimFrame_);
-            StreamUtil.WriteLong(os, (long)rewardResearchPoint_);
-            StreamUtil.WriteLong(os, (long)rewardAnimResearchPoint_);
-            StreamUtil.WriteInt(os, (int)rewardAnimFrameResearchPoint_);
+            StreamUtil.WriteLong(os, rewardMoney_);
+            StreamUtil.WriteLong(os, rewardAnimMoney_);
+            StreamUtil.WriteInt(os, rewardAnimFrame_);
+            StreamUtil.WriteLong(os, rewardResearchPoint_);
+            StreamUtil.WriteLong(os, rewardAnimResearchPoint_);
+            StreamUtil.WriteInt(os, rewardAnimFrameResearchPoint_);
 
-            StreamUtil.WriteInt(os, (int)enemyOldHp_);
-            StreamUtil.WriteInt(os, (int)enemyHpFrame_);
-            StreamUtil.WriteInt(os, (int)residentHP_);
-            StreamUtil.WriteInt(os, (int)residentOldHp_);
-            StreamUtil.WriteInt(os, (int)residentHpFrame_);
-            StreamUtil.WriteInt(os, (int)residentMP_);
+            StreamUtil.WriteInt(os, enemyOldHp_);
+            StreamUtil.WriteInt(os, enemyHpFrame_);
+            StreamUtil.WriteInt(os, residentHP_);
+            StreamUtil.WriteInt(os, residentOldHp_);
+            StreamUtil.WriteInt(os, residentHpFrame_);
+            StreamUtil.WriteInt(os, residentMP_);
 
             StreamUtil.WriteByte(os, (byte)params_.Size());
             for (int i = 0; i < params_.Size(); i++)
@@ -291,11 +291,11 @@ namespace game
                 StreamUtil.WriteByte(os, (byte)param.Length);
                 for (int j = 0; j < param.Length; j++)
                 {
-                    StreamUtil.WriteInt(os, (int)param[j]);
+                    StreamUtil.WriteInt(os, param[j]);
                 }
             }
 
-            StreamUtil.WriteInt(os, (int)ballets_.Size());
+            StreamUtil.WriteInt(os, ballets_.Size());
             for (int i = 0; i < ballets_.Size(); i++)
             {
                 Ballet ballet = ballets_.ElementAt(i);
@@ -309,44 +309,44 @@ namespace game
                 StreamUtil.WriteByte(os, (byte)script.Length);
                 for (int j = 0; j < script.Length; j++)
                 {
-                    StreamUtil.WriteInt(os, (int)script[j]);
+                    StreamUtil.WriteInt(os, script[j]);
                 }
             }
 
-            StreamUtil.WriteInt(os, (int)comboNum_);
-            StreamUtil.WriteInt(os, (int)comboFrame_);
-            StreamUtil.WriteInt(os, (int)comboDamage_);
+            StreamUtil.WriteInt(os, comboNum_);
+            StreamUtil.WriteInt(os, comboFrame_);
+            StreamUtil.WriteInt(os, comboDamage_);
             StreamUtil.WriteBoolean(os, comboFever_);
-            StreamUtil.WriteInt(os, (int)cost_);
-            StreamUtil.WriteInt(os, (int)costFrame_);
-            StreamUtil.WriteInt(os, (int)residentInterval_);
-            StreamUtil.WriteInt(os, (int)enemyInterval_);
+            StreamUtil.WriteInt(os, cost_);
+            StreamUtil.WriteInt(os, costFrame_);
+            StreamUtil.WriteInt(os, residentInterval_);
+            StreamUtil.WriteInt(os, enemyInterval_);
 
-            StreamUtil.WriteInt(os, (int)elementHumans_.Length);
+            StreamUtil.WriteInt(os, elementHumans_.Length);
             for (int i = 0; i < elementHumans_.Length; i++)
             {
                 Vector<Human> humans = elementHumans_[i];
-                StreamUtil.WriteInt(os, (int)humans.Size());
+                StreamUtil.WriteInt(os, humans.Size());
                 for (int j = 0; j < humans.Size(); j++)
                 {
                     Human human = humans.ElementAt(j);
                     StreamUtil.WriteInt(os, apdat_.humans_.IndexOf(human));
                 }
             }
-            StreamUtil.WriteInt(os, (int)queueResident_.Size());
+            StreamUtil.WriteInt(os, queueResident_.Size());
             for (int j = 0; j < queueResident_.Size(); j++)
             {
                 Human human = queueResident_.ElementAt(j);
                 StreamUtil.WriteInt(os, apdat_.humans_.IndexOf(human));
             }
-            StreamUtil.WriteInt(os, (int)queueEnemy_.Size());
+            StreamUtil.WriteInt(os, queueEnemy_.Size());
             for (int j = 0; j < queueEnemy_.Size(); j++)
             {
                 Human human = queueEnemy_.ElementAt(j);
                 StreamUtil.WriteInt(os, apdat_.humans_.IndexOf(human));
             }
-            StreamUtil.WriteInt(os, (int)enemyAppearWait_);
-            StreamUtil.WriteInt(os, (int)battleEffectFrame_);
+            StreamUtil.WriteInt(os, enemyAppearWait_);
+            StreamUtil.WriteInt(os, battleEffectFrame_);
             StreamUtil.WriteBoolean(os, bonusReward_);
 
             //Stage
