@@ -312,16 +312,16 @@ namespace game {
 			nseb += (dir_ == 1) ? 0 : 1;
 			Seb seb = apdat_.resBody_.seb[nseb];
 			int frame_num = seb.GetMaxFrame();
-			bool flag = false;
+			bool found = false;
 			
 			for (int j = 0; j < frame_num; j++) {
 				int[] spdat = seb.GetSprite(j, 5);
-				flag = spdat[1] == -4;
-				if (flag) {
+				found = spdat[1] == -4;
+				if (found) {
 					break;
 				}
 			}
-			return flag;
+			return found;
 		}
 		
 		/**
@@ -352,30 +352,30 @@ namespace game {
 					continue;
 				}
 				
-				bool nnnp = true;
+				bool outsideTarget = true;
 				for (int j = 0; j < lsizes_target.Length; j++) {
 					// ターゲットのセルと同じセル値KIKENN
 					int ex = tlocation[0] + lsizes_target[j][0];
 					int ey = tlocation[1] + lsizes_target[j][1];
 					
 					if (cx == ex && cy == ey) {
-						nnnp = false;
+						outsideTarget = false;
 						break;
 					}
 				}
 				
-				if (!nnnp) {
+				if (!outsideTarget) {
 					continue;
 				}
 				
 				ret.AddElement(new int[] { cx, cy, xi, yi });
 			}
 			
-			int wahalaItem = GetStageItemValue(22);
-			if (wahalaItem > 0) {
+			int kougekiHaniUp = GetStageItemValue(22);
+			if (kougekiHaniUp > 0) {
 				for (int i = ret.Size(),k = 0; k < i; k++) {
 					int[] atkarr = ret.ElementAt(k);
-					for (int j = 0; j < wahalaItem; j++) {
+					for (int j = 0; j < kougekiHaniUp; j++) {
 						
 						// ハイドアンドシーク用
 						int cx = atkarr[0] - (j + 1);
@@ -585,9 +585,9 @@ namespace game {
 			int cellNum = AppData.ClampMin(mDstance / 30, 1);
 			
 			// ハイドアンドシークの定数値にモーション毎の移動距離の足し算
-			int wahalaItem = GetStageItemValue(22);
-			if (wahalaItem > 0) {
-				cellNum += wahalaItem;
+			int kougekiHaniUp = GetStageItemValue(22);
+			if (kougekiHaniUp > 0) {
+				cellNum += kougekiHaniUp;
 			} 
 			
 			Vector<int[]> ret = new Vector<int[]>();
@@ -612,7 +612,7 @@ namespace game {
 					continue;
 				}
 				
-				bool nnnp = true;
+				bool outsideTarget = true;
 				int[][] lsizes_target = AppData.BODY_CELL_LOCATION[tdat.bodySize_];
 				for (int j = 0; j < lsizes_target.Length; j++) {
 					// ターゲットのセルと同じかどうか
@@ -620,12 +620,12 @@ namespace game {
 					int ey = location[1] + lsizes_target[j][1];
 					
 					if (cx == ex && cy == ey) {
-						nnnp = false;
+						outsideTarget = false;
 						break;
 					}
 				}
 				
-				if (!nnnp) {
+				if (!outsideTarget) {
 					continue;
 				}
 				
@@ -639,34 +639,34 @@ namespace game {
 				for (int j = 0; j < cellNum - 1; j++) {
 					int cellx = 0;
 					int celly = 0;
-					bool flag = true;
+					bool listed = true;
 					
 					cellx = 1;
-					flag = false;
+					listed = false;
 					
 					for (int k = 0; k < ret.Size(); k++) {
 						int[] get_dat = ret.ElementAt(k);
 						if (get_dat[0] == cx + cellx && get_dat[1] == cy + celly) {
-							flag = true;
+							listed = true;
 						}
 					}
 					
-					if (!flag && apdat_.stageMap_.CheckLot(cx + cellx, cy + celly)) {
+					if (!listed && apdat_.stageMap_.CheckLot(cx + cellx, cy + celly)) {
 						ret.AddElement(new int[] { cx + cellx, cy + celly
 								, lsizes_defalt[i][0] + cellx, lsizes_defalt[i][1] + celly});
 					}
 					
 					cellx = -1;
-					flag = false;
+					listed = false;
 					
 					for (int k = 0; k < ret.Size(); k++) {
 						int[] get_dat = ret.ElementAt(k);
 						if (get_dat[0] == cx + cellx && get_dat[1] == cy + celly) {
-							flag = true;
+							listed = true;
 						}
 					}
 					
-					if (!flag && apdat_.stageMap_.CheckLot(cx + cellx, cy + celly)) {
+					if (!listed && apdat_.stageMap_.CheckLot(cx + cellx, cy + celly)) {
 						ret.AddElement(new int[] { cx + cellx, cy + celly
 								, lsizes_defalt[i][0] + cellx, lsizes_defalt[i][1] + celly});
 					}
@@ -998,7 +998,7 @@ namespace game {
 					Character cdat = reckonTarget.GetCharacter();
 					int[][] tsizes = AppData.BODY_CELL_LOCATION[cdat.bodySize_];
 
-					bool flag = true;
+					bool outsideBody = true;
 					for (int k = 0; k < tsizes.Length; k++) {
 						int rx = reckon_cell[0] + tsizes[k][0];
 						int ry = reckon_cell[1] + tsizes[k][1];
@@ -1008,12 +1008,12 @@ namespace game {
 						}
 						
 						if (rx == cell[0] && ry == cell[1]) {
-							flag = false;
+							outsideBody = false;
 							break;
 						}
 					}
 					
-					if (!flag) {
+					if (!outsideBody) {
 						attack_point_index = (i + 1) % points.Size();
 						break;
 					}

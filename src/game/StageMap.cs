@@ -250,39 +250,39 @@ namespace game
                 apdat_ = AppData.GetInstance();
             }
 
-            StreamUtil.WriteInt(os, (int)mapData_.id_);
-            StreamUtil.WriteInt(os, (int)stageIndex_);
+            StreamUtil.WriteInt(os, mapData_.id_);
+            StreamUtil.WriteInt(os, stageIndex_);
 
-            StreamUtil.WriteInt(os, (int)stageEnemies_.Size());
+            StreamUtil.WriteInt(os, stageEnemies_.Size());
             for (int i = 0; i < stageEnemies_.Size(); i++)
             {
                 Vector<Human> humans = stageEnemies_.ElementAt(i);
-                StreamUtil.WriteInt(os, (int)humans.Size());
+                StreamUtil.WriteInt(os, humans.Size());
                 for (int j = 0; j < humans.Size(); j++)
                 {
                     Human human = humans.ElementAt(j);
                     StreamUtil.WriteInt(os, apdat_.humans_.IndexOf(human));
                 }
             }
-            StreamUtil.WriteInt(os, (int)rewards_.Size());
+            StreamUtil.WriteInt(os, rewards_.Size());
             for (int i = 0; i < rewards_.Size(); i++)
             {
                 Reward reward = rewards_.ElementAt(i);
                 reward.Serialize(os);
             }
-            StreamUtil.WriteLong(os, (long)rewardMoney_);
-            StreamUtil.WriteLong(os, (long)rewardAnimMoney_);
-            StreamUtil.WriteInt(os, (int)rewardAnimFrame_);
-            StreamUtil.WriteLong(os, (long)rewardResearchPoint_);
-            StreamUtil.WriteLong(os, (long)rewardAnimResearchPoint_);
-            StreamUtil.WriteInt(os, (int)rewardAnimFrameResearchPoint_);
+            StreamUtil.WriteLong(os, rewardMoney_);
+            StreamUtil.WriteLong(os, rewardAnimMoney_);
+            StreamUtil.WriteInt(os, rewardAnimFrame_);
+            StreamUtil.WriteLong(os, rewardResearchPoint_);
+            StreamUtil.WriteLong(os, rewardAnimResearchPoint_);
+            StreamUtil.WriteInt(os, rewardAnimFrameResearchPoint_);
 
-            StreamUtil.WriteInt(os, (int)enemyOldHp_);
-            StreamUtil.WriteInt(os, (int)enemyHpFrame_);
-            StreamUtil.WriteInt(os, (int)residentHP_);
-            StreamUtil.WriteInt(os, (int)residentOldHp_);
-            StreamUtil.WriteInt(os, (int)residentHpFrame_);
-            StreamUtil.WriteInt(os, (int)residentMP_);
+            StreamUtil.WriteInt(os, enemyOldHp_);
+            StreamUtil.WriteInt(os, enemyHpFrame_);
+            StreamUtil.WriteInt(os, residentHP_);
+            StreamUtil.WriteInt(os, residentOldHp_);
+            StreamUtil.WriteInt(os, residentHpFrame_);
+            StreamUtil.WriteInt(os, residentMP_);
 
             StreamUtil.WriteByte(os, (byte)params_.Size());
             for (int i = 0; i < params_.Size(); i++)
@@ -291,11 +291,11 @@ namespace game
                 StreamUtil.WriteByte(os, (byte)param.Length);
                 for (int j = 0; j < param.Length; j++)
                 {
-                    StreamUtil.WriteInt(os, (int)param[j]);
+                    StreamUtil.WriteInt(os, param[j]);
                 }
             }
 
-            StreamUtil.WriteInt(os, (int)ballets_.Size());
+            StreamUtil.WriteInt(os, ballets_.Size());
             for (int i = 0; i < ballets_.Size(); i++)
             {
                 Ballet ballet = ballets_.ElementAt(i);
@@ -309,44 +309,44 @@ namespace game
                 StreamUtil.WriteByte(os, (byte)script.Length);
                 for (int j = 0; j < script.Length; j++)
                 {
-                    StreamUtil.WriteInt(os, (int)script[j]);
+                    StreamUtil.WriteInt(os, script[j]);
                 }
             }
 
-            StreamUtil.WriteInt(os, (int)comboNum_);
-            StreamUtil.WriteInt(os, (int)comboFrame_);
-            StreamUtil.WriteInt(os, (int)comboDamage_);
+            StreamUtil.WriteInt(os, comboNum_);
+            StreamUtil.WriteInt(os, comboFrame_);
+            StreamUtil.WriteInt(os, comboDamage_);
             StreamUtil.WriteBoolean(os, comboFever_);
-            StreamUtil.WriteInt(os, (int)cost_);
-            StreamUtil.WriteInt(os, (int)costFrame_);
-            StreamUtil.WriteInt(os, (int)residentInterval_);
-            StreamUtil.WriteInt(os, (int)enemyInterval_);
+            StreamUtil.WriteInt(os, cost_);
+            StreamUtil.WriteInt(os, costFrame_);
+            StreamUtil.WriteInt(os, residentInterval_);
+            StreamUtil.WriteInt(os, enemyInterval_);
 
-            StreamUtil.WriteInt(os, (int)elementHumans_.Length);
+            StreamUtil.WriteInt(os, elementHumans_.Length);
             for (int i = 0; i < elementHumans_.Length; i++)
             {
                 Vector<Human> humans = elementHumans_[i];
-                StreamUtil.WriteInt(os, (int)humans.Size());
+                StreamUtil.WriteInt(os, humans.Size());
                 for (int j = 0; j < humans.Size(); j++)
                 {
                     Human human = humans.ElementAt(j);
                     StreamUtil.WriteInt(os, apdat_.humans_.IndexOf(human));
                 }
             }
-            StreamUtil.WriteInt(os, (int)queueResident_.Size());
+            StreamUtil.WriteInt(os, queueResident_.Size());
             for (int j = 0; j < queueResident_.Size(); j++)
             {
                 Human human = queueResident_.ElementAt(j);
                 StreamUtil.WriteInt(os, apdat_.humans_.IndexOf(human));
             }
-            StreamUtil.WriteInt(os, (int)queueEnemy_.Size());
+            StreamUtil.WriteInt(os, queueEnemy_.Size());
             for (int j = 0; j < queueEnemy_.Size(); j++)
             {
                 Human human = queueEnemy_.ElementAt(j);
                 StreamUtil.WriteInt(os, apdat_.humans_.IndexOf(human));
             }
-            StreamUtil.WriteInt(os, (int)enemyAppearWait_);
-            StreamUtil.WriteInt(os, (int)battleEffectFrame_);
+            StreamUtil.WriteInt(os, enemyAppearWait_);
+            StreamUtil.WriteInt(os, battleEffectFrame_);
             StreamUtil.WriteBoolean(os, bonusReward_);
 
             //Stage
@@ -691,7 +691,7 @@ namespace game
             }
             {
                 MapGroupData mapGroup = mapData_.GetMapGroupData();
-                bool speciallictCall = false;
+                bool specialCalled = false;
                 if (mapData_.type_ == MapData.TYPE_DANTAISEN)
                 {
                     stageEnemies_ = new Vector<Vector<Human>>();
@@ -907,7 +907,7 @@ namespace game
 
                             int lotteryNum = 500;
                             bool executeLottery = false;
-                            if (!speciallictCall)
+                            if (!specialCalled)
                             {
                                 apdat_.save_.ints[58] = (SecureInt)(((int)apdat_.save_.ints[58] + 1) % lotteryNum);
                                 if ((int)apdat_.save_.ints[58] == lotteryNum / 2)
@@ -972,7 +972,7 @@ namespace game
                                 {
                                     specialHuman.ChangeState(16);
                                 }
-                                speciallictCall = true;
+                                specialCalled = true;
                             }
 
 
@@ -1111,7 +1111,7 @@ namespace game
         {
             if (rewardAnimFrame_ > 0)
             {
-                int frame = CMB_UP_FRAME - rewardAnimFrame_;
+                int frame = 20 - rewardAnimFrame_;
                 long numTmp = (long)Graph.Easing(rewardAnimMoney_, rewardMoney_, 20, frame, 80);
                 return numTmp;
             }
@@ -1121,7 +1121,7 @@ namespace game
         public void AddRewardMoney(long value)
         {
             rewardAnimMoney_ = rewardMoney_;
-            rewardAnimFrame_ = CMB_UP_FRAME;
+            rewardAnimFrame_ = 20;
             rewardMoney_ += value;
         }
 
@@ -1134,7 +1134,7 @@ namespace game
         {
             if (rewardAnimFrameResearchPoint_ > 0)
             {
-                int frame = CMB_UP_FRAME - rewardAnimFrameResearchPoint_;
+                int frame = 20 - rewardAnimFrameResearchPoint_;
                 long numTmp = (long)Graph.Easing(rewardAnimResearchPoint_, rewardResearchPoint_, 20, frame, 80);
                 return numTmp;
             }
@@ -1144,7 +1144,7 @@ namespace game
         public void AddRewardResearchPoint(long value)
         {
             rewardAnimResearchPoint_ = rewardResearchPoint_;
-            rewardAnimFrameResearchPoint_ = CMB_UP_FRAME;
+            rewardAnimFrameResearchPoint_ = 20;
             rewardResearchPoint_ += value;
         }
 
@@ -1186,7 +1186,7 @@ namespace game
             {
                 int[] history = damageHistoryEnemy_.FirstElement();
                 history[3]++;
-                if (history[3] > CMB_UP_FRAME)
+                if (history[3] > 20)
                 {
                     damageHistoryEnemy_.RemoveElementAt(0);
                 }
@@ -1195,7 +1195,7 @@ namespace game
             {
                 int[] history = damageHistoryResident_.FirstElement();
                 history[3]++;
-                if (history[3] > CMB_UP_FRAME)
+                if (history[3] > 20)
                 {
                     damageHistoryResident_.RemoveElementAt(0);
                 }
@@ -1289,7 +1289,7 @@ namespace game
                 }
                 else if (human.state_ == 25)
                 {
-                    bool flag = false;
+                    bool inserted = false;
                     for (int j = 0; j < _chk_attack_humans.Size(); j++)
                     {
                         Human attack_human = _chk_attack_humans.ElementAt(j);
@@ -1300,20 +1300,20 @@ namespace game
                                 if (human.GetAttackSkill(human.attackId_) != null)
                                 {
                                     _chk_attack_humans.InsertElementAt(human, j);
-                                    flag = true;
+                                    inserted = true;
                                     break;
                                 }
                                 if (human.attackUniqueId_ < attack_human.attackUniqueId_)
                                 {
                                     _chk_attack_humans.InsertElementAt(human, j);
-                                    flag = true;
+                                    inserted = true;
                                     break;
                                 }
                             }
                             else if (human.attackWait_ < attack_human.attackWait_)
                             {
                                 _chk_attack_humans.InsertElementAt(human, j);
-                                flag = true;
+                                inserted = true;
                                 break;
                             }
                         }
@@ -1323,12 +1323,12 @@ namespace game
                             if (human.GetAttackSkill(human.attackId_) != null)
                             {
                                 _chk_attack_humans.InsertElementAt(human, j);
-                                flag = true;
+                                inserted = true;
                                 break;
                             }
                         }
                     }
-                    if (!flag)
+                    if (!inserted)
                     {
                         _chk_attack_humans.AddElement(human);
                     }
@@ -1425,19 +1425,19 @@ namespace game
             for (int i = 0; i < rewards_.Size(); i++)
             {
                 Reward reward = rewards_.ElementAt(i);
-                if (reward.type_ == 0 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME)
+                if (reward.type_ == 0 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR)
                 {
                     num++;
                 }
-                if (reward.type_ == 5 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME)
+                if (reward.type_ == 5 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR)
                 {
                     num++;
                 }
-                if (reward.type_ == 6 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME)
+                if (reward.type_ == 6 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR)
                 {
                     num++;
                 }
-                if (reward.type_ == 7 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME)
+                if (reward.type_ == 7 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR)
                 {
                     num++;
                 }
@@ -1451,11 +1451,11 @@ namespace game
             for (int i = 0; i < rewards_.Size(); i++)
             {
                 Reward reward = rewards_.ElementAt(i);
-                if (reward.type_ == 0 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME && reward.IsRare())
+                if (reward.type_ == 0 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR && reward.IsRare())
                 {
                     num++;
                 }
-                if (reward.type_ == 7 && reward.state_ == 5 && reward.frame_ >= CMB_UP_FRAME && reward.IsRare())
+                if (reward.type_ == 7 && reward.state_ == 5 && reward.frame_ >= Reward.END_FRAME_APPEAR && reward.IsRare())
                 {
                     num++;
                 }
@@ -2083,7 +2083,7 @@ namespace game
                             continue;
                         }
                         //出番チェック
-                        bool flag = true;
+                        bool notInBattle = true;
                         for (int i = 0; i < apdat_.battleHumans_.Size(); i++)
                         {
                             Human res = apdat_.battleHumans_.ElementAt(i);
@@ -2093,11 +2093,11 @@ namespace game
                             }
                             if (r.friend_.friendId_.CompareTo(res.friend_.friendId_) == 0)
                             {
-                                flag = false;
+                                notInBattle = false;
                                 break;
                             }
                         }
-                        if (flag == false)
+                        if (notInBattle == false)
                         {
                             continue;
                         }
@@ -2200,22 +2200,22 @@ namespace game
                             {
                                 if (human.stageEnemyIndex_ % 2 == 1)
                                 {
-                                    nouryoku += mapData_.level_ / 2 + SIZE_W;
+                                    nouryoku += mapData_.level_ / 2 + 30;
                                 }
                                 else
                                 {
-                                    nouryoku += mapData_.level_ / 2 + STEP_X;
+                                    nouryoku += mapData_.level_ / 2 + 15;
                                 }
                             }
                             if (item.CheckItemKouka(23))
                             {
                                 if (human.stageEnemyIndex_ % 2 == 0)
                                 {
-                                    nouryoku += mapData_.level_ / 2 + SIZE_W;
+                                    nouryoku += mapData_.level_ / 2 + 30;
                                 }
                                 else
                                 {
-                                    nouryoku += mapData_.level_ / 2 + STEP_X;
+                                    nouryoku += mapData_.level_ / 2 + 15;
                                 }
                             }
                         }
@@ -2231,45 +2231,45 @@ namespace game
                     }
                     else
                     {
-                        int tensyokuType = -1;
+                        int jyoutaiType = -1;
                         if (!act.IsSkill())
                         {
                             act.ClearScript();
                             if (item.CheckItemKouka(20))
                             {
                                 act.ChangeState(11);
-                                tensyokuType = 20;
+                                jyoutaiType = 20;
                             }
                             else if (item.CheckItemKouka(23))
                             {
                                 act.ChangeState(9);
-                                tensyokuType = 23;
+                                jyoutaiType = 23;
                             }
                         }
-                        if (act.ExistStageItem(tensyokuType))
+                        if (act.ExistStageItem(jyoutaiType))
                         {
                             if (item.CheckItemKouka(20))
                             {
-                                int[] tensyou = act.GetStageItem(tensyokuType);
+                                int[] jyoutaiItem = act.GetStageItem(jyoutaiType);
                                 if (frame != -1)
                                 {
-                                    tensyou[2] = frame;
+                                    jyoutaiItem[2] = frame;
                                 }
                                 if (count != -1)
                                 {
-                                    tensyou[3] += count;
+                                    jyoutaiItem[3] += count;
                                 }
                             }
                             else
                             {
-                                int[] tensyou = act.GetStageItem(tensyokuType);
+                                int[] jyoutaiItem = act.GetStageItem(jyoutaiType);
                                 if (frame != -1)
                                 {
-                                    tensyou[2] = frame;
+                                    jyoutaiItem[2] = frame;
                                 }
                                 if (count != -1)
                                 {
-                                    tensyou[3] += count;
+                                    jyoutaiItem[3] += count;
                                 }
                             }
                         }
@@ -2544,7 +2544,7 @@ namespace game
                     AddStageResidentsTotalHP(val);
                     if (overwrite_value != -1)
                     {
-                        apdat_.AddEffectNumPlusMinus(apdat_.frmStage_.effect_, val, EFFECT_HP_FRAME_MAX, GameView.GetInstance().GetGameWidth() / 2 - 20, 2, 4, 10);
+                        apdat_.AddEffectNumPlusMinus(apdat_.frmStage_.effect_, val, 25, GameView.GetInstance().GetGameWidth() / 2 - 20, 2, 4, 10);
                     }
                 }
                 apdat_.PlaySe(30);
@@ -2591,7 +2591,7 @@ namespace game
                 AddStageResidentsTotalMP(val);
                 if (overwrite_value != -1)
                 {
-                    apdat_.AddEffectNumPlusMinus(apdat_.frmStage_.effect_, val, EFFECT_HP_FRAME_MAX, 81 + AppData.GetFig(val) * 6, 28, 1, 10);
+                    apdat_.AddEffectNumPlusMinus(apdat_.frmStage_.effect_, val, 25, 81 + AppData.GetFig(val) * 6, 28, 1, 10);
                 }
                 apdat_.PlaySe(30);
             }
@@ -2774,9 +2774,9 @@ namespace game
                 for (int i = 0; i < damageHistoryResident_.Size() && i < damageHistoryResident_.Size() - 3; i++)
                 {
                     int[] v = damageHistoryResident_.ElementAt(i);
-                    if (v[3] < STEP_X)
+                    if (v[3] < 15)
                     {
-                        v[3] = STEP_X;
+                        v[3] = 15;
                     }
                 }
             }
@@ -2800,9 +2800,9 @@ namespace game
                 for (int i = 0; i < damageHistoryEnemy_.Size() && i < damageHistoryEnemy_.Size() - 3; i++)
                 {
                     int[] v = damageHistoryEnemy_.ElementAt(i);
-                    if (v[3] < STEP_X)
+                    if (v[3] < 15)
                     {
-                        v[3] = STEP_X;
+                        v[3] = 15;
                     }
                 }
             }
@@ -2828,9 +2828,9 @@ namespace game
                 }
                 if (i == 0)
                 {
-                    if (history[3] >= STEP_X)
+                    if (history[3] >= 15)
                     {
-                        dy -= (history[3] - STEP_X) * (h / 5);
+                        dy -= (history[3] - 15) * (h / 5);
                         g.ClipRect(0, y, GameView.GetInstance().GetGameWidth(), h * (max + 1), true);
                     }
                 }
@@ -2842,7 +2842,7 @@ namespace game
                 apdat_.DrawNumImage(g, 14 + element, string.Empty, damage, string.Empty, dx + w - 1, dy, 0, 4);
                 if (i == 0)
                 {
-                    if (history[3] >= STEP_X)
+                    if (history[3] >= 15)
                     {
                         g.PopClip();
                     }
@@ -2878,16 +2878,16 @@ namespace game
 
         public bool IsLastEnemyDied()
         {
-            bool flag = false;
+            bool found = false;
             for (int i = 0; i < apdat_.battleHumans_.Size(); i++)
             {
-                Human human = (Human)apdat_.battleHumans_.ElementAt(i);
-                if (BitUtil.Check(human.flag_, 2048))
+                Human human = apdat_.battleHumans_.ElementAt(i);
+                if (BitUtil.Check(human.flag_, Human.FLAG_LAST_ENEMY))
                 {
-                    flag = true;
+                    found = true;
                 }
             }
-            return flag;
+            return found;
         }
 
         public int[][][] GetRouteMap(int xi1, int yi1, int xi2, int yi2,
@@ -3438,17 +3438,17 @@ namespace game
                         {
                             continue;
                         }
-                        bool flag = false;
+                        bool listed = false;
                         for (int l = 0; l < cells.Size(); l++)
                         {
                             int[] cell2 = cells.ElementAt(l);
                             if (cell2[0] == ox && cell2[1] == oy)
                             {
-                                flag = true;
+                                listed = true;
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!listed)
                         {
                             cells.AddElement(new int[] { ox, oy });
                         }
@@ -3615,7 +3615,7 @@ namespace game
 
         public int GetAttackInterval(Human human)
         {
-            int defaultInterval = SIZE_W;
+            int defaultInterval = 30;
             Human fastest = null;
             for (int i = 0; i < apdat_.battleHumans_.Size(); i++)
             {
@@ -3733,16 +3733,16 @@ namespace game
             }
             float damageRandomTotal = damage + damageRandom;
             int random = AppData.Random4battle(20) + 80;
-            int reel = (int)(damageRandomTotal * random / 100f);
+            int finalDamage = (int)(damageRandomTotal * random / 100f);
             if (atk_human != null)
             {
-                reel += atk_human.GetLevel() / 2;
+                finalDamage += atk_human.GetLevel() / 2;
             }
-            if (reel < 1)
+            if (finalDamage < 1)
             {
-                reel = 1;
+                finalDamage = 1;
             }
-            return reel;
+            return finalDamage;
         }
     }
 }
