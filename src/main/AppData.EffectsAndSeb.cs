@@ -298,7 +298,7 @@ namespace main
                             dir = -1;
                         }
 
-                        int scale = Graph.Easing(TICKET_STAMINA, GOBJTYPE_GAME_SCALE200, 4, nstep, 0);
+                        int scale = Graph.Easing(100, GOBJTYPE_GAME_SCALE200, 4, nstep, 0);
 
                         int alpha = Graph.Easing(SP_ALPHA, 255, 4, nstep, 0);
                         if (step >= 30)
@@ -865,13 +865,13 @@ namespace main
 
             kairo.unity.ui.Image img = rm.img[sprite[1]];
 
-            if (matrixs == null && clip == null && scale == TICKET_STAMINA)
+            if (matrixs == null && clip == null && scale == 100)
             {
-                float dx = sprite[6] * scale / TICKET_STAMINA;
-                float dy = sprite[7] * scale / TICKET_STAMINA;
+                float dx = sprite[6] * scale / 100;
+                float dy = sprite[7] * scale / 100;
 
-                float dw = sprite[4] * scale / TICKET_STAMINA;
-                float dh = sprite[5] * scale / TICKET_STAMINA;
+                float dw = sprite[4] * scale / 100;
+                float dh = sprite[5] * scale / 100;
 
                 if (sprite[8] != 0)
                 {
@@ -893,8 +893,8 @@ namespace main
                 {
                     // クリップの範囲内に入っているなら、描画する・入ってなかったら描画しない
                     int[] oldClip = g.GetClip();
-                    float dx = sprite[6] * scale / TICKET_STAMINA;
-                    float dy = sprite[7] * scale / TICKET_STAMINA;
+                    float dx = sprite[6] * scale / 100;
+                    float dy = sprite[7] * scale / 100;
 
                     if (x + dx > (clip[0] + clip[2]))
                     {
@@ -920,10 +920,10 @@ namespace main
                             }
                         }
                     }
-                    if (x + dx + sprite[4] * scale / TICKET_STAMINA > (clip[0] + clip[2]))
+                    if (x + dx + sprite[4] * scale / 100 > (clip[0] + clip[2]))
                     {
                         // 右側の描画しない部分を調整
-                        int offset = (int)(((x + dx + sprite[4] * scale / TICKET_STAMINA) - (clip[0] + clip[2])) * 100 / scale);
+                        int offset = (int)(((x + dx + sprite[4] * scale / 100) - (clip[0] + clip[2])) * 100 / scale);
                         if (offset > 0)
                         {
                             if (sprite[8] == 0)
@@ -942,7 +942,7 @@ namespace main
                         // 描画してよいスペースがない＝＞描画しない
                         continue;
                     }
-                    if ((x + dx + px2 * scale / 100 + pw * scale / TICKET_STAMINA) < clip[0])
+                    if ((x + dx + px2 * scale / 100 + pw * scale / 100) < clip[0])
                     {
                         continue;
                     }
@@ -970,10 +970,10 @@ namespace main
                             }
                         }
                     }
-                    if (y + dy + sprite[5] * scale / TICKET_STAMINA > (clip[1] + clip[3]))
+                    if (y + dy + sprite[5] * scale / 100 > (clip[1] + clip[3]))
                     {
                         // 下側の描画しない部分を調整
-                        int offset = (int)(((y + dy + sprite[5] * scale / TICKET_STAMINA) - (clip[1] + clip[3])) * 100 / scale);
+                        int offset = (int)(((y + dy + sprite[5] * scale / 100) - (clip[1] + clip[3])) * 100 / scale);
                         if (offset > 0)
                         {
                             if (sprite[9] == 0)
@@ -992,7 +992,7 @@ namespace main
                         // 描画してよいスペースがない＝＞描画しない
                         continue;
                     }
-                    if ((y + dy + py2 * scale / 100 + ph * scale / TICKET_STAMINA) < clip[1])
+                    if ((y + dy + py2 * scale / 100 + ph * scale / 100) < clip[1])
                     {
                         continue;
                     }
@@ -1057,13 +1057,13 @@ namespace main
 
         kairo.unity.ui.Image img = rm.img[sprite[1]];
 
-        if (matrixs == null && scale == TICKET_STAMINA)
+        if (matrixs == null && scale == 100)
         {
-            float dx = sprite[6] * scale / TICKET_STAMINA;
-            float dy = sprite[7] * scale / TICKET_STAMINA;
+            float dx = sprite[6] * scale / 100;
+            float dy = sprite[7] * scale / 100;
 
-            float dw = sprite[4] * scale / TICKET_STAMINA;
-            float dh = sprite[5] * scale / TICKET_STAMINA;
+            float dw = sprite[4] * scale / 100;
+            float dh = sprite[5] * scale / 100;
 
             if (sprite[8] != 0)
             {
@@ -1091,7 +1091,7 @@ namespace main
         {
             g.PushMatrix(Matrix.TranslateTemporary(x, y));
         }
-        if (scale != TICKET_STAMINA)
+        if (scale != 100)
         {
             g.PushMatrix(Matrix.ScaleTemporary(scale / 100.0f, scale / 100.0f, 0, 0));
         }

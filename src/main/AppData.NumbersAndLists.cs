@@ -16,8 +16,8 @@ namespace main
 		public int DrawNumImageScale(Graphics g, int seb, string header, long value, string footer, int x, int y, int padding, int anchor, int scale)
 		{
 			var spr = resNum_.seb[seb].GetSprite(0, 0);
-			var w = spr[4] * scale / TICKET_STAMINA;
-			var h = spr[5] * scale / TICKET_STAMINA;
+			var w = spr[4] * scale / 100;
+			var h = spr[5] * scale / 100;
 			var isM = false;
 			if (value < 0)
 			{
@@ -785,7 +785,7 @@ namespace main
 				if (textHistory.yuudouId_ == yuudouId)
 				{
 					textHistory.yuudouId_ = -1;
-					textHistory.frame_ = TICKET_STAMINA;
+					textHistory.frame_ = 100;
 					break;
 				}
 			}
@@ -811,11 +811,11 @@ namespace main
 			for (int i = 0; i < history_.Size() - 4; i++)
 			{
 				var textHistory2 = history_.ElementAt(i);
-				if (textHistory2.frame_ < TICKET_STAMINA)
+				if (textHistory2.frame_ < 100)
 				{
 					if (textHistory2.yuudouId_ == -1)
 					{
-						textHistory2.frame_ = TICKET_STAMINA;
+						textHistory2.frame_ = 100;
 					}
 				}
 			}
@@ -828,9 +828,9 @@ namespace main
 			for (int i = 0; i < history_.Size() - 4; i++)
 			{
 				var textHistory2 = history_.ElementAt(i);
-				if (textHistory2.frame_ < TICKET_STAMINA)
+				if (textHistory2.frame_ < 100)
 				{
-					textHistory2.frame_ = TICKET_STAMINA;
+					textHistory2.frame_ = 100;
 				}
 			}
 		}
