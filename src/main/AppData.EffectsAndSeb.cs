@@ -298,7 +298,7 @@ namespace main
                             dir = -1;
                         }
 
-                        int scale = Graph.Easing(100, GOBJTYPE_GAME_SCALE200, 4, nstep, 0);
+                        int scale = Graph.Easing(100, 20, 4, nstep, 0);
 
                         int alpha = Graph.Easing(SP_ALPHA, 255, 4, nstep, 0);
                         if (step >= 30)
@@ -381,9 +381,9 @@ namespace main
                     }
 
                     g.SetRenderMode(1, alpha, 255 - alpha);
-                    DrawSebScale2(g, x - 50, y, resCom_.seb[103],0, GOBJTYPE_GAME_SCALE200);
+                    DrawSebScale2(g, x - 50, y, resCom_.seb[103],0, 20);
 
-                    DrawSebScale2(g, x - 50 + 40, y, resCom_.seb[17],0, GOBJTYPE_GAME_SCALE200);
+                    DrawSebScale2(g, x - 50 + 40, y, resCom_.seb[17],0, 20);
 
                     int kFrame = time % resCom_.seb[RESCOM_SEB_KIRAKIRA00].GetMaxFrame();
                     resCom_.seb[RESCOM_SEB_KIRAKIRA00].DrawFrame(g, x - 22 - 20, y - 8 + 5, resCom_.img, kFrame, -1);
