@@ -596,7 +596,7 @@ public partial class AppData : SaveRecorder {
 			int vHei = ClampMax((value_ * hei / scaleValue), hei);
 			if(vHei > 0)
 			{
-				g.SetColor(Graphics.GetColorOfRGB(64, 255, SP_ALPHA));
+				g.SetColor(Graphics.GetColorOfRGB(64, 255, 128));
 				g.FillRect(x + 2 + ni * 2, y + 4 + hei - vHei, 1, vHei);
 			}
 			value_ -= scaleValue;

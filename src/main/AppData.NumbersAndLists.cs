@@ -559,7 +559,7 @@ namespace main
 				Graphics.GetColorOfRGB(68, 68, 64),
 				Graphics.GetColorOfRGB(117, 117, 117),
 				Graphics.GetColorOfRGB(228, 227, 225),
-				Graphics.GetColorOfRGB(RESCOM_SEB_ICON_ELEMENT, RESCOM_SEB_ICON_ELEMENT, 169),
+				Graphics.GetColorOfRGB(140, 140, 169),
 				Graphics.GetColorOfRGB(208, 208, 208));
 		}
 
@@ -689,12 +689,12 @@ namespace main
 		{
 			if (disable)
 			{
-				var r = FillRect3(g, x, y, w, h - 2, Graphics.GetColorOfRGB(54, 78, RESGAME_SEB_EFFECT_HIT_03), Graphics.GetColorOfRGB(132, RESCOM_SEB_MANNEQUIN, 173), Graphics.GetColorOfRGB(WINDOW10_HEIGHT, RESCOM_SEB_GAUGE_MINI, 153));
-				g.SetColor(132, RESCOM_SEB_MANNEQUIN, 173);
+				var r = FillRect3(g, x, y, w, h - 2, Graphics.GetColorOfRGB(54, 78, 130), Graphics.GetColorOfRGB(132, 156, 173), Graphics.GetColorOfRGB(99, 113, 153));
+				g.SetColor(132, 156, 173);
 				g.FillRect(r[0] + 1, r[1], r[2] - 2, 1f);
-				g.SetColor(RESCOM_SEB_ICON_KENKOU, 184, 189);
+				g.SetColor(163, 184, 189);
 				g.FillRect(r[0] + 1, r[1] + 1, r[2] - 2, 1f);
-				g.SetColor(54, 78, RESGAME_SEB_EFFECT_HIT_03);
+				g.SetColor(54, 78, 130);
 				g.FillRect(r[0], r[1] + r[3], r[2], 2F);
 				return new int[]
 				{
@@ -717,8 +717,8 @@ namespace main
 						x, y, w, h
 					};
 				}
-				var r2 = FillRect3(g, x, y, w, h - 2, Graphics.GetColorOfRGB(9, 46, 122), Graphics.GetColorOfRGB(20, 187, 254), Graphics.GetColorOfRGB(54, RESINTERFACE_SEB_BUTTON_SKIP2, 255));
-				g.SetColor(54, RESINTERFACE_SEB_BUTTON_SKIP2, 255);
+				var r2 = FillRect3(g, x, y, w, h - 2, Graphics.GetColorOfRGB(9, 46, 122), Graphics.GetColorOfRGB(20, 187, 254), Graphics.GetColorOfRGB(54, 118, 255));
+				g.SetColor(54, 118, 255);
 				g.FillRect(r2[0] + 1, r2[1], r2[2] - 2, 1f);
 				g.SetColor(255, 255, 255);
 				g.FillRect(r2[0] + 1, r2[1] + 1, r2[2] - 2, 1f);
@@ -735,12 +735,12 @@ namespace main
 		{
 			if (disable)
 			{
-				var r = FillRect3(g, x, y, w, h - 2, Graphics.GetColorOfRGB(54, 78, RESGAME_SEB_EFFECT_HIT_03), Graphics.GetColorOfRGB(132, RESCOM_SEB_MANNEQUIN, 173), Graphics.GetColorOfRGB(WINDOW10_HEIGHT, RESCOM_SEB_GAUGE_MINI, 153));
-				g.SetColor(132, RESCOM_SEB_MANNEQUIN, 173);
+				var r = FillRect3(g, x, y, w, h - 2, Graphics.GetColorOfRGB(54, 78, 130), Graphics.GetColorOfRGB(132, 156, 173), Graphics.GetColorOfRGB(99, 113, 153));
+				g.SetColor(132, 156, 173);
 				g.FillRect(r[0] + 1, r[1], r[2] - 2, 1f);
-				g.SetColor(RESCOM_SEB_ICON_KENKOU, 184, 189);
+				g.SetColor(163, 184, 189);
 				g.FillRect(r[0] + 1, r[1] + 1, r[2] - 2, 1f);
-				g.SetColor(54, 78, RESGAME_SEB_EFFECT_HIT_03);
+				g.SetColor(54, 78, 130);
 				g.FillRect(r[0], r[1] + r[3], r[2], 2F);
 				return new int[]
 				{
@@ -763,12 +763,12 @@ namespace main
 						x, y, w, h
 					};
 				}
-				var r2 = FillRect3(g, x, y, w, h - 2, Graphics.GetColorOfRGB(RESCOM_SEB_GAUGE02_BG, RESGAME_SEB_HENSHIN_BACK01, RESCOM_SEB_ICON_MEDAL), Graphics.GetColorOfRGB(255, 255, 255), Graphics.GetColorOfRGB(239, 250, 255));
+				var r2 = FillRect3(g, x, y, w, h - 2, Graphics.GetColorOfRGB(24, 53, 98), Graphics.GetColorOfRGB(255, 255, 255), Graphics.GetColorOfRGB(239, 250, 255));
 				g.SetColor(255, 255, 255);
 				g.FillRect(r2[0] + 1, r2[1], r2[2] - 2, 1f);
 				g.SetColor(255, 255, 255);
 				g.FillRect(r2[0] + 1, r2[1] + 1, r2[2] - 2, 1f);
-				g.SetColor(RESCOM_SEB_GAUGE02_BG, RESGAME_SEB_HENSHIN_BACK01, RESCOM_SEB_ICON_MEDAL);
+				g.SetColor(24, 53, 98);
 				g.FillRect(r2[0], r2[1] + r2[3], r2[2], 2F);
 				return new int[]
 				{
