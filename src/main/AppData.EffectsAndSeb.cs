@@ -412,7 +412,7 @@ namespace main
                     int ey = camY + data[7];
 
                     int[] out_ = new int[2];
-                    int rate = Graph.Easing(0, 4096, 20, step, RESCOM_SEB_GAUGE02_BG);
+                    int rate = Graph.Easing(0, 4096, 20, step, 24);
 
     				int mx = sx + (ex - sx) / 3;
     				int my = sy - 100;

@@ -421,7 +421,7 @@ namespace surface
                     float viewScale = appData.frmStage_.scale_ / 100.0f;
                     Matrix tempMatrix = new Matrix();
                     int[] p = new int[2];
-                    int progress = Graph.Easing(0, 0x1000, ID_HEART, nowFrameNo, 90);
+                    int progress = Graph.Easing(0, 0x1000, 10, nowFrameNo, 90);
                     int qy = (data[1] < data[3] ? data[1] : data[3]) - 100;
                     if (qy < 20)
                     {
@@ -461,7 +461,7 @@ namespace surface
                     float viewScale = appData.frmStage_.scale_ / 100.0f;
                     Matrix tempMatrix = new Matrix();
                     int[] p = new int[2];
-                    int progress = Graph.Easing(0, 0x1000, ID_HEART, nowFrameNo, 90);
+                    int progress = Graph.Easing(0, 0x1000, 10, nowFrameNo, 90);
                     int qx = (data[0] < data[2] ? data[0] - 100 : data[0] + 100);
                     if (qx < 20)
                     {
