@@ -1601,7 +1601,7 @@ namespace surface
 			}
 		}
 		internal void OnTouchMainMenu(int type, int v, TouchEvent e) {
-			FormBase music = null;
+			FormBase curForm = null;
 			switch (type) {
 			case (int)TouchEvent.UP:
 			case (int)TouchEvent.RELEASE:
@@ -1611,10 +1611,10 @@ namespace surface
 						canvas_.KeyClick (1 << KEYID_SELECT);
 					}
 				}else{
-					music = (FormBase) formMan_.GetCurrentForm();
-					if (Get(music, v) != (v & 0xffff)) {
+					curForm = (FormBase) formMan_.GetCurrentForm();
+					if (Get(curForm, v) != (v & 0xffff)) {
 						formMan_.Pop (formMan_.GetTopForm ());
-						Set(music, v, e.component);
+						Set(curForm, v, e.component);
 					}
 				}
 				break;
