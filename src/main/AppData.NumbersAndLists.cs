@@ -24,16 +24,16 @@ namespace main
 				value *= -1;
 				isM = true;
 			}
-			long num = 1;
+			long digitCount = 1;
 			long max = 1;
-			var v3 = value;
-			while (v3 / 10 > 0L)
+			var v = value;
+			while (v / 10 > 0L)
 			{
-				v3 /= 10;
+				v /= 10;
 				max *= 10;
-				num++;
+				digitCount++;
 			}
-			var l = num + StringEx.Length(header) + StringEx.Length(footer);
+			var l = digitCount + StringEx.Length(header) + StringEx.Length(footer);
 			if (isM)
 			{
 				l += 1;
@@ -70,15 +70,15 @@ namespace main
 				DrawSebScale2(g, x, y, resNum_.seb[seb], 13, scale);
 				x += w + padding;
 			}
-			var v6 = value;
-			long num2 = 0;
-			while (num2 < num)
+			var nowValue = value;
+			long n = 0;
+			while (n < digitCount)
 			{
-				DrawSebScale2(g, x, y, resNum_.seb[seb], (int)(v6 / max), scale);
-				v6 %= max;
+				DrawSebScale2(g, x, y, resNum_.seb[seb], (int)(nowValue / max), scale);
+				nowValue %= max;
 				max /= 10;
 				x += w + padding;
-				num2 += 1;
+				n += 1;
 			}
 			for (int j = 0; j < StringEx.Length(footer); j++)
 			{
@@ -232,16 +232,16 @@ namespace main
 				value *= -1;
 				isM = true;
 			}
-			long num = 1;
+			long digitCount = 1;
 			long max = 1;
-			var v3 = value;
-			while (v3 / 10 > 0L)
+			var v = value;
+			while (v / 10 > 0L)
 			{
-				v3 /= 10;
+				v /= 10;
 				max *= 10;
-				num++;
+				digitCount++;
 			}
-			var l = num + StringEx.Length(footer) + 1;
+			var l = digitCount + StringEx.Length(footer) + 1;
 			l = l * (w + padding) - padding;
 			if ((anchor & 2) != 0)
 			{
@@ -273,15 +273,15 @@ namespace main
 				resNum_.seb[seb].DrawFrame(g, x, y, resNum_.img, 12, -1);
 				x += w + padding;
 			}
-			var v5 = value;
-			long num2 = 0;
-			while (num2 < num)
+			var nowValue = value;
+			long n = 0;
+			while (n < digitCount)
 			{
-				resNum_.seb[seb].DrawFrame(g, x, y, resNum_.img, (int)(v5 / max), -1);
-				v5 %= max;
+				resNum_.seb[seb].DrawFrame(g, x, y, resNum_.img, (int)(nowValue / max), -1);
+				nowValue %= max;
 				max /= 10;
 				x += w + padding;
-				num2 += 1;
+				n += 1;
 			}
 			for (var i = 0; i < StringEx.Length(footer); i++)
 			{
@@ -304,32 +304,32 @@ namespace main
 			var h = r2_l[5];
 			int digitCount = 1;
 			long maxValue = 1;
-			var v5 = value;
-			while (v5 / 10 > 0)
+			var v = value;
+			while (v / 10 > 0)
 			{
-				v5 /= 10;
+				v /= 10;
 				maxValue *= 10;
 				digitCount++;
 			}
-			int num = 0;
+			int width = 0;
 			if (StringEx.Length(header) > 0)
 			{
-				num++;
+				width++;
 			}
 			if (StringEx.Length(footer) > 0)
 			{
-				num++;
+				width++;
 			}
-			num += digitCount;
-			num = num * (w2 + padding) - padding;
-			num += (w1 * ((digitCount - 1) / 3));
+			width += digitCount;
+			width = width * (w2 + padding) - padding;
+			width += (w1 * ((digitCount - 1) / 3));
 			if (BitUtil.Check(anchor, 2))
 			{
-				x -= num / 2;
+				x -= width / 2;
 			}
 			else if (BitUtil.Check(anchor, 4))
 			{
-				x -= num;
+				x -= width;
 			}
 			if ((anchor & 32) != 0)
 			{
@@ -383,18 +383,18 @@ namespace main
 			var r2_l = resNum_.seb[seb].GetSprite(0, 0);
 			var w2 = r2_l[4];
 			var h = r2_l[5];
-			int num = 1;
+			int digitCount = 1;
 			long max = 1;
 			long v = value;
 			while (v / 10 > 0L)
 			{
 				v /= 10;
 				max *= 10;
-				num++;
+				digitCount++;
 			}
-			if (num < 2)
+			if (digitCount < 2)
 			{
-				num = 2;
+				digitCount = 2;
 				max = 10;
 			}
 			var dotStart = 0;
@@ -406,7 +406,7 @@ namespace main
 			{
 				dotStart++;
 			}
-			dotStart += num;
+			dotStart += digitCount;
 			dotStart = dotStart * (w2 + padding) - padding;
 			dotStart += w1;
 			if (BitUtil.Check(anchor, 2))
@@ -435,16 +435,16 @@ namespace main
 				}
 				x += w2 + padding;
 			}
-			var v4 = value;
-			var num3 = num - 2;
+			var nowValue = value;
+			var dotIndex = digitCount - 2;
 			var x2 = 0;
-			for (var i = 0; i < num; i++)
+			for (var i = 0; i < digitCount; i++)
 			{
-				resNum_.seb[seb].DrawFrame(g, x, y, resNum_.img, (int)(v4 / max), -1);
-				v4 %= max;
+				resNum_.seb[seb].DrawFrame(g, x, y, resNum_.img, (int)(nowValue / max), -1);
+				nowValue %= max;
 				max /= 10;
 				x += w2 + padding;
-				if (i == num3)
+				if (i == dotIndex)
 				{
 					x2 = x;
 					x += 3;
@@ -471,47 +471,47 @@ namespace main
 			}
 			var w1 = resNum_.seb[seb].GetSprite(10, 0)[4];
 			var w2 = resNum_.seb[seb].GetSprite(0, 0)[4];
-			var num = to_value - from_value;
-			var num2 = 1;
-			var num3 = 1;
-			var v = num;
-			var num4 = (float)frame / (float)count;
+			var diff = to_value - from_value;
+			var digitCount = 1;
+			var maxValue = 1;
+			var v = diff;
+			var rate = (float)frame / (float)count;
 			while (v / 10 > 0L)
 			{
 				v /= 10;
-				num3 *= 10;
-				num2++;
+				maxValue *= 10;
+				digitCount++;
 			}
-			long num5 = 1;
-			var num6 = from_value + num % num5 + (long)((float)num * num4) / num5 * num5;
-			num2 = 1;
-			num3 = 1;
-			v = num6;
+			long unit = 1;
+			var nowValue = from_value + diff % unit + (long)((float)diff * rate) / unit * unit;
+			digitCount = 1;
+			maxValue = 1;
+			v = nowValue;
 			while (v / 10 > 0L)
 			{
 				v /= 10;
-				num3 *= 10;
-				num2++;
+				maxValue *= 10;
+				digitCount++;
 			}
-			var num7 = 0;
+			var width = 0;
 			if (StringEx.Length(header) > 0)
 			{
-				num7++;
+				width++;
 			}
 			if (StringEx.Length(footer) > 0)
 			{
-				num7++;
+				width++;
 			}
-			num7 += num2;
-			num7 = num7 * (w2 + padding) - padding;
-			num7 += (w1 * ((num2 - 1) / 3));
+			width += digitCount;
+			width = width * (w2 + padding) - padding;
+			width += (w1 * ((digitCount - 1) / 3));
 			if (BitUtil.Check(anchor, 2))
 			{
-				x -= num7 / 2;
+				x -= width / 2;
 			}
 			else if (BitUtil.Check(anchor, 4))
 			{
-				x -= num7;
+				x -= width;
 			}
 			for (var i = 0; i < StringEx.Length(header); i++)
 			{
@@ -522,18 +522,18 @@ namespace main
 				}
 				x += w2 + padding;
 			}
-			v = num6;
-			var num8 = num2 - (num2 - 1) / 3 * 3 - 1;
-			for (var i = 0; i < num2; i++)
+			v = nowValue;
+			var connmaCount = digitCount - (digitCount - 1) / 3 * 3 - 1;
+			for (var i = 0; i < digitCount; i++)
 			{
-				resNum_.seb[seb].DrawFrame(g, x, y, resNum_.img, (int)(v / num3), -1);
-				v %= num3;
-				num3 /= 10;
+				resNum_.seb[seb].DrawFrame(g, x, y, resNum_.img, (int)(v / maxValue), -1);
+				v %= maxValue;
+				maxValue /= 10;
 				x += w2 + padding;
-				if (i == num8 && i < num2 - 1)
+				if (i == connmaCount && i < digitCount - 1)
 				{
 					resNum_.seb[seb].DrawFrame(g, x, y, resNum_.img, 10, -1);
-					num8 += 3;
+					connmaCount += 3;
 					x += w1 + padding;
 				}
 			}
