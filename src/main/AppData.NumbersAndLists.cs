@@ -857,8 +857,8 @@ namespace main
 				{
 					for (int j = 0; j < syugyou.residents_.Size(); j++)
 					{
-						var human2 = syugyou.residents_.ElementAt(j);
-						if ((object)human2 == (object)human)
+						var resident = syugyou.residents_.ElementAt(j);
+						if ((object)resident == (object)human)
 						{
 							return true;
 						}

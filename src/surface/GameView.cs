@@ -413,14 +413,14 @@ namespace surface
 					else if (frame == 3) { alpha=160; }
 					else if (frame == 4) { alpha=128; }
 					else { alpha=96; }
-					int j99 = posX + sizeW;
-					int j100 = posY - sizeH;
-					int j101 = width - sizeW * 2;
-					int j102 = height + sizeH * 2;
+					int markX = posX + sizeW;
+					int markY = posY - sizeH;
+					int markW = width - sizeW * 2;
+					int markH = height + sizeH * 2;
 					g.SetRenderMode(Graphics.MODE_ALPHA, alpha, 255 - alpha);
-					main.AppData.GetInstance().DrawMarker(g, j99 - 5, j100, j101 + 10, j102);
+					main.AppData.GetInstance().DrawMarker(g, markX - 5, markY, markW + 10, markH);
 					if (frame > 0) {
-						main.AppData.GetInstance().DrawMarker(g, j99 - 5 - frame, j100 - frame, j101 + frame * 2 + 10, j102 + frame * 2);
+						main.AppData.GetInstance().DrawMarker(g, markX - 5 - frame, markY - frame, markW + frame * 2 + 10, markH + frame * 2);
 					}
 					g.SetRenderMode(Graphics.MODE_NORMAL);
 					markComponentFrame_ = (markComponentFrame_ + 1) % int.MaxValue;
@@ -2018,14 +2018,14 @@ namespace surface
 			else if (frame == 3) { alpha=160; }
 			else if (frame == 4) { alpha=128; }
 			else { alpha=96; }
-			int j99 = x + sizeW;
-			int j100 = y - sizeH;
-			int j101 = w - sizeW * 2;
-			int j102 = h + sizeH * 2;
+			int markX = x + sizeW;
+			int markY = y - sizeH;
+			int markW = w - sizeW * 2;
+			int markH = h + sizeH * 2;
 			g.SetRenderMode(Graphics.MODE_ALPHA, alpha, 255 - alpha);
-			AppData.GetInstance ().DrawMarker (g, j99 - 5, j100, j101 + 10, j102);
+			AppData.GetInstance ().DrawMarker (g, markX - 5, markY, markW + 10, markH);
 			if (frame > 0) {
-				AppData.GetInstance ().DrawMarker (g, j99 - 5 - frame, j100 - frame, j101 + frame * 2 + 10, j102 + frame * 2);
+				AppData.GetInstance ().DrawMarker (g, markX - 5 - frame, markY - frame, markW + frame * 2 + 10, markH + frame * 2);
 			}
 			g.SetRenderMode(Graphics.MODE_NORMAL);
 		}
