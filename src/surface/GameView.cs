@@ -275,8 +275,8 @@ namespace surface
 			int len = GetComponentLength();
 			for (int i = 0; i < len; i++) {
 				TouchComponent c = GetComponent(i);
-				if (c.id == (int)GameView.ID_VSCROLLBAR
-				 || c.id == (int)GameView.ID_VSCROLLBAR3) {
+				if (c.id == GameView.ID_VSCROLLBAR
+				 || c.id == GameView.ID_VSCROLLBAR3) {
 					bar = c;
 				}
 				else if (c.id == 11) {
@@ -296,7 +296,7 @@ namespace surface
 			System.Collections.Generic.List<TouchComponent> end = new System.Collections.Generic.List<TouchComponent>();
 			for (int i = 0; i < len; i++) {
 				TouchComponent c = GetComponent(i);
-				if (c.id == (int)GameView.ID_SLIST) {
+				if (c.id == GameView.ID_SLIST) {
 					if (top0 != null && top0.y == c.y) {
 						top.Add(c);
 					}
@@ -336,21 +336,21 @@ namespace surface
 				bool upUpper = false;
 				bool upLower = false;
 				for (int i = 0; i < top.Count; i++) {
-					if (CheckTouch((int)GameView.ID_SLIST, top[i].value)) {
+					if (CheckTouch(GameView.ID_SLIST, top[i].value)) {
 						upUpper = true;
 					}
 				}
 				for (int i = 0; i < end.Count; i++) {
-					if (CheckTouch((int)GameView.ID_SLIST, end[i].value)) {
+					if (CheckTouch(GameView.ID_SLIST, end[i].value)) {
 						upLower = true;
 					}
 				}
 				TouchOption opt = TouchOption.Create(march);
-				if (upUpper || CheckTouch((int)GameView.ID_VSCROLLBTN, bar.value | 0)) {
-					AddTouchComponent((int)GameView.ID_VSCROLLBTN, left, 0, right - left, top0.y, bar.value | 0, opt);
+				if (upUpper || CheckTouch(GameView.ID_VSCROLLBTN, bar.value | 0)) {
+					AddTouchComponent(GameView.ID_VSCROLLBTN, left, 0, right - left, top0.y, bar.value | 0, opt);
 				}
-				if (upLower || CheckTouch((int)GameView.ID_VSCROLLBTN, bar.value | 1)) {
-					AddTouchComponent((int)GameView.ID_VSCROLLBTN, left, end0.y + end0.height, right - left, 240, bar.value | 1, opt);
+				if (upLower || CheckTouch(GameView.ID_VSCROLLBTN, bar.value | 1)) {
+					AddTouchComponent(GameView.ID_VSCROLLBTN, left, end0.y + end0.height, right - left, 240, bar.value | 1, opt);
 				}
 			}
 			if (bar != null) {
@@ -362,14 +362,14 @@ namespace surface
 					// バーが１つなので、リスト型を調整
 					for (int i=0; i<len; i++) {
 						TouchComponent c = GetComponent(i);
-						if (c.id == (int)GameView.ID_SLIST) {
+						if (c.id == GameView.ID_SLIST) {
 							c.width += 20;
 						}
 					}
 				}
 			}
 			if (unmarker != null) {
-				AddTouchComponent((int)GameView.ID_UNMARKER, 0, 0,
+				AddTouchComponent(GameView.ID_UNMARKER, 0, 0,
 					GetGameWidth(), GetGameHeight(), 0, TouchOption.Create (TouchOption.MARGIN0));
 			}
 			
@@ -508,19 +508,19 @@ namespace surface
 				case 23: // 方向キー
 				case 24:
 				case 25:
-				case (int)ID_DLGPAGE:
+				case ID_DLGPAGE:
 					int curFrame = (frame == 0 || frame == 3) ? 3 : 1;
 					if (id == 24) { curFrame = 3; }
 					else if (id == 25) { curFrame = 1; }
 					AppData app = AppData.GetInstance();
-					short[] nr = app.resInterface_.seb[(int)AppData.I_ARROWS2].GetBoundingRect(frame);
+					short[] nr = app.resInterface_.seb[AppData.I_ARROWS2].GetBoundingRect(frame);
 					x += rect[0] + rect[2] / 2 - (nr[0] + nr[2] / 2);
 					y += rect[1] + rect[3] / 2 - (nr[1] + nr[3] / 2);
 					x2 = x + nr[0];
 					y2 = y + nr[1];
 					w2 = nr[2];
 					h2 = nr[3];
-					if (id == (int)ID_ARROW || id == 23 || id == 24 || id == 25) {
+					if (id == ID_ARROW || id == 23 || id == 24 || id == 25) {
 						if (curFrame == 3) {
 							x2 -= 30;
 							y2 -= 10;
@@ -535,9 +535,9 @@ namespace surface
 						}
 					}
 					
-					app.resInterface_.seb[(int)AppData.I_ARROWS2].DrawFrame(g, x, y, app.resInterface_.img, frame);
+					app.resInterface_.seb[AppData.I_ARROWS2].DrawFrame(g, x, y, app.resInterface_.img, frame);
 					break;
-				case (int)ID_SCRARROW:
+				case ID_SCRARROW:
 					break;
 				}
 			}
@@ -556,7 +556,7 @@ namespace surface
 				int x, int y,
 				int w, int h, int value, 
 				TouchOption opt) {
-			if (id == (int)GameView.ID_DLGCMD) {
+			if (id == GameView.ID_DLGCMD) {
 				if (opt == null) {
 					opt = new TouchOption ();
 				}
@@ -566,21 +566,21 @@ namespace surface
 			AppData app = AppData.GetInstance();
 				
 			if (g != null) {
-				if (id == (int)GameView.ID_MINUS) {
-					app.resInterface_.seb[(int)AppData.I_UPDOWN].DrawFrame(g, x + w - 20, y + h / 2, app.resInterface_.img, AppData.CURUP);
+				if (id == GameView.ID_MINUS) {
+					app.resInterface_.seb[AppData.I_UPDOWN].DrawFrame(g, x + w - 20, y + h / 2, app.resInterface_.img, AppData.CURUP);
 				}
-				else if (id == (int)GameView.ID_PLUS) {
-					app.resInterface_.seb[(int)AppData.I_UPDOWN].DrawFrame(g, x, y + h / 2, app.resInterface_.img, AppData.CURDOWN);
+				else if (id == GameView.ID_PLUS) {
+					app.resInterface_.seb[AppData.I_UPDOWN].DrawFrame(g, x, y + h / 2, app.resInterface_.img, AppData.CURDOWN);
 				}
-				else if (id == (int)GameView.ID_TRACKBAR) {
+				else if (id == GameView.ID_TRACKBAR) {
 					int dy = y + h / 2;
 					int tmp = (w - 2) / (opt.dragCell[4] - 1);
-					app.resInterface_.seb[(int)AppData.I_HBAR].DrawFrame(g, x, dy, app.resInterface_.img, 0);
-					app.resInterface_.seb[(int)AppData.I_HBAR].DrawFrame(g, x + Get(value) * tmp, dy, app.resInterface_.img, 1);
+					app.resInterface_.seb[AppData.I_HBAR].DrawFrame(g, x, dy, app.resInterface_.img, 0);
+					app.resInterface_.seb[AppData.I_HBAR].DrawFrame(g, x + Get(value) * tmp, dy, app.resInterface_.img, 1);
 					x = x + Get(value) * tmp - 15;
 					w = 32;
 				}
-				else if (id == (int)GameView.ID_VSCROLLBAR || id == (int)GameView.ID_VSCROLLBAR2 || id == (int)GameView.ID_VSCROLLBAR3) {
+				else if (id == GameView.ID_VSCROLLBAR || id == GameView.ID_VSCROLLBAR2 || id == GameView.ID_VSCROLLBAR3) {
 					int max = opt.args[0];
 					int lrg = opt.args[1];
 					bool first = CheckFirstTouch (id, value);
@@ -592,13 +592,13 @@ namespace surface
 						ClearMarker ();
 					}
 					addScrollMargin_ = opt != null && (opt.flag & TouchOption.QUEUE_ANIMATION) != 0;
-					if (id == (int)GameView.ID_VSCROLLBAR || id == (int)GameView.ID_VSCROLLBAR2) {
-						rect = DrawVerticalScroll (g, x, y, w, h, Get (value), max - 1, lrg, first, id == (int)GameView.ID_VSCROLLBAR ? 0 : 1);
+					if (id == GameView.ID_VSCROLLBAR || id == GameView.ID_VSCROLLBAR2) {
+						rect = DrawVerticalScroll (g, x, y, w, h, Get (value), max - 1, lrg, first, id == GameView.ID_VSCROLLBAR ? 0 : 1);
 					}
 					if (rect != null) {
 						if (first && max - lrg > 0) {
 							opt.flag |= TouchOption.WITHOUT_KEYCLICK;
-							if (id == (int)GameView.ID_VSCROLLBAR3) {
+							if (id == GameView.ID_VSCROLLBAR3) {
 								int cx = x;
 								int cy = y;
 								int cw = w;
@@ -743,13 +743,13 @@ namespace surface
 				int b = y + h + par[3];
 				
 				switch (id) {
-				case (int)ID_MAINMENU:
+				case ID_MAINMENU:
 					if (formMan_.GetCurrentForm() != formMan_.GetTopForm()) {
 						r = x + w;
 					}
 					break;
-				case (int)ID_SUBMENU:
-					if (GetComponentId ((int)ID_MAINMENU) != null) {
+				case ID_SUBMENU:
+					if (GetComponentId (ID_MAINMENU) != null) {
 						l = x;
 					}
 					break;
@@ -977,7 +977,7 @@ namespace surface
 				if (!form.OnTouchEvent(e)) { return; }
 			}
 			switch (c.id) {
-			case (int)GameView.ID_DEBUG: 
+			case GameView.ID_DEBUG: 
 				switch (e.type) {
 				// キー押す
 				case (int)TouchEvent.PRESS:
@@ -985,7 +985,7 @@ namespace surface
 					break;
 				}
 				break;
-			case (int)GameView.ID_SKIP: 
+			case GameView.ID_SKIP: 
 				// 押した
 				if (e.type == (int)TouchEvent.DOWN
 				 || (e.type == (int)TouchEvent.REPEAT && !canvas_.CheckKeyState (c.value) && CheckFirstTouch (c.id))) {
@@ -996,7 +996,7 @@ namespace surface
 					canvas_.KeyUp (c.value);
 				}
 				break;
-			case (int)GameView.ID_DIALOG: 
+			case GameView.ID_DIALOG: 
 				// 押した
 				if (e.type == (int)TouchEvent.DOWN
 				 || (e.type == (int)TouchEvent.REPEAT && !canvas_.CheckKeyState (c.value) && CheckFirstTouch (c.id))) {
@@ -1007,7 +1007,7 @@ namespace surface
 					canvas_.KeyUp (c.value);
 				}
 				break;
-			case (int)GameView.ID_HIDE: 
+			case GameView.ID_HIDE: 
 				switch (e.type) {
 				// キー押す
 				case (int)TouchEvent.PRESS:
@@ -1016,7 +1016,7 @@ namespace surface
 				}
 				Config.SHOW_FPS = GamePad.debugButtonMode_ != 0;
 				break;
-			case (int)GameView.ID_DEBUG_PAGE: 
+			case GameView.ID_DEBUG_PAGE: 
 				switch (e.type) {
 				// キー押す
 				case (int)TouchEvent.PRESS:
@@ -1024,7 +1024,7 @@ namespace surface
 					break;
 				}
 				break;
-			case (int)GameView.ID_SAVE: 
+			case GameView.ID_SAVE: 
 				switch (e.type) {
 				// キー押す
 				case (int)TouchEvent.PRESS:
@@ -1033,7 +1033,7 @@ namespace surface
 					break;
 				}
 				break;
-			case (int)GameView.ID_HITTEST: 
+			case GameView.ID_HITTEST: 
 				switch (e.type) {
 				// キー押す
 				case (int)TouchEvent.PRESS:
@@ -1041,7 +1041,7 @@ namespace surface
 					break;
 				}
 				break;
-			case (int)GameView.ID_CAPTCHA: 
+			case GameView.ID_CAPTCHA: 
 				switch (e.type) {
 				// キー押す
 				case (int)TouchEvent.PRESS:
@@ -1049,7 +1049,7 @@ namespace surface
 					break;
 				}
 				break;
-			case (int)GameView.ID_SLOW: 
+			case GameView.ID_SLOW: 
 				// 押した
 				if (e.type == (int)TouchEvent.DOWN
 				 || (e.type == (int)TouchEvent.REPEAT && !canvas_.CheckKeyState (c.value) && CheckFirstTouch (c.id))) {
@@ -1060,123 +1060,123 @@ namespace surface
 					canvas_.KeyUp (c.value);
 				}
 				break;
-			case (int)GameView.ID_GRADATION_BOX: 
+			case GameView.ID_GRADATION_BOX: 
 				OnTouchGradationBox(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_GRADATION_BOX_NO_KEYCLICK: 
+			case GameView.ID_GRADATION_BOX_NO_KEYCLICK: 
 				OnTouchGradationBox2(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_BUTTON_ODEKAKE: 
+			case GameView.ID_BUTTON_ODEKAKE: 
 				OnTouchButtonOdekake(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_BOX_ARC: 
+			case GameView.ID_BOX_ARC: 
 				OnTouchBoxArc(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_BOX_ARC_PRESS: 
+			case GameView.ID_BOX_ARC_PRESS: 
 				OnTouchBoxArcPress(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_GRADATION_PAGE: 
+			case GameView.ID_GRADATION_PAGE: 
 				OnTouchGradationPage(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_BUTTON11: 
+			case GameView.ID_BUTTON11: 
 				OnTouchButton11(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_TITLEMENU: 
+			case GameView.ID_TITLEMENU: 
 				OnTouchTitleMenu(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_DLGPAGE: 
-			case (int)GameView.ID_ARROW: 
-			case (int)GameView.ID_DLGPAGE2: 
+			case GameView.ID_DLGPAGE: 
+			case GameView.ID_ARROW: 
+			case GameView.ID_DLGPAGE2: 
 				OnTouchDlgPage(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_DLGCMD: 
+			case GameView.ID_DLGCMD: 
 				OnTouchDlgCmd(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_MENU_COMMAND: 
+			case GameView.ID_MENU_COMMAND: 
 				OnTouchMenuCommand(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_RIREKI: 
+			case GameView.ID_RIREKI: 
 				OnTouchRireki(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_MENU_COMMAND_DISABLE: 
+			case GameView.ID_MENU_COMMAND_DISABLE: 
 				break;
-			case (int)GameView.ID_SOFTKEY: 
+			case GameView.ID_SOFTKEY: 
 				OnTouchSoftKey(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_DLGSEL: 
+			case GameView.ID_DLGSEL: 
 				OnTouchDlgSel(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_KEYCLICK: 
+			case GameView.ID_KEYCLICK: 
 				OnTouchKeyClick(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_KEYPRESS: 
+			case GameView.ID_KEYPRESS: 
 				OnTouchKeyPress(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_ARROWPRESS: 
-			case (int)GameView.ID_ARROWPRESS_L: 
-			case (int)GameView.ID_ARROWPRESS_R: 
+			case GameView.ID_ARROWPRESS: 
+			case GameView.ID_ARROWPRESS_L: 
+			case GameView.ID_ARROWPRESS_R: 
 				OnTouchArrowPress(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_KEYDOWN: 
+			case GameView.ID_KEYDOWN: 
 				OnTouchKeyDown(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_KEYUP: 
+			case GameView.ID_KEYUP: 
 				OnTouchKeyUp(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_MAINMENU: 
+			case GameView.ID_MAINMENU: 
 				OnTouchMainMenu(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_SUBMENU: 
+			case GameView.ID_SUBMENU: 
 				OnTouchSubMenu(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_LIST: 
+			case GameView.ID_LIST: 
 				OnTouchList(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_LIST2: 
+			case GameView.ID_LIST2: 
 				OnTouchList2(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_SLIST: 
+			case GameView.ID_SLIST: 
 				OnTouchScrollList(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_VSCROLLBAR: 
-			case (int)GameView.ID_VSCROLLBAR2: 
-			case (int)GameView.ID_VSCROLLBAR3: 
+			case GameView.ID_VSCROLLBAR: 
+			case GameView.ID_VSCROLLBAR2: 
+			case GameView.ID_VSCROLLBAR3: 
 				OnTouchVScrollBar(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_VSCROLLBTN: 
+			case GameView.ID_VSCROLLBTN: 
 				OnTouchVScrollButton(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_UNMARKER: 
+			case GameView.ID_UNMARKER: 
 				OnTouchUnMarker(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_CAMERA: 
+			case GameView.ID_CAMERA: 
 				OnTouchCamera(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_TRACKBAR: 
+			case GameView.ID_TRACKBAR: 
 				OnTouchTrackBar(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_PLUS: 
+			case GameView.ID_PLUS: 
 				OnTouchKeyClick(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_MINUS: 
+			case GameView.ID_MINUS: 
 				OnTouchKeyClick(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_OVER: 
+			case GameView.ID_OVER: 
 				OnTouchOver(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_BACK: 
+			case GameView.ID_BACK: 
 				OnTouchBack(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_ARROWSCROLL: 
+			case GameView.ID_ARROWSCROLL: 
 				OnTouchArrowScroll(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_SCRARROW: 
+			case GameView.ID_SCRARROW: 
 				OnTouchScrollArrow(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_DEBUGCMD: 
+			case GameView.ID_DEBUGCMD: 
 				OnTouchDebugCMD(e.type, c.value, e);
 				break;
-			case (int)GameView.ID_GRADATION_BOX_PRESS2: 
+			case GameView.ID_GRADATION_BOX_PRESS2: 
 				OnTouchGradationBoxPress(e.type, c.value, e);
 				break;
 			}
@@ -1605,7 +1605,7 @@ namespace surface
 			switch (type) {
 			case (int)TouchEvent.UP:
 			case (int)TouchEvent.RELEASE:
-				if (GetComponentId((int)ID_SUBMENU) == null) {
+				if (GetComponentId(ID_SUBMENU) == null) {
 					Set(v, e.component);
 					if (type == (int)TouchEvent.UP) {
 						canvas_.KeyClick (1 << KEYID_SELECT);
@@ -1744,11 +1744,11 @@ namespace surface
 			// 押した
 			case (int)TouchEvent.DOWN:
 				markComponentFrame_ = 0;
-				e2 = GetTouchEventId ((int)ID_VSCROLLBAR, (int)TouchEvent.DOWN);
+				e2 = GetTouchEventId (ID_VSCROLLBAR, (int)TouchEvent.DOWN);
 				if (e2 != null) { break; }
-				e2 = GetTouchEventId ((int)ID_VSCROLLBAR2, (int)TouchEvent.DOWN);
+				e2 = GetTouchEventId (ID_VSCROLLBAR2, (int)TouchEvent.DOWN);
 				if (e2 != null) { break; }
-				e2 = GetTouchEventId ((int)ID_VSCROLLBAR3, (int)TouchEvent.DOWN);
+				e2 = GetTouchEventId (ID_VSCROLLBAR3, (int)TouchEvent.DOWN);
 				if (e2 != null) { break; }
 				if (markComponentKey_ != -1) {
 					e2 = GetTouchEventKey (markComponentKey_, (int)TouchEvent.DOWN);
@@ -1769,11 +1769,11 @@ namespace surface
 			// 離した
 			case (int)TouchEvent.UP:
 				if (markComponentKey_ == -1) { break; }
-				e2 = GetTouchEventId ((int)ID_VSCROLLBAR, (int)TouchEvent.UP);
+				e2 = GetTouchEventId (ID_VSCROLLBAR, (int)TouchEvent.UP);
 				if (e2 != null) { break; }
-				e2 = GetTouchEventId ((int)ID_VSCROLLBAR2, (int)TouchEvent.UP);
+				e2 = GetTouchEventId (ID_VSCROLLBAR2, (int)TouchEvent.UP);
 				if (e2 != null) { break; }
-				e2 = GetTouchEventId ((int)ID_VSCROLLBAR3, (int)TouchEvent.UP);
+				e2 = GetTouchEventId (ID_VSCROLLBAR3, (int)TouchEvent.UP);
 				if (e2 != null) { break; }
 				e2 = GetTouchEventKey (markComponentKey_, (int)TouchEvent.UP);
 				if (e2 != null) { break; }
