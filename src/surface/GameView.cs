@@ -654,7 +654,7 @@ namespace surface
 			}
 			if (formMan_.GetCurrentForm() != formMan_.GetTopForm()) {
 				FormBase topForm = (FormBase) formMan_.GetTopForm();
-				FormBase curForm = (FormBase) formMan_.GetCurrentForm();
+				FormBase curForm = formMan_.GetCurrentForm();
 				if (topForm.GetId () != curForm.GetId () || topForm.GetId () != (int)FormManager.F_SUBMENU 
 				 || !((SubForm) topForm).IsMenu () || !((SubForm) curForm).IsMenu ()) {
 					return null;
@@ -1611,7 +1611,7 @@ namespace surface
 						canvas_.KeyClick (1 << KEYID_SELECT);
 					}
 				}else{
-					curForm = (FormBase) formMan_.GetCurrentForm();
+					curForm = formMan_.GetCurrentForm();
 					if (Get(curForm, v) != (v & 0xffff)) {
 						formMan_.Pop (formMan_.GetTopForm ());
 						Set(curForm, v, e.component);
