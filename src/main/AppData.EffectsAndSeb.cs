@@ -78,10 +78,10 @@ namespace main
                     int y = camY + data[5] - Graph.Easing(2, 21, 4, data[1], 100); //縦移動
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
                     int align = data[8];
 
-                    DrawNumImage(g, oldval, string.Empty, val, string.Empty, x, y, 0, align);
+                    DrawNumImage(g, seb, string.Empty, val, string.Empty, x, y, 0, align);
 
                 }
                 else if (data[0] == 11)
@@ -102,7 +102,7 @@ namespace main
                     }
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
                     int align = data[8];
 
                     string str = NUM_PLUS;
@@ -111,7 +111,7 @@ namespace main
                         str = NUM_MINUS;
                     }
 
-                    DrawNumImage(g, oldval, str, val, string.Empty, x, y, 0, align);
+                    DrawNumImage(g, seb, str, val, string.Empty, x, y, 0, align);
 
                 }
                 else if (data[0] == 15)
@@ -132,7 +132,7 @@ namespace main
                     }
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
                     int align = data[8];
 
                     string str = NUM_PLUS;
@@ -141,7 +141,7 @@ namespace main
                         str = NUM_MINUS;
                     }
 
-                    DrawNumImage(g, oldval, str, val, NUM_PERCENT, x, y, 0, align);
+                    DrawNumImage(g, seb, str, val, NUM_PERCENT, x, y, 0, align);
 
                 }
                 else if (data[0] == 12) //EFFECT_TICKET_INCREASE
@@ -153,7 +153,7 @@ namespace main
                     int y = camY + data[5] - Graph.Easing(2, 12, 5, data[1], 100); //縦移動
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
 
                     string str = NUM_PLUS;
                     if (val < 0)
@@ -172,7 +172,7 @@ namespace main
                         g.SetRenderMode(1, alpha, 255 - alpha);
                     }
 
-                    int numX = DrawNumImage(g, oldval, str, val, string.Empty, x, y, 0, 4);
+                    int numX = DrawNumImage(g, seb, str, val, string.Empty, x, y, 0, 4);
 
                     resGame_.seb[21].DrawFrame(g, numX - 16, y - 2, resGame_.img, 1, -1);
                     if (alpha != 255)
@@ -187,12 +187,12 @@ namespace main
                     int y = camY + data[5] - Graph.Easing(2, cfg.MyConfig.damageHeight_, 20, data[1], 80) - 2;
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
 
                     int width = 0;
                     width += StringEx.Length(JString.ValueOf(val)) * 8;
 
-                    DrawNumImage(g, oldval, val, x, y, 0, 2);
+                    DrawNumImage(g, seb, val, x, y, 0, 2);
 
                 }
                 else if (data[0] == 14)
@@ -202,12 +202,12 @@ namespace main
                     int y = camY + data[5] - Graph.Easing(2, cfg.MyConfig.damageHeight_, 8, data[1], 80) - 2;
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
 
                     int width = 0;
                     width += StringEx.Length(JString.ValueOf(val)) * 8;
 
-                    DrawNumImage(g, oldval, val, x, y, 0, 2);
+                    DrawNumImage(g, seb, val, x, y, 0, 2);
 
                 }
                 else if (data[0] == 5)
@@ -216,7 +216,7 @@ namespace main
                     int TIME = 12;
                     int offset = data[1];
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
                     int dir = data[8];
 
                     // 始点
@@ -251,7 +251,7 @@ namespace main
                         int alpha = Graph.Easing(255, 0, 10, offset - TIME, 0);
                         g.SetRenderMode(1, alpha, 255 - alpha);
                     }
-                    DrawNumImage(g, oldval, val, (int)px, (int)(py - height), 0, 2);
+                    DrawNumImage(g, seb, val, (int)px, (int)(py - height), 0, 2);
                     g.SetRenderMode(0, 255, 0);
 
                 }
@@ -260,7 +260,7 @@ namespace main
                     int step = data[1];
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
 
                     int width = 0;
                     width += StringEx.Length(JString.ValueOf(val)) * 8;
@@ -269,7 +269,7 @@ namespace main
                     int y = camY + data[5];
 
                     int fig = GetFig(val);
-                    int width2 = resNum_.seb[oldval].GetBoundingRect(0)[2] * 2;
+                    int width2 = resNum_.seb[seb].GetBoundingRect(0)[2] * 2;
                     int sx = x - (width2 * fig / 2);
                     if (sx < 12)
                     {
@@ -310,7 +310,7 @@ namespace main
                         {
                             g.SetRenderMode(1, alpha, 255 - alpha);
                         }
-                        DrawNumImageScale(g, oldval, string.Empty, now, string.Empty, sx, y + dir, 0, 34, scale);
+                        DrawNumImageScale(g, seb, string.Empty, now, string.Empty, sx, y + dir, 0, 34, scale);
                         if (alpha != 255)
                         {
                             g.SetRenderMode(0, 255, 0);

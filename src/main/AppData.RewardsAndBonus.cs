@@ -476,7 +476,7 @@ namespace main
 		/// <returns>true:インストールされてる,false:インストールされていない</returns>
 		public static bool CheckInstallAppli(string package_name)
 		{
-			var re = (bool) IApplication.GetCurrentApp().RunOnUiThread(
+			var installed = (bool) IApplication.GetCurrentApp().RunOnUiThread(
 					() =>
         			{
         				try
@@ -495,7 +495,7 @@ namespace main
             		}, true
 			);
 			
-			return re;
+			return installed;
 		}
 
 		/// <summary>

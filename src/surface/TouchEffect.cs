@@ -428,17 +428,17 @@ namespace surface
                         qy = 20;
                     }
                     Graph.Bezier(data[0], data[1], data[0] + (data[2] - data[0]) / 3, qy, data[2], data[3], progress, p);
-                    float change1 = p[0];
-                    float change2 = p[1];
+                    float posX = p[0];
+                    float posY = p[1];
                     tempMatrix.PostScale(scaleRatio, scaleRatio, 0, 0);
                     tempMatrix.PostTranslate(surface_.GetX(), surface_.GetY());
-                    tempMatrix.PostScale(expand, expand, surface_.GetX() + (int)(change1 * scaleRatio), surface_.GetY() + (int)((change2 - boundElement[3] / 2) * scaleRatio));
+                    tempMatrix.PostScale(expand, expand, surface_.GetX() + (int)(posX * scaleRatio), surface_.GetY() + (int)((posY - boundElement[3] / 2) * scaleRatio));
                     tempMatrix.PostScale(viewScale, viewScale, surface_.GetX(), surface_.GetY());
                     tempMatrix.PostTranslate(0, StageForm.VIEW_Y * (1f - viewScale) * scaleRatio);
                     g.SetMatrix(tempMatrix);
                     g.SetRenderMode(Graphics.INNER_ADD, alpha, 255 - alpha);
                     g.LinearFilter(true);
-                    appData.resCom_.seb[102].DrawFrame(g, change1, change2, appData.resCom_.img, data[4], -1);
+                    appData.resCom_.seb[102].DrawFrame(g, posX, posY, appData.resCom_.img, data[4], -1);
                     g.SetRenderMode(Graphics.IMAGE, 255, 0);
                 }
                 finally
@@ -468,17 +468,17 @@ namespace surface
                         qx = 20;
                     }
                     Graph.Bezier(data[0], data[1], qx, data[1] + (data[3] - data[1]) / 3, data[2], data[3], progress, p);
-                    float change1 = p[0];
-                    float change2 = p[1];
+                    float posX = p[0];
+                    float posY = p[1];
                     tempMatrix.PostScale(scaleRatio, scaleRatio, 0, 0);
                     tempMatrix.PostTranslate(surface_.GetX(), surface_.GetY());
-                    tempMatrix.PostScale(expand, expand, surface_.GetX() + (int)(change1 * scaleRatio), surface_.GetY() + (int)((change2 - boundElement[3] / 2) * scaleRatio));
+                    tempMatrix.PostScale(expand, expand, surface_.GetX() + (int)(posX * scaleRatio), surface_.GetY() + (int)((posY - boundElement[3] / 2) * scaleRatio));
                     tempMatrix.PostScale(viewScale, viewScale, surface_.GetX(), surface_.GetY());
                     tempMatrix.PostTranslate(0, StageForm.VIEW_Y * (1f - viewScale) * scaleRatio);
                     g.SetMatrix(tempMatrix);
                     g.SetRenderMode(Graphics.INNER_ADD, alpha, 255 - alpha);
                     g.LinearFilter(true);
-                    appData.resGame_.seb[21].DrawFrame(g, change1, change2, appData.resGame_.img, 0, -1);
+                    appData.resGame_.seb[21].DrawFrame(g, posX, posY, appData.resGame_.img, 0, -1);
                     g.SetRenderMode(Graphics.IMAGE, 255, 0);
                 }
                 finally
