@@ -73,8 +73,8 @@ namespace data
 		/// </returns>
 		public int GetSyuutokuLevel(NouryokuData data) {
 			for (int i = 0 ; i < nouryoku_.Length ; i++) {
-				NouryokuData data2 = GetNouryokuData(i);
-				if (data2 != data) {
+				NouryokuData nouryoku = GetNouryokuData(i);
+				if (nouryoku != data) {
 					continue;
 				}
 				return GetSyuutokuLevel(i);

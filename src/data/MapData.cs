@@ -136,18 +136,18 @@ namespace data
 				{
 					//挿入
 					MapStageData	stageData = apdat_.mapStageData_[stage_[j]];
-					bool flag = false;
+					bool inserted = false;
 					for (int i = 0 ; i < ret.Size() ; i++)
 					{
-						MapStageData	data2 = ret.ElementAt(i);
-						if (stageData.sort_ < data2.sort_)
+						MapStageData	listed = ret.ElementAt(i);
+						if (stageData.sort_ < listed.sort_)
 						{
 							ret.InsertElementAt(stageData, i);
-							flag = true;
+							inserted = true;
 							break;
 						}
 					}
-					if (!flag)
+					if (!inserted)
 					{
 						ret.AddElement(apdat_.mapStageData_[stage_[j]]);
 					}
@@ -162,18 +162,18 @@ namespace data
 					if (apdat_.mapStageData_[i].map_	!= id_)		{ continue; }
 					
 					//挿入
-					bool flag = false;
+					bool inserted = false;
 					for (int j = 0 ; j < ret.Size() ; j++)
 					{
-						MapStageData	data2 = ret.ElementAt(j);
-						if (apdat_.mapStageData_[i].sort_ < data2.sort_)
+						MapStageData	listed = ret.ElementAt(j);
+						if (apdat_.mapStageData_[i].sort_ < listed.sort_)
 						{
 							ret.InsertElementAt(apdat_.mapStageData_[i], j);
-							flag = true;
+							inserted = true;
 							break;
 						}
 					}
-					if (!flag)
+					if (!inserted)
 					{
 						ret.AddElement(apdat_.mapStageData_[i]);
 					}

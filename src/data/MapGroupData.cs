@@ -89,18 +89,18 @@ namespace data
 				if (!apdat_.mapData_[i].IsAvailable())	{	continue;	}
 				
 				//挿入
-				bool flag = false;
+				bool inserted = false;
 				for (int j = 0 ; j < ret.Size() ; j++)
 				{
-					MapData	mapData2 = ret.ElementAt(j);
-					if (apdat_.mapData_[i].sort_ < mapData2.sort_)
+					MapData	listed = ret.ElementAt(j);
+					if (apdat_.mapData_[i].sort_ < listed.sort_)
 					{
 						ret.InsertElementAt(apdat_.mapData_[i], j);
-						flag = true;
+						inserted = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!inserted)
 				{
 					ret.AddElement(apdat_.mapData_[i]);
 				}

@@ -39,18 +39,18 @@ namespace data
 				if (apdat_.mapEnemyData_[i].mapstage_ != id_)	{	continue;	}
 				
 				//挿入
-				bool flag = false;
+				bool inserted = false;
 				for (int j = 0 ; j < ret.Size() ; j++)
 				{
 					MapEnemyData	data = ret.ElementAt(j);
 					if (apdat_.mapEnemyData_[i].sort_ < data.sort_)
 					{
 						ret.InsertElementAt(apdat_.mapEnemyData_[i], j);
-						flag = true;
+						inserted = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!inserted)
 				{
 					ret.AddElement(apdat_.mapEnemyData_[i]);
 				}
