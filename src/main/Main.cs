@@ -37,9 +37,9 @@ namespace main
 
 			canvas.SetBackground(Graphics.GetColorOfRGB(0, 0, 0));
 			
-			var factory = FormManager.GetInstance();
+			var formMan = FormManager.GetInstance();
 			canvas.SetDisplayCurrent(this);
-			factory.ChangeCurrentForm(appData.frmBoot_, false);
+			formMan.ChangeCurrentForm(appData.frmBoot_, false);
 		
 
 			// テキスト読み込み
@@ -90,12 +90,12 @@ namespace main
 		{
             var appData = AppData.GetInstance();
 			var canvas = Canvas.GetInstance();
-			var factory = FormManager.GetInstance();
+			var formMan = FormManager.GetInstance();
 			
 			try
 			{
-				factory.SetTargetFps(20);
-				factory.Execute();
+				formMan.SetTargetFps(20);
+				formMan.Execute();
 
 				//ジングルを止め、少し経ってから再開させる
 				if (jingle_ != null)
@@ -112,19 +112,19 @@ namespace main
 				}
 				if (Config.FPS_UNLIMITED)
 				{
-					factory.SetTargetFps(120);
+					formMan.SetTargetFps(120);
 				}
 				if (Config.DEBUG_FAST && canvas.CheckKeyState(16))
 				{
-					factory.SetTargetFps(400);
+					formMan.SetTargetFps(400);
 				}
 				if (Config.DEBUG_SLOW && canvas.CheckKeyState(1024))
 				{
-					factory.SetTargetFps(2);
+					formMan.SetTargetFps(2);
 				}
 				
 				UnityEngine.QualitySettings.vSyncCount = 0;
-				UnityEngine.Application.targetFrameRate = factory.GetTargetFps();
+				UnityEngine.Application.targetFrameRate = formMan.GetTargetFps();
 				
 			}
 			catch (NotPermitException e)
@@ -132,8 +132,8 @@ namespace main
                 kairo.unity.ui.Dialog dialog = new kairo.unity.ui.Dialog(0, "确认");
 				dialog.SetText(Language.LT("无法启动") + "<br>" + e.DisplayMessage);
 				dialog.Show();
-				factory.RemoveAllForms();
-				if (factory.GetFormsNum() == 0)
+				formMan.RemoveAllForms();
+				if (formMan.GetFormsNum() == 0)
 				{
 					Terminate();
 				}
@@ -158,9 +158,9 @@ namespace main
 				{
 					// エラー内容を保存する
 					string str = "";
-					for (int i = 0; i < factory.GetFormsNum(); i++)
+					for (int i = 0; i < formMan.GetFormsNum(); i++)
 					{
-						str += factory.GetForm(i) + "\n";
+						str += formMan.GetForm(i) + "\n";
 					}
 
 					appData.sysSave_.strs[4] += e.ToString() + ":" + str;
@@ -200,15 +200,15 @@ namespace main
 	
 				if (errorInit)
 				{
-					factory.RemoveAllForms();
-					factory.Push(new SpForm(e));
+					formMan.RemoveAllForms();
+					formMan.Push(new SpForm(e));
 				}
 				else
 				{
-					factory.RemoveAllForms();
+					formMan.RemoveAllForms();
 				}
 				
-				if (factory.GetFormsNum() == 0)
+				if (formMan.GetFormsNum() == 0)
 				{
 					Terminate();
 				}
@@ -219,8 +219,8 @@ namespace main
 		{
 			try
 			{
-				FormManager factory = FormManager.GetInstance();
-				factory.OnDraw();
+				FormManager formMan = FormManager.GetInstance();
+				formMan.OnDraw();
 			}
 			catch (System.Exception e)
 			{
