@@ -180,7 +180,7 @@ namespace main
 					}
 
 					// 詳細情報を送るかと聞く
-					Dialog dialog = new Dialog(3, "错误");
+					Dialog dialog = new Dialog(Dialog.YES_NO, "错误");
 					dialog.SetText("出现错误。\n为了解决问题，可以放松错误情报吗？\n（※个人情报不会发送）");
 					int result = dialog.Show();
 					if (result == 4)
