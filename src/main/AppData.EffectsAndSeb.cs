@@ -78,10 +78,10 @@ namespace main
                     int y = camY + data[5] - Graph.Easing(2, 21, 4, data[1], 100); //縦移動
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
                     int align = data[8];
 
-                    DrawNumImage(g, oldval, string.Empty, val, string.Empty, x, y, 0, align);
+                    DrawNumImage(g, seb, string.Empty, val, string.Empty, x, y, 0, align);
 
                 }
                 else if (data[0] == 11)
@@ -102,7 +102,7 @@ namespace main
                     }
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
                     int align = data[8];
 
                     string str = NUM_PLUS;
@@ -111,7 +111,7 @@ namespace main
                         str = NUM_MINUS;
                     }
 
-                    DrawNumImage(g, oldval, str, val, string.Empty, x, y, 0, align);
+                    DrawNumImage(g, seb, str, val, string.Empty, x, y, 0, align);
 
                 }
                 else if (data[0] == 15)
@@ -132,7 +132,7 @@ namespace main
                     }
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
                     int align = data[8];
 
                     string str = NUM_PLUS;
@@ -141,7 +141,7 @@ namespace main
                         str = NUM_MINUS;
                     }
 
-                    DrawNumImage(g, oldval, str, val, NUM_PERCENT, x, y, 0, align);
+                    DrawNumImage(g, seb, str, val, NUM_PERCENT, x, y, 0, align);
 
                 }
                 else if (data[0] == 12) //EFFECT_TICKET_INCREASE
@@ -153,7 +153,7 @@ namespace main
                     int y = camY + data[5] - Graph.Easing(2, 12, 5, data[1], 100); //縦移動
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
 
                     string str = NUM_PLUS;
                     if (val < 0)
@@ -172,7 +172,7 @@ namespace main
                         g.SetRenderMode(1, alpha, 255 - alpha);
                     }
 
-                    int numX = DrawNumImage(g, oldval, str, val, string.Empty, x, y, 0, 4);
+                    int numX = DrawNumImage(g, seb, str, val, string.Empty, x, y, 0, 4);
 
                     resGame_.seb[21].DrawFrame(g, numX - 16, y - 2, resGame_.img, 1, -1);
                     if (alpha != 255)
@@ -187,12 +187,12 @@ namespace main
                     int y = camY + data[5] - Graph.Easing(2, cfg.MyConfig.damageHeight_, 20, data[1], 80) - 2;
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
 
                     int width = 0;
                     width += StringEx.Length(JString.ValueOf(val)) * 8;
 
-                    DrawNumImage(g, oldval, val, x, y, 0, 2);
+                    DrawNumImage(g, seb, val, x, y, 0, 2);
 
                 }
                 else if (data[0] == 14)
@@ -202,12 +202,12 @@ namespace main
                     int y = camY + data[5] - Graph.Easing(2, cfg.MyConfig.damageHeight_, 8, data[1], 80) - 2;
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
 
                     int width = 0;
                     width += StringEx.Length(JString.ValueOf(val)) * 8;
 
-                    DrawNumImage(g, oldval, val, x, y, 0, 2);
+                    DrawNumImage(g, seb, val, x, y, 0, 2);
 
                 }
                 else if (data[0] == 5)
@@ -216,7 +216,7 @@ namespace main
                     int TIME = 12;
                     int offset = data[1];
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
                     int dir = data[8];
 
                     // 始点
@@ -251,7 +251,7 @@ namespace main
                         int alpha = Graph.Easing(255, 0, 10, offset - TIME, 0);
                         g.SetRenderMode(1, alpha, 255 - alpha);
                     }
-                    DrawNumImage(g, oldval, val, (int)px, (int)(py - height), 0, 2);
+                    DrawNumImage(g, seb, val, (int)px, (int)(py - height), 0, 2);
                     g.SetRenderMode(0, 255, 0);
 
                 }
@@ -260,7 +260,7 @@ namespace main
                     int step = data[1];
 
                     int val = data[6];
-                    int oldval = data[7];
+                    int seb = data[7];
 
                     int width = 0;
                     width += StringEx.Length(JString.ValueOf(val)) * 8;
@@ -269,7 +269,7 @@ namespace main
                     int y = camY + data[5];
 
                     int fig = GetFig(val);
-                    int width2 = resNum_.seb[oldval].GetBoundingRect(0)[2] * 2;
+                    int width2 = resNum_.seb[seb].GetBoundingRect(0)[2] * 2;
                     int sx = x - (width2 * fig / 2);
                     if (sx < 12)
                     {
@@ -298,7 +298,7 @@ namespace main
                             dir = -1;
                         }
 
-                        int scale = Graph.Easing(TICKET_STAMINA, GOBJTYPE_GAME_SCALE200, 4, nstep, 0);
+                        int scale = Graph.Easing(100, 20, 4, nstep, 0);
 
                         int alpha = Graph.Easing(SP_ALPHA, 255, 4, nstep, 0);
                         if (step >= 30)
@@ -310,7 +310,7 @@ namespace main
                         {
                             g.SetRenderMode(1, alpha, 255 - alpha);
                         }
-                        DrawNumImageScale(g, oldval, string.Empty, now, string.Empty, sx, y + dir, 0, 34, scale);
+                        DrawNumImageScale(g, seb, string.Empty, now, string.Empty, sx, y + dir, 0, 34, scale);
                         if (alpha != 255)
                         {
                             g.SetRenderMode(0, 255, 0);
@@ -381,9 +381,9 @@ namespace main
                     }
 
                     g.SetRenderMode(1, alpha, 255 - alpha);
-                    DrawSebScale2(g, x - 50, y, resCom_.seb[103],0, GOBJTYPE_GAME_SCALE200);
+                    DrawSebScale2(g, x - 50, y, resCom_.seb[103],0, 20);
 
-                    DrawSebScale2(g, x - 50 + 40, y, resCom_.seb[17],0, GOBJTYPE_GAME_SCALE200);
+                    DrawSebScale2(g, x - 50 + 40, y, resCom_.seb[17],0, 20);
 
                     int kFrame = time % resCom_.seb[RESCOM_SEB_KIRAKIRA00].GetMaxFrame();
                     resCom_.seb[RESCOM_SEB_KIRAKIRA00].DrawFrame(g, x - 22 - 20, y - 8 + 5, resCom_.img, kFrame, -1);
@@ -412,7 +412,7 @@ namespace main
                     int ey = camY + data[7];
 
                     int[] out_ = new int[2];
-                    int rate = Graph.Easing(0, 4096, 20, step, RESCOM_SEB_GAUGE02_BG);
+                    int rate = Graph.Easing(0, 4096, 20, step, 24);
 
     				int mx = sx + (ex - sx) / 3;
     				int my = sy - 100;
@@ -865,13 +865,13 @@ namespace main
 
             kairo.unity.ui.Image img = rm.img[sprite[1]];
 
-            if (matrixs == null && clip == null && scale == TICKET_STAMINA)
+            if (matrixs == null && clip == null && scale == 100)
             {
-                float dx = sprite[6] * scale / TICKET_STAMINA;
-                float dy = sprite[7] * scale / TICKET_STAMINA;
+                float dx = sprite[6] * scale / 100;
+                float dy = sprite[7] * scale / 100;
 
-                float dw = sprite[4] * scale / TICKET_STAMINA;
-                float dh = sprite[5] * scale / TICKET_STAMINA;
+                float dw = sprite[4] * scale / 100;
+                float dh = sprite[5] * scale / 100;
 
                 if (sprite[8] != 0)
                 {
@@ -893,8 +893,8 @@ namespace main
                 {
                     // クリップの範囲内に入っているなら、描画する・入ってなかったら描画しない
                     int[] oldClip = g.GetClip();
-                    float dx = sprite[6] * scale / TICKET_STAMINA;
-                    float dy = sprite[7] * scale / TICKET_STAMINA;
+                    float dx = sprite[6] * scale / 100;
+                    float dy = sprite[7] * scale / 100;
 
                     if (x + dx > (clip[0] + clip[2]))
                     {
@@ -920,10 +920,10 @@ namespace main
                             }
                         }
                     }
-                    if (x + dx + sprite[4] * scale / TICKET_STAMINA > (clip[0] + clip[2]))
+                    if (x + dx + sprite[4] * scale / 100 > (clip[0] + clip[2]))
                     {
                         // 右側の描画しない部分を調整
-                        int offset = (int)(((x + dx + sprite[4] * scale / TICKET_STAMINA) - (clip[0] + clip[2])) * 100 / scale);
+                        int offset = (int)(((x + dx + sprite[4] * scale / 100) - (clip[0] + clip[2])) * 100 / scale);
                         if (offset > 0)
                         {
                             if (sprite[8] == 0)
@@ -942,7 +942,7 @@ namespace main
                         // 描画してよいスペースがない＝＞描画しない
                         continue;
                     }
-                    if ((x + dx + px2 * scale / 100 + pw * scale / TICKET_STAMINA) < clip[0])
+                    if ((x + dx + px2 * scale / 100 + pw * scale / 100) < clip[0])
                     {
                         continue;
                     }
@@ -970,10 +970,10 @@ namespace main
                             }
                         }
                     }
-                    if (y + dy + sprite[5] * scale / TICKET_STAMINA > (clip[1] + clip[3]))
+                    if (y + dy + sprite[5] * scale / 100 > (clip[1] + clip[3]))
                     {
                         // 下側の描画しない部分を調整
-                        int offset = (int)(((y + dy + sprite[5] * scale / TICKET_STAMINA) - (clip[1] + clip[3])) * 100 / scale);
+                        int offset = (int)(((y + dy + sprite[5] * scale / 100) - (clip[1] + clip[3])) * 100 / scale);
                         if (offset > 0)
                         {
                             if (sprite[9] == 0)
@@ -992,7 +992,7 @@ namespace main
                         // 描画してよいスペースがない＝＞描画しない
                         continue;
                     }
-                    if ((y + dy + py2 * scale / 100 + ph * scale / TICKET_STAMINA) < clip[1])
+                    if ((y + dy + py2 * scale / 100 + ph * scale / 100) < clip[1])
                     {
                         continue;
                     }
@@ -1057,13 +1057,13 @@ namespace main
 
         kairo.unity.ui.Image img = rm.img[sprite[1]];
 
-        if (matrixs == null && scale == TICKET_STAMINA)
+        if (matrixs == null && scale == 100)
         {
-            float dx = sprite[6] * scale / TICKET_STAMINA;
-            float dy = sprite[7] * scale / TICKET_STAMINA;
+            float dx = sprite[6] * scale / 100;
+            float dy = sprite[7] * scale / 100;
 
-            float dw = sprite[4] * scale / TICKET_STAMINA;
-            float dh = sprite[5] * scale / TICKET_STAMINA;
+            float dw = sprite[4] * scale / 100;
+            float dh = sprite[5] * scale / 100;
 
             if (sprite[8] != 0)
             {
@@ -1091,7 +1091,7 @@ namespace main
         {
             g.PushMatrix(Matrix.TranslateTemporary(x, y));
         }
-        if (scale != TICKET_STAMINA)
+        if (scale != 100)
         {
             g.PushMatrix(Matrix.ScaleTemporary(scale / 100.0f, scale / 100.0f, 0, 0));
         }
