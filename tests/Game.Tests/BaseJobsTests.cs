@@ -258,7 +258,7 @@ namespace Game.Tests
 		}
 	}
 
-	// The treasure box prices (J10), in-process: 500 tickets a fighter box, 300 an item box, 50 less on Sunday.
+	// The treasure box prices, in-process: 500 tickets a fighter box, 300 an item box, 50 less on Sunday.
 	[Collection("InProcessGame")]
 	public class BaseJobsRuleTests : IClassFixture<GameBoot>
 	{

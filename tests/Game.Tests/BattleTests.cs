@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The battles through the host, from a new game's hub: the stage (J6) and the team battle (J7).
+	// The battles through the host, from a new game's hub: the stage and the team battle.
 	public class BattleTests
 	{
 		// A new game, then 出击 on the hub.

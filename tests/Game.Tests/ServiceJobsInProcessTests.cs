@@ -133,7 +133,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("得到了50点券", o);
 		}
 
-		// J24: key 0 in a menu opens the debug menu; RIGHT on 资金 adds 10000; closing the menu saves.
+		// Key 0 in a menu opens the debug menu; RIGHT on 资金 adds 10000; closing the menu saves.
 		[Fact]
 		public void DebugMenuCheatAddsMoneyThatTheNextStartHas()
 		{
@@ -157,7 +157,7 @@ namespace Game.Tests
 			Assert.Contains("金钱 10,000", Restart());
 		}
 
-		// J22: the manual save (SubForm 5) is the developer's "save" button, drawn with Config.DEBUG; the next start has what it saved.
+		// The manual save (SubForm 5) is the developer's "save" button, drawn with Config.DEBUG; the next start has what it saved.
 		[Fact]
 		public void ManualSaveButtonSavesTheGame()
 		{
@@ -178,7 +178,7 @@ namespace Game.Tests
 			Assert.Contains("金钱 500", Restart());
 		}
 
-		// J13: a purchase the test completes; its 200 tickets come with the report when the shop opens again, in the coin log and
+		// A purchase the test completes; its 200 tickets come with the report when the shop opens again, in the coin log and
 		// the purchase log (the shop's DEBUG key); a pack that would pass 99999 tickets is not sold.
 		[Fact]
 		public void CompletedTicketPurchaseGivesTheTicketsLogsThemAndKeepsTheCap()
@@ -243,7 +243,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("InterstitialAd", o);
 		}
 
-		// J14: 800 tickets for the box expansion; the balance falls and the coin log has it.
+		// 800 tickets for the box expansion; the balance falls and the coin log has it.
 		[Fact]
 		public void SpendingTicketsIsLogged()
 		{
@@ -258,7 +258,7 @@ namespace Game.Tests
 			Assert.Equal(new object[] { "游戏", 1000, 200 }, new object[] { MyCoin.LOGTYPENAMES[log.Type.Get()], log.Before.Get(), log.After.Get() });
 		}
 
-		// J19: a score of its own (no present code keeps one) is registered; the rank the server gives is shown.
+		// A score of its own (no present code keeps one) is registered; the rank the server gives is shown.
 		[Fact]
 		public void RankingRegistersTheScore()
 		{

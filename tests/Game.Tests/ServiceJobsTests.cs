@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Jobs that reach outside services (issue 13), through the host and the stand-ins: friends, the ticket shop, ranking, ads.
+	// Jobs that reach outside services, through the host and the stand-ins: friends, the ticket shop, ranking, ads.
 	public class ServiceJobsTests
 	{
 		// A new game named `name` to the hub, 其他 opened and closed (saved), by frame 170; then the lines.

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 10: the jobs from the title: new game, continue, delete, save transfer, support, official site and quit.
+	// The jobs from the title: new game, continue, delete, save transfer, support, official site and quit.
 	public class TitleJobsTests
 	{
 		const string HUB = "小明\n金钱 0\n体力 20/20";
