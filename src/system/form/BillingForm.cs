@@ -326,15 +326,15 @@ namespace system.form {
 			}
 
 			if (threadState_ != THSTATE_NONE) {
-				apdat_.resInterface_.seb[46].DrawFrame(g, 0, -RESBILLING_SEB_OWNER_R, apdat_.resInterface_.img, 2, -RESBILLING_SEB_OWNER_R);
+				apdat_.resInterface_.seb[46].DrawFrame(g, 0, -1, apdat_.resInterface_.img, 2, -1);
 
-				if (threadFrame_ == RESBILLING_SEB_OWNER_R) {
+				if (threadFrame_ == 1) {
 					// ダイアログ表示用
-				} else if (threadFrame_ > RESBILLING_SEB_OWNER_R) {
+				} else if (threadFrame_ > 1) {
 					g.SetOrigin(0, 0);
 					ConnectForm.DrawConnect(g);
 				}
-				if (threadFrame_ <= RESBILLING_SEB_OWNER_R) {
+				if (threadFrame_ <= 1) {
 					try {
 						JThread.Yield();	// YIELD_SLEEP
 						JThread.Sleep(50);
@@ -343,7 +343,7 @@ namespace system.form {
 				}
 			} else if(type_ == TYPE_MARKET_NOTES) {
 				int flag = WNDFLAG_LEFT_ARW|WNDFLAG_RIGHT_ARW;
-				DrawWindow(g, 180, 180, BririlinText.LT("购买须知")+" "+(page_+RESBILLING_SEB_OWNER_R)+"/"+marketNotes_.Length, 7, 25, 9, flag);
+				DrawWindow(g, 180, 180, BririlinText.LT("购买须知")+" "+(page_+1)+"/"+marketNotes_.Length, 7, 25, 9, flag);
 				apdat_.DrawBox(g, 37, 55, 168+35, 144+58);
 				textLay_.Draw(g, 48, 70);
 
@@ -351,10 +351,10 @@ namespace system.form {
 				// V通信失敗画面
 				int flag = WNDFLAG_BOX;
 				int[] res = DrawDialog(g, null, flag);
-				TextLayout.Draw(g, textLay_.GetText(), (int)(res[WNDRET_BOX_LEFT]+3), (int)(res[WNDRET_BOX_TOP]+3), (int)(res[WNDRET_BOX_WIDTH]-6), (int)(res[WNDRET_BOX_HEIGHT]-6), AppData.COLOR_BLACK, 4, LIST_TOP);
+				TextLayout.Draw(g, textLay_.GetText(), (int)(res[WNDRET_BOX_LEFT]+3), (int)(res[WNDRET_BOX_TOP]+3), (int)(res[WNDRET_BOX_WIDTH]-6), (int)(res[WNDRET_BOX_HEIGHT]-6), AppData.COLOR_BLACK, 4, 34);
 				int ax = res[WNDRET_BOX_BOTTOM] + 6;
 				int ay = VIEW_W / 2;
-				int[] btn = AddCommandButtonSmallCenter(g, ay, ax, "了解", 131072, true, RESBILLING_SEB_OWNER_L);
+				int[] btn = AddCommandButtonSmallCenter(g, ay, ax, "了解", 131072, true, 0);
 			} else if(type_ == TYPE_SHOP) {
 				var isGray = false;
 				if(sales_ != null) {
@@ -372,7 +372,7 @@ namespace system.form {
 				
 				for(int i = 0; i < numElements_; i++) {
 					
-					if(i / numMaxViewW_ < scrollValue_ - RESBILLING_SEB_OWNER_R || i / numMaxViewW_ > scrollValue_ + numMaxViewH_) {
+					if(i / numMaxViewW_ < scrollValue_ - 1 || i / numMaxViewW_ > scrollValue_ + numMaxViewH_) {
 						continue;
 					}
 					
@@ -396,16 +396,16 @@ namespace system.form {
 					int[] box = new int[] { x, y, LIST_W, LIST_H };
 					
 					if (provisionType.Equals("ticket")) {
-						apdat_.resCom_.seb[165].DrawFrame(g, box[0] + 20, box[1] + RESBILLING_SEB_OWNER_R + SHOW_SALE_H, apdat_.resCom_.img, 0, -RESBILLING_SEB_OWNER_R);
+						apdat_.resCom_.seb[165].DrawFrame(g, box[0] + 20, box[1] + 1 + 6, apdat_.resCom_.img, 0, -1);
 						
 						String[] names = StringUtil.Split(item.GetName(), "|");
 						
 						int width = apdat_.DrawNumImage(g, 6, item.GetProvisionValue(), box[0]+77, box[1]+10, 0, 4);
 						g.SetColor(79,79,79);
-						AppData.DrawStringBold(g, names[RESBILLING_SEB_OWNER_R], width + AppData.GetFig(item.GetProvisionValue()) * RESBILLING_SEB_AD_OFF, box[1] + 9, Graphics.GetColorOfRGB(79, 79, 79),  Graphics.GetColorOfRGB(255, 255, 255), RESBILLING_SEB_OWNER_R);
+						AppData.DrawStringBold(g, names[1], width + AppData.GetFig(item.GetProvisionValue()) * 10, box[1] + 9, Graphics.GetColorOfRGB(79, 79, 79),  Graphics.GetColorOfRGB(255, 255, 255), 1);
 
 					} else {
-						TextLayout.Draw(g, item.GetName(), (int)box[IND_X], (int)(box[IND_Y] + 9), box[IND_W], box[IND_H] - 18, Graphics.GetColorOfRGB(79, 79, 79), RESBILLING_SEB_OWNER_L, 18);
+						TextLayout.Draw(g, item.GetName(), (int)box[IND_X], (int)(box[IND_Y] + 9), box[IND_W], box[IND_H] - 18, Graphics.GetColorOfRGB(79, 79, 79), 0, 18);
 
 					}
 					
@@ -415,7 +415,7 @@ namespace system.form {
 					} else {
 						g.SetColor(255, 255, 255);
 						
-						if (item.GetPrice().Length > RESBILLING_SEB_OWNER_L && !isGray) {
+						if (item.GetPrice().Length > 0 && !isGray) {
 							AppData.DrawString(g, item.GetPrice(), box[0]+box[IND_W]/2, box[1]+35, Graphics.GetColorOfRGB(102, 206, 214), 2, 9);
 						} else {
 							AppData.DrawString(g, "…", box[0]+box[IND_W]/2, box[1]+35, Graphics.GetColorOfRGB(102, 206, 214), 2, 9);
@@ -429,19 +429,19 @@ namespace system.form {
 	            int[] rect2 = AppData.FillRect2(g, (VIEW_W - GET_W )/2, VIEW_H - 46 + 1, GET_W, GET_H, Graphics.GetColorOfRGB(255,243,242), Graphics.GetColorOfRGB(247,89,235));
 	            
 	            g.PushFont(9);
-	            TextLayout.Draw(g, LT("购买券的有效期限:6个月\n购买的券会先消耗"), rect2[IND_X] + RESBILLING_SEB_TALK_ASSIST00R, rect2[IND_Y] + RESBILLING_SEB_TALK_ASSIST00R, rect2[IND_W]-6, rect2[IND_H]-6, AppData.COLOR_WHITE, 2, LIST_TOP);
+	            TextLayout.Draw(g, LT("购买券的有效期限:6个月\n购买的券会先消耗"), rect2[IND_X] + 3, rect2[IND_Y] + 3, rect2[IND_W]-6, rect2[IND_H]-6, AppData.COLOR_WHITE, 2, 34);
 	            g.PopFont();
 	            
 	            
 	            int[] rect3 = AppData.FillRect2(g, (VIEW_W - GET_W)/2, VIEW_H - GET_H - 2, GET_W, GET_H, Graphics.GetColorOfRGB(175,178,186), Graphics.GetColorOfRGB(207,209,216));
 
-	            TextLayout.Draw(g, LT("未送达的情况"), rect3[IND_X], rect3[IND_Y], rect3[IND_W], rect3[IND_H], Graphics.GetColorOfRGB(83,83,83), RESBILLING_SEB_OWNER_L, LIST_TOP);
+	            TextLayout.Draw(g, LT("未送达的情况"), rect3[IND_X], rect3[IND_Y], rect3[IND_W], rect3[IND_H], Graphics.GetColorOfRGB(83,83,83), 0, 34);
 	            GameView.AddTouch(g, 32, rect3[IND_X], rect3[IND_Y], rect3[IND_W], rect3[IND_H], 786433);
 
 				
 			} else if (type_ == TYPE_BILLING_ITEM) {
 			} else if (type_ == TYPE_GETSUGAKU_COURSE) {
-				apdat_.resInterface_.seb[46].DrawFrame(g, 0, -RESBILLING_SEB_OWNER_R, apdat_.resInterface_.img, 2, -RESBILLING_SEB_OWNER_R);
+				apdat_.resInterface_.seb[46].DrawFrame(g, 0, -1, apdat_.resInterface_.img, 2, -1);
 				int sPx = g.GetOriginX();
 				int sPy = g.GetOriginY();
 				try {
@@ -461,11 +461,11 @@ namespace system.form {
 			            // タイトル
 			            int[] DrawBokS_OleZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2, DrawBokS_W, DrawBokS_Title_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(11,44,186));
 			            // 説明
-			            int[] DrawBokS_BokuZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2 + DrawBokS_Title_H - RESBILLING_SEB_OWNER_R, DrawBokS_W, DrawBokS_Boku_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(0,162,229));
+			            int[] DrawBokS_BokuZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2 + DrawBokS_Title_H - 1, DrawBokS_W, DrawBokS_Boku_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(0,162,229));
 			            // ボタン
-			            int[] DrawBokS_AiteZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2 + DrawBokS_Title_H + DrawBokS_Boku_H - RESBILLING_SEB_OWNER_R, DrawBokS_W, DrawBokS_Aite_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(11,44,186));
+			            int[] DrawBokS_AiteZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2 + DrawBokS_Title_H + DrawBokS_Boku_H - 1, DrawBokS_W, DrawBokS_Aite_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(11,44,186));
 			            
-			            TextLayout.Draw(g, LT("斗士通行证的说明"), DrawBokS_OleZahyou[IND_X], DrawBokS_OleZahyou[IND_Y], DrawBokS_OleZahyou[IND_W], DrawBokS_OleZahyou[IND_H], AppData.COLOR_WHITE, RESBILLING_SEB_OWNER_L, LIST_TOP);
+			            TextLayout.Draw(g, LT("斗士通行证的说明"), DrawBokS_OleZahyou[IND_X], DrawBokS_OleZahyou[IND_Y], DrawBokS_OleZahyou[IND_W], DrawBokS_OleZahyou[IND_H], AppData.COLOR_WHITE, 0, 34);
 			            data.Character chara = null;
 			            for (int i = 0; i < apdat_.characters_.Length; i++) {
 			            	if (apdat_.characters_[i] == null) continue;
@@ -479,21 +479,21 @@ namespace system.form {
 			            drawMessage +=  LT("・屏蔽广告\n");
 			            drawMessage +=  LT("・战斗画面的跳过键可以使用");
 
-			            TextLayout.Draw(g, drawMessage, DrawBokS_BokuZahyou[IND_X] + 8, DrawBokS_BokuZahyou[IND_Y] + 5, DrawBokS_BokuZahyou[IND_W] - 16, DrawBokS_BokuZahyou[IND_H] - RESBILLING_SEB_AD_OFF, AppData.COLOR_BLACK, RESBILLING_SEB_OWNER_L, 33);
+			            TextLayout.Draw(g, drawMessage, DrawBokS_BokuZahyou[IND_X] + 8, DrawBokS_BokuZahyou[IND_Y] + 5, DrawBokS_BokuZahyou[IND_W] - 16, DrawBokS_BokuZahyou[IND_H] - 10, AppData.COLOR_BLACK, 0, 33);
 
 			            {
-							g.ClipRect(DrawBokS_OleZahyou[IND_X], DrawBokS_OleZahyou[IND_Y], DrawBokS_OleZahyou[IND_W], DrawBokS_OleZahyou[IND_H] - RESBILLING_SEB_OWNER_R, true);
-			            	apdat_.characters_[RESBILLING_SEB_OWNER_R].Draw(g, DrawBokS_OleZahyou[IND_X] + 14, DrawBokS_OleZahyou[IND_Y] + DrawBokS_OleZahyou[IND_H] + 4, RESBILLING_SEB_OWNER_L, LIST_TOP, RESBILLING_SEB_OWNER_L);
+							g.ClipRect(DrawBokS_OleZahyou[IND_X], DrawBokS_OleZahyou[IND_Y], DrawBokS_OleZahyou[IND_W], DrawBokS_OleZahyou[IND_H] - 1, true);
+			            	apdat_.characters_[1].Draw(g, DrawBokS_OleZahyou[IND_X] + 14, DrawBokS_OleZahyou[IND_Y] + DrawBokS_OleZahyou[IND_H] + 4, 0, 34, 0);
 			            	
-							apdat_.resCom_.seb[49].DrawFrame(g, DrawBokS_OleZahyou[IND_X] + DrawBokS_OleZahyou[IND_W] - 14, DrawBokS_OleZahyou[IND_Y] + DrawBokS_OleZahyou[IND_H] + 4, apdat_.resCom_.img, 0, -RESBILLING_SEB_OWNER_R);
+							apdat_.resCom_.seb[49].DrawFrame(g, DrawBokS_OleZahyou[IND_X] + DrawBokS_OleZahyou[IND_W] - 14, DrawBokS_OleZahyou[IND_Y] + DrawBokS_OleZahyou[IND_H] + 4, apdat_.resCom_.img, 0, -1);
 			            	g.PopClip();
 			            }
 			            
 			            const int BUTTON_C_W = 90;
-			            const int BUTTON_C_H = LIST_TOP;
+			            const int BUTTON_C_H = 34;
 			            int[] rec = main.AppData.DrawCommandButton01(g, string.Empty, DrawBokS_AiteZahyou[IND_X] + (DrawBokS_AiteZahyou[IND_W] - BUTTON_C_W) / 2, DrawBokS_AiteZahyou[IND_Y] + (DrawBokS_AiteZahyou[IND_H] - BUTTON_C_H) / 2, BUTTON_C_W, BUTTON_C_H);
 			            String buttonText = item_.GetPrice();
-			            TextLayout.Draw(g, buttonText, rec[IND_X], rec[IND_Y], rec[IND_W], rec[IND_H], AppData.COLOR_BLACK, RESBILLING_SEB_OWNER_L, LIST_TOP);
+			            TextLayout.Draw(g, buttonText, rec[IND_X], rec[IND_Y], rec[IND_W], rec[IND_H], AppData.COLOR_BLACK, 0, 34);
 			            GameView.AddTouch(g, 32, rec[IND_X], rec[IND_Y], rec[IND_W], rec[IND_H], 131072, TouchOption.Create().Margin(0, 0, 0, 0));
 					} catch(Exception e) {
 						if(Config.PRINT) {
@@ -521,68 +521,68 @@ namespace system.form {
 				const int WAKU_H = 59;
 				const int WAKU_W = 160;
 				
-				int[] waku = AppData.DrawRect(g, orange[IND_X] + (orange[IND_W] - WAKU_W) / 2, orange[IND_Y] + 30, WAKU_W-RESBILLING_SEB_OWNER_R, WAKU_H-RESBILLING_SEB_OWNER_R, Graphics.GetColorOfRGB(255,209,25));
-				g.ClipRect(waku[IND_X] + RESBILLING_SEB_OWNER_R, waku[IND_Y] + RESBILLING_SEB_OWNER_R, waku[IND_W] - RESBILLING_SEB_OWNER_R, waku[IND_H] - RESBILLING_SEB_OWNER_R, true);
+				int[] waku = AppData.DrawRect(g, orange[IND_X] + (orange[IND_W] - WAKU_W) / 2, orange[IND_Y] + 30, WAKU_W-1, WAKU_H-1, Graphics.GetColorOfRGB(255,209,25));
+				g.ClipRect(waku[IND_X] + 1, waku[IND_Y] + 1, waku[IND_W] - 1, waku[IND_H] - 1, true);
 				
-				apdat_.resBG_.seb[8].DrawFrame(g, orange[IND_X] + (orange[IND_W] - 240) / 2 + RESBILLING_SEB_AD_OFF, orange[IND_Y] - 33, apdat_.resBG_.img, 0, -RESBILLING_SEB_OWNER_R);
+				apdat_.resBG_.seb[8].DrawFrame(g, orange[IND_X] + (orange[IND_W] - 240) / 2 + 10, orange[IND_Y] - 33, apdat_.resBG_.img, 0, -1);
 
 				g.PopClip();
 				
 				apdat_.DrawSebScale2(g, orange[IND_X] + orange[IND_W] / 2 - 48, orange[IND_Y] + 84, apdat_.resCom_.seb[65], 0, 100, null, null);
-				apdat_.DrawSebScale2(g, orange[IND_X] + orange[IND_W] / 2 + 48, orange[IND_Y] + 84, apdat_.resCom_.seb[65], RESBILLING_SEB_OWNER_R, 100, null, null);
+				apdat_.DrawSebScale2(g, orange[IND_X] + orange[IND_W] / 2 + 48, orange[IND_Y] + 84, apdat_.resCom_.seb[65], 1, 100, null, null);
 				
 				string[] eff_str = StringUtil.Split(SecureString.ToString(task_.name_), "|");
 				g.SetColor(AppData.COLOR_BLUE);
-				if (eff_str.Length == RESBILLING_SEB_OWNER_R) {
-					g.DrawStringBold(eff_str[RESBILLING_SEB_OWNER_L], orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] + LIST_H + 2, AppData.COLOR_WHITE, 2);
+				if (eff_str.Length == 1) {
+					g.DrawStringBold(eff_str[0], orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] + 50 + 2, AppData.COLOR_WHITE, 2);
 				} else {
-					g.DrawStringBold(BririlinText.LT(eff_str[RESBILLING_SEB_OWNER_L]) + task_.provisionValueI_ + BririlinText.LT(eff_str[RESBILLING_SEB_OWNER_R]), orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] + LIST_H + 2, AppData.COLOR_WHITE, 2);
+					g.DrawStringBold(BririlinText.LT(eff_str[0]) + task_.provisionValueI_ + BririlinText.LT(eff_str[1]), orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] + 50 + 2, AppData.COLOR_WHITE, 2);
 				}
 				
 				g.SetColor(AppData.COLOR_WHITE);
-				g.PushFont(RESBILLING_SEB_AD_OFF);
+				g.PushFont(10);
 				g.DrawString("报告", orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] + 18, 2);
 				g.PopFont();
 
 				int lifeFrame = frame_ % apdat_.resCom_.seb[111].GetMaxFrame();
-				apdat_.resCom_.seb[111].DrawFrame(g, orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] - 8, apdat_.resCom_.img, lifeFrame, -RESBILLING_SEB_OWNER_R);
+				apdat_.resCom_.seb[111].DrawFrame(g, orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] - 8, apdat_.resCom_.img, lifeFrame, -1);
 				
 				lifeFrame = frame_ % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, waku[IND_X] - 22, waku[IND_Y] - 8, apdat_.resCom_.img, lifeFrame, -RESBILLING_SEB_OWNER_R);
+				apdat_.resCom_.seb[167].DrawFrame(g, waku[IND_X] - 22, waku[IND_Y] - 8, apdat_.resCom_.img, lifeFrame, -1);
 				
 				lifeFrame = (frame_ + 3) % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, waku[IND_X] - RESBILLING_SEB_AD_OFF, waku[IND_Y] + waku[IND_H] + 4, apdat_.resCom_.img, lifeFrame, -RESBILLING_SEB_OWNER_R);
+				apdat_.resCom_.seb[167].DrawFrame(g, waku[IND_X] - 10, waku[IND_Y] + waku[IND_H] + 4, apdat_.resCom_.img, lifeFrame, -1);
 				
 				lifeFrame = (frame_ + 6) % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, waku[IND_X] + waku[IND_W] + 12, waku[IND_Y] - 16, apdat_.resCom_.img, lifeFrame, -RESBILLING_SEB_OWNER_R);
+				apdat_.resCom_.seb[167].DrawFrame(g, waku[IND_X] + waku[IND_W] + 12, waku[IND_Y] - 16, apdat_.resCom_.img, lifeFrame, -1);
 				
 				lifeFrame = (frame_ + 6) % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, waku[IND_X] + waku[IND_W] + 22, waku[IND_Y] + waku[IND_H] - 4, apdat_.resCom_.img, lifeFrame, -RESBILLING_SEB_OWNER_R);
+				apdat_.resCom_.seb[167].DrawFrame(g, waku[IND_X] + waku[IND_W] + 22, waku[IND_Y] + waku[IND_H] - 4, apdat_.resCom_.img, lifeFrame, -1);
 				
-				if (frame_ >= RESBILLING_SEB_AD_OFF) {
-					int framing = frame_ - RESBILLING_SEB_AD_OFF;
+				if (frame_ >= 10) {
+					int framing = frame_ - 10;
 					if (framing < apdat_.resCom_.seb[59].GetMaxFrame()) {
-						apdat_.resCom_.seb[59].DrawFrame(g, orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] + LIST_H + 5, apdat_.resCom_.img, framing, -RESBILLING_SEB_OWNER_R);
+						apdat_.resCom_.seb[59].DrawFrame(g, orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] + 50 + 5, apdat_.resCom_.img, framing, -1);
 					}
 				}
 			    
-				if (frame_ >= RESBILLING_SEB_AD_OFF) {
+				if (frame_ >= 10) {
 					// 文字表示
-					int framing = frame_ - RESBILLING_SEB_AD_OFF;
+					int framing = frame_ - 10;
 					int clipH = framing;
 					if (clipH >= got[IND_H]) {
 						clipH = got[IND_H];
 					}
 					
 					g.ClipRect(got[IND_X], got[IND_Y], got[IND_W], clipH, true);
-					g.PushFont(RESBILLING_SEB_AD_OFF);
-					TextLayout.Draw(g, "道具顺利送达", got[IND_X], got[IND_Y], got[IND_W],  got[IND_H], AppData.COLOR_BLACK, RESBILLING_SEB_OWNER_L, LIST_TOP);
+					g.PushFont(10);
+					TextLayout.Draw(g, "道具顺利送达", got[IND_X], got[IND_Y], got[IND_W],  got[IND_H], AppData.COLOR_BLACK, 0, 34);
 					g.PopFont();
 					g.PopClip();
 				}
 				
 				if (frame_ >= MAKET_ITEM_GET_END_FRAME2) {
-					apdat_.resCom_.seb[8].Draw(g, got[IND_X] + got[IND_W] - 5, got[IND_Y] + got[IND_H] - 5, apdat_.resCom_.img, -RESBILLING_SEB_OWNER_R);
+					apdat_.resCom_.seb[8].Draw(g, got[IND_X] + got[IND_W] - 5, got[IND_Y] + got[IND_H] - 5, apdat_.resCom_.img, -1);
 				}
 				
 				GameView.AddTouch(2);
@@ -603,50 +603,50 @@ namespace system.form {
 				int Kiiro_h = 59;
 				int Kiiro_w = 160;
 							
-				int[] kiiroWaku = AppData.DrawRect(g, Torote_orange[IND_X] + (Torote_orange[IND_W] - Kiiro_w) / 2, Torote_orange[IND_Y] + 30, Kiiro_w-RESBILLING_SEB_OWNER_R, Kiiro_h-RESBILLING_SEB_OWNER_R, Graphics.GetColorOfRGB(255,209,25));
+				int[] kiiroWaku = AppData.DrawRect(g, Torote_orange[IND_X] + (Torote_orange[IND_W] - Kiiro_w) / 2, Torote_orange[IND_Y] + 30, Kiiro_w-1, Kiiro_h-1, Graphics.GetColorOfRGB(255,209,25));
 				
-				g.ClipRect(kiiroWaku[IND_X]+RESBILLING_SEB_OWNER_R, kiiroWaku[IND_Y]+RESBILLING_SEB_OWNER_R, kiiroWaku[IND_W]-RESBILLING_SEB_OWNER_R, kiiroWaku[IND_H]-RESBILLING_SEB_OWNER_R, true);
+				g.ClipRect(kiiroWaku[IND_X]+1, kiiroWaku[IND_Y]+1, kiiroWaku[IND_W]-1, kiiroWaku[IND_H]-1, true);
 				
-				apdat_.resBG_.seb[8].DrawFrame(g, Torote_orange[IND_X] + (Torote_orange[IND_W] - 240) / 2 + RESBILLING_SEB_AD_OFF, Torote_orange[IND_Y] - 33, apdat_.resBG_.img, 0, -RESBILLING_SEB_OWNER_R);
+				apdat_.resBG_.seb[8].DrawFrame(g, Torote_orange[IND_X] + (Torote_orange[IND_W] - 240) / 2 + 10, Torote_orange[IND_Y] - 33, apdat_.resBG_.img, 0, -1);
 
 				g.PopClip();
 
 				apdat_.DrawSebScale2(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2 - 48, Torote_orange[IND_Y] + 84, apdat_.resCom_.seb[65], 0, 100, null, null);
-				apdat_.DrawSebScale2(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2 + 48, Torote_orange[IND_Y] + 84, apdat_.resCom_.seb[65], RESBILLING_SEB_OWNER_R, 100, null, null);
+				apdat_.DrawSebScale2(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2 + 48, Torote_orange[IND_Y] + 84, apdat_.resCom_.seb[65], 1, 100, null, null);
 				
-				apdat_.DrawNumTicketImage(g, 20, string.Empty, value1_, string.Empty, Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] + LIST_H, 0, 2);
+				apdat_.DrawNumTicketImage(g, 20, string.Empty, value1_, string.Empty, Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] + 50, 0, 2);
 				
 				g.SetColor(AppData.COLOR_WHITE);
-				g.PushFont(RESBILLING_SEB_AD_OFF);
+				g.PushFont(10);
 				g.DrawString("获得安装奖励！", Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] + 18, 2);
 				g.PopFont();
 
 				int Life = frame_ % apdat_.resCom_.seb[111].GetMaxFrame();
-				apdat_.resCom_.seb[111].DrawFrame(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] - 8, apdat_.resCom_.img, Life, -RESBILLING_SEB_OWNER_R);
+				apdat_.resCom_.seb[111].DrawFrame(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] - 8, apdat_.resCom_.img, Life, -1);
 				
 				Life = frame_ % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] - 22, kiiroWaku[IND_Y] - 8, apdat_.resCom_.img, Life, -RESBILLING_SEB_OWNER_R);
+				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] - 22, kiiroWaku[IND_Y] - 8, apdat_.resCom_.img, Life, -1);
 				
 				Life = (frame_ + 3) % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] - RESBILLING_SEB_AD_OFF, kiiroWaku[IND_Y] + kiiroWaku[IND_H] + 4, apdat_.resCom_.img, Life, -RESBILLING_SEB_OWNER_R);
+				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] - 10, kiiroWaku[IND_Y] + kiiroWaku[IND_H] + 4, apdat_.resCom_.img, Life, -1);
 				
 				Life = (frame_ + 6) % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] + kiiroWaku[IND_W] + 12, kiiroWaku[IND_Y] - 16, apdat_.resCom_.img, Life, -RESBILLING_SEB_OWNER_R);
+				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] + kiiroWaku[IND_W] + 12, kiiroWaku[IND_Y] - 16, apdat_.resCom_.img, Life, -1);
 				
 				Life = (frame_ + 6) % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] + kiiroWaku[IND_W] + 22, kiiroWaku[IND_Y] + kiiroWaku[IND_H] - 4, apdat_.resCom_.img, Life, -RESBILLING_SEB_OWNER_R);
+				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] + kiiroWaku[IND_W] + 22, kiiroWaku[IND_Y] + kiiroWaku[IND_H] - 4, apdat_.resCom_.img, Life, -1);
 				
-				if (frame_ >= RESBILLING_SEB_AD_OFF) {
-					int Fra = frame_ - RESBILLING_SEB_AD_OFF;
+				if (frame_ >= 10) {
+					int Fra = frame_ - 10;
 
 					if (Fra < apdat_.resCom_.seb[59].GetMaxFrame()) {
-						apdat_.resCom_.seb[59].DrawFrame(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] + LIST_H + 5, apdat_.resCom_.img, Fra, -RESBILLING_SEB_OWNER_R);
+						apdat_.resCom_.seb[59].DrawFrame(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] + 50 + 5, apdat_.resCom_.img, Fra, -1);
 					}
 				}
 			    
-				if (frame_ >= RESBILLING_SEB_AD_OFF) {
+				if (frame_ >= 10) {
 					// 文字表示
-					int Fra = frame_ - RESBILLING_SEB_AD_OFF;
+					int Fra = frame_ - 10;
 					int clipH = Fra;
 					
 					if (clipH >= itemget[IND_H]) {
@@ -654,17 +654,17 @@ namespace system.form {
 					}
 					
 					g.ClipRect(itemget[IND_X], itemget[IND_Y], itemget[IND_W], clipH, true);
-					g.PushFont(RESBILLING_SEB_AD_OFF);
+					g.PushFont(10);
 					
 					string received = StringUtil.Replace(LT("收取了<co=25,85,255><0>张券</co>"), JString.ValueOf(value1_));
 					
-					TextLayout.Draw(g, received, itemget[IND_X], itemget[IND_Y], itemget[IND_W],  itemget[IND_H], AppData.COLOR_BLACK, RESBILLING_SEB_OWNER_L, LIST_TOP);
+					TextLayout.Draw(g, received, itemget[IND_X], itemget[IND_Y], itemget[IND_W],  itemget[IND_H], AppData.COLOR_BLACK, 0, 34);
 					g.PopFont();
 					g.PopClip();
 				}
 				
 				if (frame_ >= MAKET_ITEM_GET_END_FRAME2) {
-					apdat_.resCom_.seb[8].Draw(g, itemget[IND_X] + itemget[IND_W] - 5, itemget[IND_Y] + itemget[IND_H] - 5, apdat_.resCom_.img, -RESBILLING_SEB_OWNER_R);
+					apdat_.resCom_.seb[8].Draw(g, itemget[IND_X] + itemget[IND_W] - 5, itemget[IND_Y] + itemget[IND_H] - 5, apdat_.resCom_.img, -1);
 				}
 				
 				GameView.AddTouch(2);
@@ -702,7 +702,7 @@ namespace system.form {
 				}
 				
 				if (threadState_ == THSTATE_RUN) {
-					threadFrame_ += RESBILLING_SEB_OWNER_R;
+					threadFrame_ += 1;
 					return true;
 				} else if (threadState_ == THSTATE_SUCCESS) {
 					threadState_ = THSTATE_NONE;
@@ -747,10 +747,10 @@ namespace system.form {
 					
 					// 初回の通信失敗時
 					if(threadType_ == THTYPE_GETLIST && type_ == TYPE_SHOP && !service.Check(65536)) {
-						Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("啊…<br>与本部的<co=60,100,200>通信失败</co>了。"), ""));
-						Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("确认信号和通信状态后<br>再到店里来……"), ""));
-						Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("就能看到很棒的商品了。"), ""));
-						Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("所以说……<br>期待您的下次光临。"), ""));
+						Push(SubForm.MakeTalkForm(1, BririlinText.LT("啊…<br>与本部的<co=60,100,200>通信失败</co>了。"), ""));
+						Push(SubForm.MakeTalkForm(1, BririlinText.LT("确认信号和通信状态后<br>再到店里来……"), ""));
+						Push(SubForm.MakeTalkForm(1, BririlinText.LT("就能看到很棒的商品了。"), ""));
+						Push(SubForm.MakeTalkForm(1, BririlinText.LT("所以说……<br>期待您的下次光临。"), ""));
 
 						service.On(65536);
 						return Pop();
@@ -770,7 +770,7 @@ namespace system.form {
 					if (type_ == TYPE_BILLING_ITEM) {
 						return Pop();
 					}
-					return Push(new BillingForm(RESBILLING_SEB_OWNER_R));
+					return Push(new BillingForm(TYPE_HTTP_CONNECT_ERR));
 				}
 			}
 			
@@ -787,24 +787,24 @@ namespace system.form {
 			if (canvas_.CheckKeyState(262144)) {
 				pressing++;
 			}
-			if (pressing > RESBILLING_SEB_OWNER_R) {
+			if (pressing > 1) {
 				canvas_.ClearKeyBuffer();
 			}
 			
-			loopCounter_ = (loopCounter_ + RESBILLING_SEB_OWNER_R) % int.MaxValue;
-			apdat_.resCom_.seb[RESBILLING_SEB_OWNER_L].Frame();
-			apdat_.resCom_.seb[RESBILLING_SEB_OWNER_R].Frame();
+			loopCounter_ = (loopCounter_ + 1) % int.MaxValue;
+			apdat_.resCom_.seb[0].Frame();
+			apdat_.resCom_.seb[1].Frame();
 
 			// ページめくり
 			if(type_ == TYPE_MARKET_NOTES) {
-				frame_ = (frame_ + RESBILLING_SEB_OWNER_R) % int.MaxValue;
+				frame_ = (frame_ + 1) % int.MaxValue;
 				
 				int old_page = page_;
 				if (canvas_.CheckKeyPulse(1048576) || canvas_.CheckKeyRepeat(262144)) {
-					page_ = (page_ + RESBILLING_SEB_OWNER_R) % marketNotes_.Length;
+					page_ = (page_ + 1) % marketNotes_.Length;
 				}
 				if (canvas_.CheckKeyRepeat(65536)) {
-					page_ = (page_ - RESBILLING_SEB_OWNER_R + marketNotes_.Length) % marketNotes_.Length;
+					page_ = (page_ - 1 + marketNotes_.Length) % marketNotes_.Length;
 				}
 				
 				if (old_page != page_) {
@@ -838,24 +838,24 @@ namespace system.form {
 					bform_ = null;
 				}
 				
-				if (mode_ == RESBILLING_SEB_OWNER_L) {
+				if (mode_ == 0) {
 					mode_++;
 					
 					if (!service.Check(131072)) {
-						Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("这里是能出售超稀有<br>「点券」的商店。"), ""));
-						Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("售价很贵，一定要考虑清楚哦。"), ""));
-						Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("呵呵呵。"), ""));
+						Push(SubForm.MakeTalkForm(1, BririlinText.LT("这里是能出售超稀有<br>「点券」的商店。"), ""));
+						Push(SubForm.MakeTalkForm(1, BririlinText.LT("售价很贵，一定要考虑清楚哦。"), ""));
+						Push(SubForm.MakeTalkForm(1, BririlinText.LT("呵呵呵。"), ""));
 						service.On(131072);
 						try {
 							service.Save();
 						} catch (Exception ) {
 						}
 					} else {
-						Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("呵呵呵，<br>欢迎光临。"), ""));
+						Push(SubForm.MakeTalkForm(1, BririlinText.LT("呵呵呵，<br>欢迎光临。"), ""));
 					}
 					
 					return true;
-				} else if(mode_ == RESBILLING_SEB_OWNER_R) {
+				} else if(mode_ == 1) {
 					mode_++;
 					
 					if (!skipUpdateSales_) {
@@ -897,11 +897,11 @@ namespace system.form {
 							BillingItem item = sales_[select_];
 							if (item.GetState() == 1) {
 								// ← 売り切れ
-								return Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("啊啊，很遗憾。<br>那个已经<co=60,100,200>售完</co>了。<br>请看看其他商品吧。"), JString.ValueOf(99999)));
+								return Push(SubForm.MakeTalkForm(1, BririlinText.LT("啊啊，很遗憾。<br>那个已经<co=60,100,200>售完</co>了。<br>请看看其他商品吧。"), JString.ValueOf(99999)));
 							}
 							if (item.GetProvisionType().Equals("ticket") && apdat_.GetMedal() + item.GetProvisionValue() > 99999) {
 								// ← 購入上限
-								return Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_L, BririlinText.LT("点券超过了上限<0>张。"), Comma(99999L)));
+								return Push(SubForm.MakeTalkForm(0, BririlinText.LT("点券超过了上限<0>张。"), Comma(99999L)));
 							}
 							// ← 有料コース
 							if (item.GetProductId().Contains("item")) {
@@ -926,14 +926,14 @@ namespace system.form {
 						}
 					} else if(apdat_.IsPushSoftLabel(3)) {
 						if (!service.Check(262144)) {
-							Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("本店会一直开在这里的，随时欢迎再来光顾。"), ""));
+							Push(SubForm.MakeTalkForm(1, BririlinText.LT("本店会一直开在这里的，随时欢迎再来光顾。"), ""));
 							service.On(262144);
 							try { 
 								service.Save();
 							} catch (Exception ) {
 							}
 						} else {
-							Push(SubForm.MakeTalkForm(RESBILLING_SEB_OWNER_R, BririlinText.LT("呵呵呵，<br>欢迎下次再来。"), ""));	
+							Push(SubForm.MakeTalkForm(1, BririlinText.LT("呵呵呵，<br>欢迎下次再来。"), ""));	
 						}
 						return Pop();
 					} else if(apdat_.IsPushSoftLabel(27)) {
@@ -965,7 +965,7 @@ namespace system.form {
 						for (int i = 0 ; i < list.Size() ; ++i) {
 							PurchaseRecord pr = (PurchaseRecord)list.ElementAt(i);
 							
-							if (msg.Length > RESBILLING_SEB_OWNER_L) {
+							if (msg.Length > 0) {
 								msg += "\n\n";
 							}
 							msg += pr;
@@ -985,7 +985,7 @@ namespace system.form {
 							}
 							
 							if (billingItems[i].GetState() == 1 && billingItems[i].GetPurchase() != null) {
-								if (msg.Length > RESBILLING_SEB_OWNER_L) {
+								if (msg.Length > 0) {
 									msg += "\n\n";
 								}
 								
@@ -1040,7 +1040,7 @@ namespace system.form {
 					apdat_.PlaySe(26);
 				}
 
-				frame_ = (frame_ + RESBILLING_SEB_OWNER_R) % int.MaxValue;
+				frame_ = (frame_ + 1) % int.MaxValue;
 				if (frame_ >= MAKET_ITEM_GET_END_FRAME2) {
 					apdat_.resCom_.seb[RESBILLING_SEB_GET].Frame();
 				}
@@ -1058,11 +1058,11 @@ namespace system.form {
 			} else if (type_ == TYPE_RECEIVED_MARKET2) { 
 				formMan_.DrawAllForms();
 
-				if (frame_ == RESBILLING_SEB_OWNER_L) {
+				if (frame_ == 0) {
 					apdat_.PlaySe(26);
 				}
 
-				frame_ = (frame_ + RESBILLING_SEB_OWNER_R) % int.MaxValue;
+				frame_ = (frame_ + 1) % int.MaxValue;
 				if (frame_ >= MAKET_ITEM_GET_END_FRAME2) {
 					apdat_.resCom_.seb[RESBILLING_SEB_GET].Frame();
 				}
@@ -1083,9 +1083,9 @@ namespace system.form {
 				return;
 			}
 			if (canvas_.CheckKeyRepeat(131072)) {
-				select_ = (select_ - RESBILLING_SEB_OWNER_R + num) % num;
+				select_ = (select_ - 1 + num) % num;
 			} else if (canvas_.CheckKeyRepeat(524288)) {
-				select_ = (select_ + RESBILLING_SEB_OWNER_R) % num;
+				select_ = (select_ + 1) % num;
 			}
 			ScrollUpdate(num, showMax);
 		}
@@ -1098,7 +1098,7 @@ namespace system.form {
 				return;
 			}
 			if (value >= scrollValue_ + showMax) {
-				scrollValue_ = value - (showMax - RESBILLING_SEB_OWNER_R);
+				scrollValue_ = value - (showMax - 1);
 			}
 			if (value < scrollValue_) {
 				scrollValue_ = value;
@@ -1109,10 +1109,10 @@ namespace system.form {
 		}
 		
 		public int[] DrawCommand(Graphics g, string str, int x, int y, bool active, bool cursor) {
-			return DrawCommand(g, str, x, y, 0, active, RESBILLING_SEB_OWNER_R, cursor);
+			return DrawCommand(g, str, x, y, 0, active, 1, cursor);
 		}
 		public int[] DrawCommand(Graphics g, string str, int x, int y, int anchor, bool active, bool cursor) {
-			return DrawCommand(g, str, x, y, anchor, active, RESBILLING_SEB_OWNER_R, cursor);			
+			return DrawCommand(g, str, x, y, anchor, active, 1, cursor);			
 		}
 		
 		public int[] DrawCommand(Graphics g, string str, int x, int y, int anchor, bool active, int margin, bool cursor) {
@@ -1309,11 +1309,11 @@ namespace system.form {
 		}
 		
 		public void SetSoftlabel() {
-			int softlabelL = configData_[type_][RESBILLING_SEB_OWNER_L];
-			int softlabelR = configData_[type_][RESBILLING_SEB_OWNER_R];
+			int softlabelL = configData_[type_][0];
+			int softlabelR = configData_[type_][1];
 			if (threadState_ != THSTATE_NONE) {
 				// 通信中は何も表示しない
-				softlabelL = softlabelR = RESBILLING_SEB_OWNER_L;
+				softlabelL = softlabelR = 0;
 			}
 			SetSoftLabel(AppData.softLabels_[softlabelL], AppData.softLabels_[softlabelR], null, null);
 		}
@@ -1395,7 +1395,7 @@ namespace system.form {
 			ScrollUpdate(sales_.Length, SHOW_SALE_H, select_);
 			numElements_ = sales_.Length;
 			numMaxElements_ = numElements_;
-			numMaxViewW_ = SHOW_SALE_H / RESBILLING_SEB_TALK_ASSIST00R;
+			numMaxViewW_ = SHOW_SALE_H / 3;
 			numMaxViewH_ = (VIEW_H - LIST_TOP) / LIST_SPAN_V;
 			listBoxHeight_ = LIST_H;
 			
@@ -1445,12 +1445,12 @@ namespace system.form {
 		
 		public static void DrawLine(Graphics g, int x1, int y1, int x2, int y2, int color) {
 			g.SetColor(color);
-			g.DrawLine(x1, y1, x2, y2, RESBILLING_SEB_OWNER_R);
+			g.DrawLine(x1, y1, x2, y2, 1);
 		}
 		public static void DrawDotLine(Graphics g, int x1, int y1, int x2, int y2, int color) {
 			g.SetColor(color);
 			for (int x = x1 ; x < x2 ; x += 3) {
-				g.DrawLine(x, y1, x + RESBILLING_SEB_OWNER_R, y2, RESBILLING_SEB_OWNER_R);
+				g.DrawLine(x, y1, x + 1, y2, 1);
 			}
 		}
 		
@@ -1512,8 +1512,8 @@ namespace system.form {
 		
 		public static void DrawObi(Graphics g, int x, int y, int width, int height, int color1, int color2) {
 			FillRect(g, x, y, width, 1, color1);
-			FillRect(g, x, y+RESBILLING_SEB_OWNER_R, width, height-2, color2);
-			FillRect(g, x, y+height-RESBILLING_SEB_OWNER_R, width, RESBILLING_SEB_OWNER_R, color1);
+			FillRect(g, x, y+1, width, height-2, color2);
+			FillRect(g, x, y+height-1, width, 1, color1);
 		}
 
 		public static void DrawGradation(Graphics g, int dx, int dy, int sx, int sy, int w, int h, int sr, int sg, int sb, int dr, int dg, int db) {
@@ -1562,7 +1562,7 @@ namespace system.form {
 		
 		// 3桁ごとにカンマで区切った文字列を返す
 		public static String Comma(long value) {
-			bool negativeET = value < RESBILLING_SEB_OWNER_L;
+			bool negativeET = value < 0;
 			if (negativeET) {
 				value = -value;
 			}
@@ -1571,8 +1571,8 @@ namespace system.form {
 			String frame = "";
 			
 			int cgam = 0;
-			for (int i = iS.Length - RESBILLING_SEB_OWNER_R ; i >= RESBILLING_SEB_OWNER_L ; --i) {
-				if (cgam > RESBILLING_SEB_OWNER_L && cgam % 3 == RESBILLING_SEB_OWNER_L) {
+			for (int i = iS.Length - 1 ; i >= 0 ; --i) {
+				if (cgam > 0 && cgam % 3 == 0) {
 					frame = ',' + frame;
 				}
 				frame = iS.CharAt(i) + frame;
@@ -1588,7 +1588,7 @@ namespace system.form {
 		public static int[] DrawAdOffButtoan(Graphics g, int dx, int dy, int dw, int dh, int frame) {
 			try {
 				LoadResource();
-				int[] charaSpr = resBilling_.seb[RESBILLING_SEB_AD_OFF].GetSprite(frame, RESBILLING_SEB_OWNER_L);
+				int[] charaSpr = resBilling_.seb[RESBILLING_SEB_AD_OFF].GetSprite(frame, 0);
 				g.DrawScaledImage(resBilling_.img[charaSpr[1]], dx, dy, dw, dh, charaSpr[2], charaSpr[3], charaSpr[4], charaSpr[5]);
 				int[] result = drawAdOffButtoan_result;
 				result[IND_X] = dx;
@@ -1666,14 +1666,14 @@ namespace system.form {
 			int btmOver = (y - (topY - 2));
 			int upOver = (y + h - (topY - 2 + areaH + 4));
 		
-			if (btmOver < RESBILLING_SEB_OWNER_L) {
+			if (btmOver < 0) {
 				y = topY - 2;
 				SCRHT += btmOver;
-			} else if (upOver > RESBILLING_SEB_OWNER_L) {
+			} else if (upOver > 0) {
 				SCRHT -= upOver;
 			}
 			
-			if (SCRHT > RESBILLING_SEB_OWNER_L) {
+			if (SCRHT > 0) {
 				GameView.AddTouch(g, id, x, y, SCRWI, SCRHT, value | index, TouchOption.Create().Flag(flag).Margin(0, 0, 0, 0));
 			}
 		}
@@ -1739,14 +1739,14 @@ namespace system.form {
 			int btmOver = (x - (left - 2));
 			int upOver = (x + w - (left - 2 + areaW + 4));
 		
-			if (btmOver < RESBILLING_SEB_OWNER_L) {
+			if (btmOver < 0) {
 				x = left - 2;
 				SCRWI += btmOver;
-			} else if (upOver > RESBILLING_SEB_OWNER_L) {
+			} else if (upOver > 0) {
 				SCRWI -= upOver;
 			}
 			
-			if (SCRWI > RESBILLING_SEB_OWNER_L) {
+			if (SCRWI > 0) {
 				GameView.AddTouch(g, id, x, y, SCRWI, SCRHT, value | index, TouchOption.Create().Flag(flag).Margin(0, 0, 0, 0));
 			}
 		}
@@ -1770,7 +1770,7 @@ namespace system.form {
 		/// </summary>
 		internal int ScrollList(int h, int space, bool forceScroll,
 				bool keyEnable) {
-			int consumeTouch = RESBILLING_SEB_OWNER_L;
+			int consumeTouch = 0;
 			if (!apdat_.IsTopForm(this)) {
 				return consumeTouch;
 			}
@@ -1783,22 +1783,22 @@ namespace system.form {
 			this.space_ = space;
 			int cellHeight = h + space;
 			int viewHeight = h * numMaxViewH_
-					+ space * (numMaxViewH_ - RESBILLING_SEB_OWNER_R);
+					+ space * (numMaxViewH_ - 1);
 			int areaHeight = h * GetLinesNum()
-					+ space * (GetLinesNum() - RESBILLING_SEB_OWNER_R);
+					+ space * (GetLinesNum() - 1);
 			
-			if (listViewH_ != -RESBILLING_SEB_OWNER_R && listViewH_ < areaHeight) {
+			if (listViewH_ != -1 && listViewH_ < areaHeight) {
 				viewHeight = listViewH_;
 			}
 			
 			int currentPage = JMath.Abs(touchScroll_) / cellHeight;
 			
-			if (touchScrollSpeed_ != RESBILLING_SEB_OWNER_L) {
+			if (touchScrollSpeed_ != 0) {
 				touchScrollDecimal_ += touchScrollSpeed_;
 				
 				touchScrollSpeed_ /= 1.2f;
 				if (JMath.Abs(touchScrollSpeed_) < 0.5f) {
-					touchScrollSpeed_ = RESBILLING_SEB_OWNER_L;
+					touchScrollSpeed_ = 0;
 				}
 				
 				int touchScrollDecimal = (int)touchScrollDecimal_;
@@ -1806,20 +1806,20 @@ namespace system.form {
 				touchScroll_ -= touchScrollDecimal;
 			}
 			
-			scrollValue_ = AppData.Clamp((int)currentPage, RESBILLING_SEB_OWNER_L,
+			scrollValue_ = AppData.Clamp((int)currentPage, 0,
 					numElements_ - numMaxViewH_);
 			
 			
 		
 			int nearEdgeH = areaHeight - viewHeight;
 			if (GetLinesNum() < numMaxViewH_) {
-				nearEdgeH = RESBILLING_SEB_OWNER_L;
+				nearEdgeH = 0;
 			}
 			
 			//☆touchscrollは必ず0以下になる
-			touchScroll_ = AppData.Clamp(touchScroll_, -nearEdgeH, RESBILLING_SEB_OWNER_L);
+			touchScroll_ = AppData.Clamp(touchScroll_, -nearEdgeH, 0);
 			
-			if (touchScrollSpeed_ > RESBILLING_SEB_OWNER_L || touchDragCamera_ ||
+			if (touchScrollSpeed_ > 0 || touchDragCamera_ ||
 					(keyEnable && (
 							canvas_.CheckKeyState(524288)
 							|| canvas_.CheckKeyState(131072)
@@ -1828,7 +1828,7 @@ namespace system.form {
 			} else {
 				scrollBarFrame_++;
 				if (scrollBarFrame_ > 10) {
-					scrollBarFrame_ = RESBILLING_SEB_AD_OFF;
+					scrollBarFrame_ = 10;
 				}
 			}
 			return consumeTouch;
@@ -1853,7 +1853,7 @@ namespace system.form {
 		/// </summary>
 		public int ScrollListH(int w, int space, bool forceScroll,
 				bool keyEnable) {
-			int consumeTouch = RESBILLING_SEB_OWNER_L;
+			int consumeTouch = 0;
 			if (!apdat_.IsTopForm(this)) {
 				return consumeTouch;
 			}
@@ -1866,22 +1866,22 @@ namespace system.form {
 			this.space_ = space;
 			int cellWidth = w + space;
 			int viewWidth = w * numMaxViewW_
-					+ space * (numMaxViewW_ - RESBILLING_SEB_OWNER_R);
+					+ space * (numMaxViewW_ - 1);
 			int areaWidth = w * GetColumnNum()
-					+ space * (GetColumnNum() - RESBILLING_SEB_OWNER_R);
+					+ space * (GetColumnNum() - 1);
 			
-			if (listViewW_ != -RESBILLING_SEB_OWNER_R && listViewW_ < areaWidth) {
+			if (listViewW_ != -1 && listViewW_ < areaWidth) {
 				viewWidth = listViewW_;
 			}
 			
 			int currentPage = JMath.Abs(touchScroll_) / cellWidth;
 			
-			if (touchScrollSpeed_ != RESBILLING_SEB_OWNER_L) {
+			if (touchScrollSpeed_ != 0) {
 				touchScrollDecimal_ += touchScrollSpeed_;
 				
 				touchScrollSpeed_ /= 1.2f;
 				if (JMath.Abs(touchScrollSpeed_) < 0.5f) {
-					touchScrollSpeed_ = RESBILLING_SEB_OWNER_L;
+					touchScrollSpeed_ = 0;
 				}
 				
 				int touchScrollDecimal = (int)touchScrollDecimal_;
@@ -1889,44 +1889,44 @@ namespace system.form {
 				touchScroll_ -= touchScrollDecimal;
 			}
 			
-			scrollValue_ = AppData.Clamp((int)currentPage, RESBILLING_SEB_OWNER_L,
+			scrollValue_ = AppData.Clamp((int)currentPage, 0,
 					numElements_ - numMaxViewW_);
 
 			int nearEdgeW = areaWidth - viewWidth;
 			if (GetColumnNum() < numMaxViewW_) {
-				nearEdgeW = RESBILLING_SEB_OWNER_L;
+				nearEdgeW = 0;
 			}
 			
-			touchScroll_ = AppData.Clamp(touchScroll_, -nearEdgeW, RESBILLING_SEB_OWNER_L);
+			touchScroll_ = AppData.Clamp(touchScroll_, -nearEdgeW, 0);
 			
-			if (touchScrollSpeed_ > RESBILLING_SEB_OWNER_L || touchDragCamera_ ||
+			if (touchScrollSpeed_ > 0 || touchDragCamera_ ||
 					(keyEnable && (
 							canvas_.CheckKeyState(65536)
 							|| canvas_.CheckKeyState(262144)))) {
 				scrollBarFrame_ = -10;
 			} else {
 				scrollBarFrame_++;
-				if (scrollBarFrame_ > RESBILLING_SEB_AD_OFF) {
-					scrollBarFrame_ = RESBILLING_SEB_AD_OFF;
+				if (scrollBarFrame_ > 10) {
+					scrollBarFrame_ = 10;
 				}
 			}
 			return consumeTouch;
 		}
 		
 		internal int GetLinesNum() {
-			if (numMaxViewW_ == RESBILLING_SEB_OWNER_L) return RESBILLING_SEB_OWNER_L;
+			if (numMaxViewW_ == 0) return 0;
 
 			int d = numMaxElements_ / numMaxViewW_;
-			if (numMaxElements_ % numMaxViewW_ > RESBILLING_SEB_OWNER_L) d++;
+			if (numMaxElements_ % numMaxViewW_ > 0) d++;
 			
 			return d;
 		}
 		
 		internal int GetColumnNum() {
-			if (numMaxViewH_ == RESBILLING_SEB_OWNER_L) return RESBILLING_SEB_OWNER_L;
+			if (numMaxViewH_ == 0) return 0;
 			
 			int d = numMaxElements_ / numMaxViewH_;
-			if (numMaxElements_ % numMaxViewH_ > RESBILLING_SEB_OWNER_L) d++;
+			if (numMaxElements_ % numMaxViewH_ > 0) d++;
 			
 			return d;
 		}
