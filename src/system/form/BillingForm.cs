@@ -746,13 +746,13 @@ namespace system.form {
 					if (Config.PRINT) Log.Info(error_);
 					
 					// 初回の通信失敗時
-					if(threadType_ == THTYPE_GETLIST && type_ == TYPE_SHOP && !service.Check(65536)) {
+					if(threadType_ == THTYPE_GETLIST && type_ == TYPE_SHOP && !service.Check(BririlinService.FLAG_BILLING_LIST_ERR)) {
 						Push(SubForm.MakeTalkForm(1, BririlinText.LT("啊…<br>与本部的<co=60,100,200>通信失败</co>了。"), ""));
 						Push(SubForm.MakeTalkForm(1, BririlinText.LT("确认信号和通信状态后<br>再到店里来……"), ""));
 						Push(SubForm.MakeTalkForm(1, BririlinText.LT("就能看到很棒的商品了。"), ""));
 						Push(SubForm.MakeTalkForm(1, BririlinText.LT("所以说……<br>期待您的下次光临。"), ""));
 
-						service.On(65536);
+						service.On(BririlinService.FLAG_BILLING_LIST_ERR);
 						return Pop();
 					} else if(threadType_ == THTYPE_GIFT && 
 							Http.PopErrorCode() == 210) {
@@ -775,16 +775,16 @@ namespace system.form {
 			}
 			
 			int pressing = 0;
-			if (canvas_.CheckKeyState(131072)) {
+			if (canvas_.CheckKeyState(KEY_UP)) {
 				pressing++;
 			}
-			if (canvas_.CheckKeyState(524288)) {
+			if (canvas_.CheckKeyState(KEY_DOWN)) {
 				pressing++;
 			}
-			if (canvas_.CheckKeyState(65536)) {
+			if (canvas_.CheckKeyState(KEY_LEFT)) {
 				pressing++;
 			}
-			if (canvas_.CheckKeyState(262144)) {
+			if (canvas_.CheckKeyState(KEY_RIGHT)) {
 				pressing++;
 			}
 			if (pressing > 1) {
@@ -800,10 +800,10 @@ namespace system.form {
 				frame_ = (frame_ + 1) % int.MaxValue;
 				
 				int old_page = page_;
-				if (canvas_.CheckKeyPulse(1048576) || canvas_.CheckKeyRepeat(262144)) {
+				if (canvas_.CheckKeyPulse(KEY_DECIDE) || canvas_.CheckKeyRepeat(KEY_RIGHT)) {
 					page_ = (page_ + 1) % marketNotes_.Length;
 				}
-				if (canvas_.CheckKeyRepeat(65536)) {
+				if (canvas_.CheckKeyRepeat(KEY_LEFT)) {
 					page_ = (page_ - 1 + marketNotes_.Length) % marketNotes_.Length;
 				}
 				
@@ -812,11 +812,11 @@ namespace system.form {
 					textLay_.Flush();
 				}
 
-				if (apdat_.IsPushSoftLabel(3, 1048576)) {
+				if (apdat_.IsPushSoftLabel(3, KEY_DECIDE)) {
 					return Pop();
 				}
 			} else if(type_ == TYPE_HTTP_CONNECT_ERR) {
-				if(canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(3)) {
+				if(canvas_.CheckKeyPulse(KEY_DECIDE) || apdat_.IsPushSoftLabel(3)) {
 					return Pop();
 				}
 			} else if (type_ == TYPE_SHOP) {
@@ -841,11 +841,11 @@ namespace system.form {
 				if (mode_ == 0) {
 					mode_++;
 					
-					if (!service.Check(131072)) {
+					if (!service.Check(BririlinService.FLAG_BILLING_IN)) {
 						Push(SubForm.MakeTalkForm(1, BririlinText.LT("这里是能出售超稀有<br>「点券」的商店。"), ""));
 						Push(SubForm.MakeTalkForm(1, BririlinText.LT("售价很贵，一定要考虑清楚哦。"), ""));
 						Push(SubForm.MakeTalkForm(1, BririlinText.LT("呵呵呵。"), ""));
-						service.On(131072);
+						service.On(BririlinService.FLAG_BILLING_IN);
 						try {
 							service.Save();
 						} catch (Exception ) {
@@ -925,9 +925,9 @@ namespace system.form {
 							return Push(bform_);
 						}
 					} else if(apdat_.IsPushSoftLabel(3)) {
-						if (!service.Check(262144)) {
+						if (!service.Check(BririlinService.FLAG_BILLING_OUT)) {
 							Push(SubForm.MakeTalkForm(1, BririlinText.LT("本店会一直开在这里的，随时欢迎再来光顾。"), ""));
-							service.On(262144);
+							service.On(BririlinService.FLAG_BILLING_OUT);
 							try { 
 								service.Save();
 							} catch (Exception ) {
@@ -1000,13 +1000,13 @@ namespace system.form {
 					}
 				}
 			} else if (type_ == TYPE_BILLING_ITEM) {
-				if (canvas_.CheckKeyRepeat(131072)) {
+				if (canvas_.CheckKeyRepeat(KEY_UP)) {
 					select_ = (select_ - 1 + 2) % 2;
-				} else if (canvas_.CheckKeyRepeat(524288)) {
+				} else if (canvas_.CheckKeyRepeat(KEY_DOWN)) {
 					select_ = (select_ + 1 + 2) % 2;
 				}
 				
-				if (canvas_.CheckKeyPulse(1048576)) {
+				if (canvas_.CheckKeyPulse(KEY_DECIDE)) {
 					return Pop();
 				}
 				
@@ -1067,7 +1067,7 @@ namespace system.form {
 					apdat_.resCom_.seb[RESBILLING_SEB_GET].Frame();
 				}
 				
-				if (apdat_.IsPushSoftLabel(3, 1048576)) {
+				if (apdat_.IsPushSoftLabel(3, KEY_DECIDE)) {
 					if (frame_ < MAKET_ITEM_GET_END_FRAME2) {
 						frame_ = MAKET_ITEM_GET_END_FRAME2;
 					} else {
@@ -1082,9 +1082,9 @@ namespace system.form {
 			if (num <= 0) {
 				return;
 			}
-			if (canvas_.CheckKeyRepeat(131072)) {
+			if (canvas_.CheckKeyRepeat(KEY_UP)) {
 				select_ = (select_ - 1 + num) % num;
-			} else if (canvas_.CheckKeyRepeat(524288)) {
+			} else if (canvas_.CheckKeyRepeat(KEY_DOWN)) {
 				select_ = (select_ + 1) % num;
 			}
 			ScrollUpdate(num, showMax);
@@ -1821,8 +1821,8 @@ namespace system.form {
 			
 			if (touchScrollSpeed_ > 0 || touchDragCamera_ ||
 					(keyEnable && (
-							canvas_.CheckKeyState(524288)
-							|| canvas_.CheckKeyState(131072)
+							canvas_.CheckKeyState(KEY_DOWN)
+							|| canvas_.CheckKeyState(KEY_UP)
 							))) {
 				scrollBarFrame_ = -10;
 			} else {
@@ -1901,8 +1901,8 @@ namespace system.form {
 			
 			if (touchScrollSpeed_ > 0 || touchDragCamera_ ||
 					(keyEnable && (
-							canvas_.CheckKeyState(65536)
-							|| canvas_.CheckKeyState(262144)))) {
+							canvas_.CheckKeyState(KEY_LEFT)
+							|| canvas_.CheckKeyState(KEY_RIGHT)))) {
 				scrollBarFrame_ = -10;
 			} else {
 				scrollBarFrame_++;
