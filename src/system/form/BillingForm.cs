@@ -352,9 +352,9 @@ namespace system.form {
 				int flag = WNDFLAG_BOX;
 				int[] res = DrawDialog(g, null, flag);
 				TextLayout.Draw(g, textLay_.GetText(), (int)(res[WNDRET_BOX_LEFT]+3), (int)(res[WNDRET_BOX_TOP]+3), (int)(res[WNDRET_BOX_WIDTH]-6), (int)(res[WNDRET_BOX_HEIGHT]-6), AppData.COLOR_BLACK, 4, 34);
-				int ax = res[WNDRET_BOX_BOTTOM] + 6;
-				int ay = VIEW_W / 2;
-				int[] btn = AddCommandButtonSmallCenter(g, ay, ax, "了解", 131072, true, 0);
+				int buttonY = res[WNDRET_BOX_BOTTOM] + 6;
+				int buttonX = VIEW_W / 2;
+				int[] btn = AddCommandButtonSmallCenter(g, buttonX, buttonY, "了解", 131072, true, 0);
 			} else if(type_ == TYPE_SHOP) {
 				var isGray = false;
 				if(sales_ != null) {
@@ -455,17 +455,17 @@ namespace system.form {
 			            const int DrawBokS_H = 188;
 			            
 			            const int DrawBokS_Title_H = 29;
-			            const int DrawBokS_Boku_H = 98;
-			            const int DrawBokS_Aite_H = 42;
+			            const int DrawBokS_Text_H = 98;
+			            const int DrawBokS_Button_H = 42;
 			            
 			            // タイトル
-			            int[] DrawBokS_OleZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2, DrawBokS_W, DrawBokS_Title_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(11,44,186));
+			            int[] DrawBokS_TitleZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2, DrawBokS_W, DrawBokS_Title_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(11,44,186));
 			            // 説明
-			            int[] DrawBokS_BokuZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2 + DrawBokS_Title_H - 1, DrawBokS_W, DrawBokS_Boku_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(0,162,229));
+			            int[] DrawBokS_TextZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2 + DrawBokS_Title_H - 1, DrawBokS_W, DrawBokS_Text_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(0,162,229));
 			            // ボタン
-			            int[] DrawBokS_AiteZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2 + DrawBokS_Title_H + DrawBokS_Boku_H - 1, DrawBokS_W, DrawBokS_Aite_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(11,44,186));
+			            int[] DrawBokS_ButtonZahyou = AppData.FillRect3(g, (view_.GetGameWidth() - DrawBokS_W) / 2, (view_.GetGameHeight() - DrawBokS_H) / 2 + DrawBokS_Title_H + DrawBokS_Text_H - 1, DrawBokS_W, DrawBokS_Button_H, Graphics.GetColorOfRGB(44,70,120), Graphics.GetColorOfRGB(178,205,255), Graphics.GetColorOfRGB(11,44,186));
 			            
-			            TextLayout.Draw(g, LT("斗士通行证的说明"), DrawBokS_OleZahyou[IND_X], DrawBokS_OleZahyou[IND_Y], DrawBokS_OleZahyou[IND_W], DrawBokS_OleZahyou[IND_H], AppData.COLOR_WHITE, 0, 34);
+			            TextLayout.Draw(g, LT("斗士通行证的说明"), DrawBokS_TitleZahyou[IND_X], DrawBokS_TitleZahyou[IND_Y], DrawBokS_TitleZahyou[IND_W], DrawBokS_TitleZahyou[IND_H], AppData.COLOR_WHITE, 0, 34);
 			            data.Character chara = null;
 			            for (int i = 0; i < apdat_.characters_.Length; i++) {
 			            	if (apdat_.characters_[i] == null) continue;
@@ -479,19 +479,19 @@ namespace system.form {
 			            drawMessage +=  LT("・屏蔽广告\n");
 			            drawMessage +=  LT("・战斗画面的跳过键可以使用");
 
-			            TextLayout.Draw(g, drawMessage, DrawBokS_BokuZahyou[IND_X] + 8, DrawBokS_BokuZahyou[IND_Y] + 5, DrawBokS_BokuZahyou[IND_W] - 16, DrawBokS_BokuZahyou[IND_H] - 10, AppData.COLOR_BLACK, 0, 33);
+			            TextLayout.Draw(g, drawMessage, DrawBokS_TextZahyou[IND_X] + 8, DrawBokS_TextZahyou[IND_Y] + 5, DrawBokS_TextZahyou[IND_W] - 16, DrawBokS_TextZahyou[IND_H] - 10, AppData.COLOR_BLACK, 0, 33);
 
 			            {
-							g.ClipRect(DrawBokS_OleZahyou[IND_X], DrawBokS_OleZahyou[IND_Y], DrawBokS_OleZahyou[IND_W], DrawBokS_OleZahyou[IND_H] - 1, true);
-			            	apdat_.characters_[1].Draw(g, DrawBokS_OleZahyou[IND_X] + 14, DrawBokS_OleZahyou[IND_Y] + DrawBokS_OleZahyou[IND_H] + 4, 0, 34, 0);
+							g.ClipRect(DrawBokS_TitleZahyou[IND_X], DrawBokS_TitleZahyou[IND_Y], DrawBokS_TitleZahyou[IND_W], DrawBokS_TitleZahyou[IND_H] - 1, true);
+			            	apdat_.characters_[1].Draw(g, DrawBokS_TitleZahyou[IND_X] + 14, DrawBokS_TitleZahyou[IND_Y] + DrawBokS_TitleZahyou[IND_H] + 4, 0, 34, 0);
 			            	
-							apdat_.resCom_.seb[49].DrawFrame(g, DrawBokS_OleZahyou[IND_X] + DrawBokS_OleZahyou[IND_W] - 14, DrawBokS_OleZahyou[IND_Y] + DrawBokS_OleZahyou[IND_H] + 4, apdat_.resCom_.img, 0, -1);
+							apdat_.resCom_.seb[49].DrawFrame(g, DrawBokS_TitleZahyou[IND_X] + DrawBokS_TitleZahyou[IND_W] - 14, DrawBokS_TitleZahyou[IND_Y] + DrawBokS_TitleZahyou[IND_H] + 4, apdat_.resCom_.img, 0, -1);
 			            	g.PopClip();
 			            }
 			            
 			            const int BUTTON_C_W = 90;
 			            const int BUTTON_C_H = 34;
-			            int[] rec = main.AppData.DrawCommandButton01(g, string.Empty, DrawBokS_AiteZahyou[IND_X] + (DrawBokS_AiteZahyou[IND_W] - BUTTON_C_W) / 2, DrawBokS_AiteZahyou[IND_Y] + (DrawBokS_AiteZahyou[IND_H] - BUTTON_C_H) / 2, BUTTON_C_W, BUTTON_C_H);
+			            int[] rec = main.AppData.DrawCommandButton01(g, string.Empty, DrawBokS_ButtonZahyou[IND_X] + (DrawBokS_ButtonZahyou[IND_W] - BUTTON_C_W) / 2, DrawBokS_ButtonZahyou[IND_Y] + (DrawBokS_ButtonZahyou[IND_H] - BUTTON_C_H) / 2, BUTTON_C_W, BUTTON_C_H);
 			            String buttonText = item_.GetPrice();
 			            TextLayout.Draw(g, buttonText, rec[IND_X], rec[IND_Y], rec[IND_W], rec[IND_H], AppData.COLOR_BLACK, 0, 34);
 			            GameView.AddTouch(g, 32, rec[IND_X], rec[IND_Y], rec[IND_W], rec[IND_H], 131072, TouchOption.Create().Margin(0, 0, 0, 0));
@@ -591,63 +591,63 @@ namespace system.form {
 					return;
 				}
 				int RMItem_H = 140;
-				int Get_Item = 36;
+				int Get_H = 36;
 				
 				g.SetRenderMode(1, 192, 63);
-				int[] Torote_orange = AppData.FillRect3(g, -3, (VIEW_H - RMItem_H) / 2, VIEW_W + 6, RMItem_H, Graphics.GetColorOfRGB(115,165,195), AppData.COLOR_WHITE, Graphics.GetColorOfRGB(230,100,171));
+				int[] orange = AppData.FillRect3(g, -3, (VIEW_H - RMItem_H) / 2, VIEW_W + 6, RMItem_H, Graphics.GetColorOfRGB(115,165,195), AppData.COLOR_WHITE, Graphics.GetColorOfRGB(230,100,171));
 				g.SetRenderMode(0, 0xFF, 0);
 				
-				int[] itemget = AppData.FillRect(g, 0, Torote_orange[IND_Y] + 96, VIEW_W, Get_Item, AppData.COLOR_WHITE);
+				int[] itemget = AppData.FillRect(g, 0, orange[IND_Y] + 96, VIEW_W, Get_H, AppData.COLOR_WHITE);
 
 				// 黄色枠
 				int Kiiro_h = 59;
 				int Kiiro_w = 160;
 							
-				int[] kiiroWaku = AppData.DrawRect(g, Torote_orange[IND_X] + (Torote_orange[IND_W] - Kiiro_w) / 2, Torote_orange[IND_Y] + 30, Kiiro_w-1, Kiiro_h-1, Graphics.GetColorOfRGB(255,209,25));
+				int[] kiiroWaku = AppData.DrawRect(g, orange[IND_X] + (orange[IND_W] - Kiiro_w) / 2, orange[IND_Y] + 30, Kiiro_w-1, Kiiro_h-1, Graphics.GetColorOfRGB(255,209,25));
 				
 				g.ClipRect(kiiroWaku[IND_X]+1, kiiroWaku[IND_Y]+1, kiiroWaku[IND_W]-1, kiiroWaku[IND_H]-1, true);
 				
-				apdat_.resBG_.seb[8].DrawFrame(g, Torote_orange[IND_X] + (Torote_orange[IND_W] - 240) / 2 + 10, Torote_orange[IND_Y] - 33, apdat_.resBG_.img, 0, -1);
+				apdat_.resBG_.seb[8].DrawFrame(g, orange[IND_X] + (orange[IND_W] - 240) / 2 + 10, orange[IND_Y] - 33, apdat_.resBG_.img, 0, -1);
 
 				g.PopClip();
 
-				apdat_.DrawSebScale2(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2 - 48, Torote_orange[IND_Y] + 84, apdat_.resCom_.seb[65], 0, 100, null, null);
-				apdat_.DrawSebScale2(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2 + 48, Torote_orange[IND_Y] + 84, apdat_.resCom_.seb[65], 1, 100, null, null);
+				apdat_.DrawSebScale2(g, orange[IND_X] + orange[IND_W] / 2 - 48, orange[IND_Y] + 84, apdat_.resCom_.seb[65], 0, 100, null, null);
+				apdat_.DrawSebScale2(g, orange[IND_X] + orange[IND_W] / 2 + 48, orange[IND_Y] + 84, apdat_.resCom_.seb[65], 1, 100, null, null);
 				
-				apdat_.DrawNumTicketImage(g, 20, string.Empty, value1_, string.Empty, Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] + 50, 0, 2);
+				apdat_.DrawNumTicketImage(g, 20, string.Empty, value1_, string.Empty, orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] + 50, 0, 2);
 				
 				g.SetColor(AppData.COLOR_WHITE);
 				g.PushFont(10);
-				g.DrawString("获得安装奖励！", Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] + 18, 2);
+				g.DrawString("获得安装奖励！", orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] + 18, 2);
 				g.PopFont();
 
-				int Life = frame_ % apdat_.resCom_.seb[111].GetMaxFrame();
-				apdat_.resCom_.seb[111].DrawFrame(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] - 8, apdat_.resCom_.img, Life, -1);
+				int lifeFrame = frame_ % apdat_.resCom_.seb[111].GetMaxFrame();
+				apdat_.resCom_.seb[111].DrawFrame(g, orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] - 8, apdat_.resCom_.img, lifeFrame, -1);
 				
-				Life = frame_ % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] - 22, kiiroWaku[IND_Y] - 8, apdat_.resCom_.img, Life, -1);
+				lifeFrame = frame_ % apdat_.resCom_.seb[167].GetMaxFrame();
+				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] - 22, kiiroWaku[IND_Y] - 8, apdat_.resCom_.img, lifeFrame, -1);
 				
-				Life = (frame_ + 3) % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] - 10, kiiroWaku[IND_Y] + kiiroWaku[IND_H] + 4, apdat_.resCom_.img, Life, -1);
+				lifeFrame = (frame_ + 3) % apdat_.resCom_.seb[167].GetMaxFrame();
+				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] - 10, kiiroWaku[IND_Y] + kiiroWaku[IND_H] + 4, apdat_.resCom_.img, lifeFrame, -1);
 				
-				Life = (frame_ + 6) % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] + kiiroWaku[IND_W] + 12, kiiroWaku[IND_Y] - 16, apdat_.resCom_.img, Life, -1);
+				lifeFrame = (frame_ + 6) % apdat_.resCom_.seb[167].GetMaxFrame();
+				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] + kiiroWaku[IND_W] + 12, kiiroWaku[IND_Y] - 16, apdat_.resCom_.img, lifeFrame, -1);
 				
-				Life = (frame_ + 6) % apdat_.resCom_.seb[167].GetMaxFrame();
-				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] + kiiroWaku[IND_W] + 22, kiiroWaku[IND_Y] + kiiroWaku[IND_H] - 4, apdat_.resCom_.img, Life, -1);
+				lifeFrame = (frame_ + 6) % apdat_.resCom_.seb[167].GetMaxFrame();
+				apdat_.resCom_.seb[167].DrawFrame(g, kiiroWaku[IND_X] + kiiroWaku[IND_W] + 22, kiiroWaku[IND_Y] + kiiroWaku[IND_H] - 4, apdat_.resCom_.img, lifeFrame, -1);
 				
 				if (frame_ >= 10) {
-					int Fra = frame_ - 10;
+					int framing = frame_ - 10;
 
-					if (Fra < apdat_.resCom_.seb[59].GetMaxFrame()) {
-						apdat_.resCom_.seb[59].DrawFrame(g, Torote_orange[IND_X] + Torote_orange[IND_W] / 2, Torote_orange[IND_Y] + 50 + 5, apdat_.resCom_.img, Fra, -1);
+					if (framing < apdat_.resCom_.seb[59].GetMaxFrame()) {
+						apdat_.resCom_.seb[59].DrawFrame(g, orange[IND_X] + orange[IND_W] / 2, orange[IND_Y] + 50 + 5, apdat_.resCom_.img, framing, -1);
 					}
 				}
 			    
 				if (frame_ >= 10) {
 					// 文字表示
-					int Fra = frame_ - 10;
-					int clipH = Fra;
+					int framing = frame_ - 10;
+					int clipH = framing;
 					
 					if (clipH >= itemget[IND_H]) {
 						clipH = itemget[IND_H];
@@ -1562,27 +1562,27 @@ namespace system.form {
 		
 		// 3桁ごとにカンマで区切った文字列を返す
 		public static String Comma(long value) {
-			bool negativeET = value < 0;
-			if (negativeET) {
+			bool negative = value < 0;
+			if (negative) {
 				value = -value;
 			}
 			
-			String iS = "" + value;
-			String frame = "";
+			String digits = "" + value;
+			String text = "";
 			
-			int cgam = 0;
-			for (int i = iS.Length - 1 ; i >= 0 ; --i) {
-				if (cgam > 0 && cgam % 3 == 0) {
-					frame = ',' + frame;
+			int count = 0;
+			for (int i = digits.Length - 1 ; i >= 0 ; --i) {
+				if (count > 0 && count % 3 == 0) {
+					text = ',' + text;
 				}
-				frame = iS.CharAt(i) + frame;
-				++cgam;
+				text = digits.CharAt(i) + text;
+				++count;
 			}
-			if (negativeET) {
-				frame = "-" + frame;
+			if (negative) {
+				text = "-" + text;
 			}
 			
-			return frame;
+			return text;
 		}
 
 		public static int[] DrawAdOffButtoan(Graphics g, int dx, int dy, int dw, int dh, int frame) {
