@@ -277,9 +277,7 @@ namespace system.form {
 
 		public override void Draw(Graphics g) {
 			base.Draw(g);
-			int viewOX = VIEW_X;
-			int viewOY = VIEW_Y;
-			g.SetOrigin(viewOX, viewOY);
+			g.SetOrigin(VIEW_X, VIEW_Y);
 
 			try {
 				_draw(g);
@@ -351,7 +349,7 @@ namespace system.form {
 				// V通信失敗画面
 				int flag = WNDFLAG_BOX;
 				int[] res = DrawDialog(g, null, flag);
-				TextLayout.Draw(g, textLay_.GetText(), (int)(res[WNDRET_BOX_LEFT]+3), (int)(res[WNDRET_BOX_TOP]+3), (int)(res[WNDRET_BOX_WIDTH]-6), (int)(res[WNDRET_BOX_HEIGHT]-6), AppData.COLOR_BLACK, 4, 34);
+				TextLayout.Draw(g, textLay_.GetText(), res[WNDRET_BOX_LEFT]+3, res[WNDRET_BOX_TOP]+3, res[WNDRET_BOX_WIDTH]-6, res[WNDRET_BOX_HEIGHT]-6, AppData.COLOR_BLACK, 4, 34);
 				int buttonY = res[WNDRET_BOX_BOTTOM] + 6;
 				int buttonX = VIEW_W / 2;
 				int[] btn = AddCommandButtonSmallCenter(g, buttonX, buttonY, "了解", 131072, true, 0);
@@ -405,7 +403,7 @@ namespace system.form {
 						AppData.DrawStringBold(g, names[1], width + AppData.GetFig(item.GetProvisionValue()) * 10, box[1] + 9, Graphics.GetColorOfRGB(79, 79, 79),  Graphics.GetColorOfRGB(255, 255, 255), 1);
 
 					} else {
-						TextLayout.Draw(g, item.GetName(), (int)box[IND_X], (int)(box[IND_Y] + 9), box[IND_W], box[IND_H] - 18, Graphics.GetColorOfRGB(79, 79, 79), 0, 18);
+						TextLayout.Draw(g, item.GetName(), box[IND_X], box[IND_Y] + 9, box[IND_W], box[IND_H] - 18, Graphics.GetColorOfRGB(79, 79, 79), 0, 18);
 
 					}
 					
@@ -1806,7 +1804,7 @@ namespace system.form {
 				touchScroll_ -= touchScrollDecimal;
 			}
 			
-			scrollValue_ = AppData.Clamp((int)currentPage, 0,
+			scrollValue_ = AppData.Clamp(currentPage, 0,
 					numElements_ - numMaxViewH_);
 			
 			
@@ -1889,7 +1887,7 @@ namespace system.form {
 				touchScroll_ -= touchScrollDecimal;
 			}
 			
-			scrollValue_ = AppData.Clamp((int)currentPage, 0,
+			scrollValue_ = AppData.Clamp(currentPage, 0,
 					numElements_ - numMaxViewW_);
 
 			int nearEdgeW = areaWidth - viewWidth;
