@@ -85,7 +85,7 @@ namespace system.friend.ui
 			friSave_ = new SecureProperty(defFriSaveP_, defFriSaveI_, defFriSaveL_, defFriSaveS_, defFriSaveB_);
 			friSave_.Load(data);
 			UnpackFriendBinalyData();
-			friSave_.ints[2] = new SecureInt(friSave_.ints[4]);
+			friSave_.ints[FRISAVEI_MINUTE_PREVIOUS] = new SecureInt(friSave_.ints[FRISAVEI_MINUTE_TOTAL]);
 		}
 
 		public byte[] Write()
@@ -571,15 +571,15 @@ namespace system.friend.ui
 		public system.form.FriendForm GetCurrentForm(Friend friend)
 		{
 			if (CheckRegistFriend() == false) {
-				return new system.form.FriendForm(0) {
+				return new system.form.FriendForm(system.form.FriendForm.TYPE_REGIST) {
 					friend_ = friend
 				};
 			}
 
 			if (friend == null)
-				return new system.form.FriendForm(2);
+				return new system.form.FriendForm(system.form.FriendForm.TYPE_MENU);
 
-			return new system.form.FriendForm(4) {
+			return new system.form.FriendForm(system.form.FriendForm.TYPE_INFO) {
 				friend_ = friend
 			};
 		}
@@ -605,9 +605,9 @@ namespace system.friend.ui
 			global::form.FormManager formManager = global::form.FormManager.GetInstance();
 
 			if (alreadyCheckNewFriendBonus_ == false && newFriendList_.Size() > 0 && PLAY_NEW_FRIEND_BONUS > 0) {
-				formManager.Push(new system.form.FriendForm(14));
+				formManager.Push(new system.form.FriendForm(system.form.FriendForm.TYPE_NEW_FRIEND_BONUS));
 			} else if (alreadyCheckPlayTimeBonus_ == false && friSave_.ints[FRISAVEI_MINUTE_DIFF].Get() >= PLAY_BONUS_INTERVAL_MINUTE && PLAY_BONUS_INTERVAL_MINUTE > 0) {
-				formManager.Push(new system.form.FriendForm(12));
+				formManager.Push(new system.form.FriendForm(system.form.FriendForm.TYPE_PLAY_BONUS));
 			}
 		}
 
