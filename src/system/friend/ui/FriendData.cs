@@ -216,9 +216,9 @@ namespace system.friend.ui
 
 		public void CgiRegistFriend(string name, long minute)
 		{
-			string query = KairoBase.MakeQuery("name", name);
-			string query2 = KairoBase.MakeQuery("m", minute == -1 ? string.Empty : JString.ValueOf(minute));
-			byte[] data = KairoBase.Connect("friend/regist_friend.php" + query + query2);
+			string nameQuery = KairoBase.MakeQuery("name", name);
+			string minuteQuery = KairoBase.MakeQuery("m", minute == -1 ? string.Empty : JString.ValueOf(minute));
+			byte[] data = KairoBase.Connect("friend/regist_friend.php" + nameQuery + minuteQuery);
 		}
 
 		public virtual Vector CgiGetFriendList()
@@ -232,9 +232,9 @@ namespace system.friend.ui
 					return friendList_;
 				}
 
-				string[] array = StringUtil.Split(JString.New(data), ",");
-				for (int i = 0; i < array.Length; i++) {
-					Friend friend = new Friend(array[i]);
+				string[] records = StringUtil.Split(JString.New(data), ",");
+				for (int i = 0; i < records.Length; i++) {
+					Friend friend = new Friend(records[i]);
 					if (friend.state_.Get() == Friend.STATE_APPLY) {
 						applyList_.AddElement(friend);
 					} else if (friend.state_.Get() == Friend.STATE_FRIEND) {
@@ -270,9 +270,9 @@ namespace system.friend.ui
 			if (CheckRegistFriend() == false)
 				throw new System.Exception();
 
-			string query1 = KairoBase.MakeQuery("friendid", friendId);
-			string query3 = KairoBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
-			byte[] data = KairoBase.Connect("friend/friend_apply.php" + query1 + query3);
+			string idQuery = KairoBase.MakeQuery("friendid", friendId);
+			string maxQuery = KairoBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
+			byte[] data = KairoBase.Connect("friend/friend_apply.php" + idQuery + maxQuery);
 		}
 
 		public void CgiApproveFriend(string friendId)
@@ -280,9 +280,9 @@ namespace system.friend.ui
 			if (CheckRegistFriend() == false)
 				throw new System.Exception();
 
-			string query1 = KairoBase.MakeQuery("friendid", friendId);
-			string query3 = KairoBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
-			byte[] data = KairoBase.Connect("friend/friend_approve.php" + query1 + query3);
+			string idQuery = KairoBase.MakeQuery("friendid", friendId);
+			string maxQuery = KairoBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
+			byte[] data = KairoBase.Connect("friend/friend_approve.php" + idQuery + maxQuery);
 		}
 
 		public void CgiRefuseFriend(string friendId)
@@ -290,8 +290,8 @@ namespace system.friend.ui
 			if (CheckRegistFriend() == false)
 				throw new System.Exception();
 
-			string query1 = KairoBase.MakeQuery("friendid", friendId);
-			byte[] data = KairoBase.Connect("friend/friend_refuse.php" + query1);
+			string idQuery = KairoBase.MakeQuery("friendid", friendId);
+			byte[] data = KairoBase.Connect("friend/friend_refuse.php" + idQuery);
 		}
 
 		public Friend CgiRandomFriend()
