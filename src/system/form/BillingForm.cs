@@ -300,7 +300,7 @@ namespace system.form {
 			
 			if (!apdat_.IsTopForm(this)) {
 				FormBase tform = formMan_.GetTopForm();
-				if (tform.GetId() != 4) {
+				if (tform.GetId() != FormId.SUBFORM) {
 					return;
 				}
 				SubForm subf = (SubForm)tform;
@@ -313,7 +313,7 @@ namespace system.form {
 					if (tform == this) {
 						break;
 					}
-					if (tform.GetId() != 4 || !((SubForm)tform).IsMenu()) {
+					if (tform.GetId() != FormId.SUBFORM || !((SubForm)tform).IsMenu()) {
 						return;
 					}
 				}
