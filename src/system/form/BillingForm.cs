@@ -1177,7 +1177,7 @@ namespace system.form {
 			if(component.id == 42) {
 				if(e.type == 5 && !showPanel_) {				
 					touchBegin_ = 0;
-					Push(new SubForm(74));
+					Push(new SubForm(SubForm.TYPE_TICKET_RIREKI));
 					return false;
 				}
 
