@@ -419,7 +419,7 @@ namespace system.form {
 							AppData.DrawString(g, "…", box[0]+box[IND_W]/2, box[1]+35, Graphics.GetColorOfRGB(102, 206, 214), 2, 9);
 						}
 					}
-					GameView.AddTouch(g, 32, box[IND_X], box[IND_Y], box[IND_W], box[IND_H], (131072|i), TouchOption.Create().Margin(0, 0, 0, 0));
+					GameView.AddTouch(g, GameView.ID_GRADATION_BOX, box[IND_X], box[IND_Y], box[IND_W], box[IND_H], (131072|i), TouchOption.Create().Margin(0, 0, 0, 0));
 				}
 	            
 	            const int GET_W = 141;
@@ -434,7 +434,7 @@ namespace system.form {
 	            int[] rect3 = AppData.FillRect2(g, (VIEW_W - GET_W)/2, VIEW_H - GET_H - 2, GET_W, GET_H, Graphics.GetColorOfRGB(175,178,186), Graphics.GetColorOfRGB(207,209,216));
 
 	            TextLayout.Draw(g, LT("未送达的情况"), rect3[IND_X], rect3[IND_Y], rect3[IND_W], rect3[IND_H], Graphics.GetColorOfRGB(83,83,83), 0, 34);
-	            GameView.AddTouch(g, 32, rect3[IND_X], rect3[IND_Y], rect3[IND_W], rect3[IND_H], 786433);
+	            GameView.AddTouch(g, GameView.ID_GRADATION_BOX, rect3[IND_X], rect3[IND_Y], rect3[IND_W], rect3[IND_H], 786433);
 
 				
 			} else if (type_ == TYPE_BILLING_ITEM) {
@@ -492,7 +492,7 @@ namespace system.form {
 			            int[] rec = main.AppData.DrawCommandButton01(g, string.Empty, DrawBokS_ButtonZahyou[IND_X] + (DrawBokS_ButtonZahyou[IND_W] - BUTTON_C_W) / 2, DrawBokS_ButtonZahyou[IND_Y] + (DrawBokS_ButtonZahyou[IND_H] - BUTTON_C_H) / 2, BUTTON_C_W, BUTTON_C_H);
 			            String buttonText = item_.GetPrice();
 			            TextLayout.Draw(g, buttonText, rec[IND_X], rec[IND_Y], rec[IND_W], rec[IND_H], AppData.COLOR_BLACK, 0, 34);
-			            GameView.AddTouch(g, 32, rec[IND_X], rec[IND_Y], rec[IND_W], rec[IND_H], 131072, TouchOption.Create().Margin(0, 0, 0, 0));
+			            GameView.AddTouch(g, GameView.ID_GRADATION_BOX, rec[IND_X], rec[IND_Y], rec[IND_W], rec[IND_H], 131072, TouchOption.Create().Margin(0, 0, 0, 0));
 					} catch(Exception e) {
 						if(Config.PRINT) {
 							Log.Info(e);
@@ -583,7 +583,7 @@ namespace system.form {
 					apdat_.resCom_.seb[8].Draw(g, got[IND_X] + got[IND_W] - 5, got[IND_Y] + got[IND_H] - 5, apdat_.resCom_.img, -1);
 				}
 				
-				GameView.AddTouch(2);
+				GameView.AddTouch(GameView.ID_DLGCMD);
 			} else if(type_ == TYPE_RECEIVED_MARKET2) {
 				if (!apdat_.IsTopForm(this)) {
 					return;
@@ -665,7 +665,7 @@ namespace system.form {
 					apdat_.resCom_.seb[8].Draw(g, itemget[IND_X] + itemget[IND_W] - 5, itemget[IND_Y] + itemget[IND_H] - 5, apdat_.resCom_.img, -1);
 				}
 				
-				GameView.AddTouch(2);
+				GameView.AddTouch(GameView.ID_DLGCMD);
 			}
 		}
 
@@ -1152,14 +1152,14 @@ namespace system.form {
 		public override bool OnTouchEvent(TouchEvent e) {	
 			var component = e.component;
 			
-			if(component.id == 17) {
+			if(component.id == GameView.ID_CAMERA) {
 				OnTouchCamera(e.type, e.component.value, e);
 				return false;
 			}
 			
 			switch(this.type_) {
 			case TYPE_SHOP:
-				if(component.id == 4) {
+				if(component.id == GameView.ID_KEYCLICK) {
 					switch(e.type) {
 					case 1:
 					case 2:
@@ -1174,7 +1174,7 @@ namespace system.form {
 			break;
 			}
 			
-			if(component.id == 42) {
+			if(component.id == GameView.ID_RIREKI) {
 				if(e.type == 5 && !showPanel_) {				
 					touchBegin_ = 0;
 					Push(new SubForm(SubForm.TYPE_TICKET_RIREKI));
@@ -1642,7 +1642,7 @@ namespace system.form {
 		/// indexは要素のインデックス
 		/// </summary>
 		internal void AddScrollListTouch(Graphics g, int x, int y, int w, int h, int topY, int areaH, int index, int flag, int value) {
-			AddScrollListTouch(g, x, y, w, h, topY, areaH, index, flag, value, 10);
+			AddScrollListTouch(g, x, y, w, h, topY, areaH, index, flag, value, GameView.ID_LIST);
 		}
 		
 		/// <summary>
@@ -1715,7 +1715,7 @@ namespace system.form {
 		/// indexは要素のインデックス
 		/// </summary>
 		public void AddScrollListTouchH(Graphics g, int x, int y, int w, int h, int left, int areaW, int index, int flag, int value) {
-			AddScrollListTouchH(g, x, y, w, h, left, areaW, index, flag, value, 10);
+			AddScrollListTouchH(g, x, y, w, h, left, areaW, index, flag, value, GameView.ID_LIST);
 		}
 		
 		/// <summary>
