@@ -740,7 +740,7 @@ namespace form
 
 				if (apdat_.sysSave_.ints[12].Get() == 0)
 				{
-					dialog_ = new SubForm(73);
+					dialog_ = new SubForm(SubForm.TYPE_KIYAKU);
 					this.Push(dialog_);
 				}
 				migrationReboot_ = false;

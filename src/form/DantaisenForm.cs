@@ -878,11 +878,11 @@ namespace form
         // 戻りダイアログ処理
        if (dialog_ != null)
        {
-         if (dialog_.type_ == 11)
+         if (dialog_.type_ == SubForm.TYPE_STAGE_RESULT)
          {
            ChangeState(STATE_FEED_OUT);
          }
-         else if (dialog_.type_ == 54)
+         else if (dialog_.type_ == SubForm.TYPE_MENU_TYUUDAN)
          {
            if (dialog_.result_ == 0)
            {
@@ -971,7 +971,7 @@ namespace form
            if (finishStageWait_ > 0) {
              finishStageWait_ --;
              if (finishStageWait_ <= 0) {
-               dialog_ = new SubForm(11);
+               dialog_ = new SubForm(SubForm.TYPE_STAGE_RESULT);
                return Push(dialog_);
              }
            }
@@ -987,7 +987,7 @@ namespace form
            {
              if (select_ == 1000)
              {
-               dialog_ = new SubForm(54);
+               dialog_ = new SubForm(SubForm.TYPE_MENU_TYUUDAN);
                return Push(dialog_);
              }
              else if (select_ == 200)

@@ -551,7 +551,7 @@ namespace form
 			
 			// スクリプトから復帰
 			if (dialog_ != null) {
-				if (dialog_.type_ == 68) {
+				if (dialog_.type_ == SubForm.TYPE_HEYA_LIST) {
 					if (dialog_.result_ != -1) {
 						GakkouFloor.Heya heya = apdat_.gakkou_.floor_[page_].heya_[select_];
 						heya.data_ = apdat_.heyaData_[dialog_.result_];
@@ -567,12 +567,12 @@ namespace form
 						}
 					}
 				}
-				else if (dialog_.type_ == 77) {
+				else if (dialog_.type_ == SubForm.TYPE_HEYA_KAIHOU_CONFIRM) {
 					
 					if (dialog_.result_ != -1) {
 						GakkouFloor.Heya heya = apdat_.gakkou_.floor_[page_].heya_[select_];
 						if (heya.enable_ || heya.data_.type_ == 1 || heya.data_.type_ == 2) {
-							dialog_ = new SubForm(68);
+							dialog_ = new SubForm(SubForm.TYPE_HEYA_LIST);
 							dialog_.value1_ = heya.data_.id_;
 							
 							return Push(dialog_);
@@ -639,13 +639,13 @@ namespace form
 							
 							GakkouFloor.Heya heya = apdat_.gakkou_.floor_[page_].heya_[select_];
 							if (!heya.enable_ && heya.data_.type_ != 1 && heya.data_.type_ != 2) {
-								dialog_ = new SubForm(77);
+								dialog_ = new SubForm(SubForm.TYPE_HEYA_KAIHOU_CONFIRM);
 								dialog_.value1_ = heya.data_.id_;
 								
 								return Push(dialog_);
 							}
 							else {
-								dialog_ = new SubForm(68);
+								dialog_ = new SubForm(SubForm.TYPE_HEYA_LIST);
 								dialog_.value1_ = heya.data_.id_;
 
 								return Push(dialog_);
@@ -653,7 +653,7 @@ namespace form
 						}
 						else if (select2_ == 200) {
 							GakkouFloor.Heya heya = apdat_.gakkou_.floor_[page_].heya_[select_];
-							SubForm form = new SubForm(69);
+							SubForm form = new SubForm(SubForm.TYPE_HEYA_LEVEL_UP);
 							form.value1_ = heya.data_.id_;
 							return Push(form);
 						}

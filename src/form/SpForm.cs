@@ -868,7 +868,7 @@ namespace form
 			int answer = dialog.Show();
 			if (dialogType == 3)
 			{
-				dialog_ = new SubForm(1);
+				dialog_ = new SubForm(SubForm.TYPE_DIALOG);
 				if (answer == 4)
 				{
 					dialog_.result_ = 0;

@@ -905,13 +905,13 @@ public partial class StageForm : MyFormBase {
 
 		if(dialog_!=null){
 			try{
-				if(dialog_.type_==54){
+				if(dialog_.type_==SubForm.TYPE_MENU_TYUUDAN){
 					if(dialog_.result_==0){
 						apdat_.PlayJingle(10);
 						ChangeState(STATE_FEED_OUT);
 						confirmLose_ = true;
 					}
-				}else if(dialog_.type_==21){
+				}else if(dialog_.type_==SubForm.TYPE_CONFIRM_CONTINUE){
 					if(dialog_.result_==0){
 						ChangeState(STATE_CONTINUE);
 						try{
@@ -924,13 +924,13 @@ public partial class StageForm : MyFormBase {
 					}else{
 						confirmLose_ = true;
 					}
-				}else if(dialog_.type_==23){
+				}else if(dialog_.type_==SubForm.TYPE_TICKET_TARINAI){
 					if(apdat_.GetMedal() >= 150){
-						dialog_ = new SubForm(21);
+						dialog_ = new SubForm(SubForm.TYPE_CONFIRM_CONTINUE);
 						return Push(dialog_);
 					}
 					confirmLose_ = true;
-				}else if(dialog_.type_==11){
+				}else if(dialog_.type_==SubForm.TYPE_STAGE_RESULT){
 					if(dialog_.result_!=0){
 						removeFriend_ = true;
 					}
@@ -1062,7 +1062,7 @@ public partial class StageForm : MyFormBase {
 					finishStageWait_--;
 					if(finishStageWait_ <= 0){
 						finishStageWait_ = STAGE_WAIT_FRAME;
-						dialog_ = new SubForm(21);
+						dialog_ = new SubForm(SubForm.TYPE_CONFIRM_CONTINUE);
 						return Push(dialog_);
 					}
 				}
@@ -1089,7 +1089,7 @@ public partial class StageForm : MyFormBase {
 						if(finishStageWait_ > 0){
 							finishStageWait_--;
 							if(finishStageWait_ <= 0){
-								dialog_ = new SubForm(11);
+								dialog_ = new SubForm(SubForm.TYPE_STAGE_RESULT);
 								return Push(dialog_);
 							}
 						}
@@ -1485,7 +1485,7 @@ public partial class StageForm : MyFormBase {
 				}else if(canvas_.CheckKeyPulse(0x100000) && !IsLose()){
 					if(state_==STATE_MAIN || state_==STATE_NEXT_STAGE){
 						if(select_==1000){
-							dialog_ = new SubForm(54);
+							dialog_ = new SubForm(SubForm.TYPE_MENU_TYUUDAN);
 							return Push(dialog_);
 						}
 						if(select_==1100){
@@ -1504,7 +1504,7 @@ public partial class StageForm : MyFormBase {
 						}else{
 							if(select_==200){
 								select_ = 0;
-								return Push(new SubForm(36));
+								return Push(new SubForm(SubForm.TYPE_SAKUSEN_LIST));
 							}
 							if(select_ >= 300){
 								int itemIndex = select_ - 300;

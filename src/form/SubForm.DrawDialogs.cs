@@ -15,13 +15,13 @@ namespace form
 		private void _draw2(Graphics g)
 		{
 			int x, y;
-			if(type_ == 10 || type_ == TYPE_NEW_RESIDENT || type_ == TYPE_FRIEND_INFO)
+			if(type_ == TYPE_RESIDENT_INFO || type_ == TYPE_NEW_RESIDENT || type_ == TYPE_FRIEND_INFO)
 			{
 				int wndFlag = WNDFLAG_FILL_WINDOW;
 				int page = 0;
 				int pageTotal = 0;
 				string title = null;
-				if(type_ == 10)
+				if(type_ == TYPE_RESIDENT_INFO)
 				{
 					title = "斗士情报";
 					page = page_;
@@ -128,7 +128,7 @@ namespace form
 				// スキル
 				apdat_.resCom_.seb[44].DrawFrame(g, (float)tmp_statlas_x, (float)tmp_want_y, apdat_.resCom_.img, 0);
 				Skill tmp_skill = human_.GetSkill();
-				int[] ary_skill = AddCommandButtonSkill(g, tmp_statlas_x, tmp_want_y + 11, "", 132072, null, type_ == 10);
+				int[] ary_skill = AddCommandButtonSkill(g, tmp_statlas_x, tmp_want_y + 11, "", 132072, null, type_ == TYPE_RESIDENT_INFO);
 				apdat_.DrawSkillStar(g, tmp_skill.GetAttackMotionData(), ary_skill[4] + 2, ary_skill[5] - 1);
 				g.PushFont(10);
 				TextLayout.Draw(g, tmp_skill.GetName(), ary_skill[4] + 20, ary_skill[5] + 3, ary_skill[6] - 8, ary_skill[7] - 15, main.AppData.COLOR_BLACK, 0, 1);
@@ -211,7 +211,7 @@ namespace form
 				}
 				g.PopClip();
 				
-				if(type_ == 10)
+				if(type_ == TYPE_RESIDENT_INFO)
 				{
 					apdat_.resCom_.seb[76].DrawFrame(g, (float)(ary3[0] + (ary3[2] - 55) / 2), (float)(ary3[1] + ary3[3] - 24), apdat_.resCom_.img, 1);
 					TextLayout.Draw(g, "变更", ary3[0] + (ary3[2] - 55) / 2, ary3[1] + ary3[3] - 24, 55, 20, main.AppData.COLOR_BLACK, 0, 34);
@@ -287,7 +287,7 @@ namespace form
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(0, 255, 0);
 			}
-			else if(type_ == 20)
+			else if(type_ == TYPE_CONFIRM_CELL)
 			{
 				// 斗士売却
 				bool tmp_want_mosaiq = feedInFrame_ < FEED_IN_FRAME_END;
@@ -357,10 +357,10 @@ namespace form
 					int[] ary7 = AddCommandButtonSmallCenter(g, tmp_length_x2, tmp_length_y2, selectButtons_[i2], touch|i2);
 				}
 			}
-			else if(type_ == 14
+			else if(type_ == TYPE_CANCEL
 			  || type_ == TYPE_CONFIRM_CONTINUE
-			  || type_ == 24
-			  || type_ == 26
+			  || type_ == TYPE_CONFIRM_STAMINA_KAIHUKU
+			  || type_ == TYPE_CONFIRM_RESIDENT_BOX_KAKUTYOU
 			  )
 			{
 				bool tmp_want_mosaiq = feedInFrame_ < FEED_IN_FRAME_END;
@@ -376,7 +376,7 @@ namespace form
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
-				if(type_ == 14)
+				if(type_ == TYPE_CANCEL)
 				{
 					TextLayout.Draw(g, "放弃这个关卡。", ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+11+14, ary10[WNDRET_BOX_WIDTH]-6, 12, main.AppData.COLOR_BLACK, 0, 2);
 					TextLayout.Draw(g, "真的要放弃吗？", ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+92+14, ary10[WNDRET_BOX_WIDTH]-6, 12, main.AppData.COLOR_BLACK, 0, 2);
@@ -395,7 +395,7 @@ namespace form
 					string tmp_want_str3 = StringUtil.Replace("那个…你现在好像有<co=183,0,0><0>张</co>券。", java.lang.JString.ValueOf(apdat_.GetMedal()));
 					TextLayout.Draw(g, tmp_want_str3, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+60+14, ary10[WNDRET_BOX_WIDTH]-6, 12, main.AppData.COLOR_BLACK, 0, 2);
 				}
-				else if(type_ == 24)
+				else if(type_ == TYPE_CONFIRM_STAMINA_KAIHUKU)
 				{
 					string tmp_want_str = StringUtil.Replace("要使用<co=25,85,255><0></co>张券\n回复全部的体力吗？", java.lang.JString.ValueOf(100));
 					TextLayout.Draw(g, tmp_want_str, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+28+14, ary10[WNDRET_BOX_WIDTH]-6, 40, main.AppData.COLOR_BLACK, 8, 2);
@@ -403,7 +403,7 @@ namespace form
 					string tmp_want_str2 = StringUtil.Replace("那个…你现在好像有<co=183,0,0><0>张</co>券。", java.lang.JString.ValueOf(apdat_.GetMedal()));
 					TextLayout.Draw(g, tmp_want_str2, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+89+14, ary10[WNDRET_BOX_WIDTH]-6, 12, main.AppData.COLOR_BLACK, 0, 2);
 				}
-				else if(type_ == 26)
+				else if(type_ == TYPE_CONFIRM_RESIDENT_BOX_KAKUTYOU)
 				{
 					string tmp_want_str = StringUtil.Replace("使用<co=25,85,255><0></co>张券\n扩张斗士BOX<co=25,85,255><1></co>。", "" + 800 + "\t" + 6);
 					TextLayout.Draw(g, tmp_want_str, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+23, ary10[WNDRET_BOX_WIDTH]-6, 40, main.AppData.COLOR_BLACK, 8, 2);
@@ -518,7 +518,7 @@ namespace form
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(0, 255, 0);
 			}
-			else if(type_ == 28)
+			else if(type_ == TYPE_RESIDENT_BOX_TARINAI)
 			{
 				bool tmp_want_mosaiq = feedInFrame_ < FEED_IN_FRAME_END;
 				int tmp_want_mosaiq_alpha = 255;
@@ -553,7 +553,7 @@ namespace form
 				
 				if(tmp_want_mosaiq) g.SetRenderMode(0, 255, 0);
 			}
-			else if(type_ == 11)
+			else if(type_ == TYPE_STAGE_RESULT)
 			{
 				if(!apdat_.IsTopForm(this)) return;
 				
@@ -682,7 +682,7 @@ namespace form
 					surface.GameView.AddTouch(g, 1, x2_, ary8[WNDRET_TOP] + 133, apdat_.resCom_.seb[42], 1, 18, TouchOption.Create(4).Margin(30, 30, 30, 30));
 				}
 			}
-			else if(type_ == 31){
+			else if(type_ == TYPE_TERM_LIST){
 				DrawFullScreenTitle(g, text_);
 				
 				int width = 96;

@@ -15,7 +15,7 @@ namespace form {
 		private void _draw3(Graphics g) {
 			bool f2 = (apdat_.save_.ints[7] != 0) ? true : false;
 
-			if(type_ == 12) {						//<=変更 マップ選択
+			if(type_ == TYPE_MAPGROUP_LIST) {						//<=変更 マップ選択
 				DrawFullScreenTitle(g, "要去哪儿？");
 
 				int topY21 = MAPGROUP_LIST_TOP;
@@ -97,7 +97,7 @@ namespace form {
 				}
 				g.PopClip();
 			}
-			else if(type_ == 13) {		//<=変更 地名選択
+			else if(type_ == TYPE_MAP_LIST) {		//<=変更 地名選択
 				data.MapGroupData mapg = apdat_.mapgroupData_[value1_];
 
 				int px = 0;
@@ -209,16 +209,16 @@ namespace form {
 				g.PopFont();
 				this.AddCommandButton(g, VIEW_X + (VIEW_W - 120) / 2, VIEW_H - 46 + 8, "出动", 0, 851969);
 			}
-			else if(type_ == 15  || type_ == 16) {		//<=変更 ユニット選択
+			else if(type_ == TYPE_EDIT_TEAM  || type_ == TYPE_SYUTUDOU_KAKUNIN) {		//<=変更 ユニット選択
 				int[] wk4in;
-				if(type_ == 15) {
+				if(type_ == TYPE_EDIT_TEAM) {
 					wk4in = DrawWindow8(g, "组队", 0);
 				} else {
 					wk4in = DrawWindow8(g, 0, (VIEW_H - 200 - 20) / 2 + 20 - 10, 240, 200, (String)null, 0);
 					DrawFullScreenTitle(g, "出动确认");
 					apdat_.DrawTitleBar01(g, VIEW_W / 2, wk4in[WNDRET_TOP] - 20, apdat_.mapData_[value1_].name_);
 				}
-				if(type_ == 16 && apdat_.mapData_[value1_].type_ == 1) {
+				if(type_ == TYPE_SYUTUDOU_KAKUNIN && apdat_.mapData_[value1_].type_ == 1) {
 					int boxW = 56;
 					int boxH = 39;
 					int boxW2 = 27;
@@ -322,7 +322,7 @@ namespace form {
 						if(apdat_.editResidents_[i] == null)
 						{
 							if(i == 3) {
-								if(type_ == 16) {
+								if(type_ == TYPE_SYUTUDOU_KAKUNIN) {
 									apdat_.resInterface_.seb[108].DrawFrame(g, px + 26, topY2 + 50 + (update_ / 10) % 2, apdat_.resInterface_.img, 0, -1);
 								}
 							} else {
@@ -423,12 +423,12 @@ namespace form {
 					TextLayout.Draw(g, "托管", wk2b[0] + 2, wk2b[1] + 2, wk2b[2] - 4, wk2b[3] - 7, main.AppData.COLOR_BLACK, 0, 34);
 					g.PopFont();
 					surface.GameView.AddTouch(g, 32, wk2b[0], wk2b[1], wk2b[2], wk2b[3], 787432);
-					if(type_ == 16) {
+					if(type_ == TYPE_SYUTUDOU_KAKUNIN) {
 						this.AddCommandButton(g, VIEW_X + (VIEW_W - 120) / 2, VIEW_H - 46 + 8, "出动", 0, 786433);
 					}
 				}
 			}
-			else if(type_ == 36) {		//<=変更 作戦選択
+			else if(type_ == TYPE_SAKUSEN_LIST) {		//<=変更 作戦選択
 				int topY22 = (VIEW_H - 46 - 32 - CHARA_ICON02_H - 96) / 2;
 				//---
 				this.DrawFullScreenTitle(g, "请选择战术");
@@ -521,7 +521,7 @@ namespace form {
 					surface.GameView.AddTouch(g, 32, wk4[0], wk4[1], wk4[2], wk4[3], 131072 | i);
 				}
 			}
-			else if(type_ == 17 || type_ == TYPE_RESIDENT_CELL_LIST || type_ == 42 || type_ == TYPE_ITEM_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == 67 || type_ == TYPE_RESIDENT_RECYCLE_LIST || type_ == TYPE_RESIDENT_LIST_SKILL_RESET || type_ == TYPE_RESIDENT_LIST_NOURYOKU_RESET) {
+			else if(type_ == TYPE_RESIDENT_LIST || type_ == TYPE_RESIDENT_CELL_LIST || type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST || type_ == TYPE_ITEM_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == TYPE_GOUSEI_RESIDENT_LIST || type_ == TYPE_RESIDENT_RECYCLE_LIST || type_ == TYPE_RESIDENT_LIST_SKILL_RESET || type_ == TYPE_RESIDENT_LIST_NOURYOKU_RESET) {
 				this.DrawFullScreenTitle(g, text_);
 				if(type_ == TYPE_RESIDENT_RECYCLE_LIST) {
 					g.PushFont(10);
@@ -571,7 +571,7 @@ namespace form {
 					}
 					Human human = (Human)ary3_.ElementAt(i);
 					int humanChange = 5;
-					if(type_ == 17 || type_ == 42 || type_ == TYPE_ITEM_RESIDENT_LIST || type_ == 67) {
+					if(type_ == TYPE_RESIDENT_LIST || type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST || type_ == TYPE_ITEM_RESIDENT_LIST || type_ == TYPE_GOUSEI_RESIDENT_LIST) {
 						humanChange = 21;
 					}
 					AddScrollListTouch(g, px, py, 42, 44, topY2, listH, i, humanChange, 131072);
@@ -592,18 +592,18 @@ namespace form {
 					if(type_ == TYPE_SYUGYOU_RESIDENT_LIST && apdat_.IsBattleMember(human) == true) {
 						gray = true;
 					}
-					if(type_ == 42 && apdat_.IsBattleMember(human) == true && ary2_.Contains(human) == false) {
+					if(type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST && apdat_.IsBattleMember(human) == true && ary2_.Contains(human) == false) {
 						gray = true;
 					}
-					if(type_ == TYPE_RESIDENT_CELL_LIST || type_ == 42 || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == TYPE_RESIDENT_RECYCLE_LIST) {
+					if(type_ == TYPE_RESIDENT_CELL_LIST || type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == TYPE_RESIDENT_RECYCLE_LIST) {
 						if(apdat_.IsSyugyouHuman(human)) {
 							gray = true;
 						}
 					}
-					if(type_ == 17 && value2_ == 0 && apdat_.IsSyugyouHuman(human)) {
+					if(type_ == TYPE_RESIDENT_LIST && value2_ == 0 && apdat_.IsSyugyouHuman(human)) {
 						gray = true;
 					}
-					if(type_ == 17 && value2_ == 0 && apdat_.IsBattleMember(human)) {
+					if(type_ == TYPE_RESIDENT_LIST && value2_ == 0 && apdat_.IsBattleMember(human)) {
 						gray = true;
 					}
 					if(type_ == TYPE_RESIDENT_RECYCLE_LIST && human.GetCharacter().IsRare() == false) {
@@ -677,7 +677,7 @@ namespace form {
 						gray = true;
 					}
 					bool favorite = false;
-					if(type_ == 42 && ary2_.Contains(human)) {
+					if(type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST && ary2_.Contains(human)) {
 						favorite = true;
 					}
 					if(gray) {
@@ -740,13 +740,13 @@ namespace form {
 					if(human.favorite_) {
 						apdat_.resCom_.seb[108].DrawFrame(g, px + 42 - 16, py - 2, apdat_.resCom_.img, 0, -1);
 					}
-					if(type_ == 17 && human.new_ && (update_ / 10) % 2 == 0) {
+					if(type_ == TYPE_RESIDENT_LIST && human.new_ && (update_ / 10) % 2 == 0) {
 						apdat_.resCom_.seb[85].DrawFrame(g, px, py, apdat_.resCom_.img, 0, -1);
 					}
 					if(apdat_.IsBattleMember(human) && (update_ / 10) % 2 == 0) {
 						main.AppData.DrawStringBold(g, "队伍", px + 21, py + 22, AppData.COLOR_BLACK, Graphics.GetColorOfRGB(255, 252, 0), 34, 9);
 					}
-					if(type_ == 17) {
+					if(type_ == TYPE_RESIDENT_LIST) {
 						if(human.IsZekkoutyou()) {
 							if((update_ / 10) % 2 == 1) {
 								apdat_.DrawSebScale2(g, px - 1, py - 1, apdat_.resCom_.seb[160], 0, 75, null, null);
@@ -806,7 +806,7 @@ namespace form {
 					this.AddCommandButton(g, VIEW_W / 2 + 33, VIEW_H - 46 - 29, "确定", 1, 786434, null, remaining == 0);
 				}
 			}
-			else if(type_ == 18) {		//<=変更 使用するユニットの選択
+			else if(type_ == TYPE_RESIDENT_POWERUP_LIST) {		//<=変更 使用するユニットの選択
 				this.DrawFullScreenTitle(g, "使用斗士");
 				int cost = 0;
 				int exp = 0;
@@ -909,7 +909,7 @@ namespace form {
 					if(human.favorite_) {
 						apdat_.resCom_.seb[108].DrawFrame(g, px + 42 - 16, py - 2, apdat_.resCom_.img, 0, -1);
 					}
-					if(type_ == 17 && human.new_ && (update_ / 10) % 2 == 0) {
+					if(type_ == TYPE_RESIDENT_LIST && human.new_ && (update_ / 10) % 2 == 0) {
 						apdat_.resCom_.seb[85].DrawFrame(g, px, py, apdat_.resCom_.img, 0, -1);
 					}
 					if(apdat_.IsBattleMember(human) && (update_ / 10) % 2 == 0) {

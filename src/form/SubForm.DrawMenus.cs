@@ -13,7 +13,7 @@ namespace form
                 highQuality = apdat_.save_.ints[main.SaveDataManager.SUB_IMAGE_QUALITY] != 0;
             }
             Font font = g.GetFont();
-            if (type_ == 1 || type_ == 5 || type_ == 8)
+            if (type_ == TYPE_DIALOG || type_ == TYPE_SAVE || type_ == TYPE_NO_MYMENU)
             {
                 int[] draws = DrawDialog(g, null, WNDFLAG_BOX);
                 TextLayout.Draw(g, text_, (float)(draws[WNDRET_BOX_LEFT] + 3), (float)(draws[WNDRET_BOX_TOP] + 3), (float)(draws[WNDRET_BOX_WIDTH] - 6), (float)(draws[WNDRET_BOX_HEIGHT] - 6), main.AppData.COLOR_BLACK, 4, 34);
@@ -26,17 +26,17 @@ namespace form
                 }
                 return;
             }
-            if (type_ == 32)
+            if (type_ == TYPE_MENU_RESIDENT)
             {
                 DrawMenu(g);
                 return;
             }
-            if (type_ == 33)
+            if (type_ == TYPE_MENU_SHOP)
             {
                 DrawMenu(g);
                 return;
             }
-            if (type_ == 34)
+            if (type_ == TYPE_MENU_OTHER)
             {
                 DrawMenu(g);
                 int w = apdat_.resInterface_.seb[70].GetBoundingRect(1)[2];
@@ -54,7 +54,7 @@ namespace form
                 g.PopClip();
                 return;
             }
-            if (type_ == 0)
+            if (type_ == TYPE_TALK)
             {
                 data.Character character = apdat_.characters_[humanCharaIndex_];
                 int h = apdat_.resInterface_.seb[80].GetBoundingRect()[3];
@@ -96,7 +96,7 @@ namespace form
                 surface.GameView.AddTouch(2);
                 return;
             }
-            if (type_ == 2)
+            if (type_ == TYPE_EVENT)
             {
                 if (!apdat_.IsTopForm(this)) return;
                 int event_ = eventIds_[page_];
@@ -140,7 +140,7 @@ namespace form
                 surface.GameView.AddTouch(2);
                 return;
             }
-            if (type_ == 3)
+            if (type_ == TYPE_CONFIG)
             {
                 int[] windowRetAry = DrawWindow(g, LT("设定"), 0);
                 int labelX = windowRetAry[WNDRET_BOX_LEFT] + 10;
@@ -304,7 +304,7 @@ namespace form
             }
             else
             {
-                if (type_ == 4)
+                if (type_ == TYPE_MANUAL)
                 {
                     int wndFlag = 0;
                     int[] draws = DrawFillWindow(g, null, wndFlag);
@@ -360,7 +360,7 @@ namespace form
                     surface.GameView.AddTouch(2, kairo.unity.surface.TouchOption.Create(2));
                     return;
                 }
-                if (type_ == 6 || type_ == 7)
+                if (type_ == TYPE_NEWS || type_ == TYPE_WAIT)
                 {
                     DrawNews(g);
                 }

@@ -26,7 +26,7 @@ namespace form
 			string[] fields = StringUtil.Split(text, "\t");
 			SubForm subForm = new SubForm();
 			subForm.talkArg_ = arg;
-			subForm.type_ = 0;
+			subForm.type_ = TYPE_TALK;
 			subForm.x_ = 0;
 			subForm.y_ = 0;
 			subForm.select_ = 0;
@@ -62,7 +62,7 @@ namespace form
 				subForm.eventIds_[i] = JInteger.ParseInt(pair[0]);
 				subForm.eventTexts_[i] = pair[1];
 			}
-			subForm.type_ = 2;
+			subForm.type_ = TYPE_EVENT;
 			subForm.x_ = 0;
 			subForm.y_ = 0;
 			subForm.select_ = 0;
@@ -79,7 +79,7 @@ namespace form
 				text = StringUtil.Replace(text, "<name>", (string)aPDat.save_.strs[0]);
 			}
 			SubForm subForm = new SubForm();
-			subForm.type_ = 6;
+			subForm.type_ = TYPE_NEWS;
 			subForm.x_ = 0;
 			subForm.y_ = 0;
 			subForm.select_ = 0;
@@ -122,16 +122,16 @@ namespace form
 			{
 				feedInFrame_ = 0;
 			}
-			if (type_ == 29 || type_ == 18)
+			if (type_ == TYPE_RESIDENT_GOUSEI || type_ == TYPE_RESIDENT_POWERUP_LIST)
 			{
 				apdat_.bgm_ = 4;
 			}
-			else if (type_ == 12)
+			else if (type_ == TYPE_MAPGROUP_LIST)
 			{
 				apdat_.bgm_ = 6;
 			}
 			SetSoftLabel(AppData.softLabels_[SubForm.configData_[type_][0]], AppData.softLabels_[SubForm.configData_[type_][1]], null, null);
-			if (type_ == 4)
+			if (type_ == TYPE_MANUAL)
 			{
 				textLay_ = new TextLayout();
 				textLay_.SetSize(204, 120);
@@ -143,17 +143,17 @@ namespace form
 				eventIds_ = new int[] { 3 };
 				SetEvent(0);
 			}
-			else if (type_ == 5)
+			else if (type_ == TYPE_SAVE)
 			{
 				InitDialog(LT("游戏保存中"), string.Empty);
 			}
 			else
 			{
-				if (type_ == 6)
+				if (type_ == TYPE_NEWS)
 				{
 					return true;
 				}
-				if (type_ == 2)
+				if (type_ == TYPE_EVENT)
 				{
 					resEvents_ = new ResourceManager[13];
 					SetEvent(0);

@@ -342,12 +342,12 @@ if (this.canvas_.CheckKeyRepeat(524288))
 {
 this.select_ = (this.select_ + 1) % this.menus_.Length;
 }
-if (this.canvas_.CheckKeyPulse(1048576) || ((this.type_ == 32 || this.type_ == 33 || this.type_ == 34) && this.canvas_.CheckKeyPulse(262144)))
+if (this.canvas_.CheckKeyPulse(1048576) || ((this.type_ == TYPE_MENU_RESIDENT || this.type_ == TYPE_MENU_SHOP || this.type_ == TYPE_MENU_OTHER) && this.canvas_.CheckKeyPulse(262144)))
 {
 this.formMan_.DrawAllForms();
 return this.menus_[this.select_];
 }
-if (this.apdat_.IsPushSoftLabel(3) || ((this.type_ == 32 || this.type_ == 33 || this.type_ == 34) && this.canvas_.CheckKeyPulse(65536)))
+if (this.apdat_.IsPushSoftLabel(3) || ((this.type_ == TYPE_MENU_RESIDENT || this.type_ == TYPE_MENU_SHOP || this.type_ == TYPE_MENU_OTHER) && this.canvas_.CheckKeyPulse(65536)))
 {
 this.result_ = backResult;
 base.Pop();
@@ -395,7 +395,7 @@ this.jingle_ = 5;
 
 public bool IsMenu()
 {
-return this.type_ == 32 || this.type_ == 33 || this.type_ == 34;
+return this.type_ == TYPE_MENU_RESIDENT || this.type_ == TYPE_MENU_SHOP || this.type_ == TYPE_MENU_OTHER;
 }
 
 public static int GetBoxHeaderY(int boxTop)
@@ -570,7 +570,7 @@ this.canvas_.KeyDown(2048, true);
 }
 else
 {
-if (this.type_ == 13 && component.id == 32)
+if (this.type_ == TYPE_MAP_LIST && component.id == 32)
 {
 if ((component.value & -65536) == 786432)
 {
@@ -605,7 +605,7 @@ this.numMaxElements_ = this.numElements_;
 }
 return result;
 }
-if (this.type_ == 12)
+if (this.type_ == TYPE_MAPGROUP_LIST)
 {
 bool result = true;
 int oldPage = this.page_;
@@ -630,7 +630,7 @@ this.numMaxElements_ = this.numElements_;
 }
 return result;
 }
-if (this.type_ == 52)
+if (this.type_ == TYPE_ZISSEKI)
 {
 bool result = true;
 int oldPage = this.page_;
@@ -655,7 +655,7 @@ this.numMaxElements_ = this.numElements_;
 }
 return result;
 }
-if (this.type_ == 68)
+if (this.type_ == TYPE_HEYA_LIST)
 {
 bool result = true;
 int oldPage = this.page_;
@@ -680,7 +680,7 @@ this.numMaxElements_ = this.numElements_;
 }
 return result;
 }
-if (this.type_ == 17 || this.type_ == 18 || this.type_ == TYPE_RESIDENT_CELL_LIST || this.type_ == TYPE_SYUGYOU_RESIDENT_LIST || this.type_ == 42 || this.type_ == TYPE_ITEM_RESIDENT_LIST || this.type_ == TYPE_RESIDENT_RECYCLE_LIST || this.type_ == 67)
+if (this.type_ == TYPE_RESIDENT_LIST || this.type_ == TYPE_RESIDENT_POWERUP_LIST || this.type_ == TYPE_RESIDENT_CELL_LIST || this.type_ == TYPE_SYUGYOU_RESIDENT_LIST || this.type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST || this.type_ == TYPE_ITEM_RESIDENT_LIST || this.type_ == TYPE_RESIDENT_RECYCLE_LIST || this.type_ == TYPE_GOUSEI_RESIDENT_LIST)
 {
 if (component.id == 10)
 {
@@ -711,7 +711,7 @@ this.touchBegin_ = JSystem.CurrentTimeMillis();
 if (e.type == 13 && JSystem.CurrentTimeMillis() - this.touchBegin_ > 1000L && (component.value & 65535) == 7)
 {
 this.touchBegin_ = 0L;
-SubForm info = new SubForm(10);
+SubForm info = new SubForm(TYPE_RESIDENT_INFO);
 Vector humans = new Vector();
 humans.AddElement(this.human_);
 info.ary1_ = humans;
@@ -723,7 +723,7 @@ return false;
 if (e.type == 13 && JSystem.CurrentTimeMillis() - this.touchBegin_ > 1000L && (component.value & 65535) < this.list1_.Length && this.list1_[component.value & 65535] != -1)
 {
 this.touchBegin_ = 0L;
-SubForm info = new SubForm(10);
+SubForm info = new SubForm(TYPE_RESIDENT_INFO);
 Vector humans = new Vector();
 humans.AddElement(this.apdat_.GetHuman(this.list1_[component.value & 65535]));
 info.ary1_ = humans;
@@ -740,7 +740,7 @@ this.touchBegin_ = 0L;
 }
 else
 {
-if (this.type_ == 16)
+if (this.type_ == TYPE_SYUTUDOU_KAKUNIN)
 {
 if (component.id == 3)
 {
@@ -764,7 +764,7 @@ base.Push(info);
 }
 else
 {
-SubForm info = new SubForm(10);
+SubForm info = new SubForm(TYPE_RESIDENT_INFO);
 Vector humans = new Vector();
 humans.AddElement(this.apdat_.editResidents_[this.select_]);
 info.ary1_ = humans;
@@ -782,7 +782,7 @@ this.touchBegin_ = 0L;
 }
 else
 {
-if (this.type_ == 15)
+if (this.type_ == TYPE_EDIT_TEAM)
 {
 if (component.id == 3)
 {
@@ -811,7 +811,7 @@ base.Push(info);
 }
 else
 {
-SubForm info = new SubForm(10);
+SubForm info = new SubForm(TYPE_RESIDENT_INFO);
 info.ary1_ = new Vector();
 info.ary1_.AddElement(this.apdat_.editResidents_[this.select_]);
 info.human_ = this.apdat_.editResidents_[this.select_];
@@ -858,7 +858,7 @@ this.numMaxElements_ = this.numElements_;
 }
 return result;
 }
-if (this.type_ == 56)
+if (this.type_ == TYPE_FRIEND_SENTAKU_LIST)
 {
 bool result = true;
 int oldPage = this.page_;
@@ -895,10 +895,10 @@ return true;
 
 public bool ListNagaoshi()
 {
-if (this.type_ == 17 || this.type_ == 18 || this.type_ == TYPE_RESIDENT_CELL_LIST || this.type_ == TYPE_SYUGYOU_RESIDENT_LIST || this.type_ == 42 || this.type_ == TYPE_ITEM_RESIDENT_LIST || this.type_ == 67)
+if (this.type_ == TYPE_RESIDENT_LIST || this.type_ == TYPE_RESIDENT_POWERUP_LIST || this.type_ == TYPE_RESIDENT_CELL_LIST || this.type_ == TYPE_SYUGYOU_RESIDENT_LIST || this.type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST || this.type_ == TYPE_ITEM_RESIDENT_LIST || this.type_ == TYPE_GOUSEI_RESIDENT_LIST)
 {
 this.touchBegin_ = 0L;
-SubForm info = new SubForm(10);
+SubForm info = new SubForm(TYPE_RESIDENT_INFO);
 info.ary1_ = this.ary3_;
 info.human_ = (Human)this.ary3_.ElementAt(this.select_);
 info.page_ = this.select_;
@@ -955,7 +955,7 @@ return result;
 
 public static SubForm MakeNotes(string caption, string text)
 {
-return new SubForm(9)
+return new SubForm(TYPE_NOTES)
 {
 textAry_ = new string[]
 {

@@ -46,7 +46,7 @@ namespace form
 				AddMenu(MENU_MENU_02, 0);
 				AddMenu(MENU_MENU_03, 0);
 			}
-			else if (type_ == TYPE_CONFIRM_CELL || type_ == TYPE_CONFIRM_CONTINUE || type_ == TYPE_TICKET_TARINAI || type_ == 24 || type_ == 26) {
+			else if (type_ == TYPE_CONFIRM_CELL || type_ == TYPE_CONFIRM_CONTINUE || type_ == TYPE_TICKET_TARINAI || type_ == TYPE_CONFIRM_STAMINA_KAIHUKU || type_ == TYPE_CONFIRM_RESIDENT_BOX_KAKUTYOU) {
 				selectButtons_ = StringUtil.Split(BUTTONSTR_HAI_IIE, "\t");
 			}
 			else if (type_ == TYPE_NEW_GAME) {

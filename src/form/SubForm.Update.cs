@@ -30,7 +30,7 @@ namespace form
 				apdat_.save_.ints[5] = delayEvent_.rideChara_;
 				apdat_.ExecuteScript(apdat_.GetDelayScript(delayEvent_.delayId_), true, delayEvent_.args_, delayEvent_.argi_, delayEvent_.line_);
 			}
-			if (type_ == 17 || type_ == TYPE_RESIDENT_CELL_LIST || type_ == 42 || type_ == TYPE_ITEM_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == 67 || type_ == 18)
+			if (type_ == TYPE_RESIDENT_LIST || type_ == TYPE_RESIDENT_CELL_LIST || type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST || type_ == TYPE_ITEM_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == TYPE_GOUSEI_RESIDENT_LIST || type_ == TYPE_RESIDENT_POWERUP_LIST)
 			{
 				for (int i = 0; i < apdat_.residents_.Size(); i++)
 				{
@@ -62,7 +62,7 @@ namespace form
 			}
 
 			FormManager stageFormMan = FormManager.GetInstance();
-			if (apdat_ != null && apdat_.save_ != null && stageFormMan != null && subFormNum == 0 && !stageExist && type_ != 5 && type_ != 1 && type_ != SubForm.TYPE_NEW_GAME && type_ != SubForm.TYPE_KIYAKU && type_ != SubForm.TYPE_GETSUGAKU_LOGIN_BONUS && type_ != 11)
+			if (apdat_ != null && apdat_.save_ != null && stageFormMan != null && subFormNum == 0 && !stageExist && type_ != TYPE_SAVE && type_ != TYPE_DIALOG && type_ != SubForm.TYPE_NEW_GAME && type_ != SubForm.TYPE_KIYAKU && type_ != SubForm.TYPE_GETSUGAKU_LOGIN_BONUS && type_ != TYPE_STAGE_RESULT)
 			{
 				try
 				{
@@ -239,7 +239,7 @@ namespace form
 				return true;
 			}
 
-			if (type_ == 1 || type_ == 8)
+			if (type_ == TYPE_DIALOG || type_ == TYPE_NO_MYMENU)
 			{
 				if (dialog_ != null)
 				{
@@ -261,7 +261,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 0)//台詞の表示
+			else if (type_ == TYPE_TALK)//台詞の表示
 			{
 				textLay_.Frame();
 				apdat_.resCom_.seb[8].Frame();
@@ -307,7 +307,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 2)
+			else if (type_ == TYPE_EVENT)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
 				if (kairoCfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64))
@@ -340,7 +340,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 3)//環境設定
+			else if (type_ == TYPE_CONFIG)//環境設定
 			{
 				frame_ = (frame_ + 1) % 20;
 				if (canvas_.CheckKeyRepeat(131072))
@@ -412,7 +412,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 4)//操作説明
+			else if (type_ == TYPE_MANUAL)//操作説明
 			{
 				frame_ = (frame_ + 1) % 20;
 				frame2_ = (frame2_ + 1) % int.MaxValue;
@@ -436,7 +436,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 5)//ゲーム保存
+			else if (type_ == TYPE_SAVE)//ゲーム保存
 			{
 				if (saveState_ == 0)
 				{
@@ -466,7 +466,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 6)//情報
+			else if (type_ == TYPE_NEWS)//情報
 			{
 				frame_ = (frame_ + 1) % 20;
 				if (canvas_.CheckKeyRepeat(65536))
@@ -484,7 +484,7 @@ namespace form
 						return Pop();
 				}
 			}
-			else if (type_ == 7)
+			else if (type_ == TYPE_WAIT)
 			{
 				value1_--;
 				if (value1_ <= 0)

@@ -14,7 +14,7 @@ namespace form
 	{
 		private bool Update2()
 		{
-			if (type_ == 10)
+			if (type_ == TYPE_RESIDENT_INFO)
 			{
 				if (dialog_ != null)
 				{
@@ -25,7 +25,7 @@ namespace form
 							human_.skillIndex_ = dialog_.result_;
 						}
 					}
-					else if (dialog_.type_ == 38)
+					else if (dialog_.type_ == TYPE_NOURYOKU_LIST)
 					{
 						ary2_ = (java.util.Vector)human_.GetEquipNouryokuList(true);
 						touchScroll_ = 0;
@@ -63,7 +63,7 @@ namespace form
 					}
 					else if (select_ == 2000)
 					{
-						dialog_ = new global::form.SubForm(38);
+						dialog_ = new global::form.SubForm(TYPE_NOURYOKU_LIST);
 						dialog_.human_ = human_;
 						return Push(dialog_);
 					}
@@ -142,9 +142,9 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 11)
+			else if (type_ == TYPE_STAGE_RESULT)
 			{
-				if (dialog_ != null && dialog_.type_ == 59)
+				if (dialog_ != null && dialog_.type_ == TYPE_FRIEND_TOUROKU_KAKUNIN)
 				{
 					result_ = dialog_.result_;
 					return Pop();
@@ -279,7 +279,7 @@ namespace form
 							apdat_.stageItemData_[reward.value_].AddStock(1);
 							if (reward.IsRare())
 							{
-								SubForm rsub = new SubForm(49);
+								SubForm rsub = new SubForm(TYPE_ITEM_GET);
 								rsub.value1_ = reward.value_;
 								rsub.value2_ = 1;
 								Push(rsub);
@@ -294,7 +294,7 @@ namespace form
 						leaderResident.friend_.flag_ = new SecureInt(flag);
 						if (!apdat_.friends_.Contains(leaderResident))
 						{
-							dialog_ = new global::form.SubForm(59);
+							dialog_ = new global::form.SubForm(TYPE_FRIEND_TOUROKU_KAKUNIN);
 							dialog_.human_ = leaderResident;
 							return Push(dialog_);
 						}
@@ -304,7 +304,7 @@ namespace form
 					return true;
 				}
 			}
-			else if (type_ == 12)
+			else if (type_ == TYPE_MAPGROUP_LIST)
 			{
 				if (dialog_ != null)
 				{
@@ -320,17 +320,17 @@ namespace form
 				{
 					data.MapGroupData mapGroup = (data.MapGroupData)ary1_.ElementAt(select_);
 					result_ = -1;
-					dialog_ = new global::form.SubForm(13);
+					dialog_ = new global::form.SubForm(TYPE_MAP_LIST);
 					dialog_.value1_ = mapGroup.id_;
 					dialog_.result_ = -1;
 					return Push(dialog_);
 				}
 			}
-			else if (type_ == 13)
+			else if (type_ == TYPE_MAP_LIST)
 			{
 				if (dialog_ != null)
 				{
-					if (dialog_.type_ == 16)
+					if (dialog_.type_ == TYPE_SYUTUDOU_KAKUNIN)
 					{
 						if (dialog_.result_ != -1)
 						{
@@ -339,14 +339,14 @@ namespace form
 							return Pop();
 						}
 					}
-					else if (dialog_.type_ == 56)
+					else if (dialog_.type_ == TYPE_FRIEND_SENTAKU_LIST)
 					{
 						if (dialog_.result_ != -1)
 						{
 							apdat_.editResidents_[3] = dialog_.human_;
 						}
 						data.MapData mapData = (data.MapData)ary1_.ElementAt(select_);
-						dialog_ = new global::form.SubForm(16);
+						dialog_ = new global::form.SubForm(TYPE_SYUTUDOU_KAKUNIN);
 						dialog_.value1_ = mapData.id_;
 						return Push(dialog_);
 					}
@@ -365,17 +365,17 @@ namespace form
 						}
 						if (apdat_.GetStamina() < mapData.GetStamina())
 						{
-							return Push(new global::form.SubForm(24));
+							return Push(new global::form.SubForm(TYPE_CONFIRM_STAMINA_KAIHUKU));
 						}
 						if (mapData.type_ == 1 || apdat_.editResidents_[3] != null)
 						{
-							dialog_ = new global::form.SubForm(16);
+							dialog_ = new global::form.SubForm(TYPE_SYUTUDOU_KAKUNIN);
 							dialog_.value1_ = mapData.id_;
 							return Push(dialog_);
 						}
 						else
 						{
-							dialog_ = new global::form.SubForm(56);
+							dialog_ = new global::form.SubForm(TYPE_FRIEND_SENTAKU_LIST);
 							return Push(dialog_);
 						}
 					}
@@ -387,7 +387,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 14)
+			else if (type_ == TYPE_CANCEL)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
 				if (canvas_.CheckKeyRepeat(262144))
@@ -412,7 +412,7 @@ namespace form
 					{
 						dialog_ = null;
 					}
-					else if (dialog_.type_ == 14 && dialog_.result_ == 0)
+					else if (dialog_.type_ == TYPE_CANCEL && dialog_.result_ == 0)
 					{
 						result_ = select_;
 						return Pop();
@@ -498,7 +498,7 @@ namespace form
 					}
 					else
 					{
-						dialog_ = new global::form.SubForm(14);
+						dialog_ = new global::form.SubForm(TYPE_CANCEL);
 						return Push(dialog_);
 					}
 				}
@@ -533,7 +533,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 24)
+			else if (type_ == TYPE_CONFIRM_STAMINA_KAIHUKU)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
 				if (canvas_.CheckKeyRepeat(262144))
@@ -577,7 +577,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 26)
+			else if (type_ == TYPE_CONFIRM_RESIDENT_BOX_KAKUTYOU)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
 				if (canvas_.CheckKeyRepeat(262144))
@@ -613,7 +613,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 28)
+			else if (type_ == TYPE_RESIDENT_BOX_TARINAI)
 			{
 				if (dialog_ != null)
 				{
@@ -639,7 +639,7 @@ namespace form
 						{
 							return Push(new global::form.SubForm(TYPE_TICKET_TARINAI));
 						}
-						dialog_ = new global::form.SubForm(26);
+						dialog_ = new global::form.SubForm(TYPE_CONFIRM_RESIDENT_BOX_KAKUTYOU);
 						return Push(dialog_);
 					}
 					else if (select_ == 1)
@@ -656,7 +656,7 @@ namespace form
 					return Push(dialog_);
 				}
 			}
-			else if (type_ == 15)
+			else if (type_ == TYPE_EDIT_TEAM)
 			{
 				if (!apdat_.CheckAlreadyEvent(15) && apdat_.CheckAlreadyEvent(10) && apdat_.CheckAlreadyEvent(12))
 				{
@@ -664,7 +664,7 @@ namespace form
 				}
 				if (dialog_ != null)
 				{
-					if (dialog_.type_ == 17 && dialog_.result_ != -1)
+					if (dialog_.type_ == TYPE_RESIDENT_LIST && dialog_.result_ != -1)
 					{
 						apdat_.editResidents_[select_] = apdat_.residents_.ElementAt(dialog_.result_);
 					}
@@ -783,7 +783,7 @@ namespace form
 						}
 						else
 						{
-							dialog_ = new global::form.SubForm(17);
+							dialog_ = new global::form.SubForm(TYPE_RESIDENT_LIST);
 							java.util.Vector list = new java.util.Vector();
 							for (int i = 0; i < apdat_.editResidents_.Length; i++)
 							{
@@ -823,7 +823,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 16)
+			else if (type_ == TYPE_SYUTUDOU_KAKUNIN)
 			{
 				if (!apdat_.CheckAlreadyEvent(53))
 				{
@@ -865,7 +865,7 @@ namespace form
 				}
 				else if (dialog_ != null)
 				{
-					if (dialog_.type_ == 17)
+					if (dialog_.type_ == TYPE_RESIDENT_LIST)
 					{
 						if (dialog_.result_ != -1)
 						{
@@ -887,7 +887,7 @@ namespace form
 							itemData.SubStock(1);
 						}
 					}
-					else if (dialog_.type_ == 56)
+					else if (dialog_.type_ == TYPE_FRIEND_SENTAKU_LIST)
 					{
 						if (dialog_.result_ != -1)
 						{
@@ -985,7 +985,7 @@ namespace form
 								apdat_.humans_.Add(apdat_.editResidents_[3]);
 							}
 							system.BririlinService.GetInstance().SaveAll();
-							friendForm_ = new system.form.FriendForm(16);
+							friendForm_ = new system.form.FriendForm(system.form.FriendForm.TYPE_READY);
 							return Push(friendForm_);
 						}
 					}
@@ -993,12 +993,12 @@ namespace form
 					{
 						if (select_ == 3)
 						{
-							dialog_ = new global::form.SubForm(56);
+							dialog_ = new global::form.SubForm(TYPE_FRIEND_SENTAKU_LIST);
 							return Push(dialog_);
 						}
 						else
 						{
-							dialog_ = new global::form.SubForm(17);
+							dialog_ = new global::form.SubForm(TYPE_RESIDENT_LIST);
 							java.util.Vector list = new java.util.Vector();
 							for (int i = 0; i < apdat_.editResidents_.Length; i++)
 							{
@@ -1025,7 +1025,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 36)
+			else if (type_ == TYPE_SAKUSEN_LIST)
 			{
 				if (canvas_.CheckKeyPulse(1048576))
 				{
@@ -1081,11 +1081,11 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 17 || type_ == TYPE_RESIDENT_CELL_LIST || type_ == 42 || type_ == TYPE_ITEM_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == 67 || type_ == TYPE_RESIDENT_RECYCLE_LIST || type_ == TYPE_RESIDENT_LIST_SKILL_RESET || type_ == TYPE_RESIDENT_LIST_NOURYOKU_RESET)
+			else if (type_ == TYPE_RESIDENT_LIST || type_ == TYPE_RESIDENT_CELL_LIST || type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST || type_ == TYPE_ITEM_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == TYPE_GOUSEI_RESIDENT_LIST || type_ == TYPE_RESIDENT_RECYCLE_LIST || type_ == TYPE_RESIDENT_LIST_SKILL_RESET || type_ == TYPE_RESIDENT_LIST_NOURYOKU_RESET)
 			{
 				if (dialog_ != null)
 				{
-					if (dialog_.type_ == 31)
+					if (dialog_.type_ == TYPE_TERM_LIST)
 					{
 						if (dialog_.result_ != -1)
 						{
@@ -1103,15 +1103,15 @@ namespace form
 							}
 						}
 					}
-					else if (dialog_.type_ == 10)
+					else if (dialog_.type_ == TYPE_RESIDENT_INFO)
 					{
 						select_ = dialog_.page_;
 					}
-					else if (dialog_.type_ == 42)
+					else if (dialog_.type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST)
 					{
 						select_ = dialog_.page_;
 					}
-					else if (dialog_.type_ == 20)
+					else if (dialog_.type_ == TYPE_CONFIRM_CELL)
 					{
 						if (dialog_.result_ == 0)
 						{
@@ -1165,7 +1165,7 @@ namespace form
 						{
 							if (ary2_.Size() > 0)
 							{
-								dialog_ = new global::form.SubForm(20);
+								dialog_ = new global::form.SubForm(TYPE_CONFIRM_CELL);
 								dialog_.ary1_ = ary2_;
 								int total = 0;
 								for (int j = 0; j < ary2_.Size(); j++)
@@ -1221,21 +1221,21 @@ namespace form
 						if (select_ >= 0 && select_ < ary3_.Size())
 						{
 							game.Human human = (game.Human)ary3_.ElementAt(select_);
-							if (type_ == 42 || type_ == TYPE_SYUGYOU_RESIDENT_LIST)
+							if (type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST)
 							{
 								if (apdat_.GetBattleResidentIndex(human) != -1)
 								{
 									return Push(MakeDialog("出击的斗士\n无法选择。"));
 								}
 							}
-							if (type_ == TYPE_RESIDENT_CELL_LIST || type_ == 42 || type_ == TYPE_SYUGYOU_RESIDENT_LIST)
+							if (type_ == TYPE_RESIDENT_CELL_LIST || type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST)
 							{
 								if (apdat_.IsSyugyouHuman(human))
 								{
 									return Push(MakeDialog("修行中的斗士\n无法选择。"));
 								}
 							}
-							if (type_ == 17 && value2_ == 0 && apdat_.IsSyugyouHuman(human))
+							if (type_ == TYPE_RESIDENT_LIST && value2_ == 0 && apdat_.IsSyugyouHuman(human))
 							{
 								return Push(MakeDialog("修行中的斗士\n无法选择。"));
 							}
@@ -1246,14 +1246,14 @@ namespace form
 									return Push(MakeDialog("出击的斗士\n无法出售。"));
 								}
 							}
-							if (type_ == TYPE_RESIDENT_CELL_LIST || type_ == 42 || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == TYPE_RESIDENT_RECYCLE_LIST)
+							if (type_ == TYPE_RESIDENT_CELL_LIST || type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST || type_ == TYPE_SYUGYOU_RESIDENT_LIST || type_ == TYPE_RESIDENT_RECYCLE_LIST)
 							{
 								if (human.favorite_)
 								{
 									return Push(MakeDialog("中意登录的斗士\n无法出售。"));
 								}
 							}
-							if (type_ == 42 && ary1_.Contains(human))
+							if (type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST && ary1_.Contains(human))
 							{
 								return Push(MakeDialog("选择学习能力的斗士。"));
 							}
@@ -1273,12 +1273,12 @@ namespace form
 							{
 								return Push(MakeDialog("请选择★3.5以上的\n斗士。"));
 							}
-							if (type_ == 67 && ary2_.IndexOf(human) != -1)
+							if (type_ == TYPE_GOUSEI_RESIDENT_LIST && ary2_.IndexOf(human) != -1)
 							{
 								dialog_ = MakeDialog("无法选择");
 								return Push(dialog_);
 							}
-							if (type_ == 17 && ary2_.IndexOf(human) != -1)
+							if (type_ == TYPE_RESIDENT_LIST && ary2_.IndexOf(human) != -1)
 							{
 								dialog_ = MakeDialog("无法选择");
 								return Push(dialog_);
@@ -1306,7 +1306,7 @@ namespace form
 						game.Human human = (game.Human)ary3_.ElementAt(select_);
 						if (human != null)
 						{
-							SubForm sub = new SubForm(10);
+							SubForm sub = new SubForm(TYPE_RESIDENT_INFO);
 							sub.ary1_ = ary3_;
 							sub.human_ = (game.Human)ary3_.ElementAt(select_);
 							sub.page_ = select_;
@@ -1368,14 +1368,14 @@ namespace form
 				else if (apdat_.IsPushSoftLabel(32))
 				{
 					select2_ = 0;
-					dialog_ = new global::form.SubForm(31);
+					dialog_ = new global::form.SubForm(TYPE_TERM_LIST);
 					dialog_.text_ = "斗士的排序";
 					dialog_.text2_ = TEXT_EDIT_SORT;
 					dialog_.select_ = value1_;
 					return Push(dialog_);
 				}
 			}
-			else if (type_ == 18)
+			else if (type_ == TYPE_RESIDENT_POWERUP_LIST)
 			{
 				int totalPage = apdat_.GetResidentLimitNum() / 18;
 				if (apdat_.GetResidentLimitNum() % 18 != 0)
@@ -1384,7 +1384,7 @@ namespace form
 				}
 				if (dialog_ != null)
 				{
-					if (dialog_.type_ == 31)
+					if (dialog_.type_ == TYPE_TERM_LIST)
 					{
 						if (dialog_.result_ != -1)
 						{
@@ -1392,7 +1392,7 @@ namespace form
 							ary3_ = apdat_.SortResidentList(ary3_, value1_);
 						}
 					}
-					else if (dialog_.type_ == 10)
+					else if (dialog_.type_ == TYPE_RESIDENT_INFO)
 					{
 						select_ = dialog_.page_;
 						page_ = select_ / 18;
@@ -1475,14 +1475,14 @@ namespace form
 				else if (apdat_.IsPushSoftLabel(32))
 				{
 					select2_ = 0;
-					dialog_ = new global::form.SubForm(31);
+					dialog_ = new global::form.SubForm(TYPE_TERM_LIST);
 					dialog_.text_ = "斗士的排序";
 					dialog_.text2_ = TEXT_EDIT_SORT;
 					dialog_.select_ = value1_;
 					return Push(dialog_);
 				}
 			}
-			else if (type_ == 20)
+			else if (type_ == TYPE_CONFIRM_CELL)
 			{
 				if (canvas_.CheckKeyPulse(1048576))
 				{
@@ -1490,7 +1490,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 31)
+			else if (type_ == TYPE_TERM_LIST)
 			{
 				ScrollControl(selectButtons_.Length, selectButtons_.Length);
 				if (canvas_.CheckKeyPulse(1048576))
@@ -1507,7 +1507,7 @@ namespace form
 				}
 				if (dialog_ != null)
 				{
-					if (dialog_.type_ == 67)
+					if (dialog_.type_ == TYPE_GOUSEI_RESIDENT_LIST)
 					{
 						if (dialog_.result_ != -1)
 						{
@@ -1519,7 +1519,7 @@ namespace form
 							}
 						}
 					}
-					else if (dialog_.type_ == 18)
+					else if (dialog_.type_ == TYPE_RESIDENT_POWERUP_LIST)
 					{
 						if (dialog_.result_ != -1)
 						{
@@ -1546,7 +1546,7 @@ namespace form
 				{
 					if (select_ >= 0 && select_ < 4)
 					{
-						dialog_ = new global::form.SubForm(18);
+						dialog_ = new global::form.SubForm(TYPE_RESIDENT_POWERUP_LIST);
 						dialog_.text_ = "使用斗士";
 						dialog_.list1_ = new int[4];
 						for (int i = 0; i < dialog_.list1_.Length; i++)
@@ -1588,7 +1588,7 @@ namespace form
 					}
 					else if (select_ == 7)
 					{
-						dialog_ = new global::form.SubForm(67);
+						dialog_ = new global::form.SubForm(TYPE_GOUSEI_RESIDENT_LIST);
 						dialog_.value2_ = 0;
 						dialog_.text_ = "要强化谁？";
 						dialog_.ary2_ = new java.util.Vector();
@@ -1658,7 +1658,7 @@ namespace form
 							subs.AddElement(subHuman);
 						}
 						apdat_.SubMoney(priceTotal);
-						SubForm sub = new SubForm(30);
+						SubForm sub = new SubForm(TYPE_RESIDENT_POWERUP);
 						sub.human_ = human_;
 						sub.value1_ = total;
 						sub.ary1_ = subs;
@@ -1670,7 +1670,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 30)
+			else if (type_ == TYPE_RESIDENT_POWERUP)
 			{
 				if (dialog_ != null)
 				{
@@ -1809,7 +1809,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 32)
+			else if (type_ == TYPE_MENU_RESIDENT)
 			{
 				if (dialog_ != null)
 				{
@@ -1847,7 +1847,7 @@ namespace form
 						frame2_ = -1;
 						if (index == 0)
 						{
-							dialog_ = new global::form.SubForm(67);
+							dialog_ = new global::form.SubForm(TYPE_GOUSEI_RESIDENT_LIST);
 							dialog_.value2_ = 0;
 							dialog_.text_ = "要强化谁？";
 							apdat_.bgm_ = 4;
@@ -1855,7 +1855,7 @@ namespace form
 						}
 						if (index == 1)
 						{
-							dialog_ = new global::form.SubForm(17);
+							dialog_ = new global::form.SubForm(TYPE_RESIDENT_LIST);
 							dialog_.value2_ = 2;
 							dialog_.text_ = "要让谁学习能力？";
 							apdat_.bgm_ = 4;
@@ -1863,7 +1863,7 @@ namespace form
 						}
 						if (index == 2)
 						{
-							return Push(new global::form.SubForm(46));
+							return Push(new global::form.SubForm(TYPE_ITEM_LIST));
 						}
 						if (index == 3)
 						{
@@ -1871,7 +1871,7 @@ namespace form
 						}
 						if (index == 4)
 						{
-							SubForm sub = new SubForm(17);
+							SubForm sub = new SubForm(TYPE_RESIDENT_LIST);
 							sub.value2_ = 1;
 							return Push(sub);
 						}
@@ -1894,7 +1894,7 @@ namespace form
 					apdat_.ExecEvent(18, null, null);
 				}
 			}
-			else if (type_ == 33)
+			else if (type_ == TYPE_MENU_SHOP)
 			{
 				if (selectMenu_ != -1)
 				{
@@ -1914,11 +1914,11 @@ namespace form
 							{
 								return Push(MakeDialog("体力满了"));
 							}
-							return Push(new global::form.SubForm(24));
+							return Push(new global::form.SubForm(TYPE_CONFIRM_STAMINA_KAIHUKU));
 						}
 						else if (index == 8)
 						{
-							return Push(new global::form.SubForm(26));
+							return Push(new global::form.SubForm(TYPE_CONFIRM_RESIDENT_BOX_KAKUTYOU));
 						}
 						else if (index == 9)
 						{
@@ -1937,7 +1937,7 @@ namespace form
 					selectMenu_ = index;
 				}
 			}
-			else if (type_ == 34)
+			else if (type_ == TYPE_MENU_OTHER)
 			{
 				if (dialog_ != null && dialog_.dialogId_ == 200 && dialog_.result_ == 0)
 				{
@@ -1953,7 +1953,7 @@ namespace form
 						frame2_ = -1;
 						if (index == 11)
 						{
-							return Push(new system.form.FriendForm(2));
+							return Push(new system.form.FriendForm(system.form.FriendForm.TYPE_MENU));
 						}
 						else if (index == 12)
 						{
@@ -1995,11 +1995,11 @@ namespace form
 						}
 						else if (index == 13)
 						{
-							return Push(new global::form.SubForm(3));
+							return Push(new global::form.SubForm(TYPE_CONFIG));
 						}
 						else if (index == 14)
 						{
-							return Push(new global::form.SubForm(4));
+							return Push(new global::form.SubForm(TYPE_MANUAL));
 						}
 						else if (index == 15)
 						{
@@ -2029,7 +2029,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 38)
+			else if (type_ == TYPE_NOURYOKU_LIST)
 			{
 				if (canvas_.CheckKeyPulse(1048576))
 				{
@@ -2068,7 +2068,7 @@ namespace form
 					return Push(MakeDialog("无法选择除战斗用之外的道具。"));
 				}
 			}
-			else if (type_ == 46)
+			else if (type_ == TYPE_ITEM_LIST)
 			{
 				if (dialog_ != null)
 				{
@@ -2098,7 +2098,7 @@ namespace form
 									return Push(MakeDialog("属性不对，\n无法学习。"));
 								}
 								itemData.SubStock(1);
-								dialog_ = new global::form.SubForm(50);
+								dialog_ = new global::form.SubForm(TYPE_ITEM_SKILL_OBOETA);
 								dialog_.value1_ = itemData.id_;
 								dialog_.human_ = human;
 								return Push(dialog_);
@@ -2368,11 +2368,11 @@ namespace form
 				}
 				if (dialog_ != null)
 				{
-					if (dialog_.type_ == 17 && dialog_.result_ != -1)
+					if (dialog_.type_ == TYPE_RESIDENT_LIST && dialog_.result_ != -1)
 					{
 						human_ = apdat_.residents_.ElementAt(dialog_.result_);
 					}
-					if (dialog_.type_ == 42 && dialog_.result_ != -1)
+					if (dialog_.type_ == TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST && dialog_.result_ != -1)
 					{
 						human2_ = apdat_.residents_.ElementAt(dialog_.result_);
 						dialog_ = new global::form.SubForm(TYPE_NOURYOKU_SYUUTOKU_LIST);
@@ -2400,14 +2400,14 @@ namespace form
 					frame_ = 0;
 					if (select_ == 100)
 					{
-						dialog_ = new global::form.SubForm(17);
+						dialog_ = new global::form.SubForm(TYPE_RESIDENT_LIST);
 						dialog_.value2_ = 2;
 						dialog_.text_ = "要让谁学习能力？";
 						return Push(dialog_);
 					}
 					else if (select_ == 200)
 					{
-						dialog_ = new global::form.SubForm(42);
+						dialog_ = new global::form.SubForm(TYPE_NOURYOKU_SYUUTOKU_RESIDENT_LIST);
 						dialog_.value2_ = 0;
 						dialog_.ary2_ = new java.util.Vector();
 						dialog_.ary2_.AddElement(human_);
@@ -2517,7 +2517,7 @@ namespace form
 						}
 						else if (takarabako.type_ == 1)
 						{
-							SubForm sub = new SubForm(49);
+							SubForm sub = new SubForm(TYPE_ITEM_GET);
 							sub.value1_ = takarabako.id_;
 							sub.value2_ = 1;
 							Push(sub);
@@ -2655,7 +2655,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 49)
+			else if (type_ == TYPE_ITEM_GET)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
 				apdat_.resCom_.seb[8].Frame();
@@ -2664,7 +2664,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 50)
+			else if (type_ == TYPE_ITEM_SKILL_OBOETA)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
 				apdat_.resCom_.seb[8].Frame();
@@ -2725,7 +2725,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 52)
+			else if (type_ == TYPE_ZISSEKI)
 			{
 				if (!apdat_.CheckAlreadyEvent(22))
 				{
@@ -2795,7 +2795,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == TYPE_ZISSEKI_GET || type_ == 66 || type_ == TYPE_ZISSEKI_GET_RESEARCH_POINT || type_ == TYPE_GETSUGAKU_LOGIN_BONUS || type_ == TYPE_RESEARCH_POINT_GET)
+			else if (type_ == TYPE_ZISSEKI_GET || type_ == TYPE_TICKET_GET || type_ == TYPE_ZISSEKI_GET_RESEARCH_POINT || type_ == TYPE_GETSUGAKU_LOGIN_BONUS || type_ == TYPE_RESEARCH_POINT_GET)
 			{
 				frame_ = (frame_ + 1) % int.MaxValue;
 				if (Config.DEBUG_CMD && canvas_.CheckKeyState(64))
@@ -2819,11 +2819,11 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 54)
+			else if (type_ == TYPE_MENU_TYUUDAN)
 			{
 				if (dialog_ != null)
 				{
-					if (dialog_.type_ == 14)
+					if (dialog_.type_ == TYPE_CANCEL)
 					{
 						result_ = dialog_.result_;
 						return Pop();
@@ -2840,7 +2840,7 @@ namespace form
 						frame2_ = -1;
 						if (index == 17)
 						{
-							dialog_ = new global::form.SubForm(14);
+							dialog_ = new global::form.SubForm(TYPE_CANCEL);
 							return Push(dialog_);
 						}
 						else if (index == 18)
@@ -2849,11 +2849,11 @@ namespace form
 						}
 						else if (index == 13)
 						{
-							return Push(new global::form.SubForm(3));
+							return Push(new global::form.SubForm(TYPE_CONFIG));
 						}
 						else if (index == 14)
 						{
-							return Push(new global::form.SubForm(4));
+							return Push(new global::form.SubForm(TYPE_MANUAL));
 						}
 					}
 				}
@@ -2874,7 +2874,7 @@ namespace form
 				else if (threadState_ == 2)
 				{
 					threadState_ = 0;
-					friendForm_ = new system.form.FriendForm(16);
+					friendForm_ = new system.form.FriendForm(system.form.FriendForm.TYPE_READY);
 					return Push(friendForm_);
 				}
 				else if (threadState_ == 3)
@@ -2887,7 +2887,7 @@ namespace form
 					{
 						return Pop();
 					}
-					friendForm_ = new system.form.FriendForm(16);
+					friendForm_ = new system.form.FriendForm(system.form.FriendForm.TYPE_READY);
 					return Push(friendForm_);
 				}
 				if (canvas_.CheckKeyPulse(262144))
@@ -2973,7 +2973,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 56)
+			else if (type_ == TYPE_FRIEND_SENTAKU_LIST)
 			{
 				if (threadState_ == 1)
 				{
@@ -2992,7 +2992,7 @@ namespace form
 					{
 						system.friend.MyFriend.GetInstance().friends_.AddElement(human2_.friend_);
 					}
-					dialog_ = new global::form.SubForm(59);
+					dialog_ = new global::form.SubForm(TYPE_FRIEND_TOUROKU_KAKUNIN);
 					dialog_.human_ = human2_;
 					return Push(dialog_);
 				}
@@ -3026,7 +3026,7 @@ namespace form
 				}
 				if (dialog_ != null)
 				{
-					if (dialog_.type_ == 59)
+					if (dialog_.type_ == TYPE_FRIEND_TOUROKU_KAKUNIN)
 					{
 						if (dialog_.result_ == 0)
 						{
@@ -3046,7 +3046,7 @@ namespace form
 				if (value1_ == 0)
 				{
 					value1_ = 1;
-					friendForm_ = new system.form.FriendForm(17);
+					friendForm_ = new system.form.FriendForm(system.form.FriendForm.TYPE_FRIEND_DATA);
 					return Push(friendForm_);
 				}
 				else if (canvas_.CheckKeyPulse(1048576))
@@ -3165,7 +3165,7 @@ namespace form
 					{
 						system.friend.MyFriend.GetInstance().friends_.AddElement(human2_.friend_);
 					}
-					dialog_ = new global::form.SubForm(59);
+					dialog_ = new global::form.SubForm(TYPE_FRIEND_TOUROKU_KAKUNIN);
 					dialog_.human_ = human2_;
 					return Push(dialog_);
 				}
@@ -3177,7 +3177,7 @@ namespace form
 				}
 				if (dialog_ != null)
 				{
-					if (dialog_.type_ == 59)
+					if (dialog_.type_ == TYPE_FRIEND_TOUROKU_KAKUNIN)
 					{
 						if (dialog_.result_ == 0)
 						{
@@ -3366,7 +3366,7 @@ namespace form
 					return Push(dialog_);
 				}
 			}
-			else if (type_ == 59)
+			else if (type_ == TYPE_FRIEND_TOUROKU_KAKUNIN)
 			{
 				if (dialog_ != null)
 				{
@@ -3418,7 +3418,7 @@ namespace form
 					{
 						dialog_ = null;
 						game.Human human = (game.Human)ary3_.ElementAt(select_);
-						SubForm sub = new global::form.SubForm(59);
+						SubForm sub = new global::form.SubForm(TYPE_FRIEND_TOUROKU_KAKUNIN);
 						sub.human_ = human;
 						return Push(sub);
 					}
@@ -3448,7 +3448,7 @@ namespace form
 					return Pop();
 				}
 			}
-			else if (type_ == 44)
+			else if (type_ == TYPE_SYUGYOU_LIST)
 			{
 				if (!apdat_.CheckAlreadyEvent(42))
 				{
@@ -3508,7 +3508,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 62)
+			else if (type_ == TYPE_SYUGYOU_MAPGROUP_LIST)
 			{
 				if (canvas_.CheckKeyPulse(1048576))
 				{
@@ -3528,7 +3528,7 @@ namespace form
 							ary1_ = dialog_.ary2_;
 						}
 					}
-					else if (dialog_.type_ == 62 && dialog_.result_ != -1)
+					else if (dialog_.type_ == TYPE_SYUGYOU_MAPGROUP_LIST && dialog_.result_ != -1)
 					{
 						value1_ = dialog_.result_;
 					}
@@ -3538,14 +3538,14 @@ namespace form
 				{
 					if (select_ == 100)
 					{
-						dialog_ = new global::form.SubForm(62);
+						dialog_ = new global::form.SubForm(TYPE_SYUGYOU_MAPGROUP_LIST);
 						return Push(dialog_);
 					}
 					else if (select_ == 200)
 					{
 						if (value1_ == -1)
 						{
-							dialog_ = new global::form.SubForm(62);
+							dialog_ = new global::form.SubForm(TYPE_SYUGYOU_MAPGROUP_LIST);
 							return Push(dialog_);
 						}
 						dialog_ = new global::form.SubForm(TYPE_SYUGYOU_RESIDENT_LIST);
@@ -3608,7 +3608,7 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 68)
+			else if (type_ == TYPE_HEYA_LIST)
 			{
 				if (dialog_ != null)
 				{
@@ -3768,7 +3768,7 @@ namespace form
 							}
 							data.StageItemData itemData = (data.StageItemData)ary1_.ElementAt(select_);
 							itemData.AddStock(1);
-							SubForm sub = new SubForm(49);
+							SubForm sub = new SubForm(TYPE_ITEM_GET);
 							sub.value1_ = itemData.id_;
 							sub.value2_ = 1;
 							Push(sub);
@@ -3825,7 +3825,7 @@ namespace form
 							}
 							data.StageItemData itemData = (data.StageItemData)ary1_.ElementAt(select_);
 							itemData.AddStock(1);
-							SubForm sub = new SubForm(49);
+							SubForm sub = new SubForm(TYPE_ITEM_GET);
 							sub.value1_ = itemData.id_;
 							sub.value2_ = 1;
 							Push(sub);

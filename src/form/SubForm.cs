@@ -892,7 +892,7 @@ namespace form {
 		public static SubForm MakeDialog(string text, string buttons)
 		{
 			SubForm subForm = new SubForm();
-			subForm.type_ = 1;
+			subForm.type_ = TYPE_DIALOG;
 			subForm.InitDialog(text, buttons);
 			return subForm;
 		}
@@ -912,13 +912,13 @@ namespace form {
 		public static SubForm MakeNoMymenu(string text)
 		{
 			SubForm subForm = MakeDialog(text, LT("是\t否"));
-			subForm.type_ = 8;
+			subForm.type_ = TYPE_NO_MYMENU;
 			return subForm;
 		}
 
 		public static SubForm MakeWait(int wait)
 		{
-			SubForm subForm = new SubForm(7);
+			SubForm subForm = new SubForm(TYPE_WAIT);
 			subForm.wait_ = wait;
 			return subForm;
 		}
@@ -950,7 +950,7 @@ namespace form {
 			}
 			SubForm subForm = new SubForm();
 			subForm.talkArg_ = arg;
-			subForm.type_ = 0;
+			subForm.type_ = TYPE_TALK;
 			subForm.x_ = 0;
 			subForm.y_ = 0;
 			subForm.select_ = 0;
@@ -984,7 +984,7 @@ namespace form {
 			}
 			SubForm subForm = new SubForm();
 			subForm.talkArg_ = arg;
-			subForm.type_ = 0;
+			subForm.type_ = TYPE_TALK;
 			subForm.x_ = 0;
 			subForm.y_ = 0;
 			subForm.select_ = 0;

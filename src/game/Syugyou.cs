@@ -371,7 +371,7 @@ namespace game
 			FormBase top = FormManager.GetInstance().GetTopForm();
 			if(top.GetId() == 4){
 				SubForm sform = (SubForm)top;
-				if(sform.type_ == 44){
+				if(sform.type_ == SubForm.TYPE_SYUGYOU_LIST){
 					effect = true;
 				}
 			}
