@@ -44,21 +44,21 @@ namespace game {
 			if (cdat.type_ == 4) {
 				
 				// 自樹脂の周りにいる一番近い攻撃対象を取得する
-				Human ehu = GetAttackTarget();
+				Human attackTarget = GetAttackTarget();
 				
-				if (ehu == null) {
+				if (attackTarget == null) {
 					ChangeState(STATE_WAIT_ATTACK);
 					return true;
 				}
 				
 				// 敵との距離が２マス以上の時
-				bool over_dis = JMath.Abs(ehu.x_ - x_) >= 60f;
+				bool over_dis = JMath.Abs(attackTarget.x_ - x_) >= 60f;
 				
 				// 予め行っていた関連する準備状態をキャンセルする
 				UpdateAttackMotion(false, false, over_dis, -1);
 				
 				// 攻撃点を決める
-				SetTarget(ehu);
+				SetTarget(attackTarget);
 				
 				ChangeState(STATE_WAIT_ATTACK);
 				
@@ -85,25 +85,25 @@ namespace game {
 					SetTarget(lock_);
 				} else {
 					// 周りにいる一番近い攻撃対象を取得する
-					Human ehu = GetAttackTarget();
-					if (ehu == null) {
+					Human attackTarget = GetAttackTarget();
+					if (attackTarget == null) {
 						ChangeState(2);
 						return true;
 					}
 					
 					// 飛道具の場合は別のキャラのターゲットを強引に取る
 					if (IsAttackBallet(attackId_)) {
-						ehu = GetAttackTarget();
+						attackTarget = GetAttackTarget();
 					}
 					
 					// 攻撃相手が誰も攻撃していない時
-					if (ehu.target_ == null && x_ >= apdat_.stageMap_.GetStageLeft() &&
+					if (attackTarget.target_ == null && x_ >= apdat_.stageMap_.GetStageLeft() &&
 						x_ <= apdat_.stageMap_.GetStageLeft() + 240) {
 						// 攻撃相手がほかのキャラにロックされていない時
-						if (ehu.lock_ == null || ehu.lock_ == this)
-							ehu.SetTarget(this);
+						if (attackTarget.lock_ == null || attackTarget.lock_ == this)
+							attackTarget.SetTarget(this);
 					}
-					SetTarget(ehu);
+					SetTarget(attackTarget);
 				}
 				
 			}

@@ -424,24 +424,24 @@ public partial class Human {
 
 				if (human != null) {
 					// おしゃれパッシブ
-					int passiveValOshar = human.GetNouryokuValue(20);
-					if (Random.Random4battle(100) < passiveValOshar)
+					int osharePercent = human.GetNouryokuValue(20);
+					if (Random.Random4battle(100) < osharePercent)
 						addCombo++;
 				}
 
 				if ((int)(apdat_.save_.ints[57]) < 5) {
-					int befcanCnt = (int)(apdat_.save_.ints[57]);
+					int comboLev = (int)(apdat_.save_.ints[57]);
 					int addcountCombo = (int)apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM];
-					apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] = (SecureInt)main.AppData.ClampMax((int)(apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM]) + addCombo, StageMap.COMBO_MAX[befcanCnt]);
+					apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] = (SecureInt)main.AppData.ClampMax((int)(apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM]) + addCombo, StageMap.COMBO_MAX[comboLev]);
 
-					if ((int)(apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM]) >= StageMap.COMBO_MAX[befcanCnt]) {
-						befcanCnt++;
+					if ((int)(apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM]) >= StageMap.COMBO_MAX[comboLev]) {
+						comboLev++;
 						apdat_.save_.ints[57]++;
 
-						if (befcanCnt < 5) {
+						if (comboLev < 5) {
 							// 追加分を取得しておく
-							int addot = (addcountCombo + addCombo) - StageMap.COMBO_MAX[befcanCnt - 1];
-							apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] = (SecureInt)main.AppData.ClampMax(addot, StageMap.COMBO_MAX[befcanCnt]);
+							int over = (addcountCombo + addCombo) - StageMap.COMBO_MAX[comboLev - 1];
+							apdat_.save_.ints[main.SaveDataManager.BATTLE_COMBO_NUM] = (SecureInt)main.AppData.ClampMax(over, StageMap.COMBO_MAX[comboLev]);
 						}
 					}
 				}
@@ -666,12 +666,12 @@ public partial class Human {
 			}
 
 			// 山賊の袋
-			bool yanboukuro = false;
+			bool sanzokuBukuro = false;
 			if ((int)(apdat_.save_.ints[76]) >= 23 && apdat_.CheckAlreadyEvent(73) == false) {
-				yanboukuro = true;
+				sanzokuBukuro = true;
 			}
 
-			if (yanboukuro || (IsBunshin() == false && (apdat_.stageMap_.mapData_.state_ == 2 || apdat_.stageMap_.mapData_.Check(2) == false))) {
+			if (sanzokuBukuro || (IsBunshin() == false && (apdat_.stageMap_.mapData_.state_ == 2 || apdat_.stageMap_.mapData_.Check(2) == false))) {
 				// ボーナスが出ていないければ
 				if (apdat_.stageMap_.bonusReward_ == false) {
 					if(apdat_.frmStage_ != null){
@@ -714,25 +714,25 @@ public partial class Human {
 							if (per <= 0)
 								per = 10;
 
-							if (yanboukuro || Random.Random4battle(per) == 0) {
-								int houboic = Random.Random(3);
-								if (yanboukuro) {
-									houboic = 2;
+							if (sanzokuBukuro || Random.Random4battle(per) == 0) {
+								int houbiType = Random.Random(3);
+								if (sanzokuBukuro) {
+									houbiType = 2;
 								}
-								if (houboic <= 0) {
+								if (houbiType <= 0) {
 									if (moneyNum > 0) {
 										AddCommandReward(1, money * 2, moneyNum * 10);
-										houboic = int.MaxValue;
+										houbiType = int.MaxValue;
 									}
 								}
-								if (houboic <= 1) {
+								if (houbiType <= 1) {
 									int bA = main.AppData.ClampMax(2 + Random.Random4battle(main.AppData.ClampMin(chara.GetStarHyouzi() / 2, 1)), 5) * 10;
 									int bC = 2;
 									bA /= 2;
 									AddCommandReward(8, bC, bA);
-									houboic = int.MaxValue;
+									houbiType = int.MaxValue;
 								}
-								if (houboic <= 2) {
+								if (houbiType <= 2) {
 
 									int reaDrop = Random.Random4battle(3);
 
@@ -743,7 +743,7 @@ public partial class Human {
 
 										if (item2 != null) {
 											AddCommandReward(7, item2.id_, 1);
-											houboic = int.MaxValue;
+											houbiType = int.MaxValue;
 										}
 
 									} else if (reaDrop == 1) {
@@ -753,24 +753,24 @@ public partial class Human {
 
 										if (item2 != null) {
 											AddCommandReward(7, item2.id_, 1);
-											houboic = int.MaxValue;
+											houbiType = int.MaxValue;
 										}
 
 									} else {
 
 										int[] keisuu2 = new int[]{21, 15, 3, 1};
-										Character sachi2 = apdat_.GetRandomRareCharacter(keisuu2, main.AppData.CHARA_STAR, -1);
+										Character rareChara = apdat_.GetRandomRareCharacter(keisuu2, main.AppData.CHARA_STAR, -1);
 
-										if (sachi2 != null) {
-											AddCommandReward(0, sachi2.id_, 1);
-											houboic = int.MaxValue;
+										if (rareChara != null) {
+											AddCommandReward(0, rareChara.id_, 1);
+											houbiType = int.MaxValue;
 										}
 									}
-									if (yanboukuro) {
+									if (sanzokuBukuro) {
 										apdat_.ExecEvent(73, null, null);
 									}
 								}
-								if (houboic == int.MaxValue) {
+								if (houbiType == int.MaxValue) {
 									apdat_.stageMap_.bonusReward_ = true;
 								}
 							}
@@ -972,12 +972,12 @@ public partial class Human {
 				// ターゲットの切り変え
 				SetTarget(human);
 			} else {
-				Human elh = IsNear(x_, y_, target_, human);
-				if (elh != human) {
+				Human nearHuman = IsNear(x_, y_, target_, human);
+				if (nearHuman != human) {
 					return false;
 				}
 				// ターゲットの切り変え
-				SetTarget(elh);
+				SetTarget(nearHuman);
 			}
 			return true;
 		}
