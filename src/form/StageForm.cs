@@ -2772,14 +2772,14 @@ public partial class StageForm : MyFormBase {
 				}
 				if(!IsLose()){
 					if(state_ == STATE_MAIN || state_ == STATE_NEXT_STAGE){
-						game.Human hputt = GetHuman(wx, wy);
-						if(hputt != null){
+						game.Human touchedHuman = GetHuman(wx, wy);
+						if(touchedHuman != null){
 							itemList_ = null;
 							
-							if(hputt.type_ == 1 && targetEnemy_!=hputt){
+							if(touchedHuman.type_ == 1 && targetEnemy_!=touchedHuman){
 								surface.TouchEffect te = view_.AddEffect(1, 0, 0, -1, null);
-								te.arg_ = hputt;
-								targetEnemy_ = hputt;
+								te.arg_ = touchedHuman;
+								targetEnemy_ = touchedHuman;
 							}
 						}
 					}
@@ -3052,18 +3052,18 @@ public partial class StageForm : MyFormBase {
 	}
 
 	public game.Reward GetReward(int x, int y){
-		int belt = 40;
-		int belc = 40;
+		int touchW = 40;
+		int touchH = 40;
 		
-		int bex = 0;
-		int bey = 0;
+		int extraW = 0;
+		int extraH = 0;
 		game.Reward target = null;
 		int len = Int32.MaxValue;
 		for(int i=0;i<apdat_.stageMap_.rewards_.Size();i++) {
 			game.Reward r = apdat_.stageMap_.rewards_.ElementAt(i);
 			
-			int w = belt+bex;
-			int h = belc+bey;
+			int w = touchW+extraW;
+			int h = touchH+extraH;
 			
 			if(r.state_!=0 && r.state_!=4){
 				continue;
@@ -3085,17 +3085,17 @@ public partial class StageForm : MyFormBase {
 	}
 
 	public game.Reward DrawRewardTouchRect(kairo.unity.ui.Graphics g){
-		int belt = 36;
-		int belc = 36;
+		int touchW = 36;
+		int touchH = 36;
 		
-		int bex = 0;
-		int bey = 0;
+		int extraW = 0;
+		int extraH = 0;
 		game.Reward target = null;
 		for(int i=0;i<apdat_.stageMap_.rewards_.Size();i++) {
 			game.Reward r = apdat_.stageMap_.rewards_.ElementAt(i);
 			
-			int w = belt+bex;
-			int h = belc+bey;
+			int w = touchW+extraW;
+			int h = touchH+extraH;
 			
 			if(r.state_!=0 && r.state_!=4){
 				continue;

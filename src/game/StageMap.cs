@@ -2640,7 +2640,7 @@ namespace game
                         val = 1;
                     }
                 }
-                int comored = (int)apdat_.save_.ints[28];
+                int oldCombo = (int)apdat_.save_.ints[28];
                 apdat_.save_.ints[28] = (SecureInt)AppData.ClampMax((int)apdat_.save_.ints[28] + val, COMBO_MAX[comboLev]);
                 if ((int)apdat_.save_.ints[28] >= COMBO_MAX[comboLev])
                 {
@@ -2648,7 +2648,7 @@ namespace game
                     apdat_.save_.ints[57]++;
                     if (comboLev < COMBO_LEVEL_MAX)
                     {
-                        int over = comored + val - COMBO_MAX[comboLev - 1];
+                        int over = oldCombo + val - COMBO_MAX[comboLev - 1];
                         apdat_.save_.ints[28] = (SecureInt)AppData.ClampMax(over, COMBO_MAX[comboLev]);
                     }
                 }

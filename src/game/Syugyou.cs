@@ -223,9 +223,9 @@ namespace game
 			//修行の時間を加算
 			if(diffSecond >= ATTACK_INTERVAL_SECOND){
 				//経過した秒数によってダメージ更新回数が変わるようにする
-				long diffMesu = diffSecond/ATTACK_INTERVAL_SECOND;
+				long attackCount = diffSecond/ATTACK_INTERVAL_SECOND;
 				//size分処理を繰り返す
-				for(int i=0; i<diffMesu; i++){
+				for(int i=0; i<attackCount; i++){
 					//攻撃を止める
 					waitAttackFrame_ = 0;
 					//死んでいる奴以外
