@@ -534,10 +534,10 @@ namespace form
 				if(tmp_want_mosaiq) g.SetRenderMode(1, tmp_want_mosaiq_alpha, 255 - tmp_want_mosaiq_alpha);
 				
 				// 残り斗士BOX容量
-				int residents_kurai = apdat_.residents_.Size() - apdat_.GetResidentLimitNum();
+				int residents_over = apdat_.residents_.Size() - apdat_.GetResidentLimitNum();
 				
 				g.SetColor(main.AppData.COLOR_WHITE);
-				string want_str = StringUtil.Replace("斗士BOX满了！\n有<co=183,0,0><0>个</co>装不进去……\n从三个中进行选择吧。", java.lang.JString.ValueOf(residents_kurai));
+				string want_str = StringUtil.Replace("斗士BOX满了！\n有<co=183,0,0><0>个</co>装不进去……\n从三个中进行选择吧。", java.lang.JString.ValueOf(residents_over));
 				TextLayout.Draw(g, want_str, ary10[WNDRET_BOX_LEFT]+3, ary10[WNDRET_BOX_TOP]+3, ary10[WNDRET_BOX_WIDTH]-6, ary10[WNDRET_BOX_HEIGHT]-6, main.AppData.COLOR_BLACK, 25, 34);
 				
 				int x_space = 70;
@@ -593,11 +593,11 @@ namespace form
 				
 				int tmp_honbu_level = apdat_.GetRank();
 				if(frame2_ > 0) tmp_honbu_level--;
-				int total_koukeikei = apdat_.GetExp();
-				if(frame2_ > 0) total_koukeikei = apdat_.GetNextExpHonbu(tmp_honbu_level);
+				int total_exp = apdat_.GetExp();
+				if(frame2_ > 0) total_exp = apdat_.GetNextExpHonbu(tmp_honbu_level);
 				
 				// 経験値
-				long honbu_amari_next_level = apdat_.GetNextExpHonbu(tmp_honbu_level) - total_koukeikei;
+				long honbu_amari_next_level = apdat_.GetNextExpHonbu(tmp_honbu_level) - total_exp;
 				
 				// 本部レベル
 				apdat_.resCom_.seb[38].DrawFrame(g, (float)(ary9[0] + 8), (float)(ary9[1] + 49), apdat_.resCom_.img);
@@ -610,7 +610,7 @@ namespace form
 				}
 				
 				// 経験値ゲージ
-				apdat_.DrawGaugeExp(g, ary9[0] + ary9[2] / 2, ary9[1] + 61, total_koukeikei, apdat_.GetNextExpHonbu(tmp_honbu_level));
+				apdat_.DrawGaugeExp(g, ary9[0] + ary9[2] / 2, ary9[1] + 61, total_exp, apdat_.GetNextExpHonbu(tmp_honbu_level));
 				
 				// 報酬
 				int tmp_space_x = 44;

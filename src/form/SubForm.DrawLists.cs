@@ -851,14 +851,14 @@ namespace form {
 					if(apdat_.IsSyugyouHuman(human)) {
 						gray = true;
 					}
-					int pur = -1;
+					int selectedIndex = -1;
 					for(int j = 0;j < list1_.Length;++j) {
 						if(list1_[j] == -1) {
 							continue;
 						}
 						if(list1_[j] == human.id_) {
 							gray = true;
-							pur = j;
+							selectedIndex = j;
 							break;
 						}
 					}
@@ -869,9 +869,9 @@ namespace form {
 					if(gray) {
 						g.SetRenderMode(0, 255, 0);
 					}
-					if(pur != -1) {
+					if(selectedIndex != -1) {
 						apdat_.resInterface_.seb[109].DrawFrame(g, px, py, apdat_.resInterface_.img, 0, -1);
-						apdat_.DrawNumImage(g, 3, String.Empty, (long)(pur + 1), String.Empty, px + 35, py - 1, 0, 2);
+						apdat_.DrawNumImage(g, 3, String.Empty, (long)(selectedIndex + 1), String.Empty, px + 35, py - 1, 0, 2);
 						cost += human.GetGouseiPrice();
 						exp += human.GetGouseiExp(human_);
 					}

@@ -350,14 +350,14 @@ namespace form {
 			if (cloud_ == null) {
 				cloud_ = new Vector<int[]>();
 				for(int i=0;i<3;i++){
-					int[] fushidaana = new int[4];
-					fushidaana[0] = 1 + AppData.Random(3);//雲バリエーション
-					fushidaana[1] = AppData.Random2(192);//X位置
+					int[] cloud = new int[4];
+					cloud[0] = 1 + AppData.Random(3);//雲バリエーション
+					cloud[1] = AppData.Random2(192);//X位置
 					int range=view_.GetGameHeight()/2 - 66;
-					fushidaana[2] = AppData.Random(28 + range); //Y位置
-					fushidaana[3] = (fushidaana[1] < 120 ? 1 : -1) * (1 + AppData.Random(2)); //移動
+					cloud[2] = AppData.Random(28 + range); //Y位置
+					cloud[3] = (cloud[1] < 120 ? 1 : -1) * (1 + AppData.Random(2)); //移動
 
-					cloud_.AddElement(fushidaana);
+					cloud_.AddElement(cloud);
 				}
 			} else {
 				for(int i=0;i<cloud_.Size();i++){
@@ -556,12 +556,12 @@ namespace form {
 			int posY = g.GetOriginY();
 			
 			// ---- タイトルA ----
-			int titleManp = 0;
+			int introFrame = 0;
 			
 			if (titleFrame_ < 40) {
-				titleManp = 0;
+				introFrame = 0;
 			} else {
-				titleManp = titleFrame_ - 40;
+				introFrame = titleFrame_ - 40;
 			}
 			
 			// 背景表示
@@ -575,9 +575,9 @@ namespace form {
 
 			resTitle_.seb[2].DrawFrame(g, 0, view_.GetGameHeight()/2, resTitle_.img, frame_ % resTitle_.seb[2].GetMaxFrame(), -1);
 
-			int opaMan = Graph.Easing(255, 0, 25, titleManp, -100);
-			if (opaMan != 0) {
-				g.SetRenderMode(PAINT_MODE_ALPHA,opaMan,255 - opaMan);
+			int blackOpa = Graph.Easing(255, 0, 25, introFrame, -100);
+			if (blackOpa != 0) {
+				g.SetRenderMode(PAINT_MODE_ALPHA,blackOpa,255 - blackOpa);
 
 				g.SetColor(0, 0, 0);
 				g.FillRect(0, 0, view_.GetGameWidth(), view_.GetGameHeight());
@@ -585,13 +585,13 @@ namespace form {
 				g.SetRenderMode(PAINT_MODE_COPY, 255, 0);
 			}
 
-			int y = Graph.Easing(view_.GetGameHeight() / 2 + 128 - 20, view_.GetGameHeight()/2 + 128, 25, titleManp, -100);
+			int y = Graph.Easing(view_.GetGameHeight() / 2 + 128 - 20, view_.GetGameHeight()/2 + 128, 25, introFrame, -100);
 
 			int animId = 4;
 			int animFrame = frame_ % apdat_.resBody_.seb[animId].GetMaxFrame();
 
-			int left = Graph.Easing(80, 60, 25, titleManp, -100);
-			int size = Graph.Easing(800, 200, 25, titleManp, 80);
+			int left = Graph.Easing(80, 60, 25, introFrame, -100);
+			int size = Graph.Easing(800, 200, 25, introFrame, 80);
 			
 			int opa = Graph.Easing(0, 255, 20, titleFrame_, -100);
 			g.SetRenderMode(PAINT_MODE_ALPHA,opa,255 - opa);

@@ -331,8 +331,8 @@ namespace surface
 				}
 			}
 			if (top0 != null && bar != null) {
-				int[] march = new int[bar.option.args.Length];
-				JSystem.Arraycopy(bar.option.args, 0, march, 0, march.Length);
+				int[] barArgs = new int[bar.option.args.Length];
+				JSystem.Arraycopy(bar.option.args, 0, barArgs, 0, barArgs.Length);
 				bool upUpper = false;
 				bool upLower = false;
 				for (int i = 0; i < top.Count; i++) {
@@ -345,7 +345,7 @@ namespace surface
 						upLower = true;
 					}
 				}
-				TouchOption opt = TouchOption.Create(march);
+				TouchOption opt = TouchOption.Create(barArgs);
 				if (upUpper || CheckTouch(GameView.ID_VSCROLLBTN, bar.value | 0)) {
 					AddTouchComponent(GameView.ID_VSCROLLBTN, left, 0, right - left, top0.y, bar.value | 0, opt);
 				}
