@@ -1924,7 +1924,7 @@ namespace form
           costBonus = costBonusFirst10 + (costBonus - costBonusFirst10) / 2;
         }
         // 減算させる
-        int costFrame = 40 - costBonus;
+        int costFrame = AppData.ClampMin(40 - costBonus, 1);
         apdat_.stageMap_.costFrame_ = (apdat_.stageMap_.costFrame_ + 1) % costFrame;
         if (apdat_.stageMap_.costFrame_ == 0)
         {

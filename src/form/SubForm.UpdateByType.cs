@@ -651,7 +651,7 @@ namespace form
 					{
 						dialog_ = new global::form.SubForm(TYPE_RESIDENT_CELL_LIST);
 						dialog_.select_ = -1;
-						Push(dialog_);
+						return Push(dialog_);
 					}
 					return Push(dialog_);
 				}
@@ -2394,7 +2394,7 @@ namespace form
 					}
 					dialog_ = null;
 				}
-				if (canvas_.CheckKeyPulse(1048576))
+				if (page_ != 1 && page_ != 2 && canvas_.CheckKeyPulse(1048576))
 				{
 					page_ = 0;
 					frame_ = 0;
@@ -2413,7 +2413,7 @@ namespace form
 						dialog_.ary2_.AddElement(human_);
 						return Push(dialog_);
 					}
-					else if (select_ == 300)
+					else if (select_ == 300 && ary1_ != null)
 					{
 						int priceTotal = 0;
 						if (ary1_ != null)

@@ -256,6 +256,14 @@ namespace form {
 				} else if (dialog_.value1_ == 1 && dialog_.result_ == 0) {
 					dialog_ = null;
 					Canvas.OpenBrowser(Config.URL_SITE);
+				// 削除
+				} else if (dialog_.value1_ == MENU_DELETE && dialog_.result_ == 0) {
+					dialog_ = null;
+					apdat_.sysSave_.ints[SYS_INT_META + selectSave_] = -1;
+					apdat_.SaveSystem();
+					RecordStore.WriteRecord(0, 1, new byte[0]);
+					selMenu_ = MENU_START;
+					return Push(SubForm.MakeDialog("存档删除"));
 				}
 
 				dialog_ = null;
@@ -472,11 +480,9 @@ namespace form {
 					} else {
 						if (selMenu_ == MENU_DELETE) {
 							// 削除選択
-							apdat_.sysSave_.ints[SYS_INT_META + selectSave_] = -1;
-							apdat_.SaveSystem();
-							RecordStore.WriteRecord(0, 1, new byte[0]);
-							selMenu_ = MENU_START;
-							return Push(SubForm.MakeDialog("存档删除"));
+							dialog_ = SubForm.MakeDialog(LT("删除存档吗？"), LT("是\t否"), 1);
+							dialog_.value1_ = MENU_DELETE;
+							return Push(dialog_);
 						}
 						if (selMenu_ == MENU_DATA) {
 							// 移行
@@ -902,7 +908,7 @@ namespace form {
 				thState_ = THSTATE_SUCCEED;
 			} catch(Exception e) {
 				if( Config.PRINT )Log.Info(e);
-				Push(MyFormBase.MakeErrorDialog(Http.PopErrorText(), null));
+				thException_ = e;
 				thState_ = THSTATE_FAILURE;
 			} finally {
 				thread_ = null;

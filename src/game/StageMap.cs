@@ -2016,7 +2016,7 @@ namespace game
                 int ra = AppData.Random4battle(apdat_.residents_.Size());
                 for (int ri = 0; ri < apdat_.residents_.Size(); ri++)
                 {
-                    int ixi = (ri + apdat_.residents_.Size()) % apdat_.residents_.Size();
+                    int ixi = (ri + ra) % apdat_.residents_.Size();
                     Human r = apdat_.residents_.ElementAt(ixi);
                     if (apdat_.GetBattleResidentIndex(r) != -1)
                     {
@@ -2076,7 +2076,7 @@ namespace game
                     int ra = AppData.Random4battle(friends.Size());
                     for (int ri = 0; ri < friends.Size(); ri++)
                     {
-                        int ixi = (ri + friends.Size()) % friends.Size();
+                        int ixi = (ri + ra) % friends.Size();
                         Human r = (Human)friends.ElementAt(ixi);
                         if (r.friend_ == null)
                         {

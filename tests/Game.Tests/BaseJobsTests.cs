@@ -224,17 +224,19 @@ namespace Game.Tests
 		}
 
 		// 斗士 after a stage: 期间奖励 (成就, its script) gives a 体力之书; 使用道具 teaches it to the newest fighter; 学习能力 has
-		// that fighter teach it to 阿勇 for 100, once for taps on 学习 during its animation.
+		// that fighter teach it to 阿勇 for 100, once for taps on 学习 and SELECT during its animation; SELECT after it stays.
 		[Fact]
 		public void StageFighterLearnsFromABookAndTeachesTheLeader()
 		{
 			string o = Play(true, false, 7, "frames 690", "touch 57:60,220", "key 90:SOFT2", "key 130:UP", "key 133:UP", "key 136:UP", "key 139:UP",
 				"key 142:UP", "key 145:UP", "key 160:SELECT", "key 177:DOWN", "key 180:DOWN", "key 192:SELECT", "touch 227:60,70", "touch 267:39,75",
 				"key 310:SELECT", "key 320:SELECT", "key 360:SOFT2", "key 400:UP", "key 410:SELECT", "touch 440:147,75", "touch 480:130,120",
-				"touch 520:39,75", "touch 550:60,100", "touch 570:140,260", "touch 600:130,150", "touch 610:130,150", "touch 620:130,150");
+				"touch 520:39,75", "touch 550:60,100", "touch 570:140,260", "touch 600:130,150", "touch 610:130,150", "touch 620:130,150", "key 625:SELECT",
+				"key 700:SELECT", "frames 720");
 			Assert.Contains("不良少年学会了「体力之书」", o);
 			Assert.Contains("学习的能力\n攻击上升\n体力上升\n决定 1", o);
 			Assert.Contains("学习能力\n阿勇\n不良少年\n学习", o);
+			Assert.DoesNotContain("出现错误", o);
 			long[] money = Money(o);
 			Assert.Equal(new[] { 0, money[1], money[1] - 100 }, money);
 		}

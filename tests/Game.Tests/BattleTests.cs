@@ -135,6 +135,29 @@ namespace Game.Tests
 			Assert.True(enemy.RandomKaihi(enemy.GetKaihi()));
 		}
 
+		// A friend-call item calls any of the friends that are not in the battle, not always the first.
+		[Fact]
+		public void AFriendCallPicksAFriendAtRandom()
+		{
+			A.NewGame(0, "小明");
+			A.stageMap_ = new StageMap();
+			A.stageMap_.SetMap(A.mapData_[0]);
+			Human fighter = new Human(0, 0);
+			for (int i = 0; i < 3; i++) {
+				Human friend = new Human(0, i);
+				friend.friend_ = new system.friend.ui.Friend("" + i, "好友" + i, 0, 0, 0);
+				A.humans_.AddElement(friend);
+			}
+			StageItemData call = new StageItemData();
+			call.itemKouka_ = new[] { 28 };
+			HashSet<int> called = new HashSet<int>();
+			for (int i = 0; i < 12; i++) {
+				A.stageMap_.UseItem(call, fighter, fighter, null, true);
+				called.Add(A.battleHumans_.LastElement().characterIndex_);
+			}
+			Assert.True(called.Count > 1);
+		}
+
 		[Fact]
 		public void DropsFollowTheCharacterTableAndLuckRaisesTheRealOnes()
 		{

@@ -55,16 +55,18 @@ namespace Game.Tests
 			Assert.Contains("小美", o);
 		}
 
-		// The second boot shows the house ad first; delete (keys: the title draws no touch for it), 了解, 结束 → 是; a new run.
+		// The second boot shows the house ad first; delete (keys: the title draws no touch for it) → 是, 了解, 结束 → 是; a new run.
 		[Fact]
 		public void DeleteMarksTheSlotEmptyAndTheNextStartMakesANewGame()
 		{
 			string save = HostRun.NewSave();
 			NewGame(save);
-			string o = Run(save, "frames 300", "key 200:DOWN", "key 205:DOWN", "key 210:SELECT", "touch 240:140,205", "touch 260:230,272", "touch 280:100,190");
+			string o = Run(save, "frames 300", "key 200:DOWN", "key 205:DOWN", "key 210:SELECT", "touch 230:100,190", "touch 250:140,205", "touch 270:230,272",
+				"touch 290:100,190");
 			Assert.Contains("== frame 1 ==\n推荐应用", o);
+			Assert.Contains("删除存档吗？\n是\n否", o);
 			Assert.Contains("存档删除", o);
-			Assert.Contains("== terminated at frame 28", o);
+			Assert.Contains("== terminated at frame 29", o);
 			o = Run(save, "frames 250", "touch 200:80,180");
 			Assert.Contains("选择斗士", o);
 			Assert.Contains("名字(全角8字)", o);
@@ -81,6 +83,12 @@ namespace Game.Tests
 			string o = Run(Sibling(save), "touch 20:120,182", "touch 180:120,257", "touch 200:120,223", "text " + code, "answer 1", "touch 600:80,180", "key 610:SOFT2", "frames 900");
 			Assert.Contains("存档转移完毕。\n请重新启动游戏", o);
 			Assert.Contains(HUB, o.Substring(o.IndexOf("读取中", o.IndexOf("存档转移完毕"))));
+			// the sending device asks the state every ten seconds, and says nothing when the asking fails
+			File.Delete(HostRun.Server(save, "mig.txt"));
+			Directory.CreateDirectory(HostRun.Server(save, "mig.txt"));
+			o = Run(save, "frames 300", "clock 250:11");
+			Assert.Contains("通信中", o);
+			Assert.DoesNotContain("无法通信", o);
 		}
 
 		[Fact]
@@ -128,7 +136,7 @@ namespace Game.Tests
 			string save = HostRun.NewSave();
 			string o = Run(save, "frames 250", "touch 20:120,182", "touch 180:120,257", "touch 200:120,223", "text WRONGCODE", "touch 230:140,205");
 			Assert.Contains("存档密码不正确。", o);
-			Assert.Contains("发生了错误。\n了解", o);
+			Assert.DoesNotContain("发生了错误。", o);
 			Assert.Contains("[dialog] 失败: 不存在指定数据。", Run(save, "frames 40000", "key 180:#x100", "touch 300:120,143", "text 1"));
 			// support data that breaks off ("save", a record of 100 bytes that holds 3) is a failure, not 接收完毕
 			File.WriteAllBytes(HostRun.Server(save, Path.Combine("sp", "2.bin")), new byte[] { 115, 97, 118, 101, 1, 1, 0, 0, 0, 0, 100, 1, 2, 3 });
