@@ -2413,7 +2413,7 @@ namespace form
 						dialog_.ary2_.AddElement(human_);
 						return Push(dialog_);
 					}
-					else if (select_ == 300 && ary1_ != null)
+					else if (select_ == 300)
 					{
 						int priceTotal = 0;
 						if (ary1_ != null)
@@ -2428,14 +2428,14 @@ namespace form
 								return Push(MakeDialog("钱不够。"));
 							}
 							apdat_.SubMoney(priceTotal);
-						}
-						page_ = 1;
-						ary2_ = new java.util.Vector();
-						for (int j = 0; j < ary1_.Size(); j++)
-						{
-							int[] movAry = new int[2];
-							movAry[1] = 4 + j * 10;
-							ary2_.AddElement(movAry);
+							page_ = 1;
+							ary2_ = new java.util.Vector();
+							for (int j = 0; j < ary1_.Size(); j++)
+							{
+								int[] movAry = new int[2];
+								movAry[1] = 4 + j * 10;
+								ary2_.AddElement(movAry);
+							}
 						}
 					}
 				}
